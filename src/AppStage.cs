@@ -1,0 +1,7 @@
+public enum AppStage
+{
+    /// <summary>
+    /// Build stages the launcher can run as.
+    /// </summary>
+    ALPHA, DEMO, PROLOGUE
+}

@@ -1,0 +1,11 @@
+public enum ButtonType
+{
+    Destroy,
+    Adapt,
+    Search,
+    Leave,
+    Repair,
+    Deconstruct,
+    Demolish,
+    Deadapt
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct DaytimeSprites
+{
+    public Sprite daySprite, nightprite, cloudsSprite;
+}

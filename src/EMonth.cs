@@ -1,0 +1,10 @@
+public enum EMonth
+{
+    /// <summary>
+    /// Numbered from 1 so each value matches its calendar month number.
+    /// </summary>
+    January = 1, February = 2, March = 3,
+    April = 4, May = 5, June = 6,
+    July = 7, August = 8, September = 9,
+    October = 10, November = 11, December = 12
+}

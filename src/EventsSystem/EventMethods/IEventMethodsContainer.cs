@@ -1,0 +1,7 @@
+namespace EventsSystem.EventMethods
+{
+    public interface IEventMethodsContainer
+    {
+        public EventMethodsCache EventMethodsCache { get; }
+    }
+}

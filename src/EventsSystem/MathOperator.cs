@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace EventsSystem
+{
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum MathOperator
+    {
+        And,
+        Or
+    }
+}

@@ -1,0 +1,10 @@
+namespace Expedition.Pathfinding
+{
+    public enum ExpeditionTileType
+    {
+        Zone,
+        OutOfRange,
+        Unavailable,
+        Available
+    }
+}

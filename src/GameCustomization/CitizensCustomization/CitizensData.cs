@@ -1,0 +1,10 @@
+using System;
+
+namespace GameCustomization.CitizensCustomization
+{
+    [Serializable]
+    public struct CitizensData
+    {
+        public CitizenData[] citizens;
+    }
+}

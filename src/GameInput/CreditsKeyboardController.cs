@@ -1,0 +1,31 @@
+using FMODUnity;
+using ScriptableObjects;
+using UnityEngine;
+using UnityEngine.UI;
+using Rewired;
+using SoundSystem;
+
+namespace GameInput
+{
+    /// <summary>
+    /// Lets the UI cancel button close the credits window.
+    /// </summary>
+    public class CreditsKeyboardController : KeyboardControllerBase
+    {
+        private readonly UI.CreditsWindow _creditsWindow;
+
+        public CreditsKeyboardController(KeyboardControllersManager keyboardControllersManager,
+            UI.CreditsWindow creditsWindow) : base(keyboardControllersManager)
+        {
+            _creditsWindow = creditsWindow;
+        }
+
+        public override void KeyboardUpdate()
+        {
+            if (_player.GetButtonDown("UICancel"))
+            {
+                _creditsWindow.CloseWindow();
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Gameplay.Core
+{
+    /// <summary>
+    /// checkVisibility lets callers ignore enemies the player cannot currently see.
+    /// </summary>
+    public interface IFightable
+    {
+        bool ArePlayerEnemiesInside(bool checkVisibility);
+        bool AreInfectedInside();
+    }
+}

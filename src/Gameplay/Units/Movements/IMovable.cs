@@ -1,0 +1,7 @@
+namespace Gameplay.Units.Movements
+{
+    public interface IMovable
+    {
+        CharacterMovement Movement { get; }
+    }
+}

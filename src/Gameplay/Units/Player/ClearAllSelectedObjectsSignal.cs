@@ -1,0 +1,6 @@
+namespace Gameplay.Units.Player
+{
+    public class ClearAllSelectedObjectsSignal
+    {
+    }
+}

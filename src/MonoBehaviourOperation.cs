@@ -1,0 +1,8 @@
+public enum MonoBehaviourOperation
+{
+    /// <summary>
+    /// Whether an object is destroyed or only disabled.
+    /// </summary>
+    Destroy,
+    Disable
+}

@@ -1,0 +1,12 @@
+public enum PlaceableObjectType
+{
+    /// <summary>
+    /// The kind of object being placed on the grid.
+    /// </summary>
+    Building,
+    AdoptBuilding,
+    Tower,
+    Wall,
+    Gate,
+    Farm,
+}

@@ -1,0 +1,11 @@
+public enum ResourceGroupType
+{
+    /// <summary>
+    /// Categories used to group resources.
+    /// </summary>
+    Base,
+    Food,
+    Construction,
+    Rare,
+    Special
+}

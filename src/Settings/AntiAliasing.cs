@@ -1,0 +1,13 @@
+namespace Settings
+{
+    /// <summary>
+    /// Order sets the integer values; Off is first.
+    /// </summary>
+    public enum AntiAliasing
+    {
+        Off,
+        Two,
+        Four,
+        Eight,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Settings
+{
+    /// <summary>
+    /// Order sets the integer values.
+    /// </summary>
+    public enum DisplayMode
+    {
+        Windowed,
+        FullScreen,
+        Borderless
+    }
+}

@@ -1,0 +1,11 @@
+namespace Settings
+{
+    /// <summary>
+    /// Metric is the default.
+    /// </summary>
+    public enum MeasurementUnits
+    {
+        Metric,
+        Imperial
+    }
+}

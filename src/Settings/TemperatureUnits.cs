@@ -1,0 +1,11 @@
+namespace Settings
+{
+    /// <summary>
+    /// Celsius is the default.
+    /// </summary>
+    public enum TemperatureUnits
+    {
+        Celsius,
+        Fahrenheit
+    }
+}

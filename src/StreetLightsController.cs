@@ -1,0 +1,15 @@
+using Gameplay.ObjectOnMap;
+using MapEssentials.GameLoopSystem.Requirements;
+using MapEssentials.Temp;
+using MapOperator.Runtime.MapObjects;
+using MapOperator.Runtime.Utils.Extensions;
+using UnityEngine;
+using Zenject;
+
+/// <summary>
+/// Tracks street lights through the shared gatherable object list.
+/// </summary>
+public class StreetLightsController : GatherableObjectContainer
+{
+	
+}

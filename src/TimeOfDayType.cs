@@ -1,0 +1,4 @@
+/// <summary>
+/// Two-phase day cycle.
+/// </summary>
+public enum TimeOfDayType { Day, Night }

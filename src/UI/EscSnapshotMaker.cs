@@ -1,0 +1,10 @@
+namespace UI
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class EscSnapshotMaker
+    {
+            
+    }
+}

@@ -1,0 +1,9 @@
+namespace UI
+{
+	public interface IHiddenUiElement
+	{
+		void MarkToHide();
+		void TryToHide();
+		void TryToShow();
+	}
+}

@@ -1,0 +1,97 @@
+using MapOperator.Runtime.Utils.Extensions;
+using UnityEngine;
+using Utilities.Grids;
+using Utilities.ValueTypes;
+
+namespace Utilities
+{
+   public static class TerrainUtilities
+   {
+      public static void RemoveGrass(Vector3 center, Vector3 size, Quaternion rotation)
+      {
+         // Only cells inside this rectangle, built at 60% of size, are cleared. A 10x10 footprint
+         // clears about 6x6, while the full size decides which terrains are touched.
+         var targetRect = new Rectangle(center, size * 0.6f, rotation);
+         var targetArea = new Bounds(center, size);
+         
+
+         foreach (Terrain terrain in Terrain.activeTerrains)
+         {
+            TerrainData data = terrain.terrainData;
+            Bounds bounds = terrain.GetWorldBounds();
+
+            if (targetArea.Intersects(bounds) == false)
+               continue;
+
+            float cell = GridHelper.CalculateCellSize(data.detailWidth, data.size.x);
+            // Cell indices count from the terrain's min corner, projected to Y 0.
+            Vector3 terrainStart = bounds.min.SetY(0);
+
+            Cell startCell = GridHelper.WorldToCellPosition(targetRect.Min, cell, terrainStart);
+            Cell endCell = GridHelper.WorldToCellPosition(targetRect.Max, cell, terrainStart);
+
+            int width = endCell.Y - startCell.Y;
+            int lenght = endCell.X - startCell.X;
+
+
+            // The mask is [rows along Y, columns along X], matching the layout GetDetailLayer
+            // returns.
+            var cleaningMask = new int[width, lenght];
+
+            //check current grass layers
+            for (int i = 0; i < data.detailPrototypes.Length; i++)
+            {
+               // Each cell keeps the highest density found in any detail layer.
+               int[,] currentLayer = terrain.terrainData.GetDetailLayer(startCell.X, startCell.Y, lenght, width, i);
+               for (int x = 0; x < width; x++)
+               {
+                  for (int y = 0; y < lenght; y++)
+                  {
+                     cleaningMask[x, y] = cleaningMask[x, y] > currentLayer[x, y]
+                        ? cleaningMask[x, y]
+                        : currentLayer[x, y];
+                  }
+               }
+            }
+
+            //check granted place
+            for (int i = startCell.X; i < endCell.X; i++)
+            {
+               for (int j = startCell.Y; j < endCell.Y; j++)
+               {
+                  // we want to skip all spots outside this terrain 
+                  if (GridHelper.IsOutOfBound(i, j, data.detailHeight, data.detailHeight))
+                  {
+                     cleaningMask[j - startCell.Y, i - startCell.X] = 1;
+                     continue;
+                  }
+
+                  if (targetRect.Contains(GridHelper.CellToWorldPosition(i, j, cell, terrainStart)))
+                  {
+                     // Only cells whose world position falls inside the rotated rectangle are
+                     // zeroed. All others keep the merged density.
+                     cleaningMask[j - startCell.Y, i - startCell.X] = 0;
+                  }
+               }
+            }
+
+
+            for (int i = 0; i < data.detailPrototypes.Length; i++)
+            {
+               // The same mask goes to every layer, so afterwards each layer holds the per-cell
+               // maximum across all layers rather than its own earlier density.
+               terrain.terrainData.SetDetailLayer(startCell.X, startCell.Y, i, cleaningMask);
+            }
+         }
+      }
+
+      public static Bounds GetWorldBounds(this Terrain terrain)
+      {
+         Bounds bounds = terrain.terrainData.bounds;
+         // terrainData.bounds is local, and only the terrain's position is added, not its rotation
+         // or scale.
+         bounds.center += terrain.transform.position;
+         return bounds;
+      }
+   }
+}
