@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Data.Resorces;
 using Gameplay.GameResources;
-using SaveHandler;
 using UnityEngine;
 using UnityEngine.Serialization;
 

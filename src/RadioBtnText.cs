@@ -1,6 +1,5 @@
 using System.Linq;
 using Language;
-using SaveHandler;
 using TMPro;
 using TransmissionSystem;
 using UnityEngine;

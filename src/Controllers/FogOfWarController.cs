@@ -1,4 +1,4 @@
-using Gameplay.Units.Health;
+using Gameplay.Units;
 using MapEssentials;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;

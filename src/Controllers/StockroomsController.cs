@@ -10,7 +10,7 @@ using JetBrains.Annotations;
 using Newtonsoft.Json;
 using Serialization;
 using UnityEngine;
-using Utilities.Extensions.CollectionsExtensions;
+using Utilities.Extensions;
 using Zenject;
 using Random = System.Random;
 

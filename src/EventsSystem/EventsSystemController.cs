@@ -27,7 +27,6 @@ using Gameplay.Units.Characters;
 using Gameplay.Units.Enemy;
 using Gameplay.Units.Enemy.TargetAppetite;
 using Gameplay.Units.Equipment;
-using Gameplay.Units.Group;
 using Gameplay.Units.Interfaces;
 using Gameplay.Units.Orders;
 using Gameplay.Units.Player.Workers;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Gameplay.ObjectOnMap.POI;
-using LandetecGamesConfig.Runtime;
+using JutsuGamesConfig.Runtime;
 using UnityEngine;
 
 

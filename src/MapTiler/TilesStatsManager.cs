@@ -34,7 +34,7 @@ namespace MapTiler
         {
             _tileStats = new Dictionary<GoogleGeoTileCoordinate, TileStats>();
             _currentDownloadingTileStats = new Dictionary<GoogleGeoTileCoordinate, Task<IResult<TileStats>>>();
-            var dispatcher = new RequestsDispatcher(DrareZoConfig.Runtime.Configs.GetConfig<MapConfig>().serversConfig);
+            var dispatcher = new RequestsDispatcher(JutsuGamesConfig.Runtime.Configs.GetConfig<MapConfig>().serversConfig);
             _dataRequestsDispatcher = new DataRequestsDispatcher(dispatcher);
             _serverRequestnAnalyticsSender = new ServerRequestnAnalyticsSender();
             _serverRequestnAnalyticsSender.RegisterDispatcher(dispatcher);

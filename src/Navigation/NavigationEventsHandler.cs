@@ -1,4 +1,4 @@
-using Gameplay.Buildings.Building;
+using Gameplay.Buildings;
 using Pathfinding;
 using UnityEngine;
 

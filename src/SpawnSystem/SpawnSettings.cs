@@ -2,7 +2,6 @@ using System.Collections;
 using EventsSystem;
 using EventsSystem.Objectives;
 using EventsSystem.Objectives.ObjectiveTypesData;
-using ExtraMarker;
 using Gameplay.ObjectsSearching;
 using JetBrains.Annotations;
 using Newtonsoft.Json;

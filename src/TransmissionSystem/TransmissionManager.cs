@@ -20,7 +20,6 @@ using Gameplay.Units.Interfaces;
 using Gameplay.Weather.UI;
 using JetBrains.Annotations;
 using MapEssentials;
-using SaveHandler;
 using TransmissionSystem.UI;
 using UI;
 using UI.Clock;

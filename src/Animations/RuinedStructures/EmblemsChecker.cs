@@ -1,4 +1,3 @@
-using SaveHandler;
 using UnityEngine;
 
 namespace Animations.RuinedStructures

@@ -1,5 +1,4 @@
 using Gameplay.Units;
-using Gameplay.Units.ItemsContainer;
 using Newtonsoft.Json;
 
 namespace Controllers.CharacterLogic

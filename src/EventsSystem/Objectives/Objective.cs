@@ -14,7 +14,6 @@ using Gameplay.Units;
 using Gameplay.Signals;
 using Gameplay.Units.Characters;
 using Newtonsoft.Json;
-using SaveHandler;
 using ScriptableObjectScripts;
 using SpawnSystem;
 using Controllers;

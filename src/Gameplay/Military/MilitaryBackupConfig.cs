@@ -1,5 +1,5 @@
 using EventsSystem;
-using DrareZoConfig.Runtime;
+using JutsuGamesConfig.Runtime;
 using UnityEngine;
 
 namespace Gameplay.Military

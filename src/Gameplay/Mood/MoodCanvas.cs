@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ControllerJsons;
-using DrareZoConfig.Runtime;
+using JutsuGamesConfig.Runtime;
 using Language;
 using TMPro;
 using UITools;

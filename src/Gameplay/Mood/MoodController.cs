@@ -4,7 +4,7 @@ using Controllers;
 using Controllers.CharacterLogic;
 using Controllers.Time;
 using Gameplay.Buildings;
-using DrareZoConfig.Runtime;
+using JutsuGamesConfig.Runtime;
 using Language;
 using Serialization;
 using UnityEngine;

@@ -10,7 +10,6 @@ using UnityEngine;
 using Zenject;
 using Utilities;
 using Utilities.Extensions;
-using Utilities.PathfindingUtils;
 using Utilities.ValueTypes;
 
 namespace Gameplay.Rebuilding

@@ -3,7 +3,6 @@ using Controllers.Time;
 using Game;
 using Gameplay.Buildings;
 using Gameplay.Units.Characters;
-using Gameplay.Units.Characters.CharacterDraft;
 using Gameplay.Units.FoodConsuming;
 using Language;
 using TMPro;

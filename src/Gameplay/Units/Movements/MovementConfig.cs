@@ -1,4 +1,4 @@
-using LandetecGamesConfig.Runtime;
+using JutsuGamesConfig.Runtime;
 using UnityEngine;
 
 namespace Gameplay.Units.Movements

@@ -27,7 +27,7 @@ using Sirenix.Utilities;
 using MapOperator.Runtime.Geography.Coordinates;
 using Serialization.Data.Citizens;
 using UnityEngine;
-using Utilities.Extensions.MonoBehaviourExtensions;
+using Utilities.Extensions;
 using Zenject;
 using System.Collections.Generic;
 using Sirenix.Serialization;

@@ -2,7 +2,7 @@ using Expedition;
 using Gameplay.Core.EnterableSystem;
 using MapOperator.Runtime.Geography.Coordinates;
 using UnityEngine;
-using Utilities.Extensions.MonoBehaviourExtensions;
+using Utilities.Extensions;
 using Gameplay.Units.Movements;
 using Zenject;
 

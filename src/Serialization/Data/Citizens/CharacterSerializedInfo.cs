@@ -1,4 +1,4 @@
-using Gameplay.GameResources.Resource;
+using Gameplay.GameResources;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player;
 using Gameplay.Units.Virtual;

@@ -5,7 +5,7 @@ using Controllers;
 using Gameplay.Buildings;
 using JetBrains.Annotations;
 using UnityEngine;
-using Utilities.Extensions.CollectionsExtensions;
+using Utilities.Extensions;
 using Zenject;
 
 namespace Gameplay.Units.AI.Tasks.HealBehavior
