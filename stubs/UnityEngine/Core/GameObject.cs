@@ -1,0 +1,390 @@
+// Stand-in for Unity's GameObject: holds components, activity, tag and layer, and drives activation of its behaviours.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed partial class GameObject : Object
+    {
+        internal static readonly List<GameObject> All = new List<GameObject>();
+
+        internal readonly List<Component> Components = new List<Component>();
+        internal Transform TransformComponent;
+        internal bool DontDestroy;
+
+        private bool _activeSelf = true;
+        private string _tag = "Untagged";
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, true)
+        {
+        }
+
+        public GameObject(string name, params Type[] components) : this(name, true)
+        {
+            foreach (Type type in components)
+            {
+                AddComponent(type);
+            }
+        }
+
+        internal GameObject(string name, bool withTransform)
+        {
+            this.name = name;
+            All.Add(this);
+            if (withTransform)
+            {
+                TransformComponent = (Transform)Component.Create(typeof(Transform), this);
+                Components.Add(TransformComponent);
+                Transform.Roots.Add(TransformComponent);
+            }
+        }
+
+        public Transform transform => TransformComponent;
+        public GameObject gameObject => this;
+        public int layer { get; set; }
+        public bool isStatic { get; set; }
+        public bool activeSelf => _activeSelf;
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                GameObject go = this;
+                while (go != null)
+                {
+                    if (!go._activeSelf)
+                    {
+                        return false;
+                    }
+                    Transform parent = go.TransformComponent?.parent;
+                    go = parent == null ? null : parent.gameObject;
+                }
+                return true;
+            }
+        }
+
+        public string tag
+        {
+            get => _tag;
+            set => _tag = value;
+        }
+
+        public bool CompareTag(string tag) => _tag == tag;
+
+        public void SetActive(bool value)
+        {
+            if (_activeSelf == value || IsDestroyed)
+            {
+                return;
+            }
+            bool wasActive = activeInHierarchy;
+            _activeSelf = value;
+            if (wasActive != activeInHierarchy)
+            {
+                PropagateActivation(value);
+            }
+        }
+
+        internal void SetActiveSilently(bool value)
+        {
+            _activeSelf = value;
+        }
+
+        internal void PropagateActivation(bool active)
+        {
+            foreach (Component c in Components.ToArray())
+            {
+                if (IsDestroyed || activeInHierarchy != active)
+                {
+                    return;
+                }
+                if (!c.IsDestroyed)
+                {
+                    if (active)
+                    {
+                        c.OnHierarchyActivated();
+                    }
+                    else
+                    {
+                        c.OnHierarchyDeactivated();
+                    }
+                }
+            }
+            foreach (Transform child in TransformComponent.Children.ToArray())
+            {
+                if (!child.IsDestroyed && child.gameObject._activeSelf && child.parent == TransformComponent)
+                {
+                    child.gameObject.PropagateActivation(active);
+                }
+            }
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type componentType)
+        {
+            if (IsDestroyed)
+            {
+                return null;
+            }
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                if (componentType.IsInstanceOfType(TransformComponent) || !TransformComponent.GetType().IsAssignableFrom(componentType))
+                {
+                    return null;
+                }
+                Transform replacement = (Transform)Component.Create(componentType, this);
+                replacement.TakeOver(TransformComponent);
+                Components[Components.IndexOf(TransformComponent)] = replacement;
+                TransformComponent = replacement;
+                return replacement;
+            }
+            Component c = Component.Create(componentType, this);
+            Components.Add(c);
+            if (activeInHierarchy)
+            {
+                c.OnHierarchyActivated();
+            }
+            return c;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (Component c in Components)
+            {
+                if (c is T t && !c.IsDestroyed)
+                {
+                    return t;
+                }
+            }
+            return default;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in Components)
+            {
+                if (type.IsInstanceOfType(c) && !c.IsDestroyed)
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public bool TryGetComponent(Type type, out Component component)
+        {
+            component = GetComponent(type);
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            List<T> result = new List<T>();
+            GetComponents(result);
+            return result.ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            foreach (Component c in Components)
+            {
+                if (c is T t && !c.IsDestroyed)
+                {
+                    results.Add(t);
+                }
+            }
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            List<Component> result = new List<Component>();
+            foreach (Component c in Components)
+            {
+                if (type.IsInstanceOfType(c) && !c.IsDestroyed)
+                {
+                    result.Add(c);
+                }
+            }
+            return result.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            List<T> result = new List<T>();
+            CollectInChildren(result, includeInactive, true);
+            return result.Count > 0 ? result[0] : default;
+        }
+
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            List<T> result = new List<T>();
+            CollectInChildren(result, includeInactive, false);
+            return result.ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            CollectInChildren(results, includeInactive, false);
+        }
+
+        private void CollectInChildren<T>(List<T> result, bool includeInactive, bool firstOnly)
+        {
+            if (!includeInactive && !activeInHierarchy)
+            {
+                return;
+            }
+            foreach (Component c in Components)
+            {
+                if (c is T t && !c.IsDestroyed)
+                {
+                    result.Add(t);
+                    if (firstOnly)
+                    {
+                        return;
+                    }
+                }
+            }
+            foreach (Transform child in TransformComponent.Children)
+            {
+                child.gameObject.CollectInChildren(result, includeInactive, firstOnly);
+                if (firstOnly && result.Count > 0)
+                {
+                    return;
+                }
+            }
+        }
+
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+
+        public T GetComponentInParent<T>(bool includeInactive)
+        {
+            T[] found = GetComponentsInParent<T>(includeInactive);
+            return found.Length > 0 ? found[0] : default;
+        }
+
+        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            List<T> result = new List<T>();
+            for (Transform t = TransformComponent; t != null; t = t.parent)
+            {
+                if (!includeInactive && !t.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                foreach (Component c in t.gameObject.Components)
+                {
+                    if (c is T found && !c.IsDestroyed)
+                    {
+                        result.Add(found);
+                    }
+                }
+            }
+            return result.ToArray();
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.IndexOf('/') >= 0)
+            {
+                string path = name.TrimStart('/');
+                int slash = path.IndexOf('/');
+                string rootName = slash < 0 ? path : path.Substring(0, slash);
+                foreach (Transform root in Transform.Roots)
+                {
+                    if (root.name != rootName || !root.gameObject.activeInHierarchy)
+                    {
+                        continue;
+                    }
+                    Transform found = slash < 0 ? root : root.Find(path.Substring(slash + 1));
+                    if (found != null && found.gameObject.activeInHierarchy)
+                    {
+                        return found.gameObject;
+                    }
+                }
+                return null;
+            }
+            foreach (GameObject go in All)
+            {
+                if (!go.IsDestroyed && go.name == name && go.activeInHierarchy)
+                {
+                    return go;
+                }
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            GameObject[] found = FindGameObjectsWithTag(tag);
+            return found.Length > 0 ? found[0] : null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            List<GameObject> result = new List<GameObject>();
+            foreach (GameObject go in All)
+            {
+                if (!go.IsDestroyed && go._tag == tag && go.activeInHierarchy)
+                {
+                    result.Add(go);
+                }
+            }
+            return result.ToArray();
+        }
+
+        internal override void DestroyNow()
+        {
+            if (IsDestroyed)
+            {
+                return;
+            }
+            if (activeInHierarchy)
+            {
+                PropagateActivation(false);
+            }
+            Transform parent = TransformComponent.parent;
+            DestroyTree();
+            if (parent != null && !parent.IsDestroyed)
+            {
+                parent.Children.Remove(TransformComponent);
+            }
+        }
+
+        private void DestroyTree()
+        {
+            foreach (Transform child in TransformComponent.Children.ToArray())
+            {
+                child.gameObject.DestroyTree();
+            }
+            foreach (Component c in Components.ToArray())
+            {
+                c.OnComponentDestroyed();
+                c.IsDestroyed = true;
+            }
+            Transform.Roots.Remove(TransformComponent);
+            All.Remove(this);
+            IsDestroyed = true;
+        }
+    }
+}
