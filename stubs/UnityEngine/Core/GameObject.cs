@@ -94,11 +94,11 @@ namespace UnityEngine
             _activeSelf = value;
         }
 
-        internal void PropagateActivation(bool active)
+        internal void PropagateActivation(bool active, bool destroying = false)
         {
             foreach (Component c in Components.ToArray())
             {
-                if (IsDestroyed || activeInHierarchy != active)
+                if (IsDestroyed || (!destroying && activeInHierarchy != active))
                 {
                     return;
                 }
@@ -118,7 +118,7 @@ namespace UnityEngine
             {
                 if (!child.IsDestroyed && child.gameObject._activeSelf && child.parent == TransformComponent)
                 {
-                    child.gameObject.PropagateActivation(active);
+                    child.gameObject.PropagateActivation(active, destroying);
                 }
             }
         }
@@ -361,7 +361,7 @@ namespace UnityEngine
             }
             if (activeInHierarchy)
             {
-                PropagateActivation(false);
+                PropagateActivation(false, true);
             }
             Transform parent = TransformComponent.parent;
             DestroyTree();
