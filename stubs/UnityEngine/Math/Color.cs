@@ -42,6 +42,16 @@ namespace UnityEngine
 
         public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
         public float maxColorComponent => Math.Max(Math.Max(r, g), b);
+        public Color linear => new Color(ToLinear(r), ToLinear(g), ToLinear(b), a);
+
+        private static float ToLinear(float c)
+        {
+            if (c <= 0.04045f)
+            {
+                return c / 12.92f;
+            }
+            return c < 1f ? (float)Math.Pow((c + 0.055) / 1.055, 2.4) : (float)Math.Pow(c, 2.2);
+        }
 
         public float this[int index]
         {
