@@ -1,0 +1,8 @@
+// Stand-in for A* Pathfinding's ITraversalProvider: custom costs for moving through nodes.
+namespace Pathfinding
+{
+    public interface ITraversalProvider
+    {
+        uint GetTraversalCost(Path path, GraphNode node);
+    }
+}
