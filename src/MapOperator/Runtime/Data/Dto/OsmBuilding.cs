@@ -1,0 +1,6 @@
+namespace MapOperator.Runtime.Data.Dto
+{
+    public class OsmBuilding : OsmArea
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace MapOperator.Runtime.Data.Dto
+{
+    [Serializable]
+    public class TilePlace
+    {
+        public string name;
+        public string type;
+    }
+}
