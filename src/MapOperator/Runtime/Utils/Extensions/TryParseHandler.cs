@@ -1,0 +1,4 @@
+namespace MapOperator.Runtime.Utils.Extensions
+{
+    public delegate bool TryParseHandler<T>(string text, out T value);
+}
