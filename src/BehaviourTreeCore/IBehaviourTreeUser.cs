@@ -1,0 +1,10 @@
+namespace BehaviourTreeCore
+{
+    /// <summary>
+    /// Something driven by a behaviour tree.
+    /// </summary>
+    public interface IBehaviourTreeUser
+    {
+        BehaviourTree GetBehaviourTree();
+    }
+}
