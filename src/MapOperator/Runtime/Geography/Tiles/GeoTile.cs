@@ -23,6 +23,8 @@ namespace MapOperator.Runtime.Geography.Tiles
         /// </summary>
         public abstract T OffsetTile(int dx, int dy);
 
+        public GoogleGeoTileCoordinate GetGoogleCoordinate() => Coords;
+
         public TmsGeoTileCoordinate GetTsmCoordinate() => MercatorGrid.ConvertToTileMapSystemCoordinate(Coords);
 
         /// <summary>

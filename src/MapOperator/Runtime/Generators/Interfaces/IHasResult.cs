@@ -1,0 +1,7 @@
+namespace MapOperator.Runtime.Generators.Interfaces
+{
+    public interface IHasResult<out T>
+    {
+        T GetResult();
+    }
+}
