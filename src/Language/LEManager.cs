@@ -125,7 +125,8 @@ namespace Language
         }
 
         /// <summary>
-        /// The ids of the languages that have a file in the localisation folder.
+        /// The ids of the languages that have a file in the localisation folder; a file
+        /// "prefix-id.csv" whose id has a file of its own is merged into that language instead.
         /// </summary>
         public static List<string> GetAllLanguageFileNames()
         {
@@ -135,11 +136,13 @@ namespace Language
                 return names;
             }
 
-            foreach (string file in Directory.GetFiles(LOC_PATH, "*.json"))
+            foreach (string file in Directory.GetFiles(LOC_PATH, "*" + LocSet.Extension))
             {
                 names.Add(Path.GetFileNameWithoutExtension(file));
             }
 
+            var all = new List<string>(names);
+            names.RemoveAll(name => name.StartsWith("_") || all.Exists(id => id != name && name.EndsWith("-" + id)));
             names.Sort(StringComparer.Ordinal);
             return names;
         }

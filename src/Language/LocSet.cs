@@ -1,16 +1,17 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
-using Newtonsoft.Json;
 
 namespace Language
 {
     /// <summary>
-    /// The texts of one language: its main file "id.json" in the localisation folder (a JSON object
-    /// of key to text) and every "*.json" file in the folder named after the id, merged in file name
-    /// order.
+    /// The texts of one language: its file "id.csv" in the localisation folder, then the files
+    /// "prefix-id.csv" merged over it in name order (see TranslationCSVExporter for the format).
     /// </summary>
     public class LocSet
     {
+        public const string Extension = ".csv";
+
         private readonly Dictionary<string, string> _texts = new Dictionary<string, string>();
 
         public LocSet(string id)
@@ -30,18 +31,12 @@ namespace Language
         public void LoadFrom(string folder)
         {
             _texts.Clear();
-            string mainFile = Path.Combine(folder, Id + ".json");
-            if (File.Exists(mainFile))
+            if (Directory.Exists(folder))
             {
-                Merge(mainFile);
-            }
-
-            string subFolder = Path.Combine(folder, Id);
-            if (Directory.Exists(subFolder))
-            {
-                var files = new List<string>(Directory.GetFiles(subFolder, "*.json"));
-                files.Sort(System.StringComparer.Ordinal);
-                foreach (string file in files)
+                Merge(Path.Combine(folder, Id + Extension));
+                var mergeFiles = new List<string>(Directory.GetFiles(folder, "*-" + Id + Extension));
+                mergeFiles.Sort(StringComparer.Ordinal);
+                foreach (string file in mergeFiles)
                 {
                     Merge(file);
                 }
@@ -55,20 +50,14 @@ namespace Language
             return _texts.TryGetValue(key, out text);
         }
 
-        public void Set(string key, string text)
-        {
-            _texts[key] = text;
-        }
-
         private void Merge(string file)
         {
-            var texts = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file));
-            if (texts == null)
+            if (!File.Exists(file))
             {
                 return;
             }
 
-            foreach (KeyValuePair<string, string> pair in texts)
+            foreach (KeyValuePair<string, string> pair in TranslationCSVExporter.Parse(File.ReadAllText(file)))
             {
                 _texts[pair.Key] = pair.Value;
             }
