@@ -11,6 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> Components = new List<Component>();
         internal Transform TransformComponent;
         internal bool DontDestroy;
+        private int _allIndex;
 
         private bool _activeSelf = true;
         private string _tag = "Untagged";
@@ -34,6 +35,7 @@ namespace UnityEngine
         internal GameObject(string name, bool withTransform)
         {
             this.name = name;
+            _allIndex = All.Count;
             All.Add(this);
             if (withTransform)
             {
@@ -383,7 +385,10 @@ namespace UnityEngine
                 c.IsDestroyed = true;
             }
             Transform.Roots.Remove(TransformComponent);
-            All.Remove(this);
+            GameObject last = All[All.Count - 1];
+            All[_allIndex] = last;
+            last._allIndex = _allIndex;
+            All.RemoveAt(All.Count - 1);
             IsDestroyed = true;
         }
     }

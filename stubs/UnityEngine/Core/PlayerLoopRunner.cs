@@ -107,16 +107,21 @@ namespace UnityEngine
         private static void RunStarts()
         {
             _phaseCounter++;
-            foreach (MonoBehaviour b in _pendingStart.ToArray())
+            MonoBehaviour[] pending = _pendingStart.ToArray();
+            _pendingStart.Clear();
+            foreach (MonoBehaviour b in pending)
             {
                 if (b.IsDestroyed || b.Started)
                 {
-                    _pendingStart.Remove(b);
+                    continue;
                 }
-                else if (b.EnableCalled && b.isActiveAndEnabled)
+                if (b.EnableCalled && b.isActiveAndEnabled)
                 {
-                    _pendingStart.Remove(b);
                     b.RunStart();
+                }
+                else
+                {
+                    _pendingStart.Add(b);
                 }
             }
         }
