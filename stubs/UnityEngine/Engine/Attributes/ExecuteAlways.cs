@@ -1,0 +1,10 @@
+// Stand-in for Unity's ExecuteAlways: an editor hint; marks only.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public sealed class ExecuteAlways : Attribute
+    {
+    }
+}

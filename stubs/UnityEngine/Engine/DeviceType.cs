@@ -1,0 +1,11 @@
+// Stand-in for Unity's DeviceType: the kinds of device.
+namespace UnityEngine
+{
+    public enum DeviceType
+    {
+        Unknown = 0,
+        Handheld = 1,
+        Console = 2,
+        Desktop = 3
+    }
+}

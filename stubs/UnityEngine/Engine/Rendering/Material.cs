@@ -1,0 +1,55 @@
+// Stand-in for Unity's Material: holds its shader and property values.
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+        private static readonly int ColorId = Shader.PropertyToID("_Color");
+        private static readonly int MainTexId = Shader.PropertyToID("_MainTex");
+
+        internal readonly ShaderProperties Properties;
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+            Properties = new ShaderProperties();
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            Properties = source.Properties.Copy();
+            name = source.name;
+        }
+
+        public Shader shader { get; set; }
+
+        public Color color
+        {
+            get => GetColor(ColorId);
+            set => SetColor(ColorId, value);
+        }
+
+        public Texture mainTexture
+        {
+            get => GetTexture(MainTexId);
+            set => SetTexture(MainTexId, value);
+        }
+
+        public void SetFloat(int nameID, float value) => Properties.Set(nameID, value);
+        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
+        public float GetFloat(int nameID) => Properties.Get<float>(nameID);
+        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
+        public void SetInt(int nameID, int value) => Properties.Set(nameID, value);
+        public void SetInt(string name, int value) => SetInt(Shader.PropertyToID(name), value);
+        public int GetInt(int nameID) => Properties.Get<int>(nameID);
+        public int GetInt(string name) => GetInt(Shader.PropertyToID(name));
+        public void SetColor(int nameID, Color value) => Properties.Set(nameID, value);
+        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
+        public Color GetColor(int nameID) => Properties.Get<Color>(nameID);
+        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
+        public void SetTexture(int nameID, Texture value) => Properties.Set(nameID, value);
+        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
+        public Texture GetTexture(int nameID) => Properties.Get<Texture>(nameID);
+        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
+    }
+}

@@ -1,0 +1,80 @@
+// Stand-in for Unity's Renderer: nothing is drawn; holds its materials, property block and settings.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        private Material[] _shared = new Material[0];
+        private bool _ownsMaterials;
+        private MaterialPropertyBlock _block;
+
+        public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
+
+        /// <summary>No geometry is known, so the bounds are a point at the object's position.</summary>
+        public Bounds bounds => new Bounds(transform != null ? transform.position : Vector3.zero, Vector3.zero);
+
+        public Material sharedMaterial
+        {
+            get => _shared.Length > 0 ? _shared[0] : null;
+            set => sharedMaterials = new[] { value };
+        }
+
+        public Material[] sharedMaterials
+        {
+            get => (Material[])_shared.Clone();
+            set
+            {
+                _shared = value == null ? new Material[0] : (Material[])value.Clone();
+                _ownsMaterials = false;
+            }
+        }
+
+        /// <summary>Like Unity, the first read copies the shared materials so changes stay on this renderer.</summary>
+        public Material material
+        {
+            get
+            {
+                Material[] own = materials;
+                return own.Length > 0 ? own[0] : null;
+            }
+            set => sharedMaterial = value;
+        }
+
+        public Material[] materials
+        {
+            get
+            {
+                if (!_ownsMaterials)
+                {
+                    for (int i = 0; i < _shared.Length; i++)
+                    {
+                        _shared[i] = _shared[i] == null ? null : new Material(_shared[i]);
+                    }
+
+                    _ownsMaterials = true;
+                }
+
+                return (Material[])_shared.Clone();
+            }
+            set => sharedMaterials = value;
+        }
+
+        public void SetMaterials(List<Material> materials) => sharedMaterials = materials.ToArray();
+
+        public void SetPropertyBlock(MaterialPropertyBlock properties)
+        {
+            _block = properties == null ? null : new MaterialPropertyBlock { Properties = properties.Properties.Copy() };
+        }
+
+        public void GetPropertyBlock(MaterialPropertyBlock dest)
+        {
+            dest.Properties = _block == null ? new ShaderProperties() : _block.Properties.Copy();
+        }
+
+        public void UpdateGIMaterials()
+        {
+        }
+    }
+}
