@@ -1,0 +1,95 @@
+// Stand-in for Unity's SceneManager: scenes are build actions the host registers; loading one clears the old scene and runs its action.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+    public static class SceneManager
+    {
+        private static readonly List<KeyValuePair<string, Action>> _scenes = new List<KeyValuePair<string, Action>>();
+        private static readonly List<KeyValuePair<int, AsyncOperation>> _pending = new List<KeyValuePair<int, AsyncOperation>>();
+        private static int _active = -1;
+        private static GameObject _runner;
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
+        /// <summary>Stand-in only: adds a scene; call in build-index order. build makes the scene's objects.</summary>
+        public static void RegisterScene(string name, Action build)
+        {
+            _scenes.Add(new KeyValuePair<string, Action>(name, build));
+        }
+
+        public static Scene GetActiveScene() => new Scene(_active);
+
+        public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName));
+
+        /// <summary>Destroys the scene's objects (not those kept by DontDestroyOnLoad), runs the new scene's build action and raises sceneLoaded.</summary>
+        public static void LoadScene(int sceneBuildIndex)
+        {
+            Check(sceneBuildIndex);
+            PlayerLoopRunner.DestroySceneObjects();
+            _active = sceneBuildIndex;
+            _scenes[sceneBuildIndex].Value?.Invoke();
+            sceneLoaded?.Invoke(new Scene(sceneBuildIndex), LoadSceneMode.Single);
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName));
+
+        /// <summary>Loads on a later frame, once the operation's allowSceneActivation is true.</summary>
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
+        {
+            Check(sceneBuildIndex);
+            AsyncOperation operation = new AsyncOperation();
+            _pending.Add(new KeyValuePair<int, AsyncOperation>(sceneBuildIndex, operation));
+            if (_runner == null)
+            {
+                _runner = new GameObject("SceneLoadRunner", typeof(SceneLoadRunner));
+                Object.DontDestroyOnLoad(_runner);
+            }
+
+            return operation;
+        }
+
+        internal static string NameOf(int buildIndex) => buildIndex >= 0 && buildIndex < _scenes.Count ? _scenes[buildIndex].Key : null;
+
+        /// <summary>Runs the first pending load whose activation is allowed; called once a frame.</summary>
+        internal static void RunPendingLoads()
+        {
+            for (int i = 0; i < _pending.Count; i++)
+            {
+                if (_pending[i].Value.allowSceneActivation)
+                {
+                    KeyValuePair<int, AsyncOperation> load = _pending[i];
+                    _pending.RemoveAt(i);
+                    LoadScene(load.Key);
+                    load.Value.Complete();
+                    return;
+                }
+            }
+        }
+
+        private static int IndexOf(string sceneName)
+        {
+            int index = _scenes.FindIndex(s => s.Key == sceneName);
+            if (index < 0)
+            {
+                throw new ArgumentException("Scene '" + sceneName + "' is not registered.");
+            }
+
+            return index;
+        }
+
+        private static void Check(int index)
+        {
+            if (index < 0 || index >= _scenes.Count)
+            {
+                throw new ArgumentException("No scene is registered at build index " + index + ".");
+            }
+        }
+
+        private sealed class SceneLoadRunner : MonoBehaviour
+        {
+            private void Update() => RunPendingLoads();
+        }
+    }
+}
