@@ -1,0 +1,13 @@
+// Stand-in for Unity's AssetReferenceSprite: an AssetReference to a sprite.
+using System;
+
+namespace UnityEngine.AddressableAssets
+{
+    [Serializable]
+    public class AssetReferenceSprite : AssetReferenceT<Sprite>
+    {
+        public AssetReferenceSprite(string guid) : base(guid)
+        {
+        }
+    }
+}

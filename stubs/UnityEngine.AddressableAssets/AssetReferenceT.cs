@@ -1,0 +1,13 @@
+// Stand-in for Unity's AssetReferenceT<T>: an AssetReference to an asset of one type.
+using System;
+
+namespace UnityEngine.AddressableAssets
+{
+    [Serializable]
+    public class AssetReferenceT<TObject> : AssetReference where TObject : Object
+    {
+        public AssetReferenceT(string guid) : base(guid)
+        {
+        }
+    }
+}
