@@ -1,0 +1,7 @@
+// Stand-in for Unity's experimental PolygonId: names a navigation mesh polygon.
+namespace UnityEngine.Experimental.AI
+{
+    public struct PolygonId
+    {
+    }
+}

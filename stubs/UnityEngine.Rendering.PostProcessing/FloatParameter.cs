@@ -1,0 +1,7 @@
+// Stand-in for Unity's post-processing FloatParameter: a float effect setting.
+namespace UnityEngine.Rendering.PostProcessing
+{
+    public sealed class FloatParameter : ParameterOverride<float>
+    {
+    }
+}
