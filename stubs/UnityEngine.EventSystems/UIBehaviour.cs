@@ -1,0 +1,15 @@
+// Stand-in for Unity's UIBehaviour: the base of the UI components, with overridable lifecycle hooks.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake()
+        {
+        }
+
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for Unity's Graphic: the base of UI visuals, holding colour, material and raycast flag.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        private Color _color = Color.white;
+
+        public virtual Color color
+        {
+            get { return _color; }
+            set { _color = value; }
+        }
+
+        public virtual Material material { get; set; }
+
+        public virtual bool raycastTarget { get; set; } = true;
+
+        public RectTransform rectTransform
+        {
+            get
+            {
+                var rect = transform as RectTransform;
+                return rect != null ? rect : gameObject.AddComponent<RectTransform>();
+            }
+        }
+
+        public Canvas canvas
+        {
+            get { return GetComponentInParent<Canvas>(); }
+        }
+
+        public virtual void SetVerticesDirty()
+        {
+        }
+
+        protected virtual void OnPopulateMesh(VertexHelper vh)
+        {
+            vh.Clear();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for Unity's legacy InputField: holds its text and the end-of-edit event.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class InputField : Selectable
+    {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for Unity's Canvas: holds its render and sorting settings.
+namespace UnityEngine
+{
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+        public Camera worldCamera { get; set; }
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+    }
+}
