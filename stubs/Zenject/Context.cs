@@ -1,4 +1,5 @@
 // Stand-in for Zenject's Context: owns a container, runs its installers, injects its objects and starts the lifecycle kernel.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,15 +11,18 @@ namespace Zenject
 
         public List<ScriptableObjectInstaller> ScriptableObjectInstallers { get; set; } = new List<ScriptableObjectInstaller>();
 
-        public DiContainer Container { get; private set; }
+        [NonSerialized]
+        private DiContainer _container;
+
+        public DiContainer Container => _container;
 
         internal void Run(DiContainer parent)
         {
-            if (Container != null)
+            if (_container != null)
             {
                 return;
             }
-            Container = new DiContainer(parent) { DefaultParent = transform };
+            _container = new DiContainer(parent) { DefaultParent = transform };
             var injectables = new List<MonoBehaviour>();
             foreach (var root in GetRoots())
             {

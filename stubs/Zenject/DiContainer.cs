@@ -336,7 +336,7 @@ namespace Zenject
                 }
                 else
                 {
-                    InjectMembers(mb, mb == target ? args : null);
+                    InjectMembers(mb, ReferenceEquals(mb, target) ? args : null);
                 }
             }
         }

@@ -8,7 +8,9 @@ namespace Zenject
 {
     public class MonoKernel : MonoBehaviour
     {
+        [NonSerialized]
         private List<ITickable> _tickables = new List<ITickable>();
+        [NonSerialized]
         private List<IDisposable> _disposables = new List<IDisposable>();
         private bool _disposed;
 
