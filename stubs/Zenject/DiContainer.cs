@@ -272,19 +272,16 @@ namespace Zenject
             {
                 return Activator.CreateInstance(type);
             }
-            var values = ResolveParameters(ctor.GetParameters(), args, type);
-            return ctor.Invoke(BindingFlags.DoNotWrapExceptions, null, values, null);
+            var values = ResolveParameters(ctor, args, type);
+            return ((ConstructorInfo)ctor.Method).Invoke(BindingFlags.DoNotWrapExceptions, null, values, null);
         }
 
         internal void InjectMembers(object obj, List<TypeValuePair> args)
         {
             Flush();
             var info = InjectTypeInfo.Get(obj.GetType());
-            foreach (var member in info.Members)
+            foreach (var (member, type, attr) in info.Members)
             {
-                var attr = member.GetCustomAttribute<InjectAttribute>(true);
-                var field = member as FieldInfo;
-                var type = field != null ? field.FieldType : ((PropertyInfo)member).PropertyType;
                 if (!TypeValuePair.TryPop(args, type, out var value) && !TryResolve(type, attr.Id, out value))
                 {
                     if (attr.Optional)
@@ -293,7 +290,7 @@ namespace Zenject
                     }
                     throw Unresolved(type, attr.Id, obj.GetType());
                 }
-                if (field != null)
+                if (member is FieldInfo field)
                 {
                     field.SetValue(obj, value);
                 }
@@ -304,8 +301,8 @@ namespace Zenject
             }
             foreach (var method in info.Methods)
             {
-                var values = ResolveParameters(method.GetParameters(), args, obj.GetType());
-                method.Invoke(obj, BindingFlags.DoNotWrapExceptions, null, values, null);
+                var values = ResolveParameters(method, args, obj.GetType());
+                method.Method.Invoke(obj, BindingFlags.DoNotWrapExceptions, null, values, null);
             }
         }
 
@@ -508,13 +505,13 @@ namespace Zenject
             _pending.Clear();
         }
 
-        private object[] ResolveParameters(ParameterInfo[] parameters, List<TypeValuePair> args, Type owner)
+        private object[] ResolveParameters(InjectMethod method, List<TypeValuePair> args, Type owner)
         {
-            var values = new object[parameters.Length];
-            for (int i = 0; i < parameters.Length; i++)
+            var values = new object[method.Parameters.Length];
+            for (int i = 0; i < values.Length; i++)
             {
-                var p = parameters[i];
-                var attr = p.GetCustomAttribute<InjectAttribute>();
+                var p = method.Parameters[i];
+                var attr = method.Attributes[i];
                 if (TypeValuePair.TryPop(args, p.ParameterType, out var value) || TryResolve(p.ParameterType, attr?.Id, out value))
                 {
                     values[i] = value;

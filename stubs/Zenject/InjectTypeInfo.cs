@@ -11,9 +11,53 @@ namespace Zenject
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private static readonly Dictionary<Type, InjectTypeInfo> Cache = new Dictionary<Type, InjectTypeInfo>();
 
-        public ConstructorInfo Constructor;
-        public readonly List<MemberInfo> Members = new List<MemberInfo>();
-        public readonly List<MethodInfo> Methods = new List<MethodInfo>();
+        public readonly InjectMethod Constructor;
+        public readonly List<(MemberInfo Member, Type Type, InjectAttribute Attribute)> Members = new List<(MemberInfo, Type, InjectAttribute)>();
+        public readonly List<InjectMethod> Methods = new List<InjectMethod>();
+
+        private InjectTypeInfo(Type type)
+        {
+            var ctors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            var ctor = ctors.FirstOrDefault(c => c.IsDefined(typeof(InjectAttribute), true))
+                ?? ctors.Where(c => c.IsPublic).OrderByDescending(c => c.GetParameters().Length).FirstOrDefault()
+                ?? ctors.OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+            Constructor = ctor != null ? new InjectMethod(ctor) : null;
+
+            var chain = new List<Type>();
+            for (var t = type; t != null && t != typeof(object); t = t.BaseType)
+            {
+                chain.Insert(0, t);
+            }
+            foreach (var t in chain)
+            {
+                foreach (var f in t.GetFields(Flags))
+                {
+                    var attr = f.GetCustomAttribute<InjectAttribute>(true);
+                    if (attr != null)
+                    {
+                        Members.Add((f, f.FieldType, attr));
+                    }
+                }
+                foreach (var p in t.GetProperties(Flags))
+                {
+                    var attr = p.GetCustomAttribute<InjectAttribute>(true);
+                    if (attr != null)
+                    {
+                        Members.Add((p, p.PropertyType, attr));
+                    }
+                }
+            }
+            foreach (var t in chain)
+            {
+                foreach (var m in t.GetMethods(Flags))
+                {
+                    if (m.IsDefined(typeof(InjectAttribute), true) && m.GetBaseDefinition() == m)
+                    {
+                        Methods.Add(new InjectMethod(m));
+                    }
+                }
+            }
+        }
 
         public static InjectTypeInfo Get(Type type)
         {
@@ -27,46 +71,19 @@ namespace Zenject
                 return info;
             }
         }
+    }
 
-        private InjectTypeInfo(Type type)
+    internal class InjectMethod
+    {
+        public readonly MethodBase Method;
+        public readonly ParameterInfo[] Parameters;
+        public readonly InjectAttribute[] Attributes;
+
+        public InjectMethod(MethodBase method)
         {
-            var ctors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Constructor = ctors.FirstOrDefault(c => c.IsDefined(typeof(InjectAttribute), true))
-                ?? ctors.Where(c => c.IsPublic).OrderByDescending(c => c.GetParameters().Length).FirstOrDefault()
-                ?? ctors.OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
-
-            var chain = new List<Type>();
-            for (var t = type; t != null && t != typeof(object); t = t.BaseType)
-            {
-                chain.Insert(0, t);
-            }
-            foreach (var t in chain)
-            {
-                foreach (var f in t.GetFields(Flags))
-                {
-                    if (f.IsDefined(typeof(InjectAttribute), true))
-                    {
-                        Members.Add(f);
-                    }
-                }
-                foreach (var p in t.GetProperties(Flags))
-                {
-                    if (p.IsDefined(typeof(InjectAttribute), true))
-                    {
-                        Members.Add(p);
-                    }
-                }
-            }
-            foreach (var t in chain)
-            {
-                foreach (var m in t.GetMethods(Flags))
-                {
-                    if (m.IsDefined(typeof(InjectAttribute), true) && m.GetBaseDefinition() == m)
-                    {
-                        Methods.Add(m);
-                    }
-                }
-            }
+            Method = method;
+            Parameters = method.GetParameters();
+            Attributes = Parameters.Select(p => p.GetCustomAttribute<InjectAttribute>()).ToArray();
         }
     }
 }

@@ -1,27 +1,7 @@
 // Stand-in for Zenject's PlaceholderFactory family: Create makes an object as its BindFactory binding says, the arguments injected by type.
-using System;
 
 namespace Zenject
 {
-    public abstract class PlaceholderFactoryBase<TValue> : IPlaceholderFactory
-    {
-        private Func<object[], object> _creator;
-
-        Func<object[], object> IPlaceholderFactory.Creator
-        {
-            set => _creator = value;
-        }
-
-        protected TValue CreateInternal(params object[] args)
-        {
-            if (_creator == null)
-            {
-                throw new ZenjectException($"Factory '{GetType()}' was not bound with BindFactory");
-            }
-            return (TValue)_creator(args);
-        }
-    }
-
     public class PlaceholderFactory<TValue> : PlaceholderFactoryBase<TValue>, IFactory<TValue>
     {
         public virtual TValue Create()
