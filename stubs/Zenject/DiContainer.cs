@@ -460,6 +460,10 @@ namespace Zenject
         private T FinishPrefabForComponent<T>(GameObject go, bool wasActive)
         {
             var component = ComponentsInChildren(go, typeof(T)).FirstOrDefault();
+            if (component == null)
+            {
+                throw new ZenjectException($"Prefab '{go.name}' has no component '{typeof(T)}'");
+            }
             InjectGameObject(go, component, null);
             if (wasActive)
             {

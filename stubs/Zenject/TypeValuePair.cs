@@ -22,7 +22,10 @@ namespace Zenject
             {
                 foreach (var value in values)
                 {
-                    list.Add(new TypeValuePair(value.GetType(), value));
+                    if (value != null)
+                    {
+                        list.Add(new TypeValuePair(value.GetType(), value));
+                    }
                 }
             }
             return list;
