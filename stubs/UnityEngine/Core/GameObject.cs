@@ -11,6 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> Components = new List<Component>();
         internal Transform TransformComponent;
         internal bool DontDestroy;
+        private int _allIndex;
 
         private bool _activeSelf = true;
         private string _tag = "Untagged";
@@ -34,6 +35,7 @@ namespace UnityEngine
         internal GameObject(string name, bool withTransform)
         {
             this.name = name;
+            _allIndex = All.Count;
             All.Add(this);
             if (withTransform)
             {
@@ -94,11 +96,11 @@ namespace UnityEngine
             _activeSelf = value;
         }
 
-        internal void PropagateActivation(bool active)
+        internal void PropagateActivation(bool active, bool destroying = false)
         {
             foreach (Component c in Components.ToArray())
             {
-                if (IsDestroyed || activeInHierarchy != active)
+                if (IsDestroyed || (!destroying && activeInHierarchy != active))
                 {
                     return;
                 }
@@ -118,7 +120,7 @@ namespace UnityEngine
             {
                 if (!child.IsDestroyed && child.gameObject._activeSelf && child.parent == TransformComponent)
                 {
-                    child.gameObject.PropagateActivation(active);
+                    child.gameObject.PropagateActivation(active, destroying);
                 }
             }
         }
@@ -361,7 +363,7 @@ namespace UnityEngine
             }
             if (activeInHierarchy)
             {
-                PropagateActivation(false);
+                PropagateActivation(false, true);
             }
             Transform parent = TransformComponent.parent;
             DestroyTree();
@@ -383,7 +385,10 @@ namespace UnityEngine
                 c.IsDestroyed = true;
             }
             Transform.Roots.Remove(TransformComponent);
-            All.Remove(this);
+            GameObject last = All[All.Count - 1];
+            All[_allIndex] = last;
+            last._allIndex = _allIndex;
+            All.RemoveAt(All.Count - 1);
             IsDestroyed = true;
         }
     }
