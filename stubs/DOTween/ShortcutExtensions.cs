@@ -89,6 +89,15 @@ namespace DG.Tweening
                 }, duration), target);
         }
 
+        public static Tweener DOColor(this LineRenderer target, Color2 startValue, Color2 endValue, float duration)
+        {
+            return Start(new ValueTweener<Color2>(() => startValue, c =>
+            {
+                target.startColor = c.ca;
+                target.endColor = c.cb;
+            }, _ => endValue, (a, b, t) => new Color2(LerpColor(a.ca, b.ca, t), LerpColor(a.cb, b.cb, t)), duration), target);
+        }
+
         public static int DOKill(this Component target, bool complete = false)
         {
             return TweenManager.ForTarget(target, t => t.Kill(complete));

@@ -15,7 +15,6 @@ namespace DG.Tweening
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease easeType;
-        internal bool autoKill = true;
         internal bool active = true;
         internal bool isPlaying = true;
         internal bool isComplete;
@@ -31,8 +30,6 @@ namespace DG.Tweening
         /// inside a sequence and as endless otherwise.
         /// </summary>
         internal float FullDuration => loops < 0 ? (isSequenced ? duration : float.PositiveInfinity) : duration * loops;
-
-        internal float Position => _position;
 
         /// <summary>
         /// Reads start values; runs the first time the tween is rendered, after any delay.
@@ -98,7 +95,8 @@ namespace DG.Tweening
                 return;
             }
 
-            _position = to;
+            // Endless loops drop whole pairs of loops so the position keeps its precision.
+            _position = full < float.PositiveInfinity || to < 2f * duration ? to : to % (2f * duration);
             onUpdate?.Invoke();
             if (to < full)
             {
@@ -108,7 +106,7 @@ namespace DG.Tweening
             {
                 isComplete = true;
                 onComplete?.Invoke();
-                if (autoKill && !isSequenced)
+                if (!isSequenced)
                 {
                     Kill();
                 }
@@ -210,10 +208,7 @@ namespace DG.Tweening
             isComplete = true;
             onUpdate?.Invoke();
             onComplete?.Invoke();
-            if (autoKill)
-            {
-                Kill();
-            }
+            Kill();
         }
 
         internal void Kill()
