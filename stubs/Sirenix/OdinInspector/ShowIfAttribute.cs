@@ -3,6 +3,7 @@ using System;
 
 namespace Sirenix.OdinInspector
 {
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class ShowIfAttribute : Attribute
     {
         public string Condition;
