@@ -8,6 +8,10 @@ namespace Pathfinding
         public Transform end;
         public float costFactor = 1f;
 
+        public Transform StartTransform => transform;
+
+        public Transform EndTransform => end;
+
         public virtual void Apply(bool forceNewCheck = false)
         {
         }
