@@ -65,7 +65,7 @@ namespace MapOperator.Runtime.Providers
                     var data = await cache.ProcessBytes(bytes, token);
                     if (await cache.ValidateResult(data))
                     {
-                        return new Result<T>(data, true);
+                        return new CacheResult<T>(data);
                     }
                 }
                 catch (OperationCanceledException)
@@ -85,10 +85,11 @@ namespace MapOperator.Runtime.Providers
         {
             if (_handler is not IServerResultHandler<T> server || _dispatcher == null)
             {
-                return new Result<T>(new InvalidOperationException($"No source for {typeof(T).Name}"));
+                return new CacheResult<T>(new InvalidOperationException($"No source for {typeof(T).Name}"));
             }
 
             Exception lastError = null;
+            long statusCode = 0;
             int attempts = Math.Max(1, server.RepeatNum + 1);
             for (int i = 0; i < attempts; i++)
             {
@@ -96,11 +97,12 @@ namespace MapOperator.Runtime.Providers
                 try
                 {
                     var response = await _dispatcher.SendAsync(server.GetURLRequest(), token);
+                    statusCode = response.StatusCode;
                     var data = await server.ProcessURLResponse(response, token);
                     if (await server.ValidateResult(data))
                     {
                         WriteCache(response.Data);
-                        return new Result<T>(data);
+                        return new ServerResult<T>(data, statusCode);
                     }
 
                     lastError = new InvalidDataException($"Invalid {typeof(T).Name} from {response.Url}");
@@ -112,10 +114,11 @@ namespace MapOperator.Runtime.Providers
                 catch (Exception e)
                 {
                     lastError = e;
+                    statusCode = e is ServerResponseException serverError ? serverError.StatusCode : statusCode;
                 }
             }
 
-            return new Result<T>(lastError);
+            return new ServerResult<T>(lastError, statusCode);
         }
 
         private void WriteCache(byte[] bytes)

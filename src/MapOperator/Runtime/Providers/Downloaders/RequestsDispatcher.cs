@@ -68,7 +68,7 @@ namespace MapOperator.Runtime.Providers.Downloaders
                         return response;
                     }
 
-                    lastError = new HttpRequestException($"{response.Url} answered {response.StatusCode}");
+                    lastError = new ServerResponseException($"{response.Url} answered {response.StatusCode}", response.StatusCode);
                 }
                 catch (OperationCanceledException) when (token.IsCancellationRequested)
                 {

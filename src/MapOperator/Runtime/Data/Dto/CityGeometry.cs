@@ -1,0 +1,11 @@
+using System;
+
+namespace MapOperator.Runtime.Data.Dto
+{
+    [Serializable]
+    public class CityGeometry
+    {
+        public string type = "Point";
+        public double[] coordinates = new double[2];
+    }
+}
