@@ -41,8 +41,6 @@ namespace Unity.Mathematics
             return t;
         }
 
-        public uint NextUInt() => NextState() - 1u;
-
         public int NextInt() => (int)NextState() ^ int.MinValue;
 
         public int NextInt(int max) => (int)((NextState() * (ulong)max) >> 32);

@@ -71,8 +71,6 @@ namespace UnityEngine
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => Owner.GetComponentsInChildren(includeInactive, results);
         public T GetComponentInParent<T>() => Owner.GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) => Owner.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>() => Owner.GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive) => Owner.GetComponentsInParent<T>(includeInactive);
 
         internal virtual void OnHierarchyActivated()
         {

@@ -48,7 +48,6 @@ namespace UnityEngine
         public Transform transform => TransformComponent;
         public GameObject gameObject => this;
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy

@@ -17,8 +17,6 @@ namespace UnityEngine
             Methods = LifecycleMethods.For(GetType());
         }
 
-        public bool useGUILayout { get; set; } = true;
-
         public static void print(object message) => Debug.Log(message);
 
         internal override void OnHierarchyActivated()

@@ -18,9 +18,6 @@ namespace UnityEngine
         {
         }
 
-        public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
-        public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
-
         public Keyframe[] keys
         {
             get => (Keyframe[])_keys.Clone();
@@ -29,32 +26,6 @@ namespace UnityEngine
                 _keys = (Keyframe[])value.Clone();
                 Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
             }
-        }
-
-        public int length => _keys.Length;
-
-        public Keyframe this[int index] => _keys[index];
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-        public int AddKey(Keyframe key)
-        {
-            Keyframe[] k = new Keyframe[_keys.Length + 1];
-            _keys.CopyTo(k, 0);
-            k[_keys.Length] = key;
-            keys = k;
-            return Array.IndexOf(_keys, key);
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = timeStart == timeEnd ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
         public float Evaluate(float time)
@@ -69,15 +40,6 @@ namespace UnityEngine
             if (count == 1)
             {
                 return first.value;
-            }
-            float span = last.time - first.time;
-            if (time < first.time)
-            {
-                time = Wrap(time, first.time, span, preWrapMode);
-            }
-            else if (time > last.time)
-            {
-                time = Wrap(time, first.time, span, postWrapMode);
             }
             if (time <= first.time)
             {
@@ -108,23 +70,6 @@ namespace UnityEngine
             float t3 = t2 * t;
             return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * a.outTangent * dt
                 + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * b.inTangent * dt;
-        }
-
-        private static float Wrap(float time, float start, float span, WrapMode mode)
-        {
-            if (span <= 0f)
-            {
-                return start;
-            }
-            if (mode == WrapMode.Loop)
-            {
-                return start + Mathf.Repeat(time - start, span);
-            }
-            if (mode == WrapMode.PingPong)
-            {
-                return start + Mathf.PingPong(time - start, span);
-            }
-            return time;
         }
     }
 }

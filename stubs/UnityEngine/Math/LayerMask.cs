@@ -33,8 +33,6 @@ namespace UnityEngine
             return m;
         }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? _names[layer] ?? string.Empty : string.Empty;
-
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < 32; i++)

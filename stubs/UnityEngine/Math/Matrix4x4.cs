@@ -19,7 +19,6 @@ namespace UnityEngine
             m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
         }
 
-        public static Matrix4x4 identity => new Matrix4x4(new Vector4(1f, 0f, 0f, 0f), new Vector4(0f, 1f, 0f, 0f), new Vector4(0f, 0f, 1f, 0f), new Vector4(0f, 0f, 0f, 1f));
         public static Matrix4x4 zero => default;
 
         public float this[int row, int column]
@@ -78,12 +77,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
-
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Vector3 x = q * new Vector3(s.x, 0f, 0f);
@@ -91,12 +84,6 @@ namespace UnityEngine
             Vector3 z = q * new Vector3(0f, 0f, s.z);
             return new Matrix4x4(new Vector4(x.x, x.y, x.z, 0f), new Vector4(y.x, y.y, y.z, 0f), new Vector4(z.x, z.y, z.z, 0f), new Vector4(pos.x, pos.y, pos.z, 1f));
         }
-
-        public static Matrix4x4 Translate(Vector3 vector) => TRS(vector, Quaternion.identity, Vector3.one);
-
-        public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
-
-        public static Matrix4x4 Scale(Vector3 vector) => TRS(Vector3.zero, Quaternion.identity, vector);
 
         public Vector3 MultiplyPoint(Vector3 point)
         {
@@ -116,14 +103,6 @@ namespace UnityEngine
                 m20 * point.x + m21 * point.y + m22 * point.z + m23);
         }
 
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             Matrix4x4 r = default;
@@ -135,74 +114,6 @@ namespace UnityEngine
                 }
             }
             return r;
-        }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-        {
-            return new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-        }
-
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                float[] a = new float[16];
-                float[] inv = new float[16];
-                for (int i = 0; i < 16; i++)
-                {
-                    a[i] = this[i / 4, i % 4];
-                    inv[i] = i % 5 == 0 ? 1f : 0f;
-                }
-                for (int col = 0; col < 4; col++)
-                {
-                    int pivot = col;
-                    for (int r = col + 1; r < 4; r++)
-                    {
-                        if (Math.Abs(a[r * 4 + col]) > Math.Abs(a[pivot * 4 + col]))
-                        {
-                            pivot = r;
-                        }
-                    }
-                    if (Math.Abs(a[pivot * 4 + col]) < 1e-12f)
-                    {
-                        return zero;
-                    }
-                    for (int k = 0; k < 4; k++)
-                    {
-                        (a[col * 4 + k], a[pivot * 4 + k]) = (a[pivot * 4 + k], a[col * 4 + k]);
-                        (inv[col * 4 + k], inv[pivot * 4 + k]) = (inv[pivot * 4 + k], inv[col * 4 + k]);
-                    }
-                    float d = a[col * 4 + col];
-                    for (int k = 0; k < 4; k++)
-                    {
-                        a[col * 4 + k] /= d;
-                        inv[col * 4 + k] /= d;
-                    }
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == col)
-                        {
-                            continue;
-                        }
-                        float f = a[r * 4 + col];
-                        for (int k = 0; k < 4; k++)
-                        {
-                            a[r * 4 + k] -= f * a[col * 4 + k];
-                            inv[r * 4 + k] -= f * inv[col * 4 + k];
-                        }
-                    }
-                }
-                Matrix4x4 result = default;
-                for (int i = 0; i < 16; i++)
-                {
-                    result[i / 4, i % 4] = inv[i];
-                }
-                return result;
-            }
         }
 
         public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) => lhs.Equals(rhs);
@@ -221,6 +132,6 @@ namespace UnityEngine
         }
 
         public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
-        public override int GetHashCode() => GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
+        public override int GetHashCode() => m00.GetHashCode() ^ (m11.GetHashCode() << 2) ^ (m22.GetHashCode() >> 2) ^ (m03.GetHashCode() >> 1) ^ m13.GetHashCode() ^ m23.GetHashCode();
     }
 }
