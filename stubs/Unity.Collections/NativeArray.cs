@@ -28,6 +28,8 @@ namespace Unity.Collections
             set => _items[index] = value;
         }
 
+        public NativeSlice<T> Slice(int start, int length) => new NativeSlice<T>(_items, start, length);
+
         public T[] ToArray() => (T[])_items.Clone();
 
         public void Dispose()

@@ -21,6 +21,8 @@ namespace UnityEngine.AddressableAssets
         public string AssetGUID => m_AssetGUID;
         public virtual object RuntimeKey => m_AssetGUID;
 
+        public bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
+
         public override string ToString() => "[" + m_AssetGUID + "]";
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's AssetReferenceT<T>: an AssetReference to an asset of one type.
 using System;
+using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace UnityEngine.AddressableAssets
 {
@@ -9,5 +10,7 @@ namespace UnityEngine.AddressableAssets
         public AssetReferenceT(string guid) : base(guid)
         {
         }
+
+        public AsyncOperationHandle<TObject> LoadAssetAsync() => Addressables.LoadAssetAsync<TObject>(this);
     }
 }

@@ -59,6 +59,8 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri) { downloadHandler = new DownloadHandlerBuffer() };
 
+        public static UnityWebRequest Get(Uri uri) => Get(uri.OriginalString);
+
         public void SetRequestHeader(string name, string value) => _headers[name] = value;
 
         public UnityWebRequestAsyncOperation SendWebRequest()

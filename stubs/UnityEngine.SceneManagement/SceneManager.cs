@@ -50,6 +50,20 @@ namespace UnityEngine.SceneManagement
             return operation;
         }
 
+        /// <summary>Unloading the active scene destroys its objects (not those kept by DontDestroyOnLoad) and leaves no scene active.</summary>
+        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        {
+            AsyncOperation operation = new AsyncOperation();
+            if (scene.isLoaded)
+            {
+                PlayerLoopRunner.DestroySceneObjects();
+                _active = -1;
+            }
+
+            operation.Complete();
+            return operation;
+        }
+
         internal static string NameOf(int buildIndex) => buildIndex >= 0 && buildIndex < _scenes.Count ? _scenes[buildIndex].Key : null;
 
         /// <summary>Runs the first pending load whose activation is allowed; called once a frame.</summary>

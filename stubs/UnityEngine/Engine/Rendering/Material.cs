@@ -35,6 +35,9 @@ namespace UnityEngine
             set => SetTexture(MainTexId, value);
         }
 
+        /// <summary>Shaders are not read here, so a material has the properties that were set on it.</summary>
+        public bool HasProperty(int nameID) => Properties.Has(nameID);
+        public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
         public void SetFloat(int nameID, float value) => Properties.Set(nameID, value);
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public float GetFloat(int nameID) => Properties.Get<float>(nameID);
