@@ -58,7 +58,7 @@ namespace UnityEngine
                     foreach (FieldInfo field in t.GetFields(flags))
                     {
                         bool saved = field.IsPublic || field.IsDefined(typeof(SerializeField), true);
-                        if (!saved || field.IsInitOnly || field.IsNotSerialized || !names.Add(field.Name))
+                        if (!saved || field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || !names.Add(field.Name))
                         {
                             continue;
                         }
