@@ -1,6 +1,7 @@
 // Stand-in for Unity's Canvas: holds its render and sorting settings.
 namespace UnityEngine
 {
+    [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
