@@ -8,6 +8,11 @@ namespace UnityEngine.UI
     {
         private Color _color = Color.white;
 
+        protected Graphic()
+        {
+            RectTransform.Require(this);
+        }
+
         public virtual Color color
         {
             get { return _color; }
@@ -20,11 +25,7 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform
         {
-            get
-            {
-                var rect = transform as RectTransform;
-                return rect != null ? rect : gameObject.AddComponent<RectTransform>();
-            }
+            get { return transform as RectTransform; }
         }
 
         public Canvas canvas

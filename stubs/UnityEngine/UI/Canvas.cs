@@ -4,6 +4,11 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
+        public Canvas()
+        {
+            RectTransform.Require(this);
+        }
+
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }

@@ -152,6 +152,16 @@ namespace UnityEngine
             anchoredPosition = position;
         }
 
+        // Gives a UI component's object a RectTransform when the component is added, as RequireComponent does.
+        internal static void Require(Component component)
+        {
+            var owner = component.gameObject;
+            if (owner != null && owner.transform != null && !(owner.transform is RectTransform))
+            {
+                owner.AddComponent<RectTransform>();
+            }
+        }
+
         public void ForceUpdateRectTransforms()
         {
         }
