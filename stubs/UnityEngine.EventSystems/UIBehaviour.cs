@@ -1,4 +1,4 @@
-// Stand-in for Unity's UIBehaviour: the base of the UI components, with overridable lifecycle hooks.
+// Stand-in for Unity's UIBehaviour: the base of the UI components, with an overridable Awake.
 namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour

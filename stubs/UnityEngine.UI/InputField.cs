@@ -1,4 +1,4 @@
-// Stand-in for Unity's legacy InputField: holds its text and the end-of-edit event.
+// Stand-in for Unity's legacy InputField: holds its end-of-edit event.
 using System;
 using UnityEngine.Events;
 

@@ -8,16 +8,6 @@ namespace UnityEngine.UI
         private readonly List<UIVertex> _vertices = new List<UIVertex>();
         private readonly List<int> _indices = new List<int>();
 
-        public int currentVertCount
-        {
-            get { return _vertices.Count; }
-        }
-
-        public int currentIndexCount
-        {
-            get { return _indices.Count; }
-        }
-
         public void Clear()
         {
             _vertices.Clear();

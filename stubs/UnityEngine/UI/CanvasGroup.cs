@@ -1,4 +1,4 @@
-// Stand-in for Unity's CanvasGroup: holds the group's alpha and interaction flags.
+// Stand-in for Unity's CanvasGroup: holds the group's alpha and raycast flag.
 namespace UnityEngine
 {
     public class CanvasGroup : Behaviour
