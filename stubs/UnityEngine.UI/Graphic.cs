@@ -3,9 +3,15 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         private Color _color = Color.white;
+
+        protected Graphic()
+        {
+            RectTransform.Require(this);
+        }
 
         public virtual Color color
         {
@@ -19,11 +25,7 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform
         {
-            get
-            {
-                var rect = transform as RectTransform;
-                return rect != null ? rect : gameObject.AddComponent<RectTransform>();
-            }
+            get { return transform as RectTransform; }
         }
 
         public Canvas canvas
