@@ -7,9 +7,10 @@ namespace Zenject
 {
     public abstract class Context : MonoBehaviour
     {
-        public List<MonoInstaller> Installers { get; set; } = new List<MonoInstaller>();
+        // Public fields, so that Instantiate copies them to a copied context like serialized data.
+        public List<MonoInstaller> Installers = new List<MonoInstaller>();
 
-        public List<ScriptableObjectInstaller> ScriptableObjectInstallers { get; set; } = new List<ScriptableObjectInstaller>();
+        public List<ScriptableObjectInstaller> ScriptableObjectInstallers = new List<ScriptableObjectInstaller>();
 
         [NonSerialized]
         private DiContainer _container;
