@@ -119,6 +119,10 @@ namespace Zenject
                     }
                     var found = DiContainer.ComponentsInChildren(go, concrete);
                     list.AddRange(Kind == ProviderKind.Prefab ? found.Take(1) : found);
+                    if (list.Count == 0 && Kind == ProviderKind.Prefab)
+                    {
+                        throw new ZenjectException($"Prefab '{go.name}' has no component '{concrete}'");
+                    }
                     Store(concrete, list);
                     if (fresh)
                     {
