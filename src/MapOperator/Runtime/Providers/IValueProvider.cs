@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace MapOperator.Runtime.Providers
+{
+    public interface IValueProvider<T>
+    {
+        ValueTask<T> GetResultAsync();
+    }
+}
