@@ -1,0 +1,42 @@
+using Gameplay.Units;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HealthTests
+    {
+        [Fact]
+        public void LethalHitsRaiseDeathOnceAndHealingRevives()
+        {
+            var health = new Health(100f);
+            int deaths = 0;
+            health.OnDeath += () => deaths++;
+
+            health.SubtractHp(30f, SubtractionHpReason.Enemy);
+            Assert.Equal(70f, health.Hp);
+            Assert.False(health.IsDead());
+
+            health.SubtractHp(500f, SubtractionHpReason.Enemy);
+            health.SubtractHp(10f, SubtractionHpReason.Enemy);
+            Assert.Equal(0f, health.Hp);
+            Assert.True(health.KilledByEnemy);
+            Assert.Equal(1, deaths);
+
+            health.AddHp(150f);
+            Assert.Equal(100f, health.Hp);
+            health.Kill();
+            Assert.Equal(2, deaths);
+            Assert.False(health.KilledByEnemy);
+        }
+
+        [Fact]
+        public void CanBeKilledTakesAFractionOfMaxHp()
+        {
+            var health = new Health(100f);
+            health.SetHp(40f);
+
+            Assert.True(health.CanBeKilled(0.5f));
+            Assert.False(health.CanBeKilled(0.3f));
+        }
+    }
+}
