@@ -1,0 +1,10 @@
+namespace GameOpsReporter
+{
+    public enum ReportState
+    {
+        Unsent,
+        InProgress,
+        Sent,
+        Failed
+    }
+}
