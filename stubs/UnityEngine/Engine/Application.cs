@@ -19,10 +19,17 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
 
-        /// <summary>Writable per-user folder: UNITY_PERSISTENT_DATA_PATH, or a folder under the user's local data.</summary>
-        public static string persistentDataPath => FromEnvironment("UNITY_PERSISTENT_DATA_PATH",
-            () => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
-                Environment.SpecialFolderOption.DoNotVerify), companyName, productName));
+        /// <summary>Writable per-user folder, made if missing: UNITY_PERSISTENT_DATA_PATH, or a folder under the user's local data.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = FromEnvironment("UNITY_PERSISTENT_DATA_PATH", () => Path.Combine(Environment.GetFolderPath(
+                    Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), companyName, productName));
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
 
         /// <summary>The game's data folder: UNITY_DATA_PATH, or Data beside the program.</summary>
         public static string dataPath => FromEnvironment("UNITY_DATA_PATH", () => Path.Combine(AppContext.BaseDirectory, "Data"));

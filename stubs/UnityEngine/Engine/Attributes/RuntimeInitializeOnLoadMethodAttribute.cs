@@ -1,4 +1,4 @@
-// Stand-in for Unity's RuntimeInitializeOnLoadMethodAttribute: marks static methods the host runs at start.
+// Stand-in for Unity's RuntimeInitializeOnLoadMethodAttribute: marks static methods to run when the game starts.
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,5 @@
 // Stand-in for Unity's Terrain: a flat ground at its object's height; holds its drawing settings.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Rendering;
 
@@ -6,10 +7,24 @@ namespace UnityEngine
 {
     public sealed class Terrain : Behaviour
     {
+        private static readonly List<Terrain> _all = new List<Terrain>();
+
+        public Terrain()
+        {
+            _all.Add(this);
+        }
+
         /// <summary>The first enabled terrain in the scene, or null.</summary>
         public static Terrain activeTerrain => activeTerrains.FirstOrDefault();
 
-        public static Terrain[] activeTerrains => FindObjectsOfType<Terrain>().Where(t => t.isActiveAndEnabled).ToArray();
+        public static Terrain[] activeTerrains
+        {
+            get
+            {
+                _all.RemoveAll(t => t == null);
+                return _all.Where(t => t.isActiveAndEnabled).ToArray();
+            }
+        }
 
         public TerrainData terrainData { get; set; }
         public bool drawTreesAndFoliage { get; set; } = true;
