@@ -1,23 +1,28 @@
-// Stand-in for Unity's AudioSource: there is no audio device, so it only holds its settings and play state.
+// Stand-in for Unity's AudioSource: there is no audio device, so it holds its settings and plays silently for the clip's length in frame time.
 using UnityEngine.Audio;
 
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
     {
+        private bool _playing;
         private bool _paused;
+        private float _startTime;
+        private float _pausedAt;
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public bool isPlaying { get; private set; }
+
+        public bool isPlaying => _playing && clip != null && (loop || Time.time - _startTime < clip.length);
 
         public void Play()
         {
-            isPlaying = clip != null;
+            _playing = clip != null;
             _paused = false;
+            _startTime = Time.time;
         }
 
         public void PlayOneShot(AudioClip clip)
@@ -30,19 +35,28 @@ namespace UnityEngine
 
         public void Pause()
         {
-            _paused = isPlaying;
-            isPlaying = false;
+            if (isPlaying)
+            {
+                _paused = true;
+                _pausedAt = Time.time - _startTime;
+            }
+
+            _playing = false;
         }
 
         public void UnPause()
         {
-            isPlaying = _paused;
-            _paused = false;
+            if (_paused)
+            {
+                _playing = true;
+                _paused = false;
+                _startTime = Time.time - _pausedAt;
+            }
         }
 
         public void Stop()
         {
-            isPlaying = false;
+            _playing = false;
             _paused = false;
         }
     }
