@@ -11,6 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> Components = new List<Component>();
         internal Transform TransformComponent;
         internal bool DontDestroy;
+        private int _allIndex;
 
         private bool _activeSelf = true;
         private string _tag = "Untagged";
@@ -34,6 +35,7 @@ namespace UnityEngine
         internal GameObject(string name, bool withTransform)
         {
             this.name = name;
+            _allIndex = All.Count;
             All.Add(this);
             if (withTransform)
             {
@@ -46,7 +48,6 @@ namespace UnityEngine
         public Transform transform => TransformComponent;
         public GameObject gameObject => this;
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy
@@ -383,7 +384,10 @@ namespace UnityEngine
                 c.IsDestroyed = true;
             }
             Transform.Roots.Remove(TransformComponent);
-            All.Remove(this);
+            GameObject last = All[All.Count - 1];
+            All[_allIndex] = last;
+            last._allIndex = _allIndex;
+            All.RemoveAt(All.Count - 1);
             IsDestroyed = true;
         }
     }
