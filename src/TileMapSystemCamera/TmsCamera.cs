@@ -125,13 +125,13 @@ namespace TileMapSystemCamera
 
         public void SetYAxisRotation(float angle)
         {
-            _targetYaw = angle;
+            _targetYaw = Mathf.Repeat(angle, 360f);
             ApplyYaw(angle);
         }
 
         public void RotateYAxisTo(float angle)
         {
-            _targetYaw = angle;
+            _targetYaw = Mathf.Repeat(angle, 360f);
         }
 
         /// <summary>
@@ -203,7 +203,9 @@ namespace TileMapSystemCamera
 
             if (!Mathf.Approximately(_yaw, _targetYaw))
             {
-                ApplyYaw(Mathf.MoveTowardsAngle(_yaw, _targetYaw, Mathf.Max(Parameters.RotationSpeed, 1f) * deltaTime));
+                float delta = Mathf.Repeat(_targetYaw - _yaw + 180f, 360f) - 180f;
+                float step = Mathf.Max(Parameters.RotationSpeed, 1f) * deltaTime;
+                ApplyYaw(Mathf.Abs(delta) <= step ? _targetYaw : _yaw + Mathf.Sign(delta) * step);
             }
 
             ApplyPosition(position, !IsMovingToCustomPosition || _moveClamped);
@@ -226,7 +228,7 @@ namespace TileMapSystemCamera
 
             if (!Mathf.Approximately(rotation, 0f))
             {
-                _targetYaw += rotation * Parameters.RotationSpeed * deltaTime;
+                _targetYaw = Mathf.Repeat(_targetYaw + rotation * Parameters.RotationSpeed * deltaTime, 360f);
             }
 
             float zoomDelta = Input.GetZoomDelta();
@@ -397,7 +399,7 @@ namespace TileMapSystemCamera
 
         private static float Smoothing(float acceleration, float deltaTime)
         {
-            return 1f - Mathf.Exp(-Mathf.Max(acceleration, 0.01f) * deltaTime);
+            return 1f - (float) Math.Exp(-Mathf.Max(acceleration, 0.01f) * deltaTime);
         }
     }
 }

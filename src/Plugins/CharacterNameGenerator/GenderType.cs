@@ -1,0 +1,8 @@
+namespace Plugins.CharacterNameGenerator
+{
+    public enum GenderType
+    {
+        Male,
+        Female
+    }
+}
