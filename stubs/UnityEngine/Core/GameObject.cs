@@ -45,6 +45,26 @@ namespace UnityEngine
             }
         }
 
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            go.AddComponent<MeshRenderer>();
+            switch (type)
+            {
+                case PrimitiveType.Sphere:
+                    go.AddComponent<SphereCollider>();
+                    break;
+                case PrimitiveType.Cube:
+                    go.AddComponent<BoxCollider>();
+                    break;
+                default:
+                    go.AddComponent<MeshCollider>();
+                    break;
+            }
+            return go;
+        }
+
         public Transform transform => TransformComponent;
         public GameObject gameObject => this;
         public int layer { get; set; }
