@@ -96,7 +96,10 @@ namespace UnityEngine
                 return;
             }
             OnComponentDestroyed();
-            Owner?.Components.Remove(this);
+            if (Owner != null)
+            {
+                RemoveRef(Owner.Components, this);
+            }
             IsDestroyed = true;
         }
     }

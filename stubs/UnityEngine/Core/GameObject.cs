@@ -160,7 +160,7 @@ namespace UnityEngine
                 }
                 Transform replacement = (Transform)Component.Create(componentType, this);
                 replacement.TakeOver(TransformComponent);
-                Components[Components.IndexOf(TransformComponent)] = replacement;
+                Components[IndexOfRef(Components, TransformComponent)] = replacement;
                 TransformComponent = replacement;
                 return replacement;
             }
@@ -388,7 +388,7 @@ namespace UnityEngine
             DestroyTree();
             if (parent != null && !parent.IsDestroyed)
             {
-                parent.Children.Remove(TransformComponent);
+                RemoveRef(parent.Children, TransformComponent);
             }
         }
 
@@ -403,7 +403,7 @@ namespace UnityEngine
                 c.OnComponentDestroyed();
                 c.IsDestroyed = true;
             }
-            Transform.Roots.Remove(TransformComponent);
+            RemoveRef(Transform.Roots, TransformComponent);
             GameObject last = All[All.Count - 1];
             All[_allIndex] = last;
             last._allIndex = _allIndex;

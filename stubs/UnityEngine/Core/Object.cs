@@ -47,6 +47,27 @@ namespace UnityEngine
             return copy;
         }
 
+        internal static int IndexOfRef<T>(List<T> list, T item) where T : Object
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (ReferenceEquals(list[i], item))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        internal static void RemoveRef<T>(List<T> list, T item) where T : Object
+        {
+            int i = IndexOfRef(list, item);
+            if (i >= 0)
+            {
+                list.RemoveAt(i);
+            }
+        }
+
         private static bool IsAlive(Object o) => !ReferenceEquals(o, null) && !o.IsDestroyed;
 
         public static bool operator ==(Object x, Object y)

@@ -36,7 +36,7 @@ namespace UnityEngine
             }
             LifecycleMethods.Call(LifecycleMethods.Find(GetType(), "OnDisable"), this);
             LifecycleMethods.Call(LifecycleMethods.Find(GetType(), "OnDestroy"), this);
-            All.Remove(this);
+            RemoveRef(All, this);
             IsDestroyed = true;
         }
     }

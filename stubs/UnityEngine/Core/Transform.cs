@@ -152,7 +152,7 @@ namespace UnityEngine
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             Vector3 worldScale = lossyScale;
-            SiblingList().Remove(this);
+            RemoveRef(SiblingList(), this);
             _parent = p;
             SiblingList().Add(this);
             if (worldPositionStays)
@@ -204,7 +204,7 @@ namespace UnityEngine
             _localRotation = old._localRotation;
             _localScale = old._localScale;
             List<Transform> siblings = SiblingList();
-            siblings[siblings.IndexOf(old)] = this;
+            siblings[IndexOfRef(siblings, old)] = this;
             old.Children = new List<Transform>();
             old._parent = null;
             old.IsDestroyed = true;
@@ -257,12 +257,12 @@ namespace UnityEngine
             }
         }
 
-        public int GetSiblingIndex() => SiblingList().IndexOf(this);
+        public int GetSiblingIndex() => IndexOfRef(SiblingList(), this);
 
         public void SetSiblingIndex(int index)
         {
             List<Transform> siblings = SiblingList();
-            siblings.Remove(this);
+            RemoveRef(siblings, this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
         }
 
