@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -37,9 +38,24 @@ namespace UnityEngine
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         private static readonly List<DestroyEntry> _destroys = new List<DestroyEntry>();
+        private static readonly MainThreadContext _context = new MainThreadContext();
         private static int _phaseCounter;
 
         public static void RunFrame(float deltaTime)
+        {
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(_context);
+            try
+            {
+                Frame(deltaTime);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        private static void Frame(float deltaTime)
         {
             ProcessDestroys();
             Time.frameCount++;
@@ -66,6 +82,8 @@ namespace UnityEngine
             RunStarts();
             CallAll(m => m.Update);
             RunInvokes();
+            _context.Run();
+            ProcessDestroys();
             ResumeCoroutines(Phase.Update);
             ProcessDestroys();
             CallAll(m => m.LateUpdate);
