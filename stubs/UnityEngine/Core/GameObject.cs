@@ -74,17 +74,14 @@ namespace UnityEngine
         {
             get
             {
-                GameObject go = this;
-                while (go != null)
+                for (Transform t = TransformComponent; !ReferenceEquals(t, null); t = t.ParentRef)
                 {
-                    if (!go._activeSelf)
+                    if (!t.Owner._activeSelf)
                     {
                         return false;
                     }
-                    Transform parent = go.TransformComponent?.parent;
-                    go = parent == null ? null : parent.gameObject;
                 }
-                return true;
+                return _activeSelf;
             }
         }
 

@@ -39,6 +39,8 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         private static readonly List<DestroyEntry> _destroys = new List<DestroyEntry>();
         private static readonly MainThreadContext _context = new MainThreadContext();
+        private const float MaximumCatchUp = 1f / 3f;
+
         private static int _phaseCounter;
 
         public static void RunFrame(float deltaTime)
@@ -67,7 +69,12 @@ namespace UnityEngine
             RunStarts();
             float frameTime = Time.time;
             float frameDelta = Time.deltaTime;
-            while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= frameTime)
+            float step = Time.fixedDeltaTime;
+            if (step > 0f && frameTime - Time.fixedTime > MaximumCatchUp)
+            {
+                Time.fixedTime += (float)System.Math.Floor((frameTime - MaximumCatchUp - Time.fixedTime) / step) * step;
+            }
+            while (step > 0f && Time.fixedTime + step <= frameTime)
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.time = Time.fixedTime;

@@ -104,6 +104,8 @@ namespace UnityEngine
             }
         }
 
+        internal Transform ParentRef => _parent;
+
         public Transform parent
         {
             get => _parent;
