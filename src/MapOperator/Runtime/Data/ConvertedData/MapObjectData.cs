@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using MapOperator.Runtime.Data.Dto;
+using Random = Unity.Mathematics.Random;
+
+namespace MapOperator.Runtime.Data.ConvertedData
+{
+    /// <summary>
+    /// An OSM object converted to world space.
+    /// </summary>
+    public class MapObjectData
+    {
+        public OsmObject Source { get; }
+        public long Id => Source.OsmId;
+        public long OsmId => Source.OsmId;
+        public Dictionary<string, string> Tags => Source.Tags;
+        public UnitySpacePosition UnitySpacePosition { get; }
+
+        public MapObjectData(OsmObject source, UnitySpacePosition unitySpacePosition)
+        {
+            Source = source;
+            UnitySpacePosition = unitySpacePosition;
+        }
+
+        /// <summary>
+        /// A generator seeded by the object id, so each object always draws the same values.
+        /// </summary>
+        public Random GetRandom()
+        {
+            uint seed = (uint)(Id ^ (Id >> 32));
+            return Random.CreateFromIndex(seed);
+        }
+    }
+}

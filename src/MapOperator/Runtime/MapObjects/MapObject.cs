@@ -1,0 +1,27 @@
+using MapOperator.Runtime.Data.ConvertedData;
+using UnityEngine;
+
+namespace MapOperator.Runtime.MapObjects
+{
+    /// <summary>
+    /// A generated object of the map with the game object that shows it.
+    /// </summary>
+    public abstract class MapObject
+    {
+        public GameObject GameObject { get; set; }
+        public bool IsCreated => GameObject != null;
+        public MaterialPropertyBlockWrapper MaterialPropertyBlockWrapper { get; } = new MaterialPropertyBlockWrapper();
+
+        public abstract long ID { get; }
+
+        public virtual void Destroy()
+        {
+            if (GameObject != null)
+            {
+                Object.Destroy(GameObject);
+            }
+
+            GameObject = null;
+        }
+    }
+}
