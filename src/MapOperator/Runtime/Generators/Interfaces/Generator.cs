@@ -27,6 +27,11 @@ namespace MapOperator.Runtime.Generators.Interfaces
         public bool IsCompleted { get; private set; }
 
         /// <summary>
+        /// The stage the generator is in, for progress texts.
+        /// </summary>
+        public string ProgressDescription { get; protected set; } = string.Empty;
+
+        /// <summary>
         /// Main-thread generators are awaited where they were started; the others run on the
         /// thread pool.
         /// </summary>
