@@ -1,4 +1,5 @@
 // Stand-in for Zenject's Context: owns a container, runs its installers, injects its objects and starts the lifecycle kernel.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,19 +7,23 @@ namespace Zenject
 {
     public abstract class Context : MonoBehaviour
     {
-        public List<MonoInstaller> Installers { get; set; } = new List<MonoInstaller>();
+        // Public fields, so that Instantiate copies them to a copied context like serialized data.
+        public List<MonoInstaller> Installers = new List<MonoInstaller>();
 
-        public List<ScriptableObjectInstaller> ScriptableObjectInstallers { get; set; } = new List<ScriptableObjectInstaller>();
+        public List<ScriptableObjectInstaller> ScriptableObjectInstallers = new List<ScriptableObjectInstaller>();
 
-        public DiContainer Container { get; private set; }
+        [NonSerialized]
+        private DiContainer _container;
+
+        public DiContainer Container => _container;
 
         internal void Run(DiContainer parent)
         {
-            if (Container != null)
+            if (_container != null)
             {
                 return;
             }
-            Container = new DiContainer(parent) { DefaultParent = transform };
+            _container = new DiContainer(parent) { DefaultParent = transform };
             var injectables = new List<MonoBehaviour>();
             foreach (var root in GetRoots())
             {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -37,9 +38,26 @@ namespace UnityEngine
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         private static readonly List<DestroyEntry> _destroys = new List<DestroyEntry>();
+        private static readonly MainThreadContext _context = new MainThreadContext();
+        private const float MaximumCatchUp = 1f / 3f;
+
         private static int _phaseCounter;
 
         public static void RunFrame(float deltaTime)
+        {
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(_context);
+            try
+            {
+                Frame(deltaTime);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        private static void Frame(float deltaTime)
         {
             ProcessDestroys();
             Time.frameCount++;
@@ -51,7 +69,12 @@ namespace UnityEngine
             RunStarts();
             float frameTime = Time.time;
             float frameDelta = Time.deltaTime;
-            while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= frameTime)
+            float step = Time.fixedDeltaTime;
+            if (step > 0f && frameTime - Time.fixedTime > MaximumCatchUp)
+            {
+                Time.fixedTime += (float)System.Math.Floor((frameTime - MaximumCatchUp - Time.fixedTime) / step) * step;
+            }
+            while (step > 0f && Time.fixedTime + step <= frameTime)
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.time = Time.fixedTime;
@@ -66,6 +89,8 @@ namespace UnityEngine
             RunStarts();
             CallAll(m => m.Update);
             RunInvokes();
+            _context.Run();
+            ProcessDestroys();
             ResumeCoroutines(Phase.Update);
             ProcessDestroys();
             CallAll(m => m.LateUpdate);
