@@ -15,7 +15,6 @@ namespace Language
     {
         public const string DefaultLanguage = "en";
         public const string LanguagePrefsKey = "Language";
-        public const string LanguageListFile = "_LanguageList.txt";
 
         private static LocSet s_current;
         private static LocSet s_english;
@@ -55,7 +54,8 @@ namespace Language
         }
 
         /// <summary>
-        /// Switches to the language; save keeps it for the next start, updateEvents tells listeners.
+        /// Switches to the language, reading its files again; save keeps it for the next start,
+        /// updateEvents tells listeners.
         /// </summary>
         public void ForceCurrentLocSet(string language, bool save = false, bool updateEvents = true)
         {
@@ -65,10 +65,7 @@ namespace Language
         public static void SetLanguage(string language, bool save = false, bool updateEvents = true)
         {
             s_current = LoadSet(string.IsNullOrEmpty(language) ? DefaultLanguage : language);
-            if (s_current.Id == DefaultLanguage)
-            {
-                s_english = s_current;
-            }
+            s_english = s_current.Id == DefaultLanguage ? s_current : null;
 
             if (save)
             {
