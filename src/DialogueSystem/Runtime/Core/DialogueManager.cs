@@ -25,6 +25,7 @@ namespace DialogueSystem.Runtime.Core
 
         private Coroutine _lineRoutine;
         private int _lineVersion;
+        private bool _lineInProgress;
         private float _speedMultiplier = 1f;
         private bool _speedBlocked;
         private bool _paused;
@@ -186,11 +187,12 @@ namespace DialogueSystem.Runtime.Core
         }
 
         /// <summary>
-        /// Plays a reminder line; afterwards the answers on offer still wait.
+        /// Plays a reminder line; afterwards the answers on offer still wait. Nothing happens while a
+        /// line of the dialogue is being spoken.
         /// </summary>
         public void PlayReminder(DialogueLine line)
         {
-            if (line != null)
+            if (line != null && !_lineInProgress)
             {
                 StartLine(line, true);
             }
@@ -228,6 +230,7 @@ namespace DialogueSystem.Runtime.Core
         private void StopLine()
         {
             _lineVersion++;
+            _lineInProgress = false;
             if (_lineRoutine != null && DialoguePanel != null)
             {
                 DialoguePanel.StopCoroutine(_lineRoutine);
@@ -242,6 +245,7 @@ namespace DialogueSystem.Runtime.Core
         /// </summary>
         private IEnumerator LineRoutine(DialogueLine line, bool reminder, bool wait, int version)
         {
+            _lineInProgress = !reminder;
             line.SetShownText(PatternsReplacer.Replace(line.Text));
             OnPlayLine?.Invoke(line);
             foreach (string call in line.Actions)
@@ -284,6 +288,7 @@ namespace DialogueSystem.Runtime.Core
             }
 
             _lineRoutine = null;
+            _lineInProgress = false;
             OnLinePlayed?.Invoke(line);
             if (reminder)
             {
