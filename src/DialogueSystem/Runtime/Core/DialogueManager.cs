@@ -253,6 +253,11 @@ namespace DialogueSystem.Runtime.Core
                 CallFunction(call);
             }
 
+            if (version != _lineVersion)
+            {
+                yield break;
+            }
+
             List<DialogueLine> next = reminder ? null : NextLines(line);
             if (next != null && next.Count == 0)
             {
