@@ -11,26 +11,30 @@ namespace JutsuGamesConfig.Runtime
     public static class Configs
     {
         private static readonly Dictionary<Type, Config> s_configs = new Dictionary<Type, Config>();
+        private static readonly object s_lock = new object();
 
         public static T GetConfig<T>() where T : Config
         {
-            if (s_configs.TryGetValue(typeof(T), out Config config) && config != null)
+            lock (s_lock)
             {
-                return (T) config;
-            }
-
-            foreach (Config registered in s_configs.Values)
-            {
-                if (registered is T match && registered != null)
+                if (s_configs.TryGetValue(typeof(T), out Config config) && config != null)
                 {
-                    s_configs[typeof(T)] = match;
-                    return match;
+                    return (T) config;
                 }
-            }
 
-            T created = ScriptableObject.CreateInstance<T>();
-            s_configs[typeof(T)] = created;
-            return created;
+                foreach (Config registered in s_configs.Values)
+                {
+                    if (registered is T match && registered != null)
+                    {
+                        s_configs[typeof(T)] = match;
+                        return match;
+                    }
+                }
+
+                T created = ScriptableObject.CreateInstance<T>();
+                s_configs[typeof(T)] = created;
+                return created;
+            }
         }
 
         /// <summary>
@@ -38,8 +42,14 @@ namespace JutsuGamesConfig.Runtime
         /// </summary>
         public static IEnumerable<Config> GetConfigs()
         {
+            List<Config> configs;
+            lock (s_lock)
+            {
+                configs = new List<Config>(s_configs.Values);
+            }
+
             var seen = new HashSet<Config>();
-            foreach (Config config in new List<Config>(s_configs.Values))
+            foreach (Config config in configs)
             {
                 if (config != null && seen.Add(config))
                 {
@@ -58,12 +68,18 @@ namespace JutsuGamesConfig.Runtime
                 throw new ArgumentNullException(nameof(config));
             }
 
-            s_configs[config.GetType()] = config;
+            lock (s_lock)
+            {
+                s_configs[config.GetType()] = config;
+            }
         }
 
         public static void Clear()
         {
-            s_configs.Clear();
+            lock (s_lock)
+            {
+                s_configs.Clear();
+            }
         }
     }
 }
