@@ -1,0 +1,15 @@
+using System;
+using MapOperator.Runtime.Drafts.Vehicles;
+
+namespace MapOperator.Runtime.Configs
+{
+    /// <summary>
+    /// A vehicle of a set with its relative chance to be picked.
+    /// </summary>
+    [Serializable]
+    public class VehicleConfig
+    {
+        public VehicleDraft VehicleDraft;
+        public float Weight = 1f;
+    }
+}

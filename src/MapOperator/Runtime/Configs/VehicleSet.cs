@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace MapOperator.Runtime.Configs
+{
+    /// <summary>
+    /// Vehicles placed on roads of the given OSM highway types.
+    /// </summary>
+    [Serializable]
+    public class VehicleSet
+    {
+        public List<string> RoadTypes = new List<string>();
+        public List<VehicleConfig> VehicleConfigs = new List<VehicleConfig>();
+    }
+}
