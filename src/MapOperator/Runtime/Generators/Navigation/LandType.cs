@@ -1,0 +1,10 @@
+namespace MapOperator.Runtime.Generators.Navigation
+{
+    public enum LandType
+    {
+        Ground,
+        Road,
+        Building,
+        Water
+    }
+}
