@@ -85,7 +85,7 @@ namespace UnityEngine
             {
                 angle += 360f;
             }
-            return angle >= 360f ? 0f : angle;
+            return angle >= 360f ? 0f : angle + 0f;
         }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
