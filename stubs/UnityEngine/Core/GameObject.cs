@@ -11,6 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> Components = new List<Component>();
         internal Transform TransformComponent;
         internal bool DontDestroy;
+        private int _allIndex;
 
         private bool _activeSelf = true;
         private string _tag = "Untagged";
@@ -34,6 +35,7 @@ namespace UnityEngine
         internal GameObject(string name, bool withTransform)
         {
             this.name = name;
+            _allIndex = All.Count;
             All.Add(this);
             if (withTransform)
             {
@@ -43,27 +45,43 @@ namespace UnityEngine
             }
         }
 
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            go.AddComponent<MeshRenderer>();
+            switch (type)
+            {
+                case PrimitiveType.Sphere:
+                    go.AddComponent<SphereCollider>();
+                    break;
+                case PrimitiveType.Cube:
+                    go.AddComponent<BoxCollider>();
+                    break;
+                default:
+                    go.AddComponent<MeshCollider>();
+                    break;
+            }
+            return go;
+        }
+
         public Transform transform => TransformComponent;
         public GameObject gameObject => this;
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy
         {
             get
             {
-                GameObject go = this;
-                while (go != null)
+                for (Transform t = TransformComponent; !ReferenceEquals(t, null); t = t.ParentRef)
                 {
-                    if (!go._activeSelf)
+                    if (!t.Owner._activeSelf)
                     {
                         return false;
                     }
-                    Transform parent = go.TransformComponent?.parent;
-                    go = parent == null ? null : parent.gameObject;
                 }
-                return true;
+                return _activeSelf;
             }
         }
 
@@ -139,7 +157,7 @@ namespace UnityEngine
                 }
                 Transform replacement = (Transform)Component.Create(componentType, this);
                 replacement.TakeOver(TransformComponent);
-                Components[Components.IndexOf(TransformComponent)] = replacement;
+                Components[IndexOfRef(Components, TransformComponent)] = replacement;
                 TransformComponent = replacement;
                 return replacement;
             }
@@ -367,7 +385,7 @@ namespace UnityEngine
             DestroyTree();
             if (parent != null && !parent.IsDestroyed)
             {
-                parent.Children.Remove(TransformComponent);
+                RemoveRef(parent.Children, TransformComponent);
             }
         }
 
@@ -382,8 +400,11 @@ namespace UnityEngine
                 c.OnComponentDestroyed();
                 c.IsDestroyed = true;
             }
-            Transform.Roots.Remove(TransformComponent);
-            All.Remove(this);
+            RemoveRef(Transform.Roots, TransformComponent);
+            GameObject last = All[All.Count - 1];
+            All[_allIndex] = last;
+            last._allIndex = _allIndex;
+            All.RemoveAt(All.Count - 1);
             IsDestroyed = true;
         }
     }

@@ -104,7 +104,7 @@ namespace UnityEngine
             }
         }
 
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+        internal Transform ParentRef => _parent;
 
         public Transform parent
         {
@@ -154,7 +154,7 @@ namespace UnityEngine
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             Vector3 worldScale = lossyScale;
-            SiblingList().Remove(this);
+            RemoveRef(SiblingList(), this);
             _parent = p;
             SiblingList().Add(this);
             if (worldPositionStays)
@@ -206,7 +206,7 @@ namespace UnityEngine
             _localRotation = old._localRotation;
             _localScale = old._localScale;
             List<Transform> siblings = SiblingList();
-            siblings[siblings.IndexOf(old)] = this;
+            siblings[IndexOfRef(siblings, old)] = this;
             old.Children = new List<Transform>();
             old._parent = null;
             old.IsDestroyed = true;
@@ -259,12 +259,12 @@ namespace UnityEngine
             }
         }
 
-        public int GetSiblingIndex() => SiblingList().IndexOf(this);
+        public int GetSiblingIndex() => IndexOfRef(SiblingList(), this);
 
         public void SetSiblingIndex(int index)
         {
             List<Transform> siblings = SiblingList();
-            siblings.Remove(this);
+            RemoveRef(siblings, this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
         }
 
@@ -278,8 +278,6 @@ namespace UnityEngine
             return _parent == null ? local : _parent.TransformPoint(local);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 local = _parent == null ? p : _parent.InverseTransformPoint(p);
@@ -290,10 +288,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
         public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-        public Vector3 TransformVector(Vector3 vector) => TransformPoint(vector) - TransformPoint(Vector3.zero);
-
-        public Vector3 InverseTransformVector(Vector3 vector) => InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
 
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 
@@ -336,13 +330,6 @@ namespace UnityEngine
             {
                 rotation = Quaternion.AngleAxis(angle, axis) * rotation;
             }
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
