@@ -15,7 +15,6 @@ namespace Language
     {
         public const string DefaultLanguage = "en";
         public const string LanguagePrefsKey = "Language";
-        public const string LanguageListFile = "_LanguageList.txt";
 
         private static LocSet s_current;
         private static LocSet s_english;
@@ -55,7 +54,8 @@ namespace Language
         }
 
         /// <summary>
-        /// Switches to the language; save keeps it for the next start, updateEvents tells listeners.
+        /// Switches to the language, reading its files again; save keeps it for the next start,
+        /// updateEvents tells listeners.
         /// </summary>
         public void ForceCurrentLocSet(string language, bool save = false, bool updateEvents = true)
         {
@@ -65,10 +65,7 @@ namespace Language
         public static void SetLanguage(string language, bool save = false, bool updateEvents = true)
         {
             s_current = LoadSet(string.IsNullOrEmpty(language) ? DefaultLanguage : language);
-            if (s_current.Id == DefaultLanguage)
-            {
-                s_english = s_current;
-            }
+            s_english = s_current.Id == DefaultLanguage ? s_current : null;
 
             if (save)
             {
@@ -125,7 +122,8 @@ namespace Language
         }
 
         /// <summary>
-        /// The ids of the languages that have a file in the localisation folder.
+        /// The ids of the languages that have a file in the localisation folder; a file
+        /// "prefix-id.csv" whose id has a file of its own is merged into that language instead.
         /// </summary>
         public static List<string> GetAllLanguageFileNames()
         {
@@ -135,11 +133,13 @@ namespace Language
                 return names;
             }
 
-            foreach (string file in Directory.GetFiles(LOC_PATH, "*.json"))
+            foreach (string file in Directory.GetFiles(LOC_PATH, "*" + LocSet.Extension))
             {
                 names.Add(Path.GetFileNameWithoutExtension(file));
             }
 
+            var all = new List<string>(names);
+            names.RemoveAll(name => name.StartsWith("_") || all.Exists(id => id != name && name.EndsWith("-" + id)));
             names.Sort(StringComparer.Ordinal);
             return names;
         }
