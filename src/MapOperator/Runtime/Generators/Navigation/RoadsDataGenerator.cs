@@ -55,7 +55,7 @@ namespace MapOperator.Runtime.Generators.Navigation
 
         public List<RoadData> GetRoadsIn(Rect rect)
         {
-            return _roads.FindAll(road => road.Bounds.Overlaps(rect));
+            return _roads.FindAll(road => road.Bounds.xMin <= rect.xMax && road.Bounds.xMax >= rect.xMin && road.Bounds.yMin <= rect.yMax && road.Bounds.yMax >= rect.yMin);
         }
     }
 }
