@@ -15,8 +15,9 @@ namespace MapOperator.Runtime.Generators.Runners
 {
     /// <summary>
     /// Collects the services and generators of a map generation. Build creates each generator
-    /// through its constructor, fills its [GeneratorInject] fields from the bindings and orders the
-    /// generators by the generators they depend on.
+    /// through its constructor, fills its [GeneratorInject] fields from the bindings and runs every
+    /// generator after the generators it receives. Generators that are asked for but not bound are
+    /// created too.
     /// </summary>
     public class MapGeneratorBuilder
     {
@@ -107,16 +108,15 @@ namespace MapOperator.Runtime.Generators.Runners
 
         public MapGenerator Build()
         {
-            foreach (var type in _generatorTypes)
+            for (int i = 0; i < _generatorTypes.Count; i++)
             {
-                GetOrCreateGenerator(type);
+                Inject(GetOrCreateGenerator(_generatorTypes[i]));
             }
 
             var order = new List<GeneratorChainPart>();
             foreach (var type in _generatorTypes)
             {
                 var generator = _generators[type];
-                Inject(generator);
                 var part = new GeneratorChainPart(generator, order.Count);
                 part.Dependencies.AddRange(_dependencies[generator]);
                 order.Add(part);
@@ -171,6 +171,12 @@ namespace MapOperator.Runtime.Generators.Runners
                 return GetOrCreateGenerator(generatorType);
             }
 
+            if (typeof(Generator).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                _generatorTypes.Add(type);
+                return GetOrCreateGenerator(type);
+            }
+
             var assignable = _instances.Values.FirstOrDefault(type.IsInstanceOfType);
             if (assignable != null)
             {
@@ -201,8 +207,13 @@ namespace MapOperator.Runtime.Generators.Runners
                     }
 
                     var value = Resolve(field.FieldType);
+                    if (value == null && attribute.Required)
+                    {
+                        throw new InvalidOperationException($"{generator.GetType().Name} needs {field.FieldType.Name}, which is not bound");
+                    }
+
                     field.SetValue(generator, value);
-                    if (attribute.WaitForGeneration && value is Generator dependency && dependency != generator)
+                    if (value is Generator dependency && dependency != generator)
                     {
                         _dependencies[generator].Add(dependency);
                     }

@@ -3,17 +3,17 @@ using System;
 namespace MapOperator.Runtime.Utils.Attributes
 {
     /// <summary>
-    /// Marks a generator field filled from the map generator's bindings. When the value is a
-    /// generator and waitForGeneration is true, the owner runs only after that generator finished.
+    /// Marks a generator field filled from the map generator's bindings. A generator type that is
+    /// not bound is created and run first; a required service that is not bound stops the build.
     /// </summary>
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class GeneratorInjectAttribute : Attribute
     {
-        public bool WaitForGeneration { get; }
+        public bool Required { get; }
 
-        public GeneratorInjectAttribute(bool waitForGeneration = true)
+        public GeneratorInjectAttribute(bool required = true)
         {
-            WaitForGeneration = waitForGeneration;
+            Required = required;
         }
     }
 }
