@@ -1,5 +1,4 @@
 using System;
-using DialogueSystem.Loader;
 using DialogueSystem.Runtime.Data;
 using DialogueSystem.Runtime.Core;
 using UnityEngine;

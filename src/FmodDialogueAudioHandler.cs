@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using AOT;
-using CallSystem.Runtime.Audio;
-using CallSystem.Runtime.CallSystem;
 using DialogueSystem.Runtime.Core;
 using DialogueSystem.Runtime.Data;
 using FMOD.Studio;

@@ -51,7 +51,6 @@ using Data.WorkZoneObjects;
 using MapEssentials.From112.WebServices;
 using UI.Clock;
 using UI.Tooltips;
-using Utils;
 using WorkZone;
 
 /// <summary>

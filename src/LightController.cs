@@ -9,7 +9,6 @@ using JutsuGamesConfig.Runtime;
 using MapOperator.Runtime.Utils.Extensions;
 using System;
 using UnityEngine;
-using Utils;
 using Zenject;
 using Components;
 using Core;

@@ -9,7 +9,6 @@ using Gameplay.Immigrants;
 using Gameplay.Signals;
 using Gameplay.Units;
 using GameCustomization;
-using LogPrinter;
 using MapEssentials;
 using MapOperator.Runtime.Configs;
 using Serialization;
@@ -236,7 +235,7 @@ namespace Achievements
         private void CompleteAchievement(BaseAchievementTrigger ach)
         {
             _achievementsHandler?.SetAchievementCompleted(ach.Id);
-            LogPrinter.LogPrinter.PrintLogEditorOrDevBuild($"Achievement <b>{ach.Id}</b> completed", LogPrefix);
+            LogPrinter.PrintLogEditorOrDevBuild($"Achievement <b>{ach.Id}</b> completed", LogPrefix);
         }
 
         public void UnlockAchievement(string achId)
@@ -255,7 +254,7 @@ namespace Achievements
         {
             if (_achievementsHandler == null)
             {
-                LogPrinter.LogPrinter.PrintLogWarningEditor("AchievementsManager not initialized", LogPrefix);
+                LogPrinter.PrintLogWarningEditor("AchievementsManager not initialized", LogPrefix);
                 return;
             }
 
@@ -271,7 +270,7 @@ namespace Achievements
         {
             if (_achievementsHandler == null)
             {
-                LogPrinter.LogPrinter.PrintLogWarningEditor("AchievementsManager not initialized", LogPrefix);
+                LogPrinter.PrintLogWarningEditor("AchievementsManager not initialized", LogPrefix);
                 return;
             }
 
@@ -289,14 +288,14 @@ namespace Achievements
                     .ProgressToString;
             }
 
-            LogPrinter.LogPrinter.PrintLog($"Progress of <b>{achId}</b>: {prog}", LogPrefix);
+            LogPrinter.PrintLog($"Progress of <b>{achId}</b>: {prog}", LogPrefix);
         }
 
         public void LogAchievementsProgress()
         {
             if (_achievementsHandler == null)
             {
-                LogPrinter.LogPrinter.PrintLogWarningEditor("AchievementsManager not initialized", LogPrefix);
+                LogPrinter.PrintLogWarningEditor("AchievementsManager not initialized", LogPrefix);
                 return;
             }
 

@@ -110,7 +110,7 @@ namespace Achievements
         {
             _constructedBuildings.Add(buildingId);
 
-            LogPrinter.LogPrinter.PrintLog($"{Id} constructed: {buildingId}", AchievementsManager.LogPrefix);
+            LogPrinter.PrintLog($"{Id} constructed: {buildingId}", AchievementsManager.LogPrefix);
             PrintConstructedBuildings();
 
             if (_constructedBuildings.Count >= _constructTreshold)

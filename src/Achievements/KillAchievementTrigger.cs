@@ -1,6 +1,5 @@
 using Gameplay.Signals;
 using Gameplay.Units;
-using LogPrinter;
 using UnityEngine;
 using Zenject;
 
@@ -55,7 +54,7 @@ namespace Achievements
                 return;
             }
 
-            LogPrinter.LogPrinter.PrintLogEditorOrDevBuild($"<b>{Id}</b> Infected killed: {ProgressToString}", AchievementsManager.LogPrefix);
+            LogPrinter.PrintLogEditorOrDevBuild($"<b>{Id}</b> Infected killed: {ProgressToString}", AchievementsManager.LogPrefix);
             SaveProgress();
         }
 

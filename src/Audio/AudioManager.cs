@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using AddressableExtensions;
-using CallSystem.Runtime.Audio;
 using Controllers.Weather;
 using DialogueSystem.Runtime.Core;
 using DialogueSystem.Runtime.Data;

@@ -5,7 +5,6 @@ using Gameplay.Units.Equipment;
 using JutsuGamesConfig.Runtime;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
-using UnityUtilities;
 using ZenjectExtensions.Installers;
 
 namespace Audio

@@ -4,7 +4,6 @@ using System.Linq;
 using BehaviorDesigner.Runtime;
 using Cameras;
 using DialogueSystem.Runtime.Core;
-using DialogueSystem.Runtime.Signals;
 using Gameplay;
 using Gameplay.Buildings;
 using Gameplay.Clock;

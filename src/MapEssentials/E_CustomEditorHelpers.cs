@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Cartographers.Runtime.DataSaving.LoggingSystem;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.Biomes;
 using MapOperator.Runtime.Data.IslandMap;
 using MapOperator.Runtime.Data.IslandMap.Tiles;
 using MapOperator.Runtime.Renderers.IslandMapRenderers.Patterns;
 using MapOperator.Runtime.Renderers.IslandMapRenderers.Processors;
-using MapXMLReader;
 using Sirenix.Utilities;
 using UnityEditor;
 using UnityEngine;

@@ -5,7 +5,6 @@ using MapOperator.Runtime.Generators.Models;
 using MapOperator.Runtime.Renderers.IslandMapRenderers.Processors;
 using MapOperator.Runtime.Renderers.IslandMapRenderers.Processors.ProcessorData.ProcessorOfType;
 using MapOperator.Runtime.Renderers.IslandMapRenderers.Renderers;
-using MapXMLReader;
 using UnityEngine;
 using MapOperator.Runtime.Data.IslandMap.Tiles.StructureTiles;
 using MapOperator.Runtime.Exceptions;

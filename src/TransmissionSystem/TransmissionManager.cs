@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Audio;
-using CallSystem.Runtime.Audio;
 using Cameras;
 using Controllers;
 using Controllers.Pausing;

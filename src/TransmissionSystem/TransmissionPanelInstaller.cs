@@ -1,4 +1,3 @@
-using CallSystem.Runtime.Audio;
 using DialogueSystem.Runtime.Core;
 using DialogueSystem.Runtime.Core.UI;
 using TransmissionSystem.UI;

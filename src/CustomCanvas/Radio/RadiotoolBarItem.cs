@@ -3,7 +3,6 @@ using Gameplay.Loading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 using Zenject;
 
 namespace CustomCanvas.Radio

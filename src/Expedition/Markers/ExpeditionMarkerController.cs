@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using Earth.Misc;
-using Earth.Services;
 using Expedition.Signals;
 using Gameplay.ExceptionsHandler;
 using JutsuGamesConfig.Runtime;
-using LogPrinter;
 using Logs;
 using MapEssentials;
 using MapEssentials.From112.LocationTitle;

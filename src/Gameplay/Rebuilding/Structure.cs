@@ -71,7 +71,6 @@ using Gameplay.Networking.Server;
 using Gameplay.Tutorials;
 using GameOpsReporter;
 using Gameplay.MapResources;
-using JutsuGamesConfig.Data;
 using Opencoding.Console;
 
 

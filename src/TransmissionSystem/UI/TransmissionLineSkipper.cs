@@ -1,4 +1,3 @@
-using DialogueSystem.Editor.Core;
 using DialogueSystem.Runtime.Core;
 using UnityEngine;
 using UnityEngine.EventSystems;

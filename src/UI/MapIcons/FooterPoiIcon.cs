@@ -1,5 +1,4 @@
 using Data;
-using Plugins.Localization;
 using ScriptableObjectScripts.Containers;
 using UI.Tooltips;
 using UnityEngine;

@@ -1,5 +1,3 @@
-using Cartographers.Common;
-using Cartographers.Common.Debug;
 using GameInput;
 using Gameplay.GameResources;
 using Gameplay.MapLayers;

@@ -1,4 +1,3 @@
-using Cartographers.Common.Extensions;
 using DG.Tweening;
 using UnityEngine;
 using Utilities.Extensions;

@@ -25,7 +25,6 @@ using JetBrains.Annotations;
 using MapOperator.Runtime.Structures;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;
-using Plugins.Calls.CallSystem;
 using UnityEngine;
 using Utilities;
 using Utilities.Extensions;

@@ -2,7 +2,6 @@ using System;
 using Gameplay.Units.CharacterPartsModules;
 using Gameplay.Units.Combat;
 using Gameplay.Units.Interfaces;
-using LogPrinter;
 using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
@@ -142,7 +141,7 @@ namespace Gameplay.Units.Characters
             chanceToAttack = DecreaseChanceIfSpecificGroup(chanceToAttack, opponent);
 
             var hit = chanceToAttack >= Random.value;
-            LogPrinter.LogPrinter.PrintLog($"{_character.name} attack {opponent.name} - chanceToHit : {chanceToAttack} - hit : {hit}");
+            LogPrinter.PrintLog($"{_character.name} attack {opponent.name} - chanceToHit : {chanceToAttack} - hit : {hit}");
 
             var shield = false;
 

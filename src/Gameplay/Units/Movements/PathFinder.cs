@@ -4,7 +4,6 @@ using GameInput;
 using GameInput.Interfaces;
 using Gameplay.Units.Cursors;
 using Utilities.Extensions;
-using LogPrinter;
 using MapOperator.Runtime.Utils.Extensions;
 using Sirenix.OdinInspector;
 using UnityEngine;

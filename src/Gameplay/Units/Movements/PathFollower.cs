@@ -5,8 +5,6 @@ using Sirenix.OdinInspector;
 using UnityEngine;
 using Gameplay.Units.Characters;
 using Utilities.Extensions;
-using Plugins.Path_Handler.Scripts;
-using LogPrinter;
 using MapOperator.Runtime.Utils.Geometry;
 
 namespace Gameplay.Units.Movements

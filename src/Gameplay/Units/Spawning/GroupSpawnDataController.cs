@@ -9,7 +9,6 @@ using Utilities;
 using Random = UnityEngine.Random;
 using Time = Controllers.Time.TimeController;
 using Zenject;
-using LogPrinter = Utilities.LogPrinter;
 
 namespace Gameplay.Units.Spawning
 {

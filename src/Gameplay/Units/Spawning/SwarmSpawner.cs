@@ -4,7 +4,6 @@ using System.Linq;
 using Controllers;
 using Controllers.CharacterLogic;
 using Controllers.Time;
-using Earth.Spherical;
 using EventsSystem;
 using EventsSystem.EventCondition;
 using Expedition;

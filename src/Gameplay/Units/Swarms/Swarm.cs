@@ -28,7 +28,6 @@ using UI.InfoPanels;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
-using LogPrinter = Utilities.LogPrinter;
 using StaticListPool = Zenject.ListPool<UnityEngine.Vector3>;
 
 #endregion

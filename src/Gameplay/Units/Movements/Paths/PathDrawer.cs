@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Gameplay.Units.Player;
 using Navigation.Paths;
-using Plugins.JutsuGamesConfig.Runtime.Scripts.configs;
 using UnityEngine;
 
 namespace Gameplay.Units.Movements.Paths
