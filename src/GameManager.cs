@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Achievements;
-using Boxophobic.TheVegetationEngine.Runtime;
 using Command.Serialization;
 using Controllers;
 using Controllers.CharacterLogic;

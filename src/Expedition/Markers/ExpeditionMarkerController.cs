@@ -7,7 +7,6 @@ using MapEssentials;
 using MapEssentials.From112.LocationTitle;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Models;
-using Opencoding.CommandHandlerSystem.Commands;
 using UI.Markers;
 using UnityEngine;
 using Utilities;

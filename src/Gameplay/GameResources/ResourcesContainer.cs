@@ -11,7 +11,6 @@ using Gameplay.Units.Equipment;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Extensions;
 using Pathfinding;
-using Pathfinding.RVO;
 using UnityEngine;
 
 namespace Gameplay.GameResources

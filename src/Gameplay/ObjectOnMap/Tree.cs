@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Core.Configs;
 using DG.Tweening;
-using EpicToonFX;
 using Gameplay.Signals;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;

@@ -29,7 +29,6 @@ using GameInput;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
 using JutsuGamesConfig;
-using Sirenix.Serialization;
 using Serialization.Data;
 using UI.InfoPanels;
 using UI.MapIcons;

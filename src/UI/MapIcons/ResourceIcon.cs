@@ -12,7 +12,6 @@ using Gameplay.Units.Orders;
 using TMPro;
 using UnityEngine;
 using Zenject;
-using Zenject.ReflectionBaking.Mono;
 
 namespace UI.MapIcons
 {

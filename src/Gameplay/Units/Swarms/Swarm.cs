@@ -6,7 +6,6 @@ using System.Linq;
 using Controllers;
 using Core;
 using Expedition;
-using FMODExtensions;
 using FMODUnity;
 using Gameplay.Cameras;
 using Gameplay.GameResources.Extensions;

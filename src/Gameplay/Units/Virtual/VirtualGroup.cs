@@ -30,7 +30,6 @@ using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
 using System.Collections.Generic;
-using Sirenix.Serialization;
 
 #nullable enable
 namespace Gameplay.Units.Virtual

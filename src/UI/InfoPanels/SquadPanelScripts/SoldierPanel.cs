@@ -1,6 +1,5 @@
 using System;
 using Controllers.Dragging;
-using Cysharp.Threading.Tasks;
 using Gameplay.Buildings;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.GameResources;

@@ -16,7 +16,6 @@ using Gameplay.Units.Workers.WorkSystem;
 using GameCustomization;
 using JetBrains.Annotations;
 using ModestTree;
-using Pathfinding.RVO;
 using ScriptableObjectScripts.Radio;
 using UnityEngine;
 using Zenject;
