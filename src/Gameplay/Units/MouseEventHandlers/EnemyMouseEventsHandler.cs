@@ -1,5 +1,4 @@
 using Controllers;
-using Core.Generics.Singletons;
 using GameInput.Interfaces;
 using Gameplay.Units.Cursors;
 using Gameplay.Units.Orders;

@@ -1,5 +1,4 @@
 using MapOperator.Runtime.Utils.Extensions;
-using Core.Generics.Singletons;
 using GameInput.Interfaces;
 using Gameplay.MapLayers;
 using Gameplay.Units.Cursors;

@@ -1,4 +1,3 @@
-using Core.Generics.Singletons;
 using Expedition;
 using GameInput;
 using GameInput.Interfaces;
