@@ -10,6 +10,7 @@ using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Providers;
 using MapOperator.Runtime.Providers.Downloaders;
+using MapOperator.Runtime.Providers.Settings;
 using MapOperator.Runtime.ResultHandlers;
 using MapOperator.Runtime.Serializers;
 
@@ -46,13 +47,7 @@ namespace MapOperator.Runtime.Data
             _requestsDispatcher = requestsDispatcher;
         }
 
-        public IEnumerable<IRequestsDispatcher> GetDispatchers()
-        {
-            if (_requestsDispatcher != null)
-            {
-                yield return _requestsDispatcher;
-            }
-        }
+        public ServerUserData ServerUserData { get; private set; }
 
         /// <summary>
         /// Downloads the data tiles of the grid (with its border when asked) and reports the
@@ -65,6 +60,8 @@ namespace MapOperator.Runtime.Data
             var dispatcher = new DataRequestsDispatcher(_requestsDispatcher);
             var tiles = tileGrid.Where(tile => withBorder || !tileGrid.IsBorder(tile)).Select(tile => tile.GoogleTile).ToList();
             int done = 0;
+            int fromCache = 0;
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
             onProgress?.Invoke(0f);
             var tasks = tiles.Select(async tile =>
             {
@@ -75,10 +72,16 @@ namespace MapOperator.Runtime.Data
                     throw new IOException($"Map data of tile {tile} could not be loaded", result.Exception);
                 }
 
+                if (result.FromCache)
+                {
+                    Interlocked.Increment(ref fromCache);
+                }
+
                 AddTile(result.Data);
                 onProgress?.Invoke((float)Interlocked.Increment(ref done) / tiles.Count);
             });
             await Task.WhenAll(tasks);
+            ServerUserData = new ServerUserData(stopwatch.Elapsed, tiles.Count, fromCache);
         }
 
         public async Task LoadFromFile(TileGrid tileGrid, CacheParameters cacheParameters, SerializerType serializerType, CancellationToken token)

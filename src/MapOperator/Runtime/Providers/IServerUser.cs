@@ -1,13 +1,13 @@
-using System.Collections.Generic;
-using MapOperator.Runtime.Providers.Downloaders;
+using MapOperator.Runtime.Providers.Settings;
 
 namespace MapOperator.Runtime.Providers
 {
     /// <summary>
-    /// Something that sends requests to the map servers through dispatchers.
+    /// Something that loads data from the map servers, with the record of its last load (null
+    /// before any).
     /// </summary>
     public interface IServerUser
     {
-        IEnumerable<IRequestsDispatcher> GetDispatchers();
+        ServerUserData ServerUserData { get; }
     }
 }

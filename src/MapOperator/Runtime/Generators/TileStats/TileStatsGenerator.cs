@@ -8,6 +8,7 @@ using MapOperator.Runtime.Generators.Interfaces;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Providers;
 using MapOperator.Runtime.Providers.Downloaders;
+using MapOperator.Runtime.Providers.Settings;
 using MapOperator.Runtime.ResultHandlers;
 using Stats = MapOperator.Runtime.Data.Dto.TileStats;
 
@@ -36,20 +37,25 @@ namespace MapOperator.Runtime.Generators.TileStats
             var cache = _config != null && _config.CacheConfig != null ? new CacheParameters(_config.CacheConfig) : null;
             var tiles = _tileGrid.ToList();
             int done = 0;
+            int fromCache = 0;
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
             await Task.WhenAll(tiles.Select(async tile =>
             {
                 var handler = new TileStatsResultHandler(tile.GoogleTile, cache, _config != null ? _config.RepeatNum : 2);
                 var result = await new Provider<Stats>(handler, _dispatcher).GetResultAsync(token);
+                if (result.FromCache)
+                {
+                    Interlocked.Increment(ref fromCache);
+                }
+
                 _stats[tile] = result.Data ?? new Stats();
                 Progress = (float)Interlocked.Increment(ref done) / tiles.Count;
             }));
+            ServerUserData = new ServerUserData(stopwatch.Elapsed, tiles.Count, fromCache);
         }
 
         public ConcurrentDictionary<UnityTile, Stats> GetResult() => _stats;
 
-        public System.Collections.Generic.IEnumerable<IRequestsDispatcher> GetDispatchers()
-        {
-            yield return _dispatcher;
-        }
+        public ServerUserData ServerUserData { get; private set; }
     }
 }

@@ -4,12 +4,13 @@ using System.Threading.Tasks;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Generators.Buildings;
 using MapOperator.Runtime.Generators.Interfaces;
+using MapOperator.Runtime.Generators.Navigation;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Utils.Attributes;
 using MapOperator.Runtime.Utils.Geometry;
 using UnityEngine;
 
-namespace MapOperator.Runtime.Generators.Navigation
+namespace MapOperator.Runtime.Generators.Terrains
 {
     /// <summary>
     /// Tells what covers a point of the ground plane: a building footprint, a road (within half its

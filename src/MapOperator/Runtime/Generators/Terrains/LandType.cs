@@ -1,4 +1,4 @@
-namespace MapOperator.Runtime.Generators.Navigation
+namespace MapOperator.Runtime.Generators.Terrains
 {
     public enum LandType
     {
