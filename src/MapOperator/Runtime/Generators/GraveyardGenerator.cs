@@ -1,0 +1,16 @@
+using MapOperator.Runtime.Data.Dto;
+
+namespace MapOperator.Runtime.Generators
+{
+    /// <summary>
+    /// Places graveyards from cemetery areas.
+    /// </summary>
+    public class GraveyardGenerator : OsmObjectsPlacementGenerator
+    {
+        protected override string Category => "Graveyards";
+
+        protected override bool UsesWays => true;
+
+        protected override bool Selects(OsmObject osmObject) => Has(osmObject, "landuse", "cemetery") || Has(osmObject, "amenity", "grave_yard");
+    }
+}

@@ -1,0 +1,15 @@
+using MapOperator.Runtime.Data.Dto;
+using MapOperator.Runtime.Generators;
+
+namespace MapOperator.Runtime.Generators.TrashContainer
+{
+    /// <summary>
+    /// Places bins and recycling containers.
+    /// </summary>
+    public class TrashContainersGenerator : OsmObjectsPlacementGenerator
+    {
+        protected override string Category => "TrashContainers";
+
+        protected override bool Selects(OsmObject osmObject) => Has(osmObject, "amenity", "waste_basket", "waste_disposal", "recycling");
+    }
+}
