@@ -1,5 +1,4 @@
 using MapOperator.Runtime.Data.Dto;
-using MapOperator.Runtime.Generators;
 
 namespace MapOperator.Runtime.Generators.TrashContainer
 {
