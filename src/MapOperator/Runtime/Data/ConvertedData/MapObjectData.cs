@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using MapOperator.Runtime.Data.ConvertedData.Interfaces;
 using MapOperator.Runtime.Data.Dto;
 using Random = Unity.Mathematics.Random;
 
@@ -7,7 +8,7 @@ namespace MapOperator.Runtime.Data.ConvertedData
     /// <summary>
     /// An OSM object converted to world space.
     /// </summary>
-    public class MapObjectData
+    public class MapObjectData : IOsmData
     {
         public OsmObject Source { get; }
         public long Id => Source.OsmId;

@@ -25,5 +25,41 @@ namespace MapOperator.Runtime.Utils.Geometry
         }
 
         public static bool SegmentSegment(Segment2 a, Segment2 b, out Vector2 point) => GeometryUtility.SegmentsIntersect(a.a, a.b, b.a, b.b, out point);
+
+        /// <summary>
+        /// The crossing point of two segments, or the shared part of two collinear overlapping ones.
+        /// </summary>
+        public static bool SegmentSegment(Segment2 a, Segment2 b, out Intersections.IntersectionSegmentSegment2 intersection)
+        {
+            intersection = default;
+            if (GeometryUtility.SegmentsIntersect(a.a, a.b, b.a, b.b, out var point))
+            {
+                intersection.Type = Intersections.IntersectionType.Point;
+                intersection.PointA = point;
+                intersection.PointB = point;
+                return true;
+            }
+
+            Vector2 direction = a.b - a.a;
+            float lengthSqr = direction.sqrMagnitude;
+            if (lengthSqr < 1e-12f || Distance.PointLine(b.a, a.a, direction) > 1e-5f || Distance.PointLine(b.b, a.a, direction) > 1e-5f)
+            {
+                return false;
+            }
+
+            float t0 = Vector2.Dot(b.a - a.a, direction) / lengthSqr;
+            float t1 = Vector2.Dot(b.b - a.a, direction) / lengthSqr;
+            float from = Mathf.Max(0f, Mathf.Min(t0, t1));
+            float to = Mathf.Min(1f, Mathf.Max(t0, t1));
+            if (from > to)
+            {
+                return false;
+            }
+
+            intersection.Type = Intersections.IntersectionType.Segment;
+            intersection.PointA = a.a + direction * from;
+            intersection.PointB = a.a + direction * to;
+            return true;
+        }
     }
 }
