@@ -180,6 +180,21 @@ namespace MapOperator.Runtime.Data
             }
         }
 
+        public bool Remove(OsmObject osmObject)
+        {
+            lock (_lock)
+            {
+                if (osmObject == null || !_objects.TryGetValue(osmObject.OsmId, out var found) || !ReferenceEquals(found, osmObject))
+                {
+                    return false;
+                }
+
+                _objects.Remove(osmObject.OsmId);
+                ListOf(found)?.Remove(found);
+                return true;
+            }
+        }
+
         public IEnumerable<OsmObject> AllObjects()
         {
             lock (_lock)

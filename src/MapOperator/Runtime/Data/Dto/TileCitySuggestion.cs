@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace MapOperator.Runtime.Data.Dto
 {
@@ -13,5 +14,6 @@ namespace MapOperator.Runtime.Data.Dto
         public float population;
         public float lat;
         public float lon;
+        public List<TileCityName> nameTags = new List<TileCityName>();
     }
 }

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using MapOperator.Runtime.Configs;
 using MapOperator.Runtime.Configs.Parameters;
 using MapOperator.Runtime.Generators.Interfaces;
+using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Providers;

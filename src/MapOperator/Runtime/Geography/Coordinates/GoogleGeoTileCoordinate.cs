@@ -5,6 +5,7 @@ namespace MapOperator.Runtime.Geography.Coordinates
 {
     /// <summary>
     /// A tile in Google/XYZ numbering: Tx grows east, Ty grows south, zoom z has 2^z tiles a side.
+    /// Without a zoom the playable zoom 15 is meant.
     /// </summary>
     [Serializable]
     public struct GoogleGeoTileCoordinate : IEquatable<GoogleGeoTileCoordinate>
@@ -14,7 +15,7 @@ namespace MapOperator.Runtime.Geography.Coordinates
         [JsonProperty] public int Zoom { get; private set; }
 
         [JsonConstructor]
-        public GoogleGeoTileCoordinate(int tx, int ty, int zoom)
+        public GoogleGeoTileCoordinate(int tx, int ty, int zoom = 15)
         {
             Tx = tx;
             Ty = ty;

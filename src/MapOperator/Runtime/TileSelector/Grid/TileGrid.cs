@@ -43,6 +43,8 @@ namespace MapOperator.Runtime.TileSelector.Grid
 
         public List<BasicTilerTile> GetTiles() => new List<BasicTilerTile>(_tiles.Values);
 
+        public bool Contains(GoogleGeoTileCoordinate coordinate) => _tiles.ContainsKey(coordinate);
+
         public BasicTilerTile GetTile(GoogleGeoTileCoordinate coordinate) => GetTileByCoordinates(coordinate);
 
         public BasicTilerTile GetTileByCoordinates(GoogleGeoTileCoordinate coordinate)

@@ -25,7 +25,7 @@ namespace MapOperator.Runtime.Utils.Extensions
         /// <summary>
         /// Shuffles the list in place (Fisher-Yates) and returns it.
         /// </summary>
-        public static IList<T> Shuffle<T>(this IList<T> list)
+        public static List<T> Shuffle<T>(this List<T> list)
         {
             for (int i = list.Count - 1; i > 0; i--)
             {
@@ -45,6 +45,14 @@ namespace MapOperator.Runtime.Utils.Extensions
             T item = list[index];
             list.RemoveAt(index);
             return item;
+        }
+
+        /// <summary>
+        /// A random element drawn with the given generator, which is advanced.
+        /// </summary>
+        public static T GetRandom<T>(this IReadOnlyList<T> list, ref Unity.Mathematics.Random random)
+        {
+            return list[random.NextInt(0, list.Count)];
         }
 
         public static void AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)

@@ -1,7 +1,8 @@
 using System;
+using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Units;
 
-namespace MapOperator.Runtime.Geography.Coordinates
+namespace MapOperator.Runtime.Geography
 {
     /// <summary>
     /// Spherical web-mercator (EPSG:3857) conversions between degrees, meters and tile numbers.
