@@ -12,6 +12,21 @@ namespace MapOperator.Runtime.Data.Dto
 
         [JsonProperty("tags")] public Dictionary<string, string> Tags { get; set; } = new Dictionary<string, string>();
 
-        [JsonIgnore] public long ID => OsmId;
+        [JsonIgnore]
+        public long ID
+        {
+            get => OsmId;
+            set => OsmId = value;
+        }
+
+        /// <summary>
+        /// A copy with its own tag dictionary; geometry arrays are shared.
+        /// </summary>
+        public OsmObject Clone()
+        {
+            var copy = (OsmObject)MemberwiseClone();
+            copy.Tags = Tags != null ? new Dictionary<string, string>(Tags) : new Dictionary<string, string>();
+            return copy;
+        }
     }
 }

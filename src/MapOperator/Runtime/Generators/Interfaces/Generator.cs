@@ -24,7 +24,7 @@ namespace MapOperator.Runtime.Generators.Interfaces
             }
         }
 
-        public bool IsCompleted { get; private set; }
+        public bool IsDone { get; private set; }
 
         /// <summary>
         /// The stage the generator is in, for progress texts.
@@ -58,7 +58,7 @@ namespace MapOperator.Runtime.Generators.Interfaces
                 await Task.Run(() => GenerateAsync(token), token);
             }
 
-            IsCompleted = true;
+            IsDone = true;
             Progress = 1f;
         }
 

@@ -48,6 +48,28 @@ namespace MapOperator.Runtime.Utils.Extensions
         }
 
         /// <summary>
+        /// Shuffles the list in place with the given generator, which is advanced.
+        /// </summary>
+        public static List<T> Shuffle<T>(this List<T> list, ref Unity.Mathematics.Random random)
+        {
+            for (int i = list.Count - 1; i > 0; i--)
+            {
+                int j = random.NextInt(0, i + 1);
+                (list[i], list[j]) = (list[j], list[i]);
+            }
+
+            return list;
+        }
+
+        /// <summary>
+        /// A random element drawn with Unity's random generator; default for an empty list.
+        /// </summary>
+        public static T GetRandom<T>(this IReadOnlyList<T> list)
+        {
+            return list.Count == 0 ? default : list[UnityEngine.Random.Range(0, list.Count)];
+        }
+
+        /// <summary>
         /// A random element drawn with the given generator, which is advanced.
         /// </summary>
         public static T GetRandom<T>(this IReadOnlyList<T> list, ref Unity.Mathematics.Random random)

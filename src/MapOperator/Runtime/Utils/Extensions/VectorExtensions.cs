@@ -38,6 +38,8 @@ namespace MapOperator.Runtime.Utils.Extensions
             return result;
         }
 
+        public static Vector3[] ToVectors3XZAsArray(this IEnumerable<Vector2> points, float y = 0f) => points.ToVectors3XZ(y).ToArray();
+
         public static Vector3 SetX(this Vector3 v, float x) => new Vector3(x, v.y, v.z);
 
         public static Vector3 SetY(this Vector3 v, float y) => new Vector3(v.x, y, v.z);

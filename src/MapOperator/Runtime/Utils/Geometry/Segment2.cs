@@ -27,6 +27,25 @@ namespace MapOperator.Runtime.Utils.Geometry
         /// </summary>
         public Vector2 GetPoint(float t) => GeometryUtility.PointOnSegment2(a, b, t);
 
+        /// <summary>
+        /// Count evenly spaced points from a to b, both included (a alone for a count of 1).
+        /// </summary>
+        public Vector2[] GetPoints(int count)
+        {
+            if (count <= 0)
+            {
+                return new Vector2[0];
+            }
+
+            var points = new Vector2[count];
+            for (int i = 0; i < count; i++)
+            {
+                points[i] = count == 1 ? a : GetPoint(i / (float)(count - 1));
+            }
+
+            return points;
+        }
+
         public Vector2 ClosestPoint(Vector2 point) => GeometryUtility.ClosestPointOnSegment2(point, a, b);
 
         public float Distance(Vector2 point) => Vector2.Distance(point, ClosestPoint(point));
