@@ -12,6 +12,11 @@ namespace MapOperator.Runtime.Utils.Extensions
 
         public static Vector3 ToVector3XZ(this Vector2Int v, float y = 0f) => new Vector3(v.x, y, v.y);
 
+        /// <summary>
+        /// The point put on the ground plane (height set to y).
+        /// </summary>
+        public static Vector3 ToVector3XZ(this Vector3 v, float y = 0f) => new Vector3(v.x, y, v.z);
+
         public static Vector2 ToVector2XZ(this Vector3 v) => new Vector2(v.x, v.z);
 
         public static Vector2 ToVector2XY(this Vector3 v) => new Vector2(v.x, v.y);
