@@ -10,7 +10,12 @@ namespace MapOperator.Runtime.MapObjects
     {
         public GameObject GameObject { get; set; }
         public bool IsCreated => GameObject != null;
-        public MaterialPropertyBlockWrapper MaterialPropertyBlockWrapper { get; } = new MaterialPropertyBlockWrapper();
+        protected MapObject()
+        {
+            MaterialPropertyBlockWrapper = new MaterialPropertyBlockWrapper(this);
+        }
+
+        public MaterialPropertyBlockWrapper MaterialPropertyBlockWrapper { get; }
 
         public abstract long ID { get; }
 

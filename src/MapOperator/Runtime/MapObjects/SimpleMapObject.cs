@@ -20,5 +20,28 @@ namespace MapOperator.Runtime.MapObjects
         }
 
         public override long ID => _id;
+
+        /// <summary>
+        /// The nearest point of the road graph of the active pathfinder; the object's own
+        /// position when there is no road graph or no node.
+        /// </summary>
+        public Vector3 GetNearestRoadPoint()
+        {
+            if (AstarPath.active == null)
+            {
+                return Position;
+            }
+
+            foreach (var graph in AstarPath.active.data.graphs)
+            {
+                if (graph is Navigation.RoadGraph roadGraph)
+                {
+                    var nearest = roadGraph.GetNearest(Position);
+                    return nearest.node != null ? nearest.position : Position;
+                }
+            }
+
+            return Position;
+        }
     }
 }
