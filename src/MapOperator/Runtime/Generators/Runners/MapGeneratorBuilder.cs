@@ -10,6 +10,7 @@ using MapOperator.Runtime.Providers.Downloaders;
 using MapOperator.Runtime.Providers.Poi;
 using MapOperator.Runtime.Utils.Attributes;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace MapOperator.Runtime.Generators.Runners
 {
@@ -17,7 +18,7 @@ namespace MapOperator.Runtime.Generators.Runners
     /// Collects the services and generators of a map generation. Build creates each generator
     /// through its constructor, fills its [GeneratorInject] fields from the bindings and runs every
     /// generator after the generators it receives. Generators that are asked for but not bound are
-    /// created too.
+    /// created too; components that are not bound are looked up in the scene.
     /// </summary>
     public class MapGeneratorBuilder
     {
@@ -181,6 +182,18 @@ namespace MapOperator.Runtime.Generators.Runners
             if (assignable != null)
             {
                 return assignable;
+            }
+
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                var component = Object.FindObjectOfType(type, true);
+                if (component != null)
+                {
+                    _instances[type] = component;
+                    return component;
+                }
+
+                return null;
             }
 
             if (typeof(GeneratorConfig).IsAssignableFrom(type) && !type.IsAbstract)
