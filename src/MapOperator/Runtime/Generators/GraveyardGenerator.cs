@@ -1,4 +1,6 @@
 using MapOperator.Runtime.Data.Dto;
+using MapOperator.Runtime.MapObjects;
+using UnityEngine;
 
 namespace MapOperator.Runtime.Generators
 {
@@ -10,6 +12,8 @@ namespace MapOperator.Runtime.Generators
         protected override string Category => "Graveyards";
 
         protected override bool UsesWays => true;
+
+        protected override SimpleMapObject Create(OsmObject osmObject, Vector3 position) => new Tombstone(osmObject.OsmId, position);
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "landuse", "cemetery") || Has(osmObject, "amenity", "grave_yard");
     }

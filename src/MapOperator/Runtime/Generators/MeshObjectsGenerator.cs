@@ -1,19 +1,22 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using MapOperator.Runtime.Generators.Buildings;
 using MapOperator.Runtime.Generators.Interfaces;
+using MapOperator.Runtime.MapObjects;
+using MapOperator.Runtime.Utils.Attributes;
 using MapOperator.Runtime.Utils.Mesh;
 using UnityEngine;
 
 namespace MapOperator.Runtime.Generators
 {
     /// <summary>
-    /// Builds mesh drafts off the main thread, then shows each with a mesh filter and renderer
-    /// under "MapObjects/{Category}".
+    /// Builds mesh drafts off the main thread, then shows each with a mesh filter and renderer on
+    /// its host object or on a new object under "MapObjects/{Category}".
     /// </summary>
     public abstract class MeshObjectsGenerator : Generator
     {
+        [GeneratorInject(false)] protected MapObjectsHolder Holder;
+
         private readonly List<MeshDraft> _drafts = new List<MeshDraft>();
 
         public IReadOnlyList<MeshDraft> Drafts => _drafts;
@@ -27,20 +30,25 @@ namespace MapOperator.Runtime.Generators
         protected override async Task GenerateAsync(CancellationToken token)
         {
             await Task.Run(() => BuildDrafts(_drafts, token), token);
-            var parent = BuildingsGenerator.GetParent(Category);
+            var parent = Holder.GetParent(Category);
             for (int i = 0; i < _drafts.Count; i++)
             {
-                var gameObject = new GameObject(_drafts[i].name);
-                gameObject.transform.SetParent(parent, false);
+                var gameObject = GetHost(i);
+                if (gameObject == null)
+                {
+                    gameObject = new GameObject(_drafts[i].name);
+                    gameObject.transform.SetParent(parent, false);
+                }
+
                 gameObject.AddComponent<MeshFilter>().mesh = _drafts[i].ToMesh();
                 gameObject.AddComponent<MeshRenderer>();
-                OnCreated(i, gameObject);
                 Progress = (float)i / _drafts.Count;
             }
         }
 
-        protected virtual void OnCreated(int index, GameObject gameObject)
-        {
-        }
+        /// <summary>
+        /// The game object that shows the draft of the index; null for a new one under the category.
+        /// </summary>
+        protected virtual GameObject GetHost(int index) => null;
     }
 }

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.Dto;
-using MapOperator.Runtime.Generators.Buildings;
 using MapOperator.Runtime.Generators.Interfaces;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.MapObjects;
@@ -14,12 +13,13 @@ namespace MapOperator.Runtime.Generators
 {
     /// <summary>
     /// Places one object for each OSM point (or the first point of each way) that the generator
-    /// selects, under "MapObjects/{Category}".
+    /// selects, under "MapObjects/{Category}", and adds them to the map objects.
     /// </summary>
     public abstract class OsmObjectsPlacementGenerator : Generator
     {
         [GeneratorInject(false)] protected MapData MapData;
         [GeneratorInject(false)] protected IPositionMapper PositionMapper;
+        [GeneratorInject(false)] protected MapObjectsHolder Holder;
 
         private readonly List<SimpleMapObject> _objects = new List<SimpleMapObject>();
 
@@ -60,22 +60,31 @@ namespace MapOperator.Runtime.Generators
                 }
             }
 
-            var parent = BuildingsGenerator.GetParent(Category);
+            var parent = Holder.GetParent(Category);
             for (int i = 0; i < candidates.Count; i++)
             {
                 token.ThrowIfCancellationRequested();
                 var (osmObject, position) = candidates[i];
-                var placed = new SimpleMapObject(osmObject.OsmId, position);
+                var placed = Create(osmObject, position);
                 var gameObject = new GameObject($"{Category}_{osmObject.OsmId}");
                 gameObject.transform.SetParent(parent, false);
                 gameObject.transform.position = position;
                 placed.GameObject = gameObject;
                 _objects.Add(placed);
+                Holder.Add(placed);
                 OnPlaced(osmObject, placed);
                 Progress = (float)i / candidates.Count;
             }
 
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// The map object for a selected OSM object: an OSM points object for points.
+        /// </summary>
+        protected virtual SimpleMapObject Create(OsmObject osmObject, Vector3 position)
+        {
+            return osmObject is OsmPoint point ? new OsmPointsObject(point, position) : new SimpleMapObject(osmObject.OsmId, position);
         }
 
         protected virtual void OnPlaced(OsmObject osmObject, SimpleMapObject placed)

@@ -1,4 +1,6 @@
 using MapOperator.Runtime.Data.Dto;
+using MapOperator.Runtime.MapObjects;
+using UnityEngine;
 
 namespace MapOperator.Runtime.Generators
 {
@@ -8,6 +10,8 @@ namespace MapOperator.Runtime.Generators
     public class StreetLightGenerator : OsmObjectsPlacementGenerator
     {
         protected override string Category => "StreetLights";
+
+        protected override SimpleMapObject Create(OsmObject osmObject, Vector3 position) => new StreetLight(osmObject.OsmId, position);
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "highway", "street_lamp");
     }

@@ -15,16 +15,15 @@ namespace MapOperator.Runtime.Generators.Buildings
 {
     /// <summary>
     /// Turns the OSM buildings of the map data into buildings in world space, each with a game
-    /// object under "MapObjects/Buildings". Footprints are simplified by the config tolerance and
+    /// object under "MapObjects/Buildings", added to the map objects. Footprints are simplified by the config tolerance and
     /// ones smaller than the minimum surface are skipped.
     /// </summary>
     public class BuildingsGenerator : Generator
     {
-        public const string ParentName = "MapObjects";
-
         [GeneratorInject(false)] private MapData _mapData;
         [GeneratorInject(false)] private IPositionMapper _positionMapper;
         [GeneratorInject(false)] private BuildingsConfig _config;
+        [GeneratorInject(false)] private MapObjectsHolder _holder;
 
         private readonly List<Building> _buildings = new List<Building>();
         private readonly Dictionary<long, Building> _byId = new Dictionary<long, Building>();
@@ -38,7 +37,7 @@ namespace MapOperator.Runtime.Generators.Buildings
         protected override async Task GenerateAsync(CancellationToken token)
         {
             ProgressDescription = "Data";
-            var parent = GetParent("Buildings");
+            var parent = _holder.GetParent<Building>();
             var osmBuildings = _mapData.Buildings;
             float defaultHeight = _config != null ? _config.DefaultHeight : BuildingData.DefaultHeight;
             float tolerance = _config != null ? _config.SimplificationTolerance : 0f;
@@ -76,6 +75,7 @@ namespace MapOperator.Runtime.Generators.Buildings
                 gameObject.transform.position = building.Data.UnitySpacePosition.GameObjectPosition;
                 building.GameObject = gameObject;
                 _buildings.Add(building);
+                _holder.Add(building);
                 _byId[building.ID] = building;
                 Progress = (float)i / osmBuildings.Count;
                 if (i % 200 == 199)
@@ -85,22 +85,6 @@ namespace MapOperator.Runtime.Generators.Buildings
             }
 
             ProgressDescription = "Addition";
-        }
-
-        /// <summary>
-        /// The child of the "MapObjects" scene object with the given name, both made when missing.
-        /// </summary>
-        public static Transform GetParent(string name)
-        {
-            var root = GameObject.Find(ParentName) ?? new GameObject(ParentName);
-            var child = root.transform.Find(name);
-            if (child == null)
-            {
-                child = new GameObject(name).transform;
-                child.SetParent(root.transform, false);
-            }
-
-            return child;
         }
     }
 }

@@ -10,8 +10,8 @@ using UnityEngine;
 namespace MapOperator.Runtime.Generators.Buildings
 {
     /// <summary>
-    /// Gives every building a mesh: its footprint extruded to its height with a flat roof, in the
-    /// building's local space.
+    /// Gives every building's game object a mesh: its footprint extruded to its height with a flat
+    /// roof, in the building's local space.
     /// </summary>
     public class MeshesDrawersGenerator : MeshObjectsGenerator
     {
@@ -48,13 +48,6 @@ namespace MapOperator.Runtime.Generators.Buildings
             }
         }
 
-        protected override void OnCreated(int index, GameObject gameObject)
-        {
-            var building = _buildingsGenerator.Buildings[index];
-            if (building.GameObject != null)
-            {
-                gameObject.transform.SetParent(building.GameObject.transform, false);
-            }
-        }
+        protected override GameObject GetHost(int index) => _buildingsGenerator.Buildings[index].GameObject;
     }
 }

@@ -4,8 +4,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using MapOperator.Runtime.Configs.Parameters;
 using MapOperator.Runtime.Configs.Tiles;
-using MapOperator.Runtime.Generators.Buildings;
 using MapOperator.Runtime.Generators.Interfaces;
+using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Providers;
@@ -23,6 +23,7 @@ namespace MapOperator.Runtime.Generators.GraphicTiles
     /// </summary>
     public class GraphicTilesGenerator : Generator
     {
+        [GeneratorInject(false)] private MapObjectsHolder _holder;
         [GeneratorInject(false)] private TileGrid _tileGrid;
         [GeneratorInject(false)] private IPositionMapper _positionMapper;
         [GeneratorInject(false)] private RequestsDispatcher _requestsDispatcher;
@@ -51,7 +52,7 @@ namespace MapOperator.Runtime.Generators.GraphicTiles
             }));
 
             float size = _positionMapper.GetUnityTileSize(_tileGrid.StartingTile.GetTsmCoordinate());
-            var parent = BuildingsGenerator.GetParent("GroundTiles");
+            var parent = _holder.GetParent("GroundTiles");
             foreach (var tile in tiles)
             {
                 var corner = new Vector3(tile.Tx * size, 0f, tile.Ty * size);

@@ -2,25 +2,28 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using MapOperator.Runtime.Generators.Interfaces;
+using MapOperator.Runtime.MapObjects;
 
 namespace MapOperator.Runtime.Generators.Runners
 {
     /// <summary>
     /// Runs the bound generators one after another in dependency order and reports the overall
-    /// progress (0..1) with the generator that is running.
+    /// progress (0..1) with the generator that is running. The modifiers then see every object
+    /// the generators made.
     /// </summary>
     public class MapGenerator : IDisposable
     {
-        private readonly object _results;
+        private readonly MapObjectsHolder _holder;
 
         public event Action<Generator, float> OnProgressUpdated;
 
         public GeneratorChainsFactory GeneratorChainsFactory { get; }
         public float Progress { get; private set; }
 
-        public MapGenerator(GeneratorChainsFactory chainsFactory)
+        public MapGenerator(GeneratorChainsFactory chainsFactory, MapObjectsHolder holder = null)
         {
             GeneratorChainsFactory = chainsFactory;
+            _holder = holder;
         }
 
         public Task GenerateAsync(CancellationTokenSource cancellationTokenSource) => GenerateAsync(cancellationTokenSource.Token);
@@ -46,6 +49,7 @@ namespace MapOperator.Runtime.Generators.Runners
                 }
             }
 
+            _holder?.ApplyModifiers();
             Report(null, 1f);
         }
 

@@ -6,6 +6,7 @@ using MapOperator.Runtime.Configs;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Generators.Interfaces;
 using MapOperator.Runtime.Geography.PositionMappers;
+using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Providers.Downloaders;
 using MapOperator.Runtime.Providers.Poi;
 using MapOperator.Runtime.Utils.Attributes;
@@ -31,6 +32,7 @@ namespace MapOperator.Runtime.Generators.Runners
         private readonly HashSet<Type> _creating = new HashSet<Type>();
         private readonly MapGeneratorConfigs _configs;
         private readonly MapConfig _mapConfig;
+        private readonly MapObjectsHolder _holder = new MapObjectsHolder();
 
         public IReadOnlyDictionary<Type, object> InstantiatedTypes => _instances;
 
@@ -66,6 +68,7 @@ namespace MapOperator.Runtime.Generators.Runners
             BindInstance<IRequestsDispatcher>(requestsDispatcher);
             BindInstance(new DataRequestsDispatcher(requestsDispatcher));
             BindInstance(poiProvider);
+            BindInstance(_holder);
         }
 
         /// <summary>
@@ -123,7 +126,23 @@ namespace MapOperator.Runtime.Generators.Runners
                 order.Add(part);
             }
 
-            return new MapGenerator(new GeneratorChainsFactory(order));
+            RegisterModifiers();
+            return new MapGenerator(new GeneratorChainsFactory(order), _holder);
+        }
+
+        /// <summary>
+        /// Every bound object with a public Apply(MapObject) method modifies the generated objects.
+        /// </summary>
+        private void RegisterModifiers()
+        {
+            foreach (var instance in _instances.Values.Distinct().ToList())
+            {
+                var apply = instance.GetType().GetMethod("Apply", BindingFlags.Instance | BindingFlags.Public, null, new[] { typeof(MapObject) }, null);
+                if (apply != null && !(instance is Generator))
+                {
+                    _holder.AddModifier(mapObject => apply.Invoke(instance, new object[] { mapObject }));
+                }
+            }
         }
 
         private Generator GetOrCreateGenerator(Type type)

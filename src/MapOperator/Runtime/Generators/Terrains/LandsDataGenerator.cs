@@ -13,16 +13,20 @@ using UnityEngine;
 namespace MapOperator.Runtime.Generators.Terrains
 {
     /// <summary>
-    /// Converts the OSM areas (buildings excepted) to lands in world space, holes included.
+    /// Converts the OSM areas (buildings excepted) to lands in world space, holes included, each
+    /// with a game object at its centre, and adds them to the map objects.
     /// </summary>
     public class LandsDataGenerator : Generator, IHasResult<List<Land>>
     {
         [GeneratorInject(false)] private MapData _mapData;
         [GeneratorInject(false)] private IPositionMapper _positionMapper;
+        [GeneratorInject(false)] private MapObjectsHolder _holder;
 
         private readonly List<Land> _lands = new List<Land>();
 
         public List<Land> GetResult() => _lands;
+
+        protected override bool RunOnMainThread => true;
 
         protected override Task GenerateAsync(CancellationToken token)
         {
@@ -52,7 +56,12 @@ namespace MapOperator.Runtime.Generators.Terrains
                     }
                 }
 
-                _lands.Add(new Land(new MapObjectData(area, new UnitySpacePosition(new Polygon(outline, holes)))));
+                var land = new Land(new MapObjectData(area, new UnitySpacePosition(new Polygon(outline, holes))));
+                land.GameObject = new GameObject($"Land_{land.ID}");
+                land.GameObject.transform.SetParent(_holder.GetParent<Land>(), false);
+                land.GameObject.transform.position = land.Data.UnitySpacePosition.GameObjectPosition;
+                _lands.Add(land);
+                _holder.Add(land);
                 Progress = (float)i / areas.Count;
             }
 

@@ -37,15 +37,18 @@ namespace MapOperator.Runtime.Generators.Terrains
                 tessellator.AddPolygon(lands[i].Data.UnitySpacePosition.FoundationPolygon, true);
                 tessellator.Tessellate();
                 var draft = tessellator.ToMeshDraftXZ(Height);
+                var origin = lands[i].Data.UnitySpacePosition.GameObjectPosition;
+                for (int v = 0; v < draft.vertices.Count; v++)
+                {
+                    draft.vertices[v] -= origin;
+                }
+
                 draft.name = $"Land_{lands[i].ID}";
                 drafts.Add(draft);
                 _landIndices.Add(i);
             }
         }
 
-        protected override void OnCreated(int index, GameObject gameObject)
-        {
-            _landsDataGenerator.GetResult()[_landIndices[index]].GameObject = gameObject;
-        }
+        protected override GameObject GetHost(int index) => _landsDataGenerator.GetResult()[_landIndices[index]].GameObject;
     }
 }

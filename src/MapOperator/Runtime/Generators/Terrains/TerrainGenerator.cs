@@ -1,8 +1,8 @@
 using System.Threading;
 using System.Threading.Tasks;
-using MapOperator.Runtime.Generators.Buildings;
 using MapOperator.Runtime.Generators.Elevation;
 using MapOperator.Runtime.Generators.Interfaces;
+using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Utils.Attributes;
@@ -19,6 +19,7 @@ namespace MapOperator.Runtime.Generators.Terrains
     {
         public const float CellSize = 25f;
 
+        [GeneratorInject(false)] private MapObjectsHolder _holder;
         [GeneratorInject(false)] private TileGrid _tileGrid;
         [GeneratorInject(false)] private IPositionMapper _positionMapper;
         [GeneratorInject] private MergedElevationGenerator _elevation;
@@ -54,7 +55,7 @@ namespace MapOperator.Runtime.Generators.Terrains
             }
 
             Terrain = new GameObject("Terrain");
-            Terrain.transform.SetParent(BuildingsGenerator.GetParent("Terrain"), false);
+            Terrain.transform.SetParent(_holder.GetParent("Terrain"), false);
             Terrain.AddComponent<MeshFilter>().mesh = draft.ToMesh(true, true);
             Terrain.AddComponent<MeshRenderer>();
             return Task.CompletedTask;

@@ -1,4 +1,5 @@
 using MapOperator.Runtime.Data.Dto;
+using UnityEngine;
 
 namespace MapOperator.Runtime.Generators.TrashContainer
 {
@@ -8,6 +9,8 @@ namespace MapOperator.Runtime.Generators.TrashContainer
     public class TrashContainersGenerator : OsmObjectsPlacementGenerator
     {
         protected override string Category => "TrashContainers";
+
+        protected override MapObjects.SimpleMapObject Create(OsmObject osmObject, Vector3 position) => new MapObjects.TrashContainer(osmObject.OsmId, position);
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "amenity", "waste_basket", "waste_disposal", "recycling");
     }

@@ -1,4 +1,6 @@
 using MapOperator.Runtime.Data.Dto;
+using MapOperator.Runtime.MapObjects;
+using UnityEngine;
 
 namespace MapOperator.Runtime.Generators.Trees
 {
@@ -8,6 +10,8 @@ namespace MapOperator.Runtime.Generators.Trees
     public class TreesGenerator : OsmObjectsPlacementGenerator
     {
         protected override string Category => "Trees";
+
+        protected override SimpleMapObject Create(OsmObject osmObject, Vector3 position) => new Tree(osmObject.OsmId, position);
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "natural", "tree");
     }

@@ -3,8 +3,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using MapOperator.Runtime.Configs;
 using MapOperator.Runtime.Drafts.Vehicles;
-using MapOperator.Runtime.Generators.Buildings;
 using MapOperator.Runtime.Generators.Interfaces;
+using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Generators.Navigation;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Utils.Attributes;
@@ -15,17 +15,18 @@ namespace MapOperator.Runtime.Generators.Vehicles
     /// <summary>
     /// Parks vehicles along the roads whose type a vehicle set lists, VehiclesPer100Meters per 100
     /// meters of road on its right side, each drawn by weight from the set with the road's own
-    /// random sequence.
+    /// random sequence. The vehicles are added to the map objects.
     /// </summary>
     public class VehiclesGenerator : Generator
     {
+        [GeneratorInject(false)] private MapObjectsHolder _holder;
         [GeneratorInject] private RoadsDataGenerator _roadsDataGenerator;
         [GeneratorInject(false)] private IPositionMapper _positionMapper;
         [GeneratorInject(false)] private VehiclesGeneratorConfig _config;
 
-        private readonly List<(VehicleDraft Draft, GameObject GameObject)> _vehicles = new List<(VehicleDraft, GameObject)>();
+        private readonly List<Vehicle> _vehicles = new List<Vehicle>();
 
-        public IReadOnlyList<(VehicleDraft Draft, GameObject GameObject)> Vehicles => _vehicles;
+        public IReadOnlyList<Vehicle> Vehicles => _vehicles;
 
         protected override bool RunOnMainThread => true;
 
@@ -37,7 +38,7 @@ namespace MapOperator.Runtime.Generators.Vehicles
             }
 
             float spacing = _positionMapper.MetricUnits.MeterToWorldUnits(100f / _config.VehiclesPer100Meters);
-            var parent = BuildingsGenerator.GetParent("Vehicles");
+            var parent = _holder.GetParent("Vehicles");
             var roads = _roadsDataGenerator.GetResult();
             for (int r = 0; r < roads.Count; r++)
             {
@@ -85,7 +86,9 @@ namespace MapOperator.Runtime.Generators.Vehicles
             var gameObject = draft.Prefab != null ? Object.Instantiate(draft.Prefab, position, rotation, parent) : new GameObject(draft.name);
             gameObject.transform.SetParent(parent, true);
             gameObject.transform.SetPositionAndRotation(position, rotation);
-            _vehicles.Add((draft, gameObject));
+            var vehicle = new Vehicle(-(_vehicles.Count + 1), position) { GameObject = gameObject };
+            _vehicles.Add(vehicle);
+            _holder.Add(vehicle);
         }
 
         private static VehicleDraft Pick(VehicleSet set, ref Unity.Mathematics.Random random)
