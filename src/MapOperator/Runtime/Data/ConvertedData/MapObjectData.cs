@@ -25,10 +25,6 @@ namespace MapOperator.Runtime.Data.ConvertedData
         /// <summary>
         /// A generator seeded by the object id, so each object always draws the same values.
         /// </summary>
-        public Random GetRandom()
-        {
-            uint seed = (uint)(Id ^ (Id >> 32));
-            return Random.CreateFromIndex(seed);
-        }
+        public Random GetRandom() => Source.GetRandom();
     }
 }

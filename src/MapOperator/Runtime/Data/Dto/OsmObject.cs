@@ -20,6 +20,11 @@ namespace MapOperator.Runtime.Data.Dto
         }
 
         /// <summary>
+        /// A generator seeded by the id, so the object always draws the same values.
+        /// </summary>
+        public Unity.Mathematics.Random GetRandom() => Unity.Mathematics.Random.CreateFromIndex((uint)(OsmId ^ (OsmId >> 32)));
+
+        /// <summary>
         /// A copy with its own tag dictionary; geometry arrays are shared.
         /// </summary>
         public OsmObject Clone()
