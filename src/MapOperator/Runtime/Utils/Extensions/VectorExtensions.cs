@@ -12,6 +12,11 @@ namespace MapOperator.Runtime.Utils.Extensions
 
         public static Vector3 ToVector3XZ(this Vector2Int v, float y = 0f) => new Vector3(v.x, y, v.y);
 
+        /// <summary>
+        /// The point put on the ground plane (height set to y).
+        /// </summary>
+        public static Vector3 ToVector3XZ(this Vector3 v, float y = 0f) => new Vector3(v.x, y, v.z);
+
         public static Vector2 ToVector2XZ(this Vector3 v) => new Vector2(v.x, v.z);
 
         public static Vector2 ToVector2XY(this Vector3 v) => new Vector2(v.x, v.y);
@@ -37,6 +42,8 @@ namespace MapOperator.Runtime.Utils.Extensions
 
             return result;
         }
+
+        public static Vector3[] ToVectors3XZAsArray(this IEnumerable<Vector2> points, float y = 0f) => points.ToVectors3XZ(y).ToArray();
 
         public static Vector3 SetX(this Vector3 v, float x) => new Vector3(x, v.y, v.z);
 
