@@ -220,7 +220,7 @@ namespace MapEssentials.Generators
 
                     var inflatePaths =
                         Clipper.InflatePaths(path, roadData.GetRoadThickness() * 0.5f * 10000 * 100, JoinType.Square, EndType.Square);
-                    clipper.AddPaths(inflatePaths, PathType.Subject, false);
+                    clipper.AddSubject(inflatePaths);
                 }
 
                 Tessellator teselatot = new Tessellator();
@@ -279,7 +279,7 @@ namespace MapEssentials.Generators
                             if (!_navigationConfig.roadsConfig.ValidRoadType(road)) continue;
                             // Only roads that passed the type filter have polygons in the
                             // dictionary, so the same filter is applied here before the lookup.
-                            clipper.AddPaths(_roadsPolygons[road], PathType.Subject, false);
+                            clipper.AddSubject(_roadsPolygons[road]);
                         }
 
                         List<Vector2> rectPolygon = new List<Vector2>()
@@ -292,7 +292,7 @@ namespace MapEssentials.Generators
 
                         // Each tile's roads are intersected with the tile square, so one mesh is
                         // built per non-empty tile.
-                        clipper.AddPath(rectPolygon.ToPath64(), PathType.Clip, false);
+                        clipper.AddClip(rectPolygon.ToPath64());
                         PolyTree64 polyTree = new PolyTree64();
                         if (clipper.Execute(ClipType.Intersection, FillRule.NonZero, polyTree) && polyTree.Count != 0)
                         {
