@@ -26,6 +26,7 @@ using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;
+using Coordinates = MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Generators;
@@ -584,7 +585,7 @@ namespace MapEssentials
                 .BindGenerator<DebrisGenerator>()
                 .BindGenerator<NavAreaLinksGenerator>();
 
-            if (_weatherConfig.weatherGenerationMethod != WeatherGenerationMethod.Disabled)
+            if (_weatherConfig.weatherGenerationMethod != WeatherConfig.WeatherType.Disabled)
             {
                 mapGeneratorBuilder.BindGenerator<WeatherGenerator>();
             }
