@@ -161,6 +161,16 @@ namespace UnityEngine
                 TransformComponent = replacement;
                 return replacement;
             }
+            foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type t in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
+                {
+                    if (t != null && !t.IsAbstract && GetComponent(t) == null)
+                    {
+                        AddComponent(t);
+                    }
+                }
+            }
             Component c = Component.Create(componentType, this);
             Components.Add(c);
             if (activeInHierarchy)
