@@ -1,4 +1,4 @@
-// Stand-in for Unity's Debug: writes log messages to the console; drawing calls do nothing.
+// Stand-in for Unity's Debug: writes log messages to the console and hands them to Application's log listeners; drawing calls do nothing.
 using System;
 
 namespace UnityEngine
@@ -7,23 +7,23 @@ namespace UnityEngine
     {
         public static bool isDebugBuild => true;
 
-        public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
-        public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
-        public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
-        public static void LogException(Exception exception) => Write("Exception: ", exception);
-        public static void LogException(Exception exception, Object context) => Write("Exception: ", exception);
-        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
+        public static void Log(object message) => Write(LogType.Log, message);
+        public static void Log(object message, Object context) => Write(LogType.Log, message);
+        public static void LogWarning(object message) => Write(LogType.Warning, message);
+        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
+        public static void LogError(object message) => Write(LogType.Error, message);
+        public static void LogError(object message, Object context) => Write(LogType.Error, message);
+        public static void LogException(Exception exception) => Write(LogType.Exception, exception);
+        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
+        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
+        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
 
         public static void Assert(bool condition)
         {
             if (!condition)
             {
-                Write("Error: ", "Assertion failed");
+                Write(LogType.Assert, "Assertion failed");
             }
         }
 
@@ -31,7 +31,7 @@ namespace UnityEngine
         {
             if (!condition)
             {
-                Write("Error: ", message);
+                Write(LogType.Assert, message);
             }
         }
 
@@ -63,9 +63,22 @@ namespace UnityEngine
         {
         }
 
-        private static void Write(string prefix, object message)
+        private static void Write(LogType type, object message)
         {
-            Console.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+            string text = message == null ? "Null" : message.ToString();
+            string prefix = type == LogType.Log ? string.Empty : type + ": ";
+            Console.WriteLine(prefix + text);
+            string stackTrace = string.Empty;
+            if (message is Exception e)
+            {
+                text = e.GetType().Name + ": " + e.Message;
+                stackTrace = e.StackTrace ?? string.Empty;
+            }
+            else if (type != LogType.Log && type != LogType.Warning)
+            {
+                stackTrace = Environment.StackTrace;
+            }
+            Application.CallLogCallback(text, stackTrace, type);
         }
     }
 }
