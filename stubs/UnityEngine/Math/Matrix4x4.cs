@@ -1,4 +1,4 @@
-// Stand-in for Unity's Matrix4x4: a column-major 4x4 transform matrix (TRS, products, inverse, point transforms).
+// Stand-in for Unity's Matrix4x4: a column-major 4x4 transform matrix (TRS, products, point transforms).
 using System;
 
 namespace UnityEngine
@@ -19,64 +19,6 @@ namespace UnityEngine
             m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
         }
 
-        public static Matrix4x4 zero => default;
-
-        public float this[int row, int column]
-        {
-            get => this[row + column * 4];
-            set => this[row + column * 4] = value;
-        }
-
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return m00;
-                    case 1: return m10;
-                    case 2: return m20;
-                    case 3: return m30;
-                    case 4: return m01;
-                    case 5: return m11;
-                    case 6: return m21;
-                    case 7: return m31;
-                    case 8: return m02;
-                    case 9: return m12;
-                    case 10: return m22;
-                    case 11: return m32;
-                    case 12: return m03;
-                    case 13: return m13;
-                    case 14: return m23;
-                    case 15: return m33;
-                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: m00 = value; break;
-                    case 1: m10 = value; break;
-                    case 2: m20 = value; break;
-                    case 3: m30 = value; break;
-                    case 4: m01 = value; break;
-                    case 5: m11 = value; break;
-                    case 6: m21 = value; break;
-                    case 7: m31 = value; break;
-                    case 8: m02 = value; break;
-                    case 9: m12 = value; break;
-                    case 10: m22 = value; break;
-                    case 11: m32 = value; break;
-                    case 12: m03 = value; break;
-                    case 13: m13 = value; break;
-                    case 14: m23 = value; break;
-                    case 15: m33 = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
-                }
-            }
-        }
-
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Vector3 x = q * new Vector3(s.x, 0f, 0f);
@@ -87,12 +29,8 @@ namespace UnityEngine
 
         public Vector3 MultiplyPoint(Vector3 point)
         {
-            float x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            float y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            float z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
+            float w = 1f / (m30 * point.x + m31 * point.y + m32 * point.z + m33);
+            return MultiplyPoint3x4(point) * w;
         }
 
         public Vector3 MultiplyPoint3x4(Vector3 point)
@@ -103,17 +41,26 @@ namespace UnityEngine
                 m20 * point.x + m21 * point.y + m22 * point.z + m23);
         }
 
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+        private float[] ToArray() => new[] { m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33 };
+
+        public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
-            Matrix4x4 r = default;
-            for (int row = 0; row < 4; row++)
+            float[] a = lhs.ToArray();
+            float[] b = rhs.ToArray();
+            Vector4[] columns = new Vector4[4];
+            for (int col = 0; col < 4; col++)
             {
-                for (int col = 0; col < 4; col++)
+                float[] c = new float[4];
+                for (int row = 0; row < 4; row++)
                 {
-                    r[row, col] = a[row, 0] * b[0, col] + a[row, 1] * b[1, col] + a[row, 2] * b[2, col] + a[row, 3] * b[3, col];
+                    for (int k = 0; k < 4; k++)
+                    {
+                        c[row] += a[k * 4 + row] * b[col * 4 + k];
+                    }
                 }
+                columns[col] = new Vector4(c[0], c[1], c[2], c[3]);
             }
-            return r;
+            return new Matrix4x4(columns[0], columns[1], columns[2], columns[3]);
         }
 
         public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) => lhs.Equals(rhs);
@@ -121,9 +68,11 @@ namespace UnityEngine
 
         public bool Equals(Matrix4x4 other)
         {
+            float[] a = ToArray();
+            float[] b = other.ToArray();
             for (int i = 0; i < 16; i++)
             {
-                if (this[i] != other[i])
+                if (a[i] != b[i])
                 {
                     return false;
                 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WrapMode: how a curve or animation behaves past its ends.
+// Stand-in for Unity's WrapMode: how an animation behaves past its end.
 namespace UnityEngine
 {
     public enum WrapMode
