@@ -26,7 +26,11 @@ namespace UnityEngine.SceneManagement
         /// <summary>Destroys the scene's objects (not those kept by DontDestroyOnLoad), runs the new scene's build action and raises sceneLoaded.</summary>
         public static void LoadScene(int sceneBuildIndex)
         {
-            Check(sceneBuildIndex);
+            if (!IsRegistered(sceneBuildIndex))
+            {
+                return;
+            }
+
             PlayerLoopRunner.DestroySceneObjects();
             _active = sceneBuildIndex;
             _scenes[sceneBuildIndex].Value?.Invoke();
@@ -35,10 +39,14 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName));
 
-        /// <summary>Loads on a later frame, once the operation's allowSceneActivation is true.</summary>
+        /// <summary>Loads on a later frame, once the operation's allowSceneActivation is true; null for an unknown scene.</summary>
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
-            Check(sceneBuildIndex);
+            if (!IsRegistered(sceneBuildIndex))
+            {
+                return null;
+            }
+
             AsyncOperation operation = new AsyncOperation();
             _pending.Add(new KeyValuePair<int, AsyncOperation>(sceneBuildIndex, operation));
             if (_runner == null)
@@ -82,23 +90,18 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        private static int IndexOf(string sceneName)
+        private static int IndexOf(string sceneName) => _scenes.FindIndex(s => s.Key == sceneName);
+
+        /// <summary>Like Unity, an unknown scene is logged as an error and not loaded.</summary>
+        private static bool IsRegistered(int index)
         {
-            int index = _scenes.FindIndex(s => s.Key == sceneName);
-            if (index < 0)
+            if (index >= 0 && index < _scenes.Count)
             {
-                throw new ArgumentException("Scene '" + sceneName + "' is not registered.");
+                return true;
             }
 
-            return index;
-        }
-
-        private static void Check(int index)
-        {
-            if (index < 0 || index >= _scenes.Count)
-            {
-                throw new ArgumentException("No scene is registered at build index " + index + ".");
-            }
+            Debug.LogError("Scene with build index " + index + " couldn't be loaded because it has not been registered.");
+            return false;
         }
 
         private sealed class SceneLoadRunner : MonoBehaviour
