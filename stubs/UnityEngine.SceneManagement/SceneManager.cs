@@ -9,7 +9,7 @@ namespace UnityEngine.SceneManagement
         private static readonly List<KeyValuePair<string, Action>> _scenes = new List<KeyValuePair<string, Action>>();
         private static readonly List<KeyValuePair<int, AsyncOperation>> _pending = new List<KeyValuePair<int, AsyncOperation>>();
         private static int _active = -1;
-        private static GameObject _runner;
+        private static bool _ticking;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -49,10 +49,10 @@ namespace UnityEngine.SceneManagement
 
             AsyncOperation operation = new AsyncOperation();
             _pending.Add(new KeyValuePair<int, AsyncOperation>(sceneBuildIndex, operation));
-            if (_runner == null)
+            if (!_ticking)
             {
-                _runner = new GameObject("SceneLoadRunner", typeof(SceneLoadRunner));
-                Object.DontDestroyOnLoad(_runner);
+                _ticking = true;
+                FrameTicker.Add(RunPendingLoads);
             }
 
             return operation;
@@ -74,8 +74,8 @@ namespace UnityEngine.SceneManagement
 
         internal static string NameOf(int buildIndex) => buildIndex >= 0 && buildIndex < _scenes.Count ? _scenes[buildIndex].Key : null;
 
-        /// <summary>Runs the first pending load whose activation is allowed; called once a frame.</summary>
-        internal static void RunPendingLoads()
+        /// <summary>Runs the first pending load whose activation is allowed; false once none is left.</summary>
+        private static bool RunPendingLoads()
         {
             for (int i = 0; i < _pending.Count; i++)
             {
@@ -85,9 +85,12 @@ namespace UnityEngine.SceneManagement
                     _pending.RemoveAt(i);
                     LoadScene(load.Key);
                     load.Value.Complete();
-                    return;
+                    break;
                 }
             }
+
+            _ticking = _pending.Count > 0;
+            return _ticking;
         }
 
         private static int IndexOf(string sceneName) => _scenes.FindIndex(s => s.Key == sceneName);
@@ -102,11 +105,6 @@ namespace UnityEngine.SceneManagement
 
             Debug.LogError("Scene with build index " + index + " couldn't be loaded because it has not been registered.");
             return false;
-        }
-
-        private sealed class SceneLoadRunner : MonoBehaviour
-        {
-            private void Update() => RunPendingLoads();
         }
     }
 }
