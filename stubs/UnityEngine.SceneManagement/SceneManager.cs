@@ -9,7 +9,7 @@ namespace UnityEngine.SceneManagement
         private static readonly List<KeyValuePair<string, Action>> _scenes = new List<KeyValuePair<string, Action>>();
         private static readonly List<KeyValuePair<int, AsyncOperation>> _pending = new List<KeyValuePair<int, AsyncOperation>>();
         private static int _active = -1;
-        private static GameObject _runner;
+        private static bool _ticking;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -26,7 +26,11 @@ namespace UnityEngine.SceneManagement
         /// <summary>Destroys the scene's objects (not those kept by DontDestroyOnLoad), runs the new scene's build action and raises sceneLoaded.</summary>
         public static void LoadScene(int sceneBuildIndex)
         {
-            Check(sceneBuildIndex);
+            if (!IsRegistered(sceneBuildIndex))
+            {
+                return;
+            }
+
             PlayerLoopRunner.DestroySceneObjects();
             _active = sceneBuildIndex;
             _scenes[sceneBuildIndex].Value?.Invoke();
@@ -35,16 +39,20 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName));
 
-        /// <summary>Loads on a later frame, once the operation's allowSceneActivation is true.</summary>
+        /// <summary>Loads on a later frame, once the operation's allowSceneActivation is true; null for an unknown scene.</summary>
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
-            Check(sceneBuildIndex);
+            if (!IsRegistered(sceneBuildIndex))
+            {
+                return null;
+            }
+
             AsyncOperation operation = new AsyncOperation();
             _pending.Add(new KeyValuePair<int, AsyncOperation>(sceneBuildIndex, operation));
-            if (_runner == null)
+            if (!_ticking)
             {
-                _runner = new GameObject("SceneLoadRunner", typeof(SceneLoadRunner));
-                Object.DontDestroyOnLoad(_runner);
+                _ticking = true;
+                FrameTicker.Add(RunPendingLoads);
             }
 
             return operation;
@@ -66,8 +74,8 @@ namespace UnityEngine.SceneManagement
 
         internal static string NameOf(int buildIndex) => buildIndex >= 0 && buildIndex < _scenes.Count ? _scenes[buildIndex].Key : null;
 
-        /// <summary>Runs the first pending load whose activation is allowed; called once a frame.</summary>
-        internal static void RunPendingLoads()
+        /// <summary>Runs the first pending load whose activation is allowed; false once none is left.</summary>
+        private static bool RunPendingLoads()
         {
             for (int i = 0; i < _pending.Count; i++)
             {
@@ -77,33 +85,26 @@ namespace UnityEngine.SceneManagement
                     _pending.RemoveAt(i);
                     LoadScene(load.Key);
                     load.Value.Complete();
-                    return;
+                    break;
                 }
             }
+
+            _ticking = _pending.Count > 0;
+            return _ticking;
         }
 
-        private static int IndexOf(string sceneName)
+        private static int IndexOf(string sceneName) => _scenes.FindIndex(s => s.Key == sceneName);
+
+        /// <summary>Like Unity, an unknown scene is logged as an error and not loaded.</summary>
+        private static bool IsRegistered(int index)
         {
-            int index = _scenes.FindIndex(s => s.Key == sceneName);
-            if (index < 0)
+            if (index >= 0 && index < _scenes.Count)
             {
-                throw new ArgumentException("Scene '" + sceneName + "' is not registered.");
+                return true;
             }
 
-            return index;
-        }
-
-        private static void Check(int index)
-        {
-            if (index < 0 || index >= _scenes.Count)
-            {
-                throw new ArgumentException("No scene is registered at build index " + index + ".");
-            }
-        }
-
-        private sealed class SceneLoadRunner : MonoBehaviour
-        {
-            private void Update() => RunPendingLoads();
+            Debug.LogError("Scene with build index " + index + " couldn't be loaded because it has not been registered.");
+            return false;
         }
     }
 }
