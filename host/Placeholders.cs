@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using JutsuGamesConfig.Runtime;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    /// <summary>
+    /// Does the serializer's part for objects that no scene or prefab file describes: a serialized field
+    /// left null gets the game's config of its type, else a blank placeholder (a new ScriptableObject, a
+    /// new GameObject carrying the component), and strings, lists and serializable classes are never null.
+    /// Scene references become children of their owner; prefabs and assets live under an inactive root
+    /// kept across scenes. One placeholder a type and scene, so references that point at each other end.
+    /// </summary>
+    public class Placeholders
+    {
+        private const int MaxDepth = 8;
+        private static readonly Assembly Game = typeof(Config).Assembly;
+        private static readonly Dictionary<Type, Object> _assets = new Dictionary<Type, Object>();
+        private static Transform _assetRoot;
+        private readonly Dictionary<Type, Object> _scene = new Dictionary<Type, Object>();
+
+        /// <summary>Fills target's serialized fields; asset makes its references prefabs and assets.</summary>
+        public void Fill(object target, Transform owner, bool asset, int depth = 0)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            asset |= target is ScriptableObject;
+            for (Type t = target.GetType(); t != null && t.Assembly == Game; t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(all))
+                {
+                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && !field.IsInitOnly
+                        && field.GetValue(target) == null)
+                    {
+                        bool prefab = asset || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+                        object value = Make(field.FieldType, field.Name, owner, prefab, depth);
+                        if (value != null)
+                        {
+                            field.SetValue(target, value);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>The config of type, or a filled placeholder of it, as an asset or a scene object.</summary>
+        public object Make(Type type, bool asset = true)
+        {
+            return Make(type, type.Name, null, asset, 0);
+        }
+
+        private object Make(Type type, string name, Transform owner, bool asset, int depth)
+        {
+            if (type == typeof(string))
+            {
+                return "";
+            }
+            if (type.IsArray)
+            {
+                return Array.CreateInstance(type.GetElementType(), 0);
+            }
+            if (depth >= MaxDepth || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
+            {
+                return null;
+            }
+            if (typeof(Config).IsAssignableFrom(type))
+            {
+                return typeof(Configs).GetMethod(nameof(Configs.GetConfig)).MakeGenericMethod(type).Invoke(null, null);
+            }
+            if (typeof(GameObject) == type)
+            {
+                return NewObject(name, owner, asset);
+            }
+            if (!typeof(Object).IsAssignableFrom(type))
+            {
+                bool list = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+                bool plain = list || (type.IsClass && type.IsSerializable && (type.Assembly == Game || type.Assembly == typeof(Object).Assembly));
+                if (!plain || type.GetConstructor(Type.EmptyTypes) == null)
+                {
+                    return null;
+                }
+                object instance = Activator.CreateInstance(type);
+                if (!list)
+                {
+                    Fill(instance, owner, asset, depth + 1);
+                }
+                return instance;
+            }
+            Dictionary<Type, Object> known = asset ? _assets : _scene;
+            if (known.TryGetValue(type, out Object made) && made != null)
+            {
+                return made;
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                made = ScriptableObject.CreateInstance(type);
+            }
+            else if (typeof(Component).IsAssignableFrom(type))
+            {
+                made = NewObject(type.Name, owner, asset).AddComponent(type);
+            }
+            else
+            {
+                made = type.GetConstructor(Type.EmptyTypes) == null ? null : (Object)Activator.CreateInstance(type);
+            }
+            if (made == null)
+            {
+                return null;
+            }
+            made.name = type.Name;
+            known[type] = made;
+            Fill(made, (made as Component)?.transform, asset, depth + 1);
+            return made;
+        }
+
+        private static GameObject NewObject(string name, Transform owner, bool asset)
+        {
+            if (asset && _assetRoot == null)
+            {
+                var root = new GameObject("Assets");
+                root.SetActive(false);
+                Object.DontDestroyOnLoad(root);
+                _assetRoot = root.transform;
+            }
+            var go = new GameObject(name);
+            // A prefab's own references stay inside it; other assets hang under the asset root.
+            go.transform.SetParent(asset && (owner == null || owner.root != _assetRoot) ? _assetRoot : owner, false);
+            return go;
+        }
+    }
+}

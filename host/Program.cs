@@ -1,0 +1,78 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>
+    /// The start: does the Unity player's part for the game's own classes. It runs the project context,
+    /// loads the first scene, calls the game's load-time methods and drives the frame loop until the game
+    /// quits. The command line reaches the game as it is (LoadTile_x_y[_zoom] goes straight to a game);
+    /// HOST_FRAMES caps the number of frames and HOST_DT fixes the frame time in seconds, else frames
+    /// follow real time.
+    /// </summary>
+    public static class Program
+    {
+        private const double FrameTime = 1.0 / 60.0;
+
+        public static int Main(string[] args)
+        {
+            int frameCap = (int)Setting("HOST_FRAMES");
+            float fixedTime = Setting("HOST_DT");
+            bool quit = false;
+            Application.quitting += () => quit = true;
+
+            Scenes.Register();
+            Scenes.RunProjectContext();
+            SceneManager.LoadScene(0);
+            foreach (MethodInfo method in LoadMethods())
+            {
+                Scenes.Guard(() => method.Invoke(null, null));
+            }
+
+            var clock = Stopwatch.StartNew();
+            double last = 0;
+            int frame = 0;
+            while (!quit && (frameCap <= 0 || frame < frameCap))
+            {
+                float deltaTime = fixedTime;
+                if (deltaTime <= 0f)
+                {
+                    double wait = last + FrameTime - clock.Elapsed.TotalSeconds;
+                    if (wait > 0)
+                    {
+                        Thread.Sleep(TimeSpan.FromSeconds(wait));
+                    }
+                    double now = clock.Elapsed.TotalSeconds;
+                    deltaTime = (float)(now - last);
+                    last = now;
+                }
+                PlayerLoopRunner.RunFrame(deltaTime);
+                frame++;
+            }
+
+            object started = Scenes.Find("ZenjectExtensions.Installers.GameInitializer")?.GetProperty("IsGameStarted")?.GetValue(null);
+            Console.WriteLine("Host: " + frame + " frames, scene " + SceneManager.GetActiveScene().name + ", game started: " + (started ?? false));
+            return 0;
+        }
+
+        /// <summary>The game's [RuntimeInitializeOnLoadMethod] methods, run after the first scene loads.</summary>
+        private static MethodInfo[] LoadMethods()
+        {
+            const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            return typeof(JutsuGamesConfig.Runtime.Config).Assembly.GetTypes().SelectMany(t => t.GetMethods(statics))
+                .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))).ToArray();
+        }
+
+        private static float Setting(string name)
+        {
+            string value = Environment.GetEnvironmentVariable(name);
+            return string.IsNullOrEmpty(value) ? 0f : float.Parse(value, CultureInfo.InvariantCulture);
+        }
+    }
+}

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using JutsuGamesConfig.Runtime;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    /// <summary>
+    /// What the project context prefab and the scenes held, as the game's own classes named here: the
+    /// player loads them, and each gets its objects built, filled, injected and woken.
+    /// </summary>
+    public static class Scenes
+    {
+        private static readonly Type[] GameTypes = typeof(Config).Assembly.GetTypes();
+
+        // The project context held the installers of what every scene uses (configs with the objects that
+        // SortedMonoInstaller binds, coroutines, popups, settings, audio mixing, languages, the store, bug
+        // reports, achievements), the objects kept across scenes and the plain services of menu and game.
+        private static readonly string[] ProjectInstallers =
+        {
+            "SortedMonoInstaller", "CoroutineRunnerInstaller", "DecisionPopupInstaller", "SettingsApplierInstaller",
+            "VCAInstaller", "LEManagerInstaller", "StoresInstaller", "Utilities.BugDetector.BugReporterInstaller",
+            "AchievementsInstaller",
+        };
+        private static readonly string[] ProjectObjects =
+        {
+            "Controllers.VideoController", "UI.LoadingScreenCanvas", "SubtitlesController", "MenuMusicComponent",
+            "AnalyticsHandler",
+        };
+        private static readonly string[] ProjectServices = { "GameCustomization.GameCustomize", "GameInput.KeyboardControllersManager" };
+
+        /// <summary>The scenes in build order; an object is its components joined by '+'.</summary>
+        public static void Register()
+        {
+            // The intro: its player, the follow check and the consent prompt are wired to the initializer.
+            SceneManager.RegisterScene("SplashScreen", () => Build("SplashScreenInitializer"));
+            // The publisher-follow prompt.
+            SceneManager.RegisterScene("PublisherFollow", () => Build("FollowPublisherChecker"));
+            // The menu: its canvas and console commands, the earth, the city picker and the map server status.
+            SceneManager.RegisterScene("Main", () => Build("UI.EscMenu.MenuCanvas", "Commands.MenuConsoleCommandsHandler",
+                "Gameplay.ServerConnection", "Earth.EarthManager", "TilesGridController", "CitiesManager"));
+            // The game: a session's systems from GameInstaller, the dialogue panel, map icons and map issue reports.
+            SceneManager.RegisterScene("Game", () => Build("Installers.GameInstaller",
+                "TransmissionSystem.UI.TransmissionCanvas+TransmissionSystem.UI.TransmissionCanvasAnimator+TransmissionSystem.TransmissionPanelInstaller",
+                "UI.MapIcons.MapIconsInstaller", "MapIssueReporterInstaller"));
+        }
+
+        /// <summary>Registers every config at its defaults and runs the project context.</summary>
+        public static void RunProjectContext()
+        {
+            var fill = new Placeholders();
+            foreach (Type type in GameTypes.Where(t => typeof(Config).IsAssignableFrom(t) && !t.IsAbstract))
+            {
+                fill.Fill(fill.Make(type), null, true);
+            }
+            ProjectContext context = ProjectContext.Instance;
+            GameObject go = context.gameObject;
+            go.SetActive(false);
+            foreach (Type type in Find(ProjectInstallers))
+            {
+                var installer = (MonoInstaller)go.AddComponent(type);
+                fill.Fill(installer, go.transform, true);
+                context.Installers.Add(installer);
+            }
+            go.AddComponent<ServiceInstaller>().Services = Find(ProjectServices).ToArray();
+            context.Installers.Add(go.GetComponent<ServiceInstaller>());
+            var sorted = go.GetComponent<SortedMonoInstaller>();
+            typeof(SortedMonoInstaller).GetField("monoBehaviourPrefabs", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(sorted, Find(ProjectObjects).Select(t => (MonoBehaviour)fill.Make(t, true)).ToArray());
+            sorted.AddZenjectBinding(go.transform);
+            Guard(context.Run);
+            go.SetActive(true);
+        }
+
+        private static void Build(params string[] objects)
+        {
+            var fill = new Placeholders();
+            var roots = new List<GameObject>();
+            var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+            // Objects wake once injected, before the installers' own post-resolve steps.
+            context.PostResolve += () => roots.ForEach(root => root.SetActive(true));
+            foreach (string spec in objects)
+            {
+                var components = new List<Component>();
+                GameObject go = null;
+                foreach (Type type in Find(spec.Split('+')))
+                {
+                    if (go == null)
+                    {
+                        go = new GameObject(type.Name);
+                        go.SetActive(false);
+                        roots.Add(go);
+                    }
+                    Component component = go.AddComponent(type);
+                    fill.Fill(component, go.transform, component is MonoInstaller);
+                    components.Add(component);
+                    if (component is MonoInstaller installer)
+                    {
+                        context.Installers.Add(installer);
+                        MethodInfo post = type.GetMethod("OnPostResolver");
+                        if (post != null)
+                        {
+                            context.PostResolve += () => post.Invoke(installer, null);
+                        }
+                    }
+                }
+                if (go != null)
+                {
+                    go.AddComponent<ZenjectBinding>().Components = components.ToArray();
+                }
+            }
+            Guard(context.Run);
+            roots.ForEach(root => root.SetActive(true));
+        }
+
+        /// <summary>The game's types of these names; a missing one is logged and left out.</summary>
+        public static IEnumerable<Type> Find(IEnumerable<string> names)
+        {
+            foreach (string name in names)
+            {
+                Type type = Find(name);
+                if (type == null)
+                {
+                    Debug.LogWarning("Host: " + name + " is not in the build");
+                }
+                else
+                {
+                    yield return type;
+                }
+            }
+        }
+
+        public static Type Find(string name)
+        {
+            return GameTypes.FirstOrDefault(t => t.FullName == name);
+        }
+
+        public static void Guard(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+            }
+        }
+    }
+}
