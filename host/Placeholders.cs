@@ -12,7 +12,7 @@ namespace Host
     /// left null gets the game's config of its type, else a blank placeholder (a new ScriptableObject, a
     /// new GameObject carrying the component), and strings, lists and serializable classes are never null.
     /// Scene references become children of their owner; prefabs and assets live under an inactive root
-    /// kept across scenes. One placeholder a type and scene, so references that point at each other end.
+    /// kept across scenes. One placeholder a game type and scene, so references that point at each other end.
     /// </summary>
     public class Placeholders
     {
@@ -88,8 +88,10 @@ namespace Host
                 }
                 return instance;
             }
+            // The engine's components hold no game references, so each field gets its own.
+            bool shared = type.Assembly == Game || typeof(ScriptableObject).IsAssignableFrom(type);
             Dictionary<Type, Object> known = asset ? _assets : _scene;
-            if (known.TryGetValue(type, out Object made) && made != null)
+            if (shared && known.TryGetValue(type, out Object made) && made != null)
             {
                 return made;
             }
@@ -99,7 +101,8 @@ namespace Host
             }
             else if (typeof(Component).IsAssignableFrom(type))
             {
-                made = NewObject(type.Name, owner, asset).AddComponent(type);
+                GameObject go = NewObject(shared ? type.Name : name, owner, asset);
+                made = go.GetComponent(type) ?? go.AddComponent(type);
             }
             else
             {
@@ -109,8 +112,11 @@ namespace Host
             {
                 return null;
             }
-            made.name = type.Name;
-            known[type] = made;
+            if (shared)
+            {
+                made.name = type.Name;
+                known[type] = made;
+            }
             Fill(made, (made as Component)?.transform, asset, depth + 1);
             return made;
         }
