@@ -30,9 +30,12 @@ namespace Host
         private static readonly string[] ProjectObjects =
         {
             "Controllers.VideoController", "UI.LoadingScreenCanvas", "SubtitlesController", "MenuMusicComponent",
-            "AnalyticsHandler",
+            "AnalyticsHandler", "MapTiler.TilesStatsManager",
         };
-        private static readonly string[] ProjectServices = { "GameCustomization.GameCustomize", "GameInput.KeyboardControllersManager" };
+        private static readonly string[] ProjectServices =
+        {
+            "GameCustomization.GameCustomize", "GameInput.KeyboardControllersManager", "IslandAreaChecker",
+        };
 
         /// <summary>The scenes in build order; an object is its components joined by '+'.</summary>
         public static void Register()
@@ -41,9 +44,11 @@ namespace Host
             SceneManager.RegisterScene("SplashScreen", () => Build("SplashScreenInitializer"));
             // The publisher-follow prompt.
             SceneManager.RegisterScene("PublisherFollow", () => Build("FollowPublisherChecker"));
-            // The menu: its canvas and console commands, the earth, the city picker and the map server status.
+            // The menu: its canvas and console commands, the earth, the city picker with its tile grid,
+            // downloaded cities and new-game settings, and the map server status.
             SceneManager.RegisterScene("Main", () => Build("UI.EscMenu.MenuCanvas", "Commands.MenuConsoleCommandsHandler",
-                "Gameplay.ServerConnection", "Earth.EarthManager", "TilesGridController", "CitiesManager"));
+                "Gameplay.ServerConnection", "Earth.EarthManager", "TilesGridController", "CitiesManager",
+                "MapSelector.DownloadedCitiesController", "GameCustomization.GameCustomizeController"));
             // The game: a session's systems from GameInstaller, the dialogue panel, map icons and map issue reports.
             SceneManager.RegisterScene("Game", () => Build("Installers.GameInstaller",
                 "TransmissionSystem.UI.TransmissionCanvas+TransmissionSystem.UI.TransmissionCanvasAnimator+TransmissionSystem.TransmissionPanelInstaller",
