@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using JutsuGamesConfig.Runtime;
 using UnityEngine;
@@ -31,15 +32,23 @@ namespace Host
             {
                 foreach (FieldInfo field in t.GetFields(all))
                 {
-                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && !field.IsInitOnly
-                        && field.GetValue(target) == null)
+                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly)
+                    {
+                        continue;
+                    }
+                    object value = field.GetValue(target);
+                    if (value == null)
                     {
                         bool prefab = asset || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-                        object value = Make(field.FieldType, field.Name, owner, prefab, depth);
-                        if (value != null)
-                        {
-                            field.SetValue(target, value);
-                        }
+                        value = Make(field.FieldType, field.Name, owner, prefab, depth);
+                    }
+                    else if (field.FieldType.IsValueType && !field.FieldType.IsEnum && field.FieldType.Assembly == Game && depth < MaxDepth)
+                    {
+                        Fill(value, owner, asset, depth + 1);
+                    }
+                    if (value != null)
+                    {
+                        field.SetValue(target, value);
                     }
                 }
             }
@@ -59,7 +68,7 @@ namespace Host
             }
             if (type.IsArray)
             {
-                return Array.CreateInstance(type.GetElementType(), 0);
+                return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
             }
             if (depth >= MaxDepth || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
             {
@@ -97,7 +106,9 @@ namespace Host
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
-                made = ScriptableObject.CreateInstance(type);
+                // As an asset loads: its data first, then Awake and OnEnable.
+                made = (Object)Activator.CreateInstance(type, true);
+                Load(made);
             }
             else if (typeof(Component).IsAssignableFrom(type))
             {
@@ -118,7 +129,35 @@ namespace Host
                 known[type] = made;
             }
             Fill(made, (made as Component)?.transform, asset, depth + 1);
+            if (made is ScriptableObject)
+            {
+                Call(made, "Awake");
+                Call(made, "OnEnable");
+            }
             return made;
+        }
+
+        /// <summary>Overwrites an asset with the game's data for its type, a JSON file in the data folder, where there is one.</summary>
+        public static void Load(object asset)
+        {
+            string path = Path.Combine(Application.dataPath, asset.GetType().Name + ".json");
+            if (File.Exists(path))
+            {
+                JsonUtility.FromJsonOverwrite(File.ReadAllText(path), asset);
+            }
+        }
+
+        private static void Call(object target, string message)
+        {
+            for (Type t = target.GetType(); t != typeof(ScriptableObject); t = t.BaseType)
+            {
+                MethodInfo method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                if (method != null)
+                {
+                    Scenes.Guard(() => method.Invoke(target, null));
+                    return;
+                }
+            }
         }
 
         private static GameObject NewObject(string name, Transform owner, bool asset)

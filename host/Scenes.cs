@@ -20,12 +20,11 @@ namespace Host
 
         // The project context held the installers of what every scene uses (configs with the objects that
         // SortedMonoInstaller binds, coroutines, popups, settings, audio mixing, languages, the store, bug
-        // reports, achievements), the objects kept across scenes and the plain services of menu and game.
+        // reports), the objects kept across scenes and the plain services of menu and game.
         private static readonly string[] ProjectInstallers =
         {
             "SortedMonoInstaller", "CoroutineRunnerInstaller", "DecisionPopupInstaller", "SettingsApplierInstaller",
             "VCAInstaller", "LEManagerInstaller", "StoresInstaller", "Utilities.BugDetector.BugReporterInstaller",
-            "AchievementsInstaller",
         };
         private static readonly string[] ProjectObjects =
         {
@@ -34,7 +33,7 @@ namespace Host
         };
         private static readonly string[] ProjectServices =
         {
-            "GameCustomization.GameCustomize", "GameInput.KeyboardControllersManager", "IslandAreaChecker",
+            "GameCustomization.GameCustomize", "GameInput.KeyboardControllersManager", "IslandAreaChecker", "SaveValidator",
         };
 
         /// <summary>The scenes in build order; an object is its components joined by '+'.</summary>
@@ -49,8 +48,9 @@ namespace Host
             SceneManager.RegisterScene("Main", () => Build("UI.EscMenu.MenuCanvas", "Commands.MenuConsoleCommandsHandler",
                 "Gameplay.ServerConnection", "Earth.EarthManager", "TilesGridController", "CitiesManager",
                 "MapSelector.DownloadedCitiesController", "GameCustomization.GameCustomizeController"));
-            // The game: a session's systems from GameInstaller, the dialogue panel, map icons and map issue reports.
-            SceneManager.RegisterScene("Game", () => Build("Installers.GameInstaller",
+            // The game: a session's systems from GameInstaller, the dialogue panel, map icons, map issue reports
+            // and achievements.
+            SceneManager.RegisterScene("Game", () => Build("Installers.GameInstaller", "AchievementsInstaller",
                 "TransmissionSystem.UI.TransmissionCanvas+TransmissionSystem.UI.TransmissionCanvasAnimator+TransmissionSystem.TransmissionPanelInstaller",
                 "UI.MapIcons.MapIconsInstaller", "MapIssueReporterInstaller"));
         }
@@ -61,7 +61,9 @@ namespace Host
             var fill = new Placeholders();
             foreach (Type type in GameTypes.Where(t => typeof(Config).IsAssignableFrom(t) && !t.IsAbstract))
             {
-                fill.Fill(fill.Make(type), null, true);
+                object config = fill.Make(type);
+                Placeholders.Load(config);
+                fill.Fill(config, null, true);
             }
             ProjectContext context = ProjectContext.Instance;
             GameObject go = context.gameObject;
