@@ -67,6 +67,8 @@ using Gameplay.Units.Workers.WorkSystem;
 using Gameplay.Units.Workers.WorkSystem.AreaWorkSystem;
 using Gameplay.Units.Workers.WorkSystem.Signals;
 using Gameplay.Units.Workers.WorkSystem.Works;
+using DeconstructWork = Gameplay.Units.Player.Workers.WorkSystem.Works.DeconstructWork;
+using DeconstructWorkController = Gameplay.Units.Player.Workers.WorkSystem.Works.DeconstructWorkController;
 using Gameplay.Vehicles;
 using GameCustomization;
 using GameInput;
@@ -79,6 +81,7 @@ using MapEssentials.TileCulling;
 using Navigation;
 using Navigation.Paths;
 using MapOperator.Runtime.Data.Dto;
+using MapOperator.Runtime.Generators;
 using MapOperator.Runtime.Utils.Async;
 using Serialization;
 using Serialization.Data;
@@ -111,6 +114,7 @@ using Core;
 using Analytics;
 using Task = System.Threading.Tasks.Task;
 using CharacterInfo = Controllers.CharacterLogic.CharacterInfo;
+using MapOperator.Runtime.Generators;
 
 namespace Installers
 {
@@ -240,6 +244,7 @@ namespace Installers
             // NonLazy, so Map exists before OnPostResolver resolves it; the Resolve there returns
             // this same instance.
             Container.Bind<Map>().AsSingle().NonLazy();
+            Container.BindInstance(_mapObjectsInitializer);
             Container.Bind<DownloadAnalyticsSender>().AsSingle().NonLazy();
         }
         
