@@ -48,11 +48,11 @@ namespace Host
             SceneManager.RegisterScene("Main", () => Build("UI.EscMenu.MenuCanvas", "Commands.MenuConsoleCommandsHandler",
                 "Gameplay.ServerConnection", "Earth.EarthManager", "TilesGridController", "CitiesManager",
                 "MapSelector.DownloadedCitiesController", "GameCustomization.GameCustomizeController"));
-            // The game: a session's systems from GameInstaller, the dialogue panel, map icons, map issue reports
-            // and achievements.
-            SceneManager.RegisterScene("Game", () => Build("Installers.GameInstaller", "AchievementsInstaller",
+            // The game: the dialogue panel, map icons, map issue reports, achievements and, installed last as it
+            // injects during its install, a session's systems from GameInstaller.
+            SceneManager.RegisterScene("Game", () => Build(
                 "TransmissionSystem.UI.TransmissionCanvas+TransmissionSystem.UI.TransmissionCanvasAnimator+TransmissionSystem.TransmissionPanelInstaller",
-                "UI.MapIcons.MapIconsInstaller", "MapIssueReporterInstaller"));
+                "UI.MapIcons.MapIconsInstaller", "MapIssueReporterInstaller", "AchievementsInstaller", "Installers.GameInstaller"));
         }
 
         /// <summary>Registers every config at its defaults and runs the project context.</summary>
