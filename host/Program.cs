@@ -56,6 +56,11 @@ namespace Host
                 frame++;
             }
 
+            if (!quit)
+            {
+                // Closing the player at the frame cap quits as the game would: preferences saved, quitting raised.
+                Application.Quit();
+            }
             object started = Scenes.Find("ZenjectExtensions.Installers.GameInitializer")?.GetProperty("IsGameStarted")?.GetValue(null);
             Console.WriteLine("Host: " + frame + " frames, scene " + SceneManager.GetActiveScene().name + ", game started: " + (started ?? false));
             return 0;
