@@ -8,10 +8,8 @@ namespace UnityEditor
     {
         public MenuItem(string itemName)
         {
-            menuItem = itemName;
         }
 
-        public string menuItem { get; }
         public int priority { get; set; }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.Video
         public event EventHandler loopPointReached;
 
         public VideoClip clip { get; set; }
-        public string url { get; set; }
         public bool isLooping { get; set; }
         public bool isPrepared { get; private set; }
 

@@ -4,7 +4,6 @@ namespace UnityEngine.Rendering.PostProcessing
     public abstract class ParameterOverride<T>
     {
         public T value;
-        public bool overrideState;
 
         public static implicit operator T(ParameterOverride<T> prop) => prop.value;
     }

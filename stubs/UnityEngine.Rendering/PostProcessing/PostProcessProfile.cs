@@ -1,4 +1,4 @@
-// Stand-in for Unity's PostProcessProfile: the list of effect settings of a volume.
+// Stand-in for Unity's PostProcessProfile: the effect settings of a volume. No profile assets exist, so asking for an effect adds its default settings.
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering.PostProcessing
@@ -6,13 +6,6 @@ namespace UnityEngine.Rendering.PostProcessing
     public sealed class PostProcessProfile : ScriptableObject
     {
         public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
-
-        public T AddSettings<T>() where T : PostProcessEffectSettings
-        {
-            T effect = CreateInstance<T>();
-            settings.Add(effect);
-            return effect;
-        }
 
         public bool TryGetSettings<T>(out T outSetting) where T : PostProcessEffectSettings
         {
@@ -25,8 +18,9 @@ namespace UnityEngine.Rendering.PostProcessing
                 }
             }
 
-            outSetting = null;
-            return false;
+            outSetting = CreateInstance<T>();
+            settings.Add(outSetting);
+            return true;
         }
     }
 }

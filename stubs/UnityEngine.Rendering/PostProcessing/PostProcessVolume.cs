@@ -1,11 +1,9 @@
-// Stand-in for Unity's PostProcessVolume: holds its profile; like Unity, profile gives this volume's own copy of sharedProfile.
+// Stand-in for Unity's PostProcessVolume: holds its profile, made on first use.
 namespace UnityEngine.Rendering.PostProcessing
 {
     public sealed class PostProcessVolume : MonoBehaviour
     {
         private PostProcessProfile _profile;
-
-        public PostProcessProfile sharedProfile;
 
         public PostProcessProfile profile
         {
@@ -13,14 +11,11 @@ namespace UnityEngine.Rendering.PostProcessing
             {
                 if (_profile == null)
                 {
-                    _profile = sharedProfile != null ? Instantiate(sharedProfile) : CreateInstance();
+                    _profile = ScriptableObject.CreateInstance<PostProcessProfile>();
                 }
 
                 return _profile;
             }
-            set => _profile = value;
         }
-
-        private static PostProcessProfile CreateInstance() => ScriptableObject.CreateInstance<PostProcessProfile>();
     }
 }

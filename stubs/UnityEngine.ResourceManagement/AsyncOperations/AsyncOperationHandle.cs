@@ -16,7 +16,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public TObject Result => _outcome != null ? _outcome.Result : default;
         public AsyncOperationStatus Status => _outcome != null ? _outcome.Status : AsyncOperationStatus.None;
         public bool IsDone => _outcome != null;
-        public float PercentComplete => IsDone ? 1f : 0f;
         public Task<TObject> Task => System.Threading.Tasks.Task.FromResult(Result);
 
         public event Action<AsyncOperationHandle<TObject>> Completed

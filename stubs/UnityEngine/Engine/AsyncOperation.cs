@@ -9,7 +9,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         /// <summary>Like Unity, 0.9 while held back by allowSceneActivation, 1 when done.</summary>
         public float progress => isDone ? 1f : allowSceneActivation ? 0f : 0.9f;

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public struct AnimatorTransitionInfo
     {
-        public int userNameHash { get; }
-
-        public bool IsUserName(string name) => userNameHash != 0 && userNameHash == Animator.StringToHash(name);
+        public bool IsUserName(string name) => false;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AddComponentMenu: an editor menu hint; holds its path.
+// Stand-in for Unity's AddComponentMenu: an editor menu hint; marks only.
 using System;
 
 namespace UnityEngine
@@ -8,9 +8,6 @@ namespace UnityEngine
     {
         public AddComponentMenu(string menuName)
         {
-            componentMenu = menuName;
         }
-
-        public string componentMenu { get; }
     }
 }

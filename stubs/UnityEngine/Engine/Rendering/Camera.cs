@@ -27,8 +27,8 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public RenderTexture targetTexture { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
-        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
-        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
+        private int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
+        private int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
         public float aspect
         {

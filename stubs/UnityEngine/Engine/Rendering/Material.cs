@@ -1,38 +1,27 @@
-// Stand-in for Unity's Material: holds its shader and property values.
+// Stand-in for Unity's Material: holds its property values.
 namespace UnityEngine
 {
     public class Material : Object
     {
         private static readonly int ColorId = Shader.PropertyToID("_Color");
-        private static readonly int MainTexId = Shader.PropertyToID("_MainTex");
 
         internal readonly ShaderProperties Properties;
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             Properties = new ShaderProperties();
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
             Properties = source.Properties.Copy();
             name = source.name;
         }
-
-        public Shader shader { get; set; }
 
         public Color color
         {
             get => GetColor(ColorId);
             set => SetColor(ColorId, value);
-        }
-
-        public Texture mainTexture
-        {
-            get => GetTexture(MainTexId);
-            set => SetTexture(MainTexId, value);
         }
 
         /// <summary>Shaders are not read here, so a material has the properties that were set on it.</summary>

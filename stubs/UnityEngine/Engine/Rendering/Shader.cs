@@ -23,7 +23,5 @@ namespace UnityEngine
 
         public static void SetGlobalFloat(int nameID, float value) => _globalFloats[nameID] = value;
         public static void SetGlobalFloat(string name, float value) => SetGlobalFloat(PropertyToID(name), value);
-        public static float GetGlobalFloat(int nameID) => _globalFloats.TryGetValue(nameID, out float v) ? v : 0f;
-        public static float GetGlobalFloat(string name) => GetGlobalFloat(PropertyToID(name));
     }
 }
