@@ -21,16 +21,21 @@ namespace UnityEngine
         }
 
         public Vector3[] normals { get; set; } = new Vector3[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Color[] colors { get; set; } = new Color[0];
         public Bounds bounds { get; set; }
         public int vertexCount => _vertices.Length;
 
         public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
+        public void SetTriangles(List<int> inTriangles, int submesh) => triangles = inTriangles.ToArray();
 
         public void Clear()
         {
             _vertices = new Vector3[0];
             _triangles = new int[0];
             normals = new Vector3[0];
+            uv = new Vector2[0];
+            colors = new Color[0];
             bounds = default;
         }
 

@@ -25,6 +25,8 @@ namespace UnityEngine
                 {
                     Mesh copy = new Mesh { name = _mesh.name, vertices = _mesh.vertices, triangles = _mesh.triangles };
                     copy.normals = _mesh.normals;
+                    copy.uv = _mesh.uv;
+                    copy.colors = _mesh.colors;
                     copy.bounds = _mesh.bounds;
                     _mesh = copy;
                 }
