@@ -1,0 +1,11 @@
+using System;
+
+namespace Achievements
+{
+    [Serializable]
+    public class SaveProgres
+    {
+        public string SaveName;
+        public int Progress;
+    }
+}
