@@ -5,6 +5,7 @@ using JetBrains.Annotations;
 using MapEssentials;
 using Newtonsoft.Json;
 using UnityEngine;
+using ConditionsType = EventsSystem.Conditions.ConditionsType;
 
 
 /// <summary>

@@ -109,6 +109,7 @@ using Opencoding.CommandHandlerSystem;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using Tree = Gameplay.ObjectOnMap.Tree;
+using ConditionsType = EventsSystem.Conditions.ConditionsType;
 using static LogPrinter;
 
 namespace Commands

@@ -7,6 +7,7 @@ using EventsSystem.Triggers;
 using Gameplay.Immigrants;
 using Newtonsoft.Json;
 using UnityEngine;
+using ConditionsType = EventsSystem.Conditions.ConditionsType;
 
 namespace EventsSystem
 {

@@ -4,6 +4,7 @@ using EventsSystem.Conditions;
 using Gameplay.Units.Orders;
 using Unity.Mathematics;
 using Random = UnityEngine.Random;
+using ConditionsType = EventsSystem.Conditions.ConditionsType;
 
 namespace Utilities
 {

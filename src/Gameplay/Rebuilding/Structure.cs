@@ -127,7 +127,7 @@ namespace Gameplay.Rebuilding
         #endregion
 
 
-        public OpponentsContainer OpponentsContainer { get; } = new OpponentsContainer();
+        public TargetableComponent OpponentsContainer { get; } = new TargetableComponent();
         public abstract TargetType TargetType { get; }
 
         public int OpponentNumber => OpponentsContainer.TargetedBy.Count;

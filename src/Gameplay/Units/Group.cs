@@ -132,7 +132,7 @@ namespace Gameplay.Units
         private CollisionReactBehaviour _collisionReactBehaviour;
         private ScavengeHandler _scavengeHandler;
         private EnemiesProvider _enemiesProvider;
-        public OpponentsContainer OpponentsContainer { get; } = new OpponentsContainer();
+        public TargetableComponent OpponentsContainer { get; } = new TargetableComponent();
         /// <summary>
         /// The very large initial capacity is lowered to the member count on the first member add.
         /// </summary>

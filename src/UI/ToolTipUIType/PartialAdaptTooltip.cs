@@ -5,6 +5,7 @@ using TMPro;
 using UI.Tooltips;
 using UnityEngine;
 using UnityEngine.UI;
+using CanvasDescription = CustomCanvas.CanvasDescription;
 
 namespace UI.ToolTipUIType
 {

@@ -1414,7 +1414,7 @@ namespace Gameplay.Units.Characters
             }
         }
 
-        public OpponentsContainer OpponentsContainer { get; } = new OpponentsContainer();
+        public TargetableComponent OpponentsContainer { get; } = new TargetableComponent();
         /// <summary>
         /// A character counts as a threat to a hostile group within its fight range, or at any
         /// distance when that group is not hiding.

@@ -127,7 +127,7 @@ namespace Gameplay.Units.Enemy
                 OnTargetChanged?.Invoke(_group);
                 _wallOnPathFinder.Refresh();
                 if (_target is ITargetable targetable)
-                    targetable.TargetableComponent.AddTargetedBy(_group);
+                    targetable.OpponentsContainer.AddTargetedBy(_group);
             }
         }
         

@@ -9,7 +9,7 @@ namespace Gameplay.Units.Interfaces
     /// </summary>
     public interface ITargetable : IPositionUser
     {
-        OpponentsContainer OpponentsContainer { get; }
+        TargetableComponent OpponentsContainer { get; }
 
         /// <summary>
         /// Count of opponents currently engaging it.

@@ -75,7 +75,7 @@ namespace Gameplay.Units.Virtual
         public Fraction Fraction { get; private set; }
         public GroupDraft Draft { get; private set; }
         public AffiliationProvider AffiliationProvider { get; private set; } = null!;
-        public OpponentsContainer OpponentsContainer { get; } = new OpponentsContainer();
+        public TargetableComponent OpponentsContainer { get; } = new TargetableComponent();
         public TargetHandler TargetHandler { get; private set; }
         public TargetSelector TargetSelector { get; private set; }
         public VehicleHandler VehicleHandler { get; private set; } = null!;

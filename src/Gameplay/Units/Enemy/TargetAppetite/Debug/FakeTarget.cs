@@ -16,7 +16,7 @@ namespace Gameplay.Units.Enemy.TargetAppetite.Debug
         [SerializeField] private bool _isAttackingGroup;
         [SerializeField] private bool _isCurrentTarget;
 
-        public OpponentsContainer OpponentsContainer { get; private set; }
+        public TargetableComponent OpponentsContainer { get; private set; }
         public Vector3 Position => transform.position;
         public int OpponentNumber => _opponentNumber;
         public TargetType TargetType => _targetType;
@@ -31,7 +31,7 @@ namespace Gameplay.Units.Enemy.TargetAppetite.Debug
 
         private void Awake()
         {
-            OpponentsContainer = new OpponentsContainer();
+            OpponentsContainer = new TargetableComponent();
             // Turned into a trigger at runtime so the box is found without physically blocking
             // units.
             GetComponent<BoxCollider>().isTrigger = true;   

@@ -1,0 +1,9 @@
+namespace GameInput
+{
+    /// <summary>
+    /// A clickable whose info panel centres the camera on it when the panel switches to it.
+    /// </summary>
+    public interface IInfoPanelClickable : ICameraCentralizable
+    {
+    }
+}
