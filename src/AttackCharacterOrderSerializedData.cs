@@ -1,6 +1,5 @@
 using Gameplay.Units.Orders;
 using Newtonsoft.Json;
-using Serialization.Data.CurrentMap;
 using Serialization.Data.Orders;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Gameplay.Buildings;
-using Gameplay.Buildings.Containers;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MapEssentials.Sound;
 using UnityEngine;
 using UnityEngine.Serialization;
 

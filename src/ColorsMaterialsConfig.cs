@@ -1,4 +1,3 @@
-using GameCore;
 using JutsuGamesConfig.Runtime;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using Controllers.Time;
-using EventsSystem.EventsSpawners.SpecialObjectSpawner;
 using Utilities.Extensions;
 using Zenject;
 

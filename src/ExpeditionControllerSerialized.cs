@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Controllers.Expedition;
 using Expedition;
 using Gameplay.GameResources;
 using Gameplay.Mood;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Controllers.Expedition;
 using Expedition;
 using Gameplay.GameResources;
 using Gameplay.Units.Characters;
@@ -11,7 +10,6 @@ using MapOperatorExtensions.Runtime.Objects;
 using Newtonsoft.Json;
 using Serialization.Data.Citizens;
 using Serialization.Data.MapObjects;
-using Serialization.Data.Scavenge;
 using Sirenix.Utilities;
 
 /// <summary>

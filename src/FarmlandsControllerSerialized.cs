@@ -2,7 +2,6 @@ using Gameplay.Rebuilding.Farmlands;
 using Newtonsoft.Json;
 using Serialization;
 using Serialization.Data.MapObjects;
-using Serialization.Data.Scavenge;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Scripts.UI.Buttons;
 
 public class LoadingHandlerComponent : MonoBehaviour
 {

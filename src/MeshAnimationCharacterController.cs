@@ -1,7 +1,6 @@
 using Animations;
 using Gameplay.GameResources;
 using FSG.MeshAnimator;
-using FSG.MeshAnimator.ShaderAnimated;
 using UnityEngine;
 
 /// <summary>

@@ -1,11 +1,5 @@
 using Gameplay.GameResources;
-using Gameplay.Hubs;
 using Gameplay.Units.Orders;
-using Gameplay.Units.Orders.Services;
-using Gameplay.Units.Workers.Components;
-using Gameplay.World;
-using Gameplay.World.Info;
-using Inspector.Group.Forest.Trees;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using UnityEngine;

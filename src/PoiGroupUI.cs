@@ -1,4 +1,3 @@
-using UI.UI_Elements;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,6 +3,7 @@ using Data.Resorces;
 using Gameplay.GameResources;
 using UnityEngine;
 using UnityEngine.Serialization;
+using static SaveHandler;
 
 [System.Serializable]
 public class ProductionData

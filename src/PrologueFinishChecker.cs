@@ -1,5 +1,4 @@
 using System;
-using Controllers.App;
 using Controllers.Time;
 using DialogueSystem.Runtime.Core;
 

@@ -3,6 +3,7 @@ using Language;
 using TMPro;
 using TransmissionSystem;
 using UnityEngine;
+using static SaveHandler;
 
 /// <summary>
 /// Radio button label that switches text once any broadcast is unlocked.

@@ -2,6 +2,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Language;
+using Core.Generics.Singletons;
 
 public class ResizeScrollRect : MonoBehaviour
 {

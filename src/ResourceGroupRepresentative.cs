@@ -1,4 +1,3 @@
-using GameplayCore;
 using Gameplay.Units.FoodConsuming;
 using Gameplay.Units.Workers.WorkSystem;
 using UI.Tooltips;

@@ -3,7 +3,6 @@ using Controllers;
 using Controllers.CharacterLogic;
 using Gameplay.Units.FoodConsuming;
 using Gameplay.Units.Characters;
-using GameplayCore;
 using Gameplay.Units.Workers.WorkSystem;
 
 public class ResourcePanelFoodGroupController :  ResourcePanelGroupController

@@ -4,17 +4,12 @@ using System.Linq;
 using Controllers;
 using Data.Resorces;
 using DG.Tweening;
-using Extensions;
 using Game;
-using Technologies;
 using TMPro;
-using Topicos;
 using UI.Tooltips;
-using UI.UI_Elements;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Units;
 using Utilities.Extensions;
 using Zenject;
 

@@ -3,7 +3,6 @@ using Data.Resorces;
 using Gameplay.GameResources;
 using TMPro;
 using UI.Tooltips;
-using UI.UI_Elements;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,6 @@ using System;
 using Controllers;
 using DG.Tweening;
 using Game;
-using Topicos;
-using UI_Elements;
 using UITools;
 using UnityEngine;
 using Zenject;

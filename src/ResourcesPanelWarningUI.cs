@@ -1,7 +1,6 @@
 using Controllers;
 using Gameplay.GameResources;
 using UI.Tooltips;
-using UI_Elements;
 using UnityEngine;
 
 /// <summary>

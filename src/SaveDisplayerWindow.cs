@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using DecisionPopup;
-using UI.Config;
-using UI.EscMenu.Interfaces;
 using GameInput;
-using GameplayMap;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
+using UI.EscMenu;
 
 /// <summary>
 /// Base for windows listing saves as toggles; thumbnails load lazily as elements scroll into view.

@@ -1,4 +1,3 @@
-using Gameplay.MyGamePlay;
 using UnityEngine;
 using UnityEngine.UI;
 

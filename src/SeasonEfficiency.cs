@@ -1,5 +1,4 @@
 using Controllers.Weather;
-using UI.ResourcesPanel;
 
 /// <summary>
 /// Pairs a season with the efficiency multiplier that applies in it.

@@ -4,7 +4,6 @@ using Gameplay.Rebuilding.Towers;
 using Gameplay.Rebuilding.Walls;
 using Newtonsoft.Json;
 using Serialization.Data.MapObjects;
-using Serialization.Data.Tutorial;
 using UnityEngine;
 
 /// <summary>

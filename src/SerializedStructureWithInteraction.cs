@@ -3,9 +3,6 @@ using Gameplay.Rebuilding;
 using Gameplay.Rebuilding.StateMachine;
 using Newtonsoft.Json;
 using Serialization;
-using Serialization.Data.Scavenge;
-using Serialization.Data.StructureInteraction;
-using Serialization.Data.Tutorial;
 
 /// <summary>
 /// Null properties are left out of the JSON, so a missing draft id or building handler adds no key.

@@ -4,7 +4,6 @@ using Controllers;
 using Core;
 using Data.Building;
 using EventsSystem;
-using EventsSystem.EventsSpawners.SpecialObjectSpawner;
 using Utilities.Extensions;
 using JutsuGamesConfig.Runtime;
 using TransmissionSystem;

@@ -1,5 +1,4 @@
 using Gameplay.ObjectOnMap;
-using MapEssentials.GameLoopSystem.Requirements;
 using MapEssentials.Temp;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;

@@ -1,4 +1,3 @@
-using AI;
 using BehaviourTreeCore.Nodes;
 using Gameplay.Units.Characters;
 

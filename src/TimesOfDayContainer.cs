@@ -1,5 +1,4 @@
 using System;
-using Gameplay.GameTime;
 using UnityEngine;
 
 /// <summary>

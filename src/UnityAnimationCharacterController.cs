@@ -1,7 +1,6 @@
 using System;
 using Animations;
 using Gameplay.GameResources;
-using AI;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -10,7 +10,6 @@ using Gameplay.Units.Workers;
 using Gameplay.Vehicles;
 using JetBrains.Annotations;
 using ScriptableObjectScripts.UI;
-using UISystem;
 using UnityEngine;
 using Zenject;
 

@@ -7,7 +7,6 @@ using UnityEngine.Audio;
 using ZenjectExtensions.Installers;
 using Zenject;
 using Cameras;
-using Cameras.Common.Containers;
 using static Audio.AudioMixerExtension;
 
 namespace Audio

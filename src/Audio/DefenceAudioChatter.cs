@@ -1,5 +1,4 @@
 using Cameras;
-using Common.Attributes;
 using Gameplay.Rebuilding.Towers;
 using Gameplay.Units.Equipment;
 using JutsuGamesConfig.Runtime;

@@ -6,7 +6,6 @@ using FMOD.Studio;
 using Gameplay.GameResources;
 using Gameplay.Units;
 using Gameplay.Units.Enemy;
-using Import.Zenject;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using JutsuGamesConfig.Runtime;
 using MapOperator.Runtime.Configs;
 using MapOperator.Runtime.Data;
-using Rebuilding;
 using Sirenix.OdinInspector;
 using TileMapSystemCamera.Parameters;
 using UnityEngine;

@@ -110,6 +110,7 @@ using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using Tree = Gameplay.ObjectOnMap.Tree;
 using ConditionsType = EventsSystem.Conditions.ConditionsType;
+using static SpawnSystem.SpawnSettings;
 using static LogPrinter;
 
 namespace Commands

@@ -1,4 +1,3 @@
-using DevelopmentTools;
 using GameInput;
 using Opencoding.Console;
 using ZenjectExtensions.Installers;

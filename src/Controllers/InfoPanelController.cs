@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DevelopmentTools;
 using Gameplay.MapLayers;
 using Gameplay.Rebuilding;
 using UI;
@@ -11,6 +10,7 @@ using Data.Resorces;
 using UI.InfoPanels.WorksPanels;
 using UnityEngine.Assertions;
 using Zenject;
+using Core.Generics.Singletons;
 
 namespace Controllers
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using EventsSystem.Actions;
 using EventsSystem.Conditions;
-using EventsSystem.Shared;
 using EventsSystem.Triggers;
 using Gameplay.Immigrants;
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Gameplay.Buildings;
-using Gameplay.Cursor;
 using Gameplay.ObjectsSearching;
 using Gameplay.Units.Cursors;
 using Gameplay.Units;

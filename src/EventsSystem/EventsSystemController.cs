@@ -44,6 +44,7 @@ using ZenjectExtensions.Installers;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using Gameplay.Mood;
+using static Gameplay.Units.Group;
 
 namespace EventsSystem
 {

@@ -1,5 +1,4 @@
 using Gameplay.Units.Cursors;
-using Gameplay.UnitsManagement;
 
 
 

@@ -1,4 +1,3 @@
-using Gameplay.Units.Managers;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Utils.Extensions;
 using MapEssentials;

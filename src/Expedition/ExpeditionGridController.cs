@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Analytics;
-using Cameras.Components;
 using Core;
 using Controllers;
 using DG.Tweening;
 using Expedition.Pathfinding;
-using Expedition.ScriptableObjects;
 using Gameplay.Core.Icons;
 using Gameplay.Scavenge;
 using Gameplay.Units;
@@ -23,11 +21,11 @@ using MapOperator.Runtime.TileSelector.Grid;
 using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using MapTiler;
-using MonoBehaviourExtensions;
 using Rewired;
 using UnityEngine;
 using Zenject;
 using Player = Rewired.Player;
+using Core.Generics.Singletons;
 
 namespace Expedition
 {

@@ -1,25 +1,18 @@
 using System;
 using System.Collections.Generic;
 using Controllers;
-using Controllers.GameController;
-using Controllers.GameController.Components;
-using Controllers.General;
 using Controllers.Time;
 using Core;
-using Expedition.Enums;
 using GameInput;
 using Gameplay.Core;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.Core.EnterableSystem.EnterExitStrategies;
 using Gameplay.Core.EnterableSystem.Signals;
 using Gameplay.Core.Icons;
-using Gameplay.Expedition;
 using Gameplay.GameResources;
 using Gameplay.ObjectOnMap.POI;
 using Gameplay.Scavenge;
-using Gameplay.StructureBehaviour;
 using Gameplay.Units;
-using Gameplay.Units.Auxiliary;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Enemy;
 using Gameplay.Units.Interfaces;
@@ -36,10 +29,10 @@ using TMPro;
 using UI.InfoPanels;
 using UI.MapIcons;
 using UI.Tooltips;
-using UI.Tooltips.TooltipsHelpers;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
+using Core.Generics.Singletons;
 
 namespace Expedition
 {

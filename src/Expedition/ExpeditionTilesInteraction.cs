@@ -4,7 +4,6 @@ using Controllers;
 using Controllers.Time;
 using Expedition.Markers;
 using GameInput;
-using Gameplay.Expedition;
 using Gameplay.Units;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.TileSelector;

@@ -4,7 +4,6 @@ using ModestTree;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Utilities.Helpers;
 
 namespace GameCustomization
 {

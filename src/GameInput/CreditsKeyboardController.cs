@@ -1,9 +1,7 @@
 using FMODUnity;
-using ScriptableObjects;
 using UnityEngine;
 using UnityEngine.UI;
 using Rewired;
-using SoundSystem;
 
 namespace GameInput
 {

@@ -1,6 +1,5 @@
 using JutsuGamesConfig.Runtime;
 using MapOperator.Runtime.Data;
-using ScriptableObjectScripts.Data;
 using UnityEngine;
 
 namespace Gameplay

@@ -5,6 +5,7 @@ using Gameplay.Units;
 using Gameplay.Units.Player;
 using UnityEngine;
 using Zenject;
+using Data.Resorces;
 
 namespace Gameplay
 {

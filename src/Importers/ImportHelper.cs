@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using DialogueSystem.Runtime.Importers;
 using DialogueSystem.Runtime.Importers.GoogleSheet;
-using LanguageSystem;
 using MapOperator.Runtime.Utils.Async;
 using TransmissionSystem;
 #if UNITY_EDITOR

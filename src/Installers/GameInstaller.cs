@@ -111,6 +111,7 @@ using Core;
 using Analytics;
 using Task = System.Threading.Tasks.Task;
 using CharacterInfo = Controllers.CharacterLogic.CharacterInfo;
+using MapOperator.Runtime.Generators;
 
 namespace Installers
 {

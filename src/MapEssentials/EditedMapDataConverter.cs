@@ -12,7 +12,6 @@ using MapOperator.Runtime.Exceptions;
 using MapOperator.Runtime.Generators.Maps;
 using MapOperator.Runtime.Data.Biomes.MaterialOverriders;
 using Controllers.Weather;
-using Gameplay.Units.Animals.AnimalBehaviour;
 using MapOperator.Runtime.Renderers.Decorators;
 using MapOperator.Runtime.Renderers.Decorators.Grasses;
 

@@ -1,6 +1,5 @@
 using DecisionPopup;
 using Earth;
-using DrareZo.LotioEngine;
 using Language;
 using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;

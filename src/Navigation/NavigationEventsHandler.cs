@@ -1,6 +1,7 @@
 using Gameplay.Buildings;
 using Pathfinding;
 using UnityEngine;
+using static Gameplay.Buildings.Building;
 
 namespace Navigation
 {

@@ -1,6 +1,4 @@
 using System;
-using UI.Deprecated;
-using UI.MainMenu.Deprecated;
 using UnityEngine;
 using Utilities.Extensions;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Audio;
-using UI.Deprecated;
 using Zenject;
 using UnityEngine;
 using Object = System.Object;

@@ -30,6 +30,7 @@ using Zenject;
 using ZenjectExtensions.Installers;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
+using static SaveHandler;
 
 namespace TransmissionSystem
 {

@@ -11,7 +11,6 @@ using Gameplay.Rebuilding.Walls;
 using Language;
 using TMPro;
 using UI.AreaWork;
-using UI.BuildingMenu;
 using UI.Tooltips;
 using UI.ToolTipUIType;
 using UITools;
@@ -20,6 +19,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Utilities.Extensions;
 using Zenject;
+using BuildingMenu;
 
 namespace UI
 {

@@ -2,7 +2,6 @@ using System;
 using GameInput;
 using ModestTree;
 using UI.EscMenu;
-using UI.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

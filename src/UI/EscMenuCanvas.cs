@@ -3,7 +3,6 @@ using Cameras;
 using Controllers;
 using Core.Configs;
 using DecisionPopup;
-using BrinoNia.Core.Architecture;
 using Language;
 using UI.EscapeWindow;
 using UI.EscMenu;

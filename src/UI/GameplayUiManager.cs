@@ -5,13 +5,11 @@ using Gameplay.Research.UI;
 using Gameplay.Weather.UI;
 using UnityEngine;
 using Gameplay.MapLayers;
-using InGameLocationsList.UI;
 using Zenject;
 using Controllers;
 using UI.AreaWork;
 using UI.Effects;
 using UI.InputTips;
-using UI.MainMenu.Elements;
 using UITools;
 using UnityEngine.Serialization;
 

@@ -2,8 +2,6 @@ using Controllers;
 using Gameplay.Buildings;
 using GameInput;
 using GameInput.Interfaces;
-using Initialization;
-using Sound;
 using UI.ToolTipUIType;
 using UnityEngine;
 

@@ -12,6 +12,7 @@ using UnityEngine.UI;
 using Zenject;
 using ScriptableObjectScripts.UI;
 using Controllers.CharacterLogic;
+using UI.TabSystem;
 
 namespace UITools
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static SaveHandler;
 
 namespace Animations.RuinedStructures
 {

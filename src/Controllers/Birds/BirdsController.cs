@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Cameras;
 using Controllers.Time;
-using Gameplay.Common;
 using Gameplay.LevelOfDetail;
 using UnityEngine;
 using UnityEngine.Serialization;

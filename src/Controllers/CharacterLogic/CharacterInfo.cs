@@ -1,5 +1,6 @@
 using Gameplay.Units;
 using Newtonsoft.Json;
+using static Gameplay.Units.ItemsContainer;
 
 namespace Controllers.CharacterLogic
 {

@@ -10,8 +10,6 @@ using Gameplay.Units.Characters;
 using Gameplay.Units.FoodConsuming;
 using Gameplay.Units.Player.Workers.AI;
 using Gameplay.GameResources;
-using Gameplay.Units.ScriptableObjects;
-using Explanation.Steps.Actions;
 using Gameplay.Immigrants;
 using Gameplay.Mood;
 using MapEssentials;

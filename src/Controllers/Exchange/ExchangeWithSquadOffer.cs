@@ -1,4 +1,3 @@
-using Gameplay.Core.States;
 using Gameplay.Units;
 using UI.InfoPanels;
 using UI.InfoPanels.SquadPanelScripts;

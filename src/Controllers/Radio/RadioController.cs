@@ -5,7 +5,6 @@ using ScriptableObjectScripts.Radio;
 using UnityEngine;
 using Zenject;
 using Radio;
-using Configs.Runtime;
 using DialogueSystem.Runtime.Core;
 using TransmissionSystem;
 using TransmissionSystem.UI;

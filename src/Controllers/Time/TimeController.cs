@@ -1,6 +1,5 @@
 using System;
 using MapOperator.Runtime.Geography.Coordinates;
-using TimeSpanConverter;
 using ZenjectExtensions.Installers;
 using Serialization;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Cameras;
-using Gameplay.Loading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

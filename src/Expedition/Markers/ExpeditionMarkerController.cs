@@ -1,17 +1,11 @@
 using System.Collections.Generic;
 using Earth.Misc;
 using Earth.Services;
-using Expedition.Signals;
-using Gameplay.ExceptionsHandler;
 using JutsuGamesConfig.Runtime;
 using LogPrinter;
-using Logs;
 using MapEssentials;
-using MapEssentials.From112.LocationTitle;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Models;
-using Opencoding.CommandHandlerSystem.Commands;
-using UI.Markers;
 using UnityEngine;
 using Utilities;
 using Zenject;

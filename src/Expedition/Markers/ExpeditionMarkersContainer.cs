@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UI.Markers;
 using UnityEngine;
 
 namespace Expedition.Markers

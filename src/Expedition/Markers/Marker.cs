@@ -1,4 +1,3 @@
-using UI.Markers;
 using UnityEngine;
 
 namespace Expedition.Markers

@@ -1,4 +1,4 @@
-using Expedition.Navigation.Paths;
+using Navigation.Paths;
 
 namespace Expedition.Markers
 {

@@ -4,6 +4,7 @@ using MapEssentials;
 using MapOperator.Runtime.Geography.Coordinates;
 using UnityEngine;
 using Zenject;
+using Core.Generics.Singletons;
 
 namespace Expedition.Pathfinding
 {

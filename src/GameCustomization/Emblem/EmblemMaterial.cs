@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using EmblemCustomMenu;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
+using static GameCustomization.Emblem.Emblem;
 
 namespace GameCustomization.Emblem
 {

@@ -59,6 +59,7 @@ using Utilities;
 using Utilities.Extensions;
 using Zenject;
 using Random = Unity.Mathematics.Random;
+using Cameras;
 
 
 namespace Gameplay.Buildings

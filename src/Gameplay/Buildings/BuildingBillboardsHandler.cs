@@ -1,6 +1,4 @@
-using Gameplay.Core.Colliders;
 using Gameplay.Core.Icons;
-using Gameplay.General.AdvisorMessages;
 using Gameplay.Rebuilding;
 using Gameplay.Rebuilding.StateMachine;
 using Gameplay.Rebuilding.StateMachine.States;
@@ -8,8 +6,6 @@ using Gameplay.Vehicles;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
-using Utilities.StatsCalculator.DraftsDetailsView;
-using Artillery = Gameplay.Core.Artillery.Artillery;
 
 namespace Gameplay.Buildings
 {

@@ -7,6 +7,7 @@ using MapOperator.Runtime.MapObjects.EnvironmentObjects;
 using UnityEngine;
 using Utilities.Physic;
 using Zenject;
+using MapEssentials.Temp;
 
 namespace Gameplay.Buildings
 {

@@ -1,4 +1,3 @@
-using Gameplay.General;
 using UnityEngine;
 
 namespace Gameplay.Buildings

@@ -12,7 +12,6 @@ using JetBrains.Annotations;
 using Pathfinding;
 using UnityEngine;
 using Utilities.Extensions;
-using Utilities.Logging;
 using Zenject;
 
 namespace Gameplay.Buildings

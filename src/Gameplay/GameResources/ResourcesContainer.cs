@@ -1,18 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Gameplay.Controllers.Dragging.Strategies;
-using Gameplay.Data.Resorces;
 using Gameplay.InGameResources;
-using Gameplay.ScriptableObjects.MapNodes;
 using Gameplay.Signals;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Equipment;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Extensions;
 using Pathfinding;
-using Pathfinding.RVO;
 using UnityEngine;
+using Controllers.Dragging.Strategies;
+using Data.Resorces;
 
 namespace Gameplay.GameResources
 {

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Gameplay.Controllers;
 using Gameplay.InGameResources;
 using Gameplay.Units.Characters;
 using MapOperator.Runtime.Utils.Extensions;
+using Controllers;
 
 namespace Gameplay.GameResources
 {

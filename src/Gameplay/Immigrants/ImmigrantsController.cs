@@ -1,10 +1,8 @@
 using System;
 using Controllers.CharacterLogic;
-using DWARFUtils;
 using DialogueSystem.Runtime.Core;
 using EventsSystem;
 using EventsSystem.Triggers;
-using Gameplay.Dialogues;
 using Gameplay.Signals;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
@@ -240,14 +238,14 @@ namespace Gameplay.Immigrants
             var cooldown = _immigrantsSpawner.CurrentCooldown;
             if (cooldown > 0)
             {
-                DWARFUtils.LogPrinter.PrintLog($"Immigrants invite is on cooldown - {cooldown}");
+                LogPrinter.PrintLog($"Immigrants invite is on cooldown - {cooldown}");
                 return;
             }
             
             // The cooldown check comes first, so a limited invite never changes the cooldown.
             if(!_eventsLimiter.CanRunImmigrantInvite())
             {
-                DWARFUtils.LogPrinter.PrintLog($"Immigrants invite is limited by event slots");
+                LogPrinter.PrintLog($"Immigrants invite is limited by event slots");
                 return;
             }
 
@@ -276,26 +274,26 @@ namespace Gameplay.Immigrants
             
             if (chance < chanceForNothing)
             {
-                DWARFUtils.LogPrinter.PrintLog($"Nothing happen after broadcast");
+                LogPrinter.PrintLog($"Nothing happen after broadcast");
                 // Every branch resets the cooldown, so a roll that gives nothing still uses up the
                 // broadcast.
                 _immigrantsSpawner.CurrentCooldown = Settings.Cooldown;
             }
             else if (chance >= chanceForNothing && chance < chanceToSpawnImmigrantsNoTransmission)
             {
-                DWARFUtils.LogPrinter.PrintLog($"Spawned immigrants without event");
+                LogPrinter.PrintLog($"Spawned immigrants without event");
                 _immigrantsSpawner.SpawnImmigrants();
                 _immigrantsSpawner.CurrentCooldown = Settings.Cooldown;
             }
             else if (chance >= chanceToSpawnImmigrantsNoTransmission && chance < chanceToSpawnImmigrantsWithTransmission)
             {
-                DWARFUtils.LogPrinter.PrintLog($"Spawned immigrants with event");
+                LogPrinter.PrintLog($"Spawned immigrants with event");
                 _eventsSystemController.LoadAndAddToEventPool("event_newpeople");
                 _immigrantsSpawner.CurrentCooldown = Settings.Cooldown;
             }
             else if (chance >= chanceToSpawnImmigrantsWithTransmission)
             {
-                DWARFUtils.LogPrinter.PrintLog($"Not spawning immigrants, option with events list");
+                LogPrinter.PrintLog($"Not spawning immigrants, option with events list");
                 _eventsSystemController.StartEventByInvite();
                 _immigrantsSpawner.CurrentCooldown = Settings.Cooldown;
             }

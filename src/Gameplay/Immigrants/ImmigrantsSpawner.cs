@@ -2,7 +2,6 @@ using System;
 using Controllers;
 using Controllers.CharacterLogic;
 using Controllers.Time;
-using DWARFUtils;
 using Game;
 using Gameplay.GameResources;
 using Gameplay.Units;

@@ -1,7 +1,6 @@
 using Cameras;
 using JutsuGamesConfig.Runtime;
 using Zenject;
-using LogPrinter = DWARFUtils.LogPrinter;
 
 namespace Gameplay.LevelOfDetail
 {

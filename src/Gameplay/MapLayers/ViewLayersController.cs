@@ -1,8 +1,6 @@
 using System;
 using ScriptableObjectScripts.UI;
 using Serialization;
-using UI.Info;
-using LogPrinter = DWARFUtils.LogPrinter;
 using Object = UnityEngine.Object;
 
 namespace Gameplay.MapLayers

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ControllerJsons;
 using JutsuGamesConfig.Runtime;
 using Language;
 using TMPro;

@@ -2,7 +2,6 @@ using System.Collections;
 using Core;
 using Core.Configs;
 using DG.Tweening;
-using EpicToonFX;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
 using UnityEngine;

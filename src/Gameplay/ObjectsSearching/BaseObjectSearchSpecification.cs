@@ -11,6 +11,7 @@ using Gameplay.Units;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
+using Gameplay.Vehicles;
 
 namespace Gameplay.ObjectsSearching
 {

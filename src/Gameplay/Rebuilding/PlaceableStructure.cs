@@ -1,5 +1,4 @@
 using Gameplay.Rebuilding.StateMachine;
-using Gameplay.Rebuilding.StateMachine.ConcreteState;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player;
@@ -9,7 +8,6 @@ using System.Collections.Generic;
 using Gameplay.GameResources;
 using Serialization.Data.MapObjects;
 using Serialization.SaveLoaders;
-using Street.CapturePoints;
 using UnityEngine;
 using Utilities;
 

@@ -1,4 +1,3 @@
-using Core.Logs;
 using Gameplay.Core;
 using Gameplay.Units;
 using Gameplay.Units.Characters;

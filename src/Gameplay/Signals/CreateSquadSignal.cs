@@ -1,5 +1,4 @@
 using Gameplay.Buildings;
-using Gameplay.Factories;
 using Gameplay.Units;
 using UnityEngine;
 // ReSharper disable MemberCanBePrivate.Global

@@ -10,7 +10,6 @@ using Controllers.Weather;
 using Core;
 using Core.States;
 using Expedition;
-using Expedition.Platform;
 using Gameplay.Buildings;
 using Gameplay.CollisionDetections;
 using Gameplay.CollisionDetections.Reactions;
@@ -39,7 +38,6 @@ using Gameplay.Units.LineOfSlight;
 using Gameplay.Units.MouseEventHandlers;
 using Gameplay.Units.Movements;
 using Gameplay.Units.Movements.Paths;
-using Gameplay.Units.Movements.PathStrategy;
 using Gameplay.Units.Orders;
 using Gameplay.Units.Player;
 using Gameplay.Units.Spawning;
@@ -48,10 +46,8 @@ using Gameplay.Units.Virtual;
 using Gameplay.Vehicles;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
-using Jobs;
 using Pathfinding;
 using ScriptableObjectScripts.Containers;
-using ScriptableObjectScripts.ItemToPlaceData;
 using ScriptableObjectScripts.UI;
 using Unity.Mathematics;
 using UnityEngine;
@@ -66,10 +62,7 @@ using UI.InfoPanels;
 using EventsSystem;
 using EventsSystem.EventMethods.Attributes;
 using EventsSystem.Triggers;
-using GameInput.ClickableTypes;
-using Gameplay.Immigrants.ImmigrationAttackers;
-using Gameplay.Units.AI.BTrees.Extensions;
-using Gameplay.Units.States.Player.Extensions;
+using Core.Generics.Singletons;
 
 namespace Gameplay.Units
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Controllers;
 using Controllers.CharacterLogic;
-using Data.Player;
 using Data.Resorces;
 using Gameplay.Buildings;
 using Gameplay.GameResources;

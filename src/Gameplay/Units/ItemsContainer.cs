@@ -7,7 +7,6 @@ using Gameplay.GameResources;
 using Gameplay.Units.Characters;
 
 using Gameplay.Units.Player;
-using Logs;
 using Unity.Mathematics;
 using UnityEngine;
 

@@ -1,8 +1,5 @@
 using Controllers.Exchange;
 using Gameplay.Buildings;
-using Logs;
-using ScriptableObjectScripts.Unit;
-using ScriptableObjectScripts.Weapons;
 using UnityEngine;
 using Zenject;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Gameplay.Passives;
 using UnityEngine;
 
 namespace Gameplay.Units {

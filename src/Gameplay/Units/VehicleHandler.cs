@@ -11,6 +11,7 @@ using ModestTree;
 using Sirenix.Utilities;
 using UI.InfoPanels;
 using UnityEngine;
+using Core.Generics.Singletons;
 
 namespace Gameplay.Units {
   public class VehicleHandler : MonoBehaviour {

@@ -3,7 +3,6 @@ using Audio;
 using Data.Resorces;
 using Gameplay.Buildings;
 using Gameplay.GameResources;
-using Gameplay.GameResources.Models.Weapon;
 using Gameplay.Units.Equipment;
 using UnityEngine;
 

@@ -29,7 +29,6 @@ using GameInput;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
 using JutsuGamesConfig;
-using Sirenix.Serialization;
 using Serialization.Data;
 using UI.InfoPanels;
 using UI.MapIcons;
@@ -38,6 +37,8 @@ using UnityEngine.Serialization;
 using Zenject;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
+using Core.Generics.Singletons;
+using Gameplay.Units.Movements;
 
 namespace Gameplay.Vehicles
 {

@@ -14,6 +14,7 @@ using MapOperator.Runtime.Providers;
 using MapOperator.Runtime.Providers.Settings;
 using MapOperator.Runtime.ResultHandlers;
 using UnityEngine;
+using MapOperator.Runtime.Providers.Downloaders;
 
 namespace MapEssentials.Generators
 {

@@ -16,6 +16,7 @@ using UnityEngine;
 using Zenject;
 using Utilities;
 using Utilities.Extensions;
+using MapOperator.Runtime.Generators;
 
 namespace MapEssentials.Temp
 {

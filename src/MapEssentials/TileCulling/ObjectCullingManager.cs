@@ -8,6 +8,7 @@ using UnityEngine;
 using Utilities.Enums;
 using Utilities.Grids;
 using Zenject;
+using MapOperator.Runtime.Geography.Coordinates;
 
 namespace MapEssentials.TileCulling
 {

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using Gameplay.Buildings;
 using Gameplay.InGameResources;
 using MapEssentials.Temp;
-using MapGenerators.ObjectCreation;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Providers.Buildings;
 using Sirenix.OdinInspector;
-using TouchScreenKeyboardScripts.Ticker;
 using UnityEngine;
-using SimpleJson;
 
 
 

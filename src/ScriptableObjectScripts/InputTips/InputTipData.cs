@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Controllers.Rewired.Actions.Implementations;
 using Rewired;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
 using Gameplay.Units.Workers.WorkSystem.AreaWorkSystem;
 using GameInput;
 using UnityEngine;
-using Workers.WorkSystem.AreaWorkSystem;
 using Zenject;
 using UI.Buttons;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using Core.Configs;
 using DG.Tweening;
 using MapEssentials;
 using MapOperator.Runtime.Map.IO;
-using Saving;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

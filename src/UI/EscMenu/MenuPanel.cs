@@ -1,6 +1,5 @@
 using System;
 using Core.Configs;
-using Sound;
 using UnityEngine;
 using UnityEngine.UI;
 

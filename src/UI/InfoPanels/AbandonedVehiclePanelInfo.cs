@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
+using Core.Generics.Singletons;
 
 namespace UI.InfoPanels
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Expedition;
 using Gameplay.Core;
 using Language;
-using MapGeneration.InterestPoints.Runtime.InterestPoints;
-using MapGeneration.Utilities;
 using UI.MapIcons;
 using UnityEngine;
 using Zenject;

@@ -7,7 +7,6 @@ using Gameplay.Rebuilding;
 using Gameplay.Units;
 using Language;
 using TMPro;
-using UI.InfoPanels.EquipmentPanelScripts;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using Gameplay;
-using Gameplay.Data;
 using Gameplay.GameResources;
 using Gameplay.Notifications;
 using Gameplay.Units.Player.Workers.WorkSystem.Works;
 using Gameplay.Vehicles;
 using TMPro;
-using Units.Player.Workers.WorkSystem;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

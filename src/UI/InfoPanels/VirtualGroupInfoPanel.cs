@@ -1,7 +1,3 @@
-using Gameplay.Data;
-using Gameplay.Groups;
-using Gameplay.Map;
-using Gameplay.Services;
 using Gameplay.Units.Virtual;
 using TMPro;
 using UI.Panels.WorksPanels;

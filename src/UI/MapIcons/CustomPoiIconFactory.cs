@@ -2,18 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Core.Configs;
-using Map;
 using Controllers;
 using Gameplay.ObjectOnMap.POI;
 using Gameplay.LevelOfDetail;
 using Gameplay.MapLayers;
-using Map.TileCulling;
 using MapEssentials.TileCulling;
 using MapOperator.Runtime.Data.ConvertedData;
 using ScriptableObjectScripts.Containers;
-using UI.StructureFocus;
-using UI.FocusUI;
-using UI.UIDetailsElements;
 using UnityEngine;
 using Zenject;
 

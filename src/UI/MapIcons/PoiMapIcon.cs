@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using MapOperator.Runtime.Utils.Extensions;
 using Controllers;
-using DrareZo.ZenjectExtension.Core.Resolvers;
 using TMPro;
 using UI.Tooltips;
 using Expedition;

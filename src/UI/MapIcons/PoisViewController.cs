@@ -6,7 +6,6 @@ using DG.Tweening;
 using Expedition;
 using JetBrains.Annotations;
 using Zenject;
-using Zenject.ReflectionBaking.Mono;
 using UnityEngine;
 using UI.Tooltips;
 

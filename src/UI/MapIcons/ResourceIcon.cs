@@ -3,7 +3,6 @@ using System.Globalization;
 using Gameplay.GameResources;
 using Gameplay.Units;
 using Gameplay.Units.Cursors;
-using DrareZo.ZenjectExtension.Core.Resolvers;
 using GameInput;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
@@ -12,7 +11,6 @@ using Gameplay.Units.Orders;
 using TMPro;
 using UnityEngine;
 using Zenject;
-using Zenject.ReflectionBaking.Mono;
 
 namespace UI.MapIcons
 {

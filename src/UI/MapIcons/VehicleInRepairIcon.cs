@@ -1,10 +1,8 @@
 using Controllers;
-using Controllers.Energy;
 using Gameplay.GameResources;
 using Gameplay.Notifications;
 using Gameplay.Units.Player;
 using GameInput;
-using GameInput.Buttons;
 using Gameplay.Vehicles;
 using UI.InfoPanels;
 using UI.StructureIcon;
@@ -12,6 +10,7 @@ using UnityEngine;
 using Utilities;
 using Zenject;
 using GameInput.Interfaces;
+using Core.Generics.Singletons;
 
 
 

@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using Core.Generics.Singletons;
 
 namespace UI.ToolTipUIType
 {

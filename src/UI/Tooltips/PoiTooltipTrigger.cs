@@ -1,6 +1,5 @@
 using Gameplay.GameResources;
 using MapOperator.Runtime.Utils.Extensions;
-using ScriptableObjectScripts.UI.PoiGroup;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;

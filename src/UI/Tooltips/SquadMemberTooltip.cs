@@ -7,6 +7,7 @@ using Gameplay.Units.FoodConsuming;
 using Language;
 using TMPro;
 using UnityEngine;
+using static Gameplay.Units.Characters.CharacterDraft;
 
 namespace UI.Tooltips
 {

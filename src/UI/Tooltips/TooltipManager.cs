@@ -1,8 +1,8 @@
-using ScriptableObjectScripts.UI.PoiGroup;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
+using Core.Generics.Singletons;
 
 namespace UI.Tooltips
 {

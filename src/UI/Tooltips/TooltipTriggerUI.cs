@@ -4,6 +4,7 @@ using System;
 using UITools;
 using Utilities;
 using UnityEngine.EventSystems;
+using Core.Generics.Singletons;
 
 namespace UI.Tooltips
 {

@@ -1,7 +1,6 @@
 using Gameplay.GameResources;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
-using Gameplay.Units.Characters.CharacterData;
 using Language;
 using ScriptableObjectScripts.UI;
 using TMPro;

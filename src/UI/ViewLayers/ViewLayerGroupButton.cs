@@ -6,6 +6,7 @@ using UITools;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using GameInput;
 
 namespace UI.ViewLayers
 {

@@ -1,3 +1,4 @@
+using Core;
 namespace Gameplay.CollisionDetections.Reactions
 {
     using Core;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Gameplay.Core.ShortCuts;
 using Gameplay.GameResources;
 using JetBrains.Annotations;
 using MapOperator.Runtime;

@@ -30,6 +30,8 @@ using Data.Resorces;
 using Pathfinding;
 using Utilities.Physic;
 using Object = UnityEngine.Object;
+using MapOperator.Runtime.Generators;
+using static Controllers.LandsContainer;
 
 namespace Gameplay.ObjectOnMap.Initializers
 {

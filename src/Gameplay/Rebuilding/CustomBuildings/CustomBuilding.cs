@@ -1,5 +1,4 @@
 using System;
-using Gameplay.Rebuilding.Enums;
 using MapOperator.Enums;
 using Opencoding.Console;
 using UnityEngine;

@@ -21,6 +21,7 @@ using Utilities;
 using Utilities.Extensions;
 using Zenject;
 using Random = Unity.Mathematics.Random;
+using Gameplay.Rebuilding.StateMachine;
 
 namespace Gameplay.Rebuilding.Farmlands
 {

@@ -1,4 +1,3 @@
-using Gameplay.Rebuilding.Controllers;
 using MapOperator.Runtime.Utils.Mesh;
 using UI.MapIcons;
 using UnityEngine;

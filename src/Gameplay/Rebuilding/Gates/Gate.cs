@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Core;
-using GameData;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.Core.EnterableSystem.EnterExitStrategies;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding.StateMachine.Signals;
 using Gameplay.Rebuilding.Towers;
 using Gameplay.Rebuilding.Walls;
-using Gameplay.Rebuilding.World;
-using Gameplay.Rebuilding.World.NavMesh;
-using Gameplay.Rebuilding.Zones;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Enemy;
@@ -19,8 +15,6 @@ using Gameplay.Units.Player;
 using Gameplay.Units.Player.Workers.WorkSystem;
 using Gameplay.Units.Virtual;
 using Gameplay.Units.Workers.WorkSystem.Works;
-using Selrozo;
-using selrozo;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Structures;
 using MapOperator.Runtime.Utils.Extensions;
@@ -31,6 +25,7 @@ using Utilities;
 using Utilities.Extensions;
 using Zenject;
 using Random = UnityEngine.Random;
+using Gameplay.Rebuilding.StateMachine;
 
 namespace Gameplay.Rebuilding.Gates
 {

@@ -1,16 +1,13 @@
 using Data.Building;
 using System;
 using System.Collections.Generic;
-using EventsSystem.EventCommands.Basic;
-using GameInput.CursorsHandling;
-using Gameplay.Rebuilding.Controllers;
 using Gameplay.Rebuilding.StateMachine;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;
-using Utilities.Enter;
 using ScriptableObjectScripts.InputTips;
 using Gameplay.Units.Player;
+using Controllers;
 
 namespace Gameplay.Rebuilding.Gates
 {

@@ -1,9 +1,10 @@
 using Gameplay.Buildings;
-using Gameplay.Data.Building;
 using Gameplay.Notifications;
 using Gameplay.Units;
 using ScriptableObjectScripts.Radio;
 using Zenject;
+using Data.Building;
+using MapEssentials.Temp;
 
 namespace Gameplay.Rebuilding.StateMachine
 {

@@ -6,7 +6,6 @@ using Gameplay.Core.EnterableSystem.EnterExitStrategies;
 using Gameplay.GameResources;
 using Gameplay.LevelOfDetail;
 using Gameplay.ObjectsSearching;
-using Gameplay.Rebuilding.BuildableObjects;
 using Gameplay.Rebuilding.Walls;
 using Gameplay.Units;
 using Gameplay.Units.Characters;

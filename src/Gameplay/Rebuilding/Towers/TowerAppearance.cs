@@ -1,4 +1,3 @@
-using Character.GraphicsControllers;
 using Gameplay.LevelOfDetail;
 using UnityEngine;
 

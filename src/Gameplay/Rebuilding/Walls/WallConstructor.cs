@@ -10,6 +10,7 @@ using ScriptableObjectScripts.Radio;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
+using Gameplay.Buildings;
 
 namespace Gameplay.Rebuilding.Walls
 {

@@ -38,8 +38,6 @@ using Gameplay.Units.Workers;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Extensions;
 using Navigation.Paths;
-using Navigation.Paths.Core;
-using Navigation.Paths.Nodes;
 using ScriptableObjectScripts.Radio;
 using ScritableObjectData.Face;
 using Serialization.Data.Citizens;

@@ -1,5 +1,4 @@
 using System;
-using Gameplay.Units.CharacterPartsModules;
 using Gameplay.Units.Combat;
 using Gameplay.Units.Interfaces;
 using LogPrinter;

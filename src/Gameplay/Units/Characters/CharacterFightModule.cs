@@ -3,7 +3,6 @@ using Controllers;
 using Controllers.Time;
 using Gameplay.Buildings;
 using Gameplay.Core;
-using Gameplay.Core.Health;
 using Gameplay.GameResources;
 using Gameplay.Units.Combat;
 using Gameplay.Units.Equipment;

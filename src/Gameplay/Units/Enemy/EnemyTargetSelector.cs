@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using DataFormat.Flags;
 using DG.Tweening;
-using Gameplay.Affiliations;
 using Gameplay.Buildings;
-using Gameplay.Controllers.PersistentLevel;
 using Gameplay.Rebuilding;
-using Gameplay.Residents;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Comparers;
 using Gameplay.Units.Enemy.TargetAppetite;

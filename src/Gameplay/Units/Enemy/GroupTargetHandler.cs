@@ -1,19 +1,16 @@
 using System.Collections.Generic;
 using Gameplay.Buildings;
-using Gameplay.ContractsSystem.Draft;
 using Gameplay.CollisionDetections;
-using Gameplay.Controllers;
-using Gameplay.Extensions;
 using Gameplay.Rebuilding;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Characters.States;
 using Gameplay.Units.Enemy.TargetAppetite;
 using Gameplay.Units.Interfaces;
 using Gameplay.Units.Movements;
-using Gameplay.VisualEffects.GroupVisualEvent;
 using JetBrains.Annotations;
 using UnityEngine;
 using Utilities.Extensions;
+using Controllers;
 
 namespace Gameplay.Units.Enemy
 {

@@ -3,7 +3,6 @@ using Gameplay.Units.Characters;
 using Gameplay.Units.Virtual;
 using UnityEngine;
 using Utilities.Extensions;
-using Utilities.Extensions.ReadOnly;
 
 namespace Gameplay.Units.Interfaces
 {

@@ -8,7 +8,6 @@ using Pathfinding;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Utilities.Extensions;
-using Utilities.TypeExtensions;
 
 namespace Gameplay.Units.Movements
 {

@@ -5,9 +5,7 @@ using Gameplay.Units.Characters;
 using Gameplay.Units.Equipment;
 using UnityEngine;
 using Serialization;
-using Gameplay.Data;
 using Data.Resorces;
-using Gameplay.Buildings.ProductionModule;
 
 namespace Gameplay.Units.Player
 {

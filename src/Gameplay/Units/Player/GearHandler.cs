@@ -2,7 +2,6 @@ using System;
 using Gameplay.Buildings;
 using Gameplay.GameResources;
 using Data.Resorces;
-using Gameplay.Data;
 using Gameplay.Units.Equipment;
 using UnityEngine;
 using Serialization;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Controllers.Saving;
 using Controllers.Weather;
 using Gameplay.Immigrants;
 using JetBrains.Annotations;
@@ -9,7 +8,6 @@ using Utilities;
 using Random = UnityEngine.Random;
 using Time = Controllers.Time.TimeController;
 using Zenject;
-using LogPrinter = Utilities.LogPrinter;
 
 namespace Gameplay.Units.Spawning
 {

@@ -17,6 +17,7 @@ using Utilities;
 using Utilities.Extensions;
 using Zenject;
 using Random = UnityEngine.Random;
+using Gameplay.Units.Movements;
 
 namespace Gameplay.Units.Spawning
 {

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using EventsSystem;
-using Gameplay.Resources;
-using GameResources;
 using JetBrains.Annotations;
 using JutsuGamesConfig.Runtime;
 using MapOperator.Runtime.Utils.Extensions;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using Utilities.Collections;
-using Utilities.Deprecated.CsvExtractor;
 using Random = UnityEngine.Random;
 
 namespace Gameplay.Units.Spawning

@@ -1,13 +1,9 @@
 using Controllers.CharacterLogic;
-using EventsSystem.EventsDatabase;
-using EventsSystem.EventsDatabase.Configs;
-using EventsSystem.EventsDatabase.Configs.Additionals;
 using Gameplay.Stats;
 using Gameplay.Units.Enemy;
 using Gameplay.Units.Swarms;
 using Gameplay.Units.Virtual;
 using JetBrains.Annotations;
-using Serialization.Data.Infection;
 using UnityEngine;
 using Zenject;
 using CharacterInfo = Controllers.CharacterLogic.CharacterInfo;

@@ -6,10 +6,7 @@ using System.Linq;
 using Controllers;
 using Core;
 using Expedition;
-using FMODExtensions;
 using FMODUnity;
-using Gameplay.Cameras;
-using Gameplay.GameResources.Extensions;
 using Gameplay.Units.AI;
 using Gameplay.Units.Cursors;
 using Gameplay.Units.Icons;
@@ -23,12 +20,11 @@ using GameInput.Interfaces;
 using JetBrains.Annotations;
 using MapOperator;
 using Sirenix.Utilities;
-using UI.Info;
 using UI.InfoPanels;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
-using LogPrinter = Utilities.LogPrinter;
+using Cameras;
 using StaticListPool = Zenject.ListPool<UnityEngine.Vector3>;
 
 #endregion

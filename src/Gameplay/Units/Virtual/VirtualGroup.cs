@@ -8,7 +8,6 @@ using GameInput.Interfaces;
 using Gameplay.CollisionDetections;
 using Gameplay.Core;
 using Gameplay.Core.EnterableSystem;
-using Gameplay.Core.StatsContainers;
 using Gameplay.Signals;
 using Gameplay.Units.AI;
 using Gameplay.Units.Characters;
@@ -19,7 +18,6 @@ using Gameplay.Units.Icons;
 using Gameplay.Units.Interfaces;
 using Gameplay.Units.Movements;
 using Gameplay.Units.Orders;
-using Gameplay.Units.Squads;
 using Gameplay.Units.Swarms;
 using JetBrains.Annotations;
 using Sirenix.OdinInspector;
@@ -30,7 +28,7 @@ using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
 using System.Collections.Generic;
-using Sirenix.Serialization;
+using Core;
 
 #nullable enable
 namespace Gameplay.Units.Virtual

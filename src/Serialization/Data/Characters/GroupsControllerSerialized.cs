@@ -1,6 +1,5 @@
 using Gameplay.Units.Enemy;
 using Newtonsoft.Json;
-using Serialization.ISerializationInterfaces;
 using System.Collections.Generic;
 
 namespace Serialization.Data.Characters

@@ -4,6 +4,7 @@ using Gameplay.Units.Player;
 using Gameplay.Units.Virtual;
 using Newtonsoft.Json;
 using UnityEngine;
+using static Gameplay.GameResources.Resource;
 
 namespace Serialization.Data.Citizens
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Serialization.ISerializationInterfaces;
 using UnityEngine;
 
 namespace Serialization.Data.MapObjects

@@ -1,8 +1,6 @@
 using System;
 using Cameras;
 using Controllers.Dragging;
-using Gameplay.Extensions;
-using UI.InfoPanels.InfoPanelTabStrategies;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

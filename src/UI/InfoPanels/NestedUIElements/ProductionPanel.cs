@@ -4,11 +4,11 @@ using Gameplay.Mood;
 using Gameplay.Production;
 using Gameplay.Research;
 using Gameplay.Research.UI;
-using Media;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using TMPro;
+using Controllers;
 
 namespace UI.InfoPanels.NestedUIElements
 {

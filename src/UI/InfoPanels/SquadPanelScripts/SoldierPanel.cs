@@ -1,20 +1,13 @@
 using System;
 using Controllers.Dragging;
-using Cysharp.Threading.Tasks;
 using Gameplay.Buildings;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding;
 using Gameplay.Rebuilding.Towers;
-using Gameplay.Siege;
-using Gameplay.Stages;
-using Gameplay.Stages.RoadStage;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
-using Gameplay.Units.Enums;
 using Gameplay.Units.Equipment;
-using Gameplay.Units.Equipment.WeaponRelated;
-using Gameplay.Units.Tests.PlayMode;
 using Game;
 using JetBrains.Annotations;
 using UITools;
@@ -24,17 +17,9 @@ using UnityEngine.UI;
 using Utilities;
 using Zenject;
 using UI.Tooltips;
-using Signals;
-using Gameplay.Units.Controllers;
-using UI.HoverOutline;
 using ScritableObjectData.Face;
-using UI.InfoPanels.InfoPanelPriorityScripts;
-using EventDispatcher = Utilities.EventDispatcher;
 using Sirenix.OdinInspector;
-using UI.InfoPanels.InfoPanelTabStrategies;
-using UI.Screening;
 using Controllers;
-using UI.InfoPanels.InfoPanelTypes.BuildSpecific;
 using UI.InfoPanels.NestedUIElements;
 
 namespace UI.InfoPanels.SquadPanelScripts

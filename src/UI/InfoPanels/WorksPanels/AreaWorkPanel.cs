@@ -1,18 +1,14 @@
 using System.Collections.Generic;
 using Data.Resorces;
 using Gameplay;
-using Gameplay.Data;
 using Gameplay.GameResources;
-using Gameplay.Groups;
 using Gameplay.Notifications;
-using Gameplay.Services;
 using Gameplay.Units.Workers;
 using ModestTree;
 using UI.Panels.WorksPanels;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using UI.DragButton;
 using UI.InfoPanels.NestedUIElements;
 
 namespace UI.InfoPanels.WorksPanels

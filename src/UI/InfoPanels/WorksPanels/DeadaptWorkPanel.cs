@@ -1,11 +1,8 @@
 using Data.Resorces;
 using Gameplay;
 using Gameplay.GameResources;
-using Gameplay.Groups;
-using Gameplay.Map.Map.Data;
 using Gameplay.Notifications;
 using Gameplay.Rebuilding;
-using Gameplay.Services;
 using Gameplay.Units.Player.Workers.WorkSystem.Works;
 using Gameplay.Units.Workers;
 using Gameplay.Units.Workers.WorkSystem;
@@ -14,7 +11,6 @@ using UI.Panels.WorksPanels;
 using UnityEngine.UI;
 using UnityEngine;
 using Zenject;
-using UI.DragButton;
 using UI.InfoPanels.NestedUIElements;
 
 namespace UI.InfoPanels.WorksPanels

@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using Gameplay.GameResources;
-using Gameplay.NodeXplorer.StateMachine;
 using Gameplay.Rebuilding;
 using Gameplay.Rebuilding.Notifications;
 using Gameplay.Units.Player.Workers.WorkSystem;

@@ -2,10 +2,10 @@ using Gameplay.Units.Player.Workers.WorkSystem.Signals;
 using ScriptableObjectScripts;
 using UnityEngine;
 using Zenject;
-using Gameplay.Rebuilding.Controllers;
 using Gameplay.Rebuilding.Towers;
 using Gameplay.Units.Player.Workers.WorkSystem;
 using Gameplay.Units.Workers.WorkSystem.Works;
+using Controllers;
 
 namespace Gameplay.Rebuilding.StateMachine.States
 {

@@ -4,7 +4,6 @@ using Gameplay.Buildings;
 using Gameplay.Immigrants;
 using Gameplay.Signals;
 using Gameplay.Units.Interfaces;
-using States;
 using UnityEngine;
 using Zenject;
 using TaskStatus = BehaviorDesigner.Runtime.Tasks.TaskStatus;

@@ -1,16 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using App;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.ObjectFinder;
-using Gameplay.Units.Actions;
 using Gameplay.Units.Characters;
-using Gameplay.Units.DebugSystem;
 using Gameplay.Units.IndividualAI.Controls;
-using Gameplay.Units.NavmeshPathFinder;
-using Gameplay.Units.Players;
-using Gameplay.Units.Weapons;
 using UnityEngine;
 
 namespace Gameplay.Units.Player.RadioMassages

@@ -3,6 +3,7 @@ using Gameplay.Units.Characters;
 using JetBrains.Annotations;
 using UnityEngine;
 using Zenject;
+using Gameplay.Units.Virtual;
 
 namespace Gameplay.Units.AI.Tasks.AlphaBehavior
 {

@@ -6,7 +6,6 @@ using Gameplay.Rebuilding;
 using Gameplay.Units;
 using Gameplay.Units.AI.Tasks;
 using Gameplay.Units.Characters;
-using Gameplay.Units.Characters.StateMachine;
 using Gameplay.Units.Characters.States;
 using Gameplay.Units.Interfaces;
 using JetBrains.Annotations;

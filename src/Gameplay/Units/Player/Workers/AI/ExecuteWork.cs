@@ -1,4 +1,3 @@
-using AI;
 using BehaviourTreeCore.Nodes;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player.Workers.WorkSystem;

@@ -19,7 +19,6 @@ using UI.MapIcons;
 using UI.StructureIcon;
 using UI.ToolTipUIType;
 using UI.Tooltips;
-using UI.WorldSpaceObjects;
 using UnityEngine;
 
 namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using Cameras;
 using Controllers;
 using Data.Resorces;
-using Gameplay.Configs;
 using Gameplay.GameResources;
 using Gameplay.ObjectOnMap;
 using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
-using Gameplay.Units.Workers.Commands;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using GameInput;
 using GameInput.Interfaces;
@@ -18,6 +16,7 @@ using ScriptableObjectScripts.InputTips;
 using UI.ToolTipUIType;
 using UI.Tooltips;
 using UnityEngine;
+using Core.Generics.Singletons;
 
 namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem
 {

@@ -6,8 +6,6 @@ using Gameplay.GameResources;
 using Gameplay.Notifications;
 using Gameplay.Units.Player;
 using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
-using Gameplay.Units.Structures.UI;
-using Gameplay.Units.Workers.WorkSystem.Works.ResourceSources;
 using JetBrains.Annotations;
 using Language;
 using UI.InfoPanels;
@@ -17,6 +15,7 @@ using UI.StructureIcon;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;
+using Core.Generics.Singletons;
 
 namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem
 {

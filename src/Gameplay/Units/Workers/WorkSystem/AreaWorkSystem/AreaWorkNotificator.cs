@@ -2,7 +2,6 @@ using System.Collections;
 using Controllers.Time;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding.Notifications;
-using Gameplay.Structures;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Workers.WorkSystem;
 using UnityEngine;

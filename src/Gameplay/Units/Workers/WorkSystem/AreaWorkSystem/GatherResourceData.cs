@@ -4,7 +4,6 @@ using Gameplay.GameResources;
 using Gameplay.Notifications;
 using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
 using Gameplay.Units.Workers.WorkSystem.Works;
-using Gameplay.Units.Workers.WorkSystem.Works.ResourceSources;
 using JetBrains.Annotations;
 using MapOperator;
 using Sirenix.OdinInspector;

@@ -2,7 +2,6 @@ using System;
 using Controllers;
 using Data.Resorces;
 using Gameplay.Buildings;
-using Gameplay.Defense;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding;
 using JetBrains.Annotations;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Controllers;
 using Controllers.Time;
 using Gameplay.Core.EnterableSystem;
-using Gameplay.Defense;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding.Towers;
 using Gameplay.Units.Characters;

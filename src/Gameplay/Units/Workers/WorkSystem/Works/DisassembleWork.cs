@@ -5,7 +5,6 @@ using Gameplay.Buildings;
 using Gameplay.Core;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.GameResources;
-using Gameplay.Mission;
 using Gameplay.Rebuilding;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player.Workers.WorkSystem;

@@ -7,7 +7,6 @@ using Gameplay.GameResources;
 using Gameplay.ObjectOnMap;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player.Workers.WorkSystem;
-using Gameplay.Mission;
 using JetBrains.Annotations;
 using ScriptableObjectScripts.UI;
 using TileMapSystemCamera.Extensions;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Controllers;
 using Gameplay.Rebuilding;
 using Gameplay.GameResources;
-using Gameplay.Mission;
-using Gameplay.Rebuilding.Interfaces;
 using ScriptableObjectScripts.UI;
 using UnityEngine;
 using Zenject;

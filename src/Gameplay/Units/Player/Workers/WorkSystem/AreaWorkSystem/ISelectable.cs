@@ -1,4 +1,3 @@
-using Gameplay.Tooltips;
 using UnityEngine;
 
 namespace Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem

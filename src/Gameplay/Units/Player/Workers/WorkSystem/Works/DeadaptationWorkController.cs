@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Gameplay.Buildings;
-using Gameplay.Generics;
 using Gameplay.Rebuilding;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using GameInput;

@@ -13,7 +13,6 @@ using Gameplay.Units.Workers;
 using JetBrains.Annotations;
 using JutsuGamesConfig.Runtime;
 using MapOperator.Runtime.Utils.Extensions;
-using UE.Utilities.Extensions;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
