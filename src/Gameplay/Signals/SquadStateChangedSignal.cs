@@ -1,0 +1,9 @@
+namespace Gameplay.Signals
+{
+    /// <summary>
+    /// Fired when a squad is added, removed or changes state.
+    /// </summary>
+    public class SquadStateChangedSignal
+    {
+    }
+}
