@@ -230,7 +230,7 @@ public class ResearchLawsCanvas : HiddenUIObject
     {
         _lastTemperature = newTemperature;
 
-        if (GameSettings.Instance.Temperature == TemperatureType.C)
+        if (GameSettings.Instance.Temperature == TemperatureUnits.Celsius)
         {
             temperatureUnitDisplay.text = "°C";
             temperatureDisplay.text = NumbersContainer.GetTruncateFloatAsString(newTemperature);

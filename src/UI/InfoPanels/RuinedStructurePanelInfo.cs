@@ -96,7 +96,7 @@ namespace UI.InfoPanels
             {
                 // Imperial values convert metres to yards (divide by 0.9144) and m² to yd² (times
                 // 1.19599), then truncate, e.g. 10 m becomes 10 yd.
-                if ((GameSettingsUnitsEnum)GameSettings.Instance.Units == GameSettingsUnitsEnum.Metric)
+                if (GameSettings.Instance.Units == MeasurementUnits.Metric)
                 {
                     footer.SetFooterData(($"{(int)building.RawBuilding.Data.Height} {"m"}"), 
                         ($"{(int)(float)building.RawBuilding.Data.Surface} {"m²"}"));

@@ -76,7 +76,7 @@ namespace UI.InfoPanels
 
             if (structure is Building building)
             {
-                if (GameSettings.Instance.Units == Units.Metric)
+                if (GameSettings.Instance.Units == MeasurementUnits.Metric)
                 {
                     // Values are cast to int, so they are truncated, not rounded: a 12.9 m height
                     // shows as "12 m".

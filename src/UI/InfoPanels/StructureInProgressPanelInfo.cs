@@ -135,7 +135,7 @@ namespace UI.InfoPanels
             // truncation, and 100 m² becomes 119 yd².
             if (structure is Building building)
             {
-                if (global::Settings.GameSettings.Instance.Units == Units.METER)
+                if (global::Settings.GameSettings.Instance.Units == global::Settings.MeasurementUnits.Metric)
                 {
                     footer.SetFooterData($"{(int) building.RawBuilding.Data.Height} {"m"}",
                         $"{(int) building.RawBuilding.Data.Surface} {"m²"}");

@@ -117,7 +117,7 @@ namespace UI.InfoPanels
 
             if (structure is Building building)
             {
-                if (global::Settings.GameSettings.Instance.Units == Units.METER)
+                if (global::Settings.GameSettings.Instance.Units == global::Settings.MeasurementUnits.Metric)
                 {
                     footer.SetFooterData($"{(int) building.RawBuilding.Data.Height} {"m"}",
                         $"{(int) building.RawBuilding.Data.Surface} {"m²"}");

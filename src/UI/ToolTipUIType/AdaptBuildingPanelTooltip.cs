@@ -83,7 +83,7 @@ namespace UI.ToolTipUIType
             // Adopt buildings are priced per volume unit; other buildings show a flat cost.
             if (_placeableObjectDraft.PlaceableObjectType == PlaceableObjectType.AdoptBuilding)
             {
-                if (GameSettings.Instance.Units == UnitsType.Metric)
+                if (GameSettings.Instance.Units == MeasurementUnits.Metric)
                 {
                     _resourcesGroupCost.SetData(TypeResourcesShow.CostPerCubeMeter, _placeableObjectDraft.ConstructionCosts, 1);
                 }
@@ -117,7 +117,7 @@ namespace UI.ToolTipUIType
 
                 if(_placeableObjectDraft.PlaceableObjectType == PlaceableObjectType.AdoptBuilding)
                 {
-                    if (GameSettings.Instance.Units == UnitsType.Metric)
+                    if (GameSettings.Instance.Units == MeasurementUnits.Metric)
                     {
                         workersCountLabel.text = NumbersContainer.GetFloatAsString(_placeableObjectDraft.MaxWorkers);
                         workersCountLabel.text += " / 100 m3";

@@ -367,7 +367,7 @@ namespace Gameplay.Weather.UI
         /// </summary>
         private void UpdateCurrentTemperature(float temperature)
         {
-            var isCelsius = GameSettings.Instance.Temperature == TemperatureType.Celsius;
+            var isCelsius = GameSettings.Instance.Temperature == TemperatureUnits.Celsius;
             if (isCelsius)
             {
                 _currentTemperatureText.text = NumbersContainer.GetTruncateFloatAsString(temperature);
@@ -383,7 +383,7 @@ namespace Gameplay.Weather.UI
 
         private string GetTemperatureString(float temperature)
         {
-            var isCelsius = GameSettings.Instance.Temperature == TemperatureType.Celsius;
+            var isCelsius = GameSettings.Instance.Temperature == TemperatureUnits.Celsius;
             if (isCelsius)
             {
                 return NumbersContainer.GetTruncateFloatAsString(temperature);
