@@ -5,7 +5,6 @@ using GameOpsReporter;
 using GameOpsReporter.DTO;
 using Language;
 using ModestTree;
-using Security;
 using TMPro;
 using UI.EscMenu;
 using UnityEngine;

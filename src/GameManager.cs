@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using Achievements;
-using Boxophobic.TheVegetationEngine.Runtime;
-using Command.Serialization;
 using Controllers;
 using Controllers.CharacterLogic;
 using Controllers.Pausing;
@@ -12,16 +10,13 @@ using DialogueSystem.Runtime.Core;
 using Expedition;
 using Game;
 using Gameplay.Buildings;
-using Gameplay.Buildings.Trap;
 using Gameplay.Immigrants;
 using Gameplay.Military;
 using Gameplay.Mood;
-using Gameplay.Preaching.Signals;
 using Gameplay.Research;
 using Gameplay.Signals;
 using Gameplay.Simulators;
 using Gameplay.Units;
-using Gameplay.Units.Abandoned;
 using Gameplay.Units.Enemy;
 using Gameplay.Units.Equipment;
 using Gameplay.Units.Movements;
@@ -38,21 +33,16 @@ using MapEssentials;
 using UnityEngine;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
-using SFXController;
 using Settings;
-using Settings.Analytics;
 using Zenject;
 using ZenjectExtensions.Installers;
 using Core.Configs;
-using DungeonLogic;
 using GameCustomization;
 using Data.Building;
-using Data.WorkZoneObjects;
 using MapEssentials.From112.WebServices;
 using UI.Clock;
 using UI.Tooltips;
 using Utils;
-using WorkZone;
 
 /// <summary>
 /// Drives the game's per-frame update at four separate tick rates and picks the first headquarters.

@@ -1,7 +1,5 @@
 using System;
 using Controllers.Weather;
-using EventsSystem.Choices.TemperatureController;
-using Gameplay.CursorsLogic;
 using Gameplay.Research;
 using Gameplay.Units.Cursors;
 using Settings;

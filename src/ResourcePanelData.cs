@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Data.Resorces;
-using UI.ResourcesPanel;
 using UI;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -2,12 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using AddressableExtensions;
-using Audio.Custom;
 using Controllers.Time;
 using Gameplay.GameResources;
 using Gameplay.Units.Player.Workers;
 using Gameplay.Vehicles;
-using Import.Zenject;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Extensions;
 using UI;
@@ -319,7 +317,7 @@ namespace Audio
             AudioClip audioClip = null;
             // Addressables are checked first. The fallback is "<fileName>.wav" under
             // StreamingAssets/Audio.
-            if (AddressableExtension.AddressableExists<AudioClip>(fileName))
+            if (fileName.AddressableExists<AudioClip>())
             {
                 var asyncLoad = Addressables.LoadAssetAsync<AudioClip>(fileName);
                 while (!asyncLoad.IsDone)

@@ -1,5 +1,4 @@
 using System.Collections;
-using Gameplay.Data.Resorces;
 using Gameplay.GameResources;
 using Gameplay.Units;
 using Gameplay.Units.Player;
@@ -29,7 +28,7 @@ namespace Gameplay
         private void OnTriggerEnter(Collider other)
         {
             // Only player squads collect.
-            if (squad.Fraction != FractionName.Player)
+            if (squad.Fraction != Fraction.Player)
             {
                 return;
             }

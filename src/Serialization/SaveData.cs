@@ -6,37 +6,27 @@ using EventsSystem;
 using EventsSystem.Objectives;
 using Game;
 using GameInput;
-using Gameplay.AI;
-using Gameplay.AI.Data;
-using Gameplay.AI.Grouping;
 using Gameplay.Buildings;
 using Gameplay.GameResources;
 using Gameplay.InGameResources;
 using Gameplay.MapLayers;
 using Gameplay.Military;
-using Gameplay.Military.Info;
 using Gameplay.ObjectOnMap;
 using Gameplay.Rebuilding;
 using Gameplay.Research;
-using Gameplay.Rewards;
 using Gameplay.Units;
-using Gameplay.Units.Citizen;
 using Gameplay.Units.Enemy;
 using Gameplay.Units.Spawning;
-using Gameplay.Weather.Controllers;
-using Gameplay.Work;
 using GameCustomization;
 using JutsuGamesConfig.Runtime;
-using Launcher;
 using Newtonsoft.Json;
 using Serialization.Data;
-using Serialization.Data.Buildings;
 using Serialization.Data.Characters;
-using Tiles;
 using UI;
 using Unity.Collections;
 using UnityEngine;
 using Zenject;
+using TransmissionLogLogic = UI.TransmissionLogLogic;
 
 namespace Serialization
 {

@@ -26,6 +26,9 @@ using UnityEngine;
 using Utilities;
 using Utilities.Extensions;
 using Zenject;
+using CustomBuildings = Gameplay.Rebuilding.CustomBuildings;
+using Towers = Gameplay.Rebuilding.Towers;
+using Walls = Gameplay.Rebuilding.Walls;
 
 namespace SpawnSystem
 {

@@ -25,6 +25,7 @@ using UnityEngine;
 using SpawnSystem;
 using TransmissionSystem;
 using UnityEngine.Serialization;
+using ObjectiveTypesData = EventsSystem.Objectives.ObjectiveTypesData;
 
 namespace EventsSystem.Actions
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Core.Configs;
 using DG.Tweening;
-using EpicToonFX;
 using Gameplay.Signals;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
@@ -56,7 +55,7 @@ namespace Gameplay.ObjectOnMap
             // Built once here and reused by every fall, since the stay time comes from a config
             // that does not change afterwards.
             _waitForFall = new WaitForSeconds(_fallAnimConfig.ModelStayTimeRTS);
-            if (GameSettings.Instance.ShadowLevel == ShadowLevel.StarBlobShadows)
+            if (GameSettings.Instance.ShadowLevel == SettingLevel.Off)
             {
                 _shadowBlob.SetActive(true);
             }

@@ -1,6 +1,5 @@
 using System;
 using Cameras;
-using Gameplay.ProductionControl;
 using Gameplay.Rebuilding.Walls;
 using GameInput;
 using GameInput.Interfaces;

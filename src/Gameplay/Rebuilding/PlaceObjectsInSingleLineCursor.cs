@@ -7,8 +7,6 @@ using GameInput.Interfaces;
 using MapOperator.Runtime.Scripts.Utils.Extensions;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;
-using Rebuilding.Placeable;
-using Street.CapturePoints;
 using UI.Tooltips;
 using UI.ToolTipUIType;
 using UnityEngine;

@@ -6,7 +6,6 @@ using Controllers.CharacterLogic;
 using Expedition;
 using Cameras;
 using Gameplay.Buildings;
-using Gameplay.Fractions;
 using Gameplay.ObjectsSearching;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Cursors;

@@ -5,7 +5,6 @@ using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Tiles;
 using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine;
-using Utilities.Enums;
 using Utilities.Grids;
 using Zenject;
 using MapOperator.Runtime.Geography.Coordinates;

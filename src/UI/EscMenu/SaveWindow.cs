@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using Core.Configs;
 using DecisionPopup;
 using static LogPrinter;
-using Saving;
-using Saving.Data;
 using TransmissionSystem;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Gameplay.Fuels;
 using Gameplay.Vehicles;
 using UnityEngine;
 using UnityEngine.UI;
@@ -80,7 +79,7 @@ namespace UI.InfoPanels
         {
             // A rescued vehicle shows empty bars scaled to its maxima and hides the ammo panel,
             // skipping the live values and the layout rebuild below.
-            if (_vehicle.VehicleState == VehicleState.Rescued)
+            if (_vehicle.VehicleState == Vehicle.VehicleStates.Recoverable)
             {
                 fuelProgressBar.SetProgressLabel(0f, _vehicle.MaxFuelCapacity, true);
                 hpProgressBar.SetProgressLabel(0f, _vehicle.Data.Hp, true);

@@ -6,8 +6,6 @@ using Gameplay.Core;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.GameResources;
 using Gameplay.ObjectsSearching;
-using Gameplay.Rebuilding.Construction;
-using Gameplay.Rebuilding.Controllers;
 using Gameplay.Units.Cursors;
 using Gameplay.Units.Enemy;
 using Gameplay.Units.Player.Workers.WorkSystem;

@@ -2,7 +2,6 @@ using Controllers;
 using Controllers.Time;
 using Gameplay.Buildings;
 using Gameplay.Core.EnterableSystem;
-using Gameplay.Defend;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Movements.Paths;
 using Gameplay.Vehicles;
@@ -137,7 +136,7 @@ namespace Gameplay.Units.Movements
 
 			Position = position;
 			_group.Pointer.Billboard.Refresh();
-			if (_group.Fraction != EFraction.Player)
+			if (_group.Fraction != Fraction.Player)
 				_group.RefreshTarget();
 		}
 
@@ -556,7 +555,7 @@ namespace Gameplay.Units.Movements
 
 			// Player groups arrive only when every character has; other groups only check the
 			// first character.
-			if (_group.Fraction == EFraction.Player)
+			if (_group.Fraction == Fraction.Player)
 			{
 				var reachedDestination = true;
 				for (int i = 0; i < _group.Characters.Count; ++i)

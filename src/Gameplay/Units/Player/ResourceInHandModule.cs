@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Controllers;
 using DG.Tweening;
-using Game.Core.IStrategy;
 using Gameplay.Buildings;
-using Gameplay.Components;
-using Gameplay.Constructions;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.GameResources;
 using Gameplay.Units.Characters;
@@ -479,7 +476,7 @@ namespace Gameplay.Units.Player
         {
             // Only player-group characters or ungrouped characters hand over crates when they
             // enter a building.
-            if (_character.Group != null && _character.Group.Fraction != Fractions.Player)
+            if (_character.Group != null && _character.Group.Fraction != Fraction.Player)
             {
                 return;
             }

@@ -1,4 +1,3 @@
-using LODs.LodModel;
 using Gameplay.MapLayers;
 using ModestTree;
 using UnityEngine;

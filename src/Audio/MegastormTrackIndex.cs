@@ -1,0 +1,10 @@
+namespace Audio
+{
+    /// <summary>
+    /// Values of the music track-number parameter.
+    /// </summary>
+    public enum MegastormTrackIndex
+    {
+        One = 1
+    }
+}
