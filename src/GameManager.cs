@@ -42,7 +42,6 @@ using Data.Building;
 using MapEssentials.From112.WebServices;
 using UI.Clock;
 using UI.Tooltips;
-using Utils;
 
 /// <summary>
 /// Drives the game's per-frame update at four separate tick rates and picks the first headquarters.

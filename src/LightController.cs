@@ -7,7 +7,6 @@ using JutsuGamesConfig.Runtime;
 using MapOperator.Runtime.Utils.Extensions;
 using System;
 using UnityEngine;
-using Utils;
 using Zenject;
 using Core;
 using Data.Building;

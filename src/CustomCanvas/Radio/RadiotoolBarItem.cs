@@ -2,7 +2,6 @@ using Cameras;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 using Zenject;
 
 namespace CustomCanvas.Radio

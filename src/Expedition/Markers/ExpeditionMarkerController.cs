@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Earth.Misc;
-using Earth.Services;
 using JutsuGamesConfig.Runtime;
-using LogPrinter;
 using MapEssentials;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Models;

@@ -47,7 +47,6 @@ using UI.InfoPanels;
 using EventsSystem.EventMethods;
 using EventsSystem.EventMethods.Attributes;
 using GameOpsReporter;
-using JutsuGamesConfig.Data;
 using Opencoding.Console;
 using Core.Generics.Singletons;
 

@@ -45,6 +45,26 @@ namespace UnityEngine
             }
         }
 
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            go.AddComponent<MeshRenderer>();
+            switch (type)
+            {
+                case PrimitiveType.Sphere:
+                    go.AddComponent<SphereCollider>();
+                    break;
+                case PrimitiveType.Cube:
+                    go.AddComponent<BoxCollider>();
+                    break;
+                default:
+                    go.AddComponent<MeshCollider>();
+                    break;
+            }
+            return go;
+        }
+
         public Transform transform => TransformComponent;
         public GameObject gameObject => this;
         public int layer { get; set; }
@@ -54,17 +74,14 @@ namespace UnityEngine
         {
             get
             {
-                GameObject go = this;
-                while (go != null)
+                for (Transform t = TransformComponent; !ReferenceEquals(t, null); t = t.ParentRef)
                 {
-                    if (!go._activeSelf)
+                    if (!t.Owner._activeSelf)
                     {
                         return false;
                     }
-                    Transform parent = go.TransformComponent?.parent;
-                    go = parent == null ? null : parent.gameObject;
                 }
-                return true;
+                return _activeSelf;
             }
         }
 
@@ -140,7 +157,7 @@ namespace UnityEngine
                 }
                 Transform replacement = (Transform)Component.Create(componentType, this);
                 replacement.TakeOver(TransformComponent);
-                Components[Components.IndexOf(TransformComponent)] = replacement;
+                Components[IndexOfRef(Components, TransformComponent)] = replacement;
                 TransformComponent = replacement;
                 return replacement;
             }
@@ -368,7 +385,7 @@ namespace UnityEngine
             DestroyTree();
             if (parent != null && !parent.IsDestroyed)
             {
-                parent.Children.Remove(TransformComponent);
+                RemoveRef(parent.Children, TransformComponent);
             }
         }
 
@@ -383,7 +400,7 @@ namespace UnityEngine
                 c.OnComponentDestroyed();
                 c.IsDestroyed = true;
             }
-            Transform.Roots.Remove(TransformComponent);
+            RemoveRef(Transform.Roots, TransformComponent);
             GameObject last = All[All.Count - 1];
             All[_allIndex] = last;
             last._allIndex = _allIndex;

@@ -1,7 +1,6 @@
 using System;
 using Gameplay.Units.Combat;
 using Gameplay.Units.Interfaces;
-using LogPrinter;
 using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
@@ -141,7 +140,7 @@ namespace Gameplay.Units.Characters
             chanceToAttack = DecreaseChanceIfSpecificGroup(chanceToAttack, opponent);
 
             var hit = chanceToAttack >= Random.value;
-            LogPrinter.LogPrinter.PrintLog($"{_character.name} attack {opponent.name} - chanceToHit : {chanceToAttack} - hit : {hit}");
+            LogPrinter.PrintLog($"{_character.name} attack {opponent.name} - chanceToHit : {chanceToAttack} - hit : {hit}");
 
             var shield = false;
 

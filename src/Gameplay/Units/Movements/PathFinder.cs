@@ -1,10 +1,8 @@
-using Core.Generics.Singletons;
 using Expedition;
 using GameInput;
 using GameInput.Interfaces;
 using Gameplay.Units.Cursors;
 using Utilities.Extensions;
-using LogPrinter;
 using MapOperator.Runtime.Utils.Extensions;
 using Sirenix.OdinInspector;
 using UnityEngine;
