@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Language;
-using Core.Generics.Singletons;
 
 public class ResizeScrollRect : MonoBehaviour
 {

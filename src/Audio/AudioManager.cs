@@ -12,7 +12,6 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.ResourceManagement.ResourceLocations;
 using Zenject;
 using Random = UnityEngine.Random;
-using Core.Generics.Singletons;
 
 namespace Audio
 {

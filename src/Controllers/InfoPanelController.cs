@@ -10,7 +10,6 @@ using Data.Resorces;
 using UI.InfoPanels.WorksPanels;
 using UnityEngine.Assertions;
 using Zenject;
-using Core.Generics.Singletons;
 
 namespace Controllers
 {

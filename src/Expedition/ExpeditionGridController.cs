@@ -25,7 +25,6 @@ using Rewired;
 using UnityEngine;
 using Zenject;
 using Player = Rewired.Player;
-using Core.Generics.Singletons;
 
 namespace Expedition
 {

@@ -7,7 +7,6 @@ using Pathfinding;
 using Sirenix.Utilities;
 using Utilities.Extensions;
 using Zenject;
-using Core.Generics.Singletons;
 using Gameplay.Units.Movements;
 
 namespace Expedition

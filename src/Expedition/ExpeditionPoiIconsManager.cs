@@ -9,7 +9,6 @@ using MapOperator.Runtime.Geography.Coordinates;
 using ScriptableObjectScripts.UI;
 using UI.MapIcons;
 using Zenject;
-using Core.Generics.Singletons;
 
 namespace Expedition
 {

@@ -32,7 +32,6 @@ using UI.Tooltips;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
-using Core.Generics.Singletons;
 
 namespace Expedition
 {

@@ -4,7 +4,6 @@ using MapEssentials;
 using MapOperator.Runtime.Geography.Coordinates;
 using UnityEngine;
 using Zenject;
-using Core.Generics.Singletons;
 
 namespace Expedition.Pathfinding
 {

@@ -48,7 +48,6 @@ using EventsSystem.EventMethods;
 using EventsSystem.EventMethods.Attributes;
 using GameOpsReporter;
 using Opencoding.Console;
-using Core.Generics.Singletons;
 
 
 

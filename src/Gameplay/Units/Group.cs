@@ -62,7 +62,6 @@ using UI.InfoPanels;
 using EventsSystem;
 using EventsSystem.EventMethods.Attributes;
 using EventsSystem.Triggers;
-using Core.Generics.Singletons;
 
 namespace Gameplay.Units
 {

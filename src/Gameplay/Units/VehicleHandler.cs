@@ -11,7 +11,6 @@ using ModestTree;
 using Sirenix.Utilities;
 using UI.InfoPanels;
 using UnityEngine;
-using Core.Generics.Singletons;
 
 namespace Gameplay.Units {
   public class VehicleHandler : MonoBehaviour {

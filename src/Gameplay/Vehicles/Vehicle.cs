@@ -37,7 +37,6 @@ using UnityEngine.Serialization;
 using Zenject;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
-using Core.Generics.Singletons;
 using Gameplay.Units.Movements;
 
 namespace Gameplay.Vehicles

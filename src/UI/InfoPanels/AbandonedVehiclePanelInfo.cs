@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
-using Core.Generics.Singletons;
 
 namespace UI.InfoPanels
 {

@@ -23,7 +23,6 @@ using UnityEngine.UI;
 using Settings;
 using Data.Resorces;
 using UI.InfoPanels;
-using Core.Generics.Singletons;
 
 namespace UI.InfoPanels
 {

@@ -11,7 +11,6 @@ using Zenject;
 using Settings;
 using UI.InfoPanels;
 using Controllers;
-using Core.Generics.Singletons;
 using Gameplay.Buildings;
 
 namespace UI.InfoPanels

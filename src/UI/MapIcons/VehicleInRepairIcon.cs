@@ -10,7 +10,6 @@ using UnityEngine;
 using Utilities;
 using Zenject;
 using GameInput.Interfaces;
-using Core.Generics.Singletons;
 
 
 

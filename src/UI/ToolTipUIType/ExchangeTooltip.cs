@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using Core.Generics.Singletons;
 
 namespace UI.ToolTipUIType
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Core.Generics.Singletons;
 
 namespace UI.Tooltips
 {

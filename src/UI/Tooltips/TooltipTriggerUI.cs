@@ -4,7 +4,6 @@ using System;
 using UITools;
 using Utilities;
 using UnityEngine.EventSystems;
-using Core.Generics.Singletons;
 
 namespace UI.Tooltips
 {

@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
-using Core.Generics.Singletons;
 using UITools;
 
 namespace UI.InfoPanels.NestedUIElements

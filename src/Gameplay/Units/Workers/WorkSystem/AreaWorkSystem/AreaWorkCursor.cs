@@ -16,7 +16,6 @@ using ScriptableObjectScripts.InputTips;
 using UI.ToolTipUIType;
 using UI.Tooltips;
 using UnityEngine;
-using Core.Generics.Singletons;
 
 namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem
 {

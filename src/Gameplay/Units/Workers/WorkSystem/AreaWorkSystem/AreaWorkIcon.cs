@@ -15,7 +15,6 @@ using UI.StructureIcon;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;
-using Core.Generics.Singletons;
 
 namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem
 {
