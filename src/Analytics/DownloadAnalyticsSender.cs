@@ -1,55 +1,57 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using MapOperator.Runtime.Providers.Downloaders;
+using MapOperator.Runtime.Providers;
+using MapOperator.Runtime.Providers.Settings;
 
 namespace Analytics
 {
     /// <summary>
-    /// Counts the requests sent and failed by every map-server user of the game, and reports the
-    /// totals once when the game scene ends.
+    /// Gathers the load records of every map-server user of the game and reports their totals
+    /// (requests, cache hits, time) once when the game scene ends.
     /// </summary>
     [UsedImplicitly]
     public class DownloadAnalyticsSender : IDisposable
     {
-        private readonly List<RequestsDispatcher> _dispatchers = new List<RequestsDispatcher>();
+        private readonly List<IServerUser> _users = new List<IServerUser>();
 
         public void RegisterServerUser(IServerUser user)
         {
-            if (user == null)
+            if (user != null && !_users.Contains(user))
             {
-                return;
-            }
-
-            foreach (IRequestsDispatcher dispatcher in user.GetDispatchers())
-            {
-                if (dispatcher is RequestsDispatcher requestsDispatcher && !_dispatchers.Contains(requestsDispatcher))
-                {
-                    _dispatchers.Add(requestsDispatcher);
-                }
+                _users.Add(user);
             }
         }
 
         public void Dispose()
         {
-            int sent = 0;
-            int failed = 0;
-            foreach (RequestsDispatcher dispatcher in _dispatchers)
+            int requests = 0;
+            int fromCache = 0;
+            TimeSpan elapsed = TimeSpan.Zero;
+            foreach (IServerUser user in _users)
             {
-                sent += dispatcher.SentRequests;
-                failed += dispatcher.FailedRequests;
+                ServerUserData data = user.ServerUserData;
+                if (data == null)
+                {
+                    continue;
+                }
+
+                requests += data.RequestsCount;
+                fromCache += data.FromCacheCount;
+                elapsed += data.Elapsed;
             }
 
-            _dispatchers.Clear();
-            if (sent == 0 || AnalyticsHandler.Instance == null)
+            _users.Clear();
+            if (requests == 0 || AnalyticsHandler.Instance == null)
             {
                 return;
             }
 
             AnalyticsHandler.Instance.Send("MAP_DOWNLOAD", new Dictionary<string, object>
             {
-                { "sent", sent },
-                { "failed", failed }
+                { "requests", requests },
+                { "from_cache", fromCache },
+                { "seconds", elapsed.TotalSeconds }
             });
         }
     }

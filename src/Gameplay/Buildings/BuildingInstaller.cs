@@ -1,6 +1,3 @@
-using Data.Scripts.Damage;
-using Gameplay.MapEssentials.Temp;
-using Gameplay.Wonders;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.MapObjects.EnvironmentObjects;

@@ -8,7 +8,6 @@ using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Geometry;
 using UnityEngine;
 using Zenject;
-using static Map.MetricUnits;
 
 namespace MapEssentials.Extensions
 {

@@ -10,7 +10,6 @@ using Gameplay.Units.Workers.WorkSystem.Works;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.ConvertedData.Interfaces;
 using MapOperator.Runtime.Utils.Extensions;
-using SaveSystem;
 using Unity.Mathematics;
 using UnityEngine;
 using Zenject;

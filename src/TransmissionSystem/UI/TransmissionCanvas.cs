@@ -8,7 +8,6 @@ using EventsSystem;
 using Gameplay.MapLayers;
 using Gameplay.Research.UI;
 using Gameplay.Units.Interfaces;
-using Localization;
 using ScriptableObjectScripts.Radio;
 using TMPro;
 using UI.TransmissionLogLogic;
