@@ -18,19 +18,21 @@ namespace Gameplay.Core
             if (IsTargetedBy(attacker))
                 return;
 
-            attacker.OnGroupEmpty += RemoveTargetedBy;
+            attacker.OnEmpty += RemoveTargetedBy;
             // Any target change unregisters the group, including a change back to this same
             // object.
             attacker.TargetHandler.OnTargetChanged += RemoveTargetedBy;
             _targetedBy.Add(attacker);
         }
 
+        private void RemoveTargetedBy(Gameplay.Units.Interfaces.IGroup attacker) => RemoveTargetedBy((Group)attacker);
+
         private void RemoveTargetedBy(Group attacker)
         {
             if (IsTargetedBy(attacker) == false)
                 return;
             
-            attacker.OnGroupEmpty -= RemoveTargetedBy;
+            attacker.OnEmpty -= RemoveTargetedBy;
             attacker.TargetHandler.OnTargetChanged -= RemoveTargetedBy;
             _targetedBy.Remove(attacker);
         }

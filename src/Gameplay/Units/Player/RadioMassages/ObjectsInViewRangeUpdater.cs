@@ -6,6 +6,7 @@ using Gameplay.ObjectFinder;
 using Gameplay.Units.Characters;
 using Gameplay.Units.IndividualAI.Controls;
 using UnityEngine;
+using Gameplay.Units.Interfaces;
 
 namespace Gameplay.Units.Player.RadioMassages
 {
