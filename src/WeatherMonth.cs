@@ -129,7 +129,7 @@ public class WeatherMonth : MonoBehaviour
 		_dayTemperatureText.text = dayTemperature;
 		// The unit letter follows the global temperature setting when this is called; the number
 		// passed in must already be in that unit.
-		if (Settings.GameSettings.Instance.Temperature == Settings.TemperatureSetting.Celsius)
+		if (Settings.GameSettings.Instance.Temperature == Settings.TemperatureUnits.Celsius)
 		{
 			_dayTemperatureUnitText.text = "C";
 		}
@@ -143,7 +143,7 @@ public class WeatherMonth : MonoBehaviour
 	{
 		_nightTemperatureText.gameObject.SetActive(true);
 		_nightTemperatureText.text = nightTemperature;
-		if (Settings.GameSettings.Instance.Temperature == Settings.TemperatureSetting.Celsius)
+		if (Settings.GameSettings.Instance.Temperature == Settings.TemperatureUnits.Celsius)
 		{
 			_nightTemperatureUnitText.text = "C";
 		}

@@ -5,7 +5,6 @@ using UI.ToolTipUIType;
 using UI.Tooltips;
 using UnityEngine;
 using Utilities.Extensions;
-using Utilities.Phys;
 
 namespace UI
 {
@@ -114,7 +113,7 @@ namespace UI
             // Only squads of Fraction.US count. Other fractions give null, so clicking them does
             // nothing.
             if (underCursor != null && underCursor.TryGetComponent(out Gameplay.Units.Group squad) &&
-                squad.Fraction == Gameplay.Fraction.US)
+                squad.Fraction == Gameplay.Units.Fraction.Player)
             {
                 return squad;
             }
@@ -123,7 +122,7 @@ namespace UI
             // picks the squad that drives it.
             var vehicleUnderCursor = this.GetClickableTypeUnderPoint<Gameplay.Vehicles.Vehicle>();
             if (vehicleUnderCursor != null && vehicleUnderCursor.Owner != null &&
-                vehicleUnderCursor.Owner.Fraction == Gameplay.Fraction.US)
+                vehicleUnderCursor.Owner.Fraction == Gameplay.Units.Fraction.Player)
             {
                 return vehicleUnderCursor.Owner;
             }
@@ -149,14 +148,14 @@ namespace UI
             var underCursor = this.GetClickableTypeUnderPoint<ClickableCenterableMonoBehaviour>();
             if (underCursor != null &&
                 underCursor.TryGetComponent(out Gameplay.Units.Icons.HumanPointerReferenceHolder humanHolder) &&
-                humanHolder.HumanPointer.Group.Fraction == Gameplay.Fraction.US)
+                humanHolder.HumanPointer.Group.Fraction == Gameplay.Units.Fraction.Player)
             {
                 return humanHolder.HumanPointer.Group;
             }
 
             if (underCursor != null &&
                 underCursor.TryGetComponent(out Gameplay.Units.Icons.VehiclePointerReferenceHolder vehicleHolder) &&
-                vehicleHolder.VehiclePointer.Group.Fraction == Gameplay.Fraction.US)
+                vehicleHolder.VehiclePointer.Group.Fraction == Gameplay.Units.Fraction.Player)
             {
                 return vehicleHolder.VehiclePointer.Group;
             }

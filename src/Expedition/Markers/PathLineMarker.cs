@@ -1,4 +1,3 @@
-using Expedition.Navigation.Paths;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;

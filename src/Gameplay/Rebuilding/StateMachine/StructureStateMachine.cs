@@ -146,7 +146,7 @@ namespace Gameplay.Rebuilding.StateMachine {
 		public class Factory : IFactory<Structure, StructureStateMachine> {
 			private readonly SignalBus _signalBus;
 
-			[Inject] private Notifications.Notificator _notificator;
+			[Inject] private Gameplay.Notifications.Notificator _notificator;
 			[Inject] private ScriptableObjectScripts.Radio.WorkersRadio _workersRadio;
 			[Inject] private Controllers.StockroomsController _stockroomController;
 			[Inject] private Audio.AudioManager _audioManager;
