@@ -31,7 +31,6 @@ using Pathfinding;
 using Utilities.Physic;
 using Object = UnityEngine.Object;
 using MapOperator.Runtime.Generators;
-using static Controllers.LandsContainer;
 
 namespace Gameplay.ObjectOnMap.Initializers
 {
