@@ -5,6 +5,7 @@ using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Geography.Units;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using MapOperator.Runtime.Geography;
 
 namespace MapTiler
 {
