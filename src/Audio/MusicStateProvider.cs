@@ -107,19 +107,19 @@ namespace Audio
         /// </summary>
         void SetTensionParam()
         {
-            var tension = MusicTension.Default;
+            var tension = MusicTension.Calm;
             if (_weatherController.CurrentWeather.IsMegaStorm())
             {
-                tension = _isHordeVisible ? MusicTension.WaitingInFight : MusicTension.Default;
+                tension = _isHordeVisible ? MusicTension.InVisibleArea : MusicTension.Calm;
                 tension = _inFightTension ? MusicTension.InFight : tension;
             }
             else if (_isDayTime)
             {
-                tension = _inFightTension ? MusicTension.MaxTense : MusicTension.Default;
+                tension = _inFightTension ? MusicTension.InFight : MusicTension.Calm;
             }
             else
             {
-                tension = _isHordeVisible ? MusicTension.WaitingInFight : MusicTension.Default;
+                tension = _isHordeVisible ? MusicTension.InVisibleArea : MusicTension.Calm;
                 tension = _inFightTension ? MusicTension.InFight : tension;
             }
             
