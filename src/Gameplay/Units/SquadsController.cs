@@ -227,7 +227,7 @@ namespace Gameplay.Units
         private void OnGroupCreated(GroupCreateSignal groupCreateSignal)
         {
             // Only squads of Fraction.First are tracked; groups of other fractions are ignored.
-            if(groupCreateSignal.Group.Fraction != Fraction.First)
+            if(groupCreateSignal.Group.Fraction != Fraction.Player)
                 return;
 
             var squad = groupCreateSignal.Group;
