@@ -64,6 +64,11 @@ public class InteractableButton : MonoBehaviour
         OnInteractableStateChanged?.Invoke(state);
     }
 
+    public void SetId(string newId)
+    {
+        id = newId;
+    }
+
     public void SetButtonIcon(Sprite icon, Color color)
     {
         if (buttonIcon != null)
