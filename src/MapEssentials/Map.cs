@@ -66,6 +66,7 @@ using Cameras;
 using Controllers;
 using Controllers.Time;
 using Controllers.Weather;
+using Coordinates = MapOperator.Runtime.Geography.Coordinates;
 
 namespace MapEssentials
 {
@@ -583,7 +584,7 @@ namespace MapEssentials
                 .BindGenerator<DebrisGenerator>()
                 .BindGenerator<NavAreaLinksGenerator>();
 
-            if (_weatherConfig.weatherGenerationMethod != WeatherGenerationMethod.Disabled)
+            if (_weatherConfig.weatherGenerationMethod != WeatherConfig.WeatherType.Disabled)
             {
                 mapGeneratorBuilder.BindGenerator<WeatherGenerator>();
             }
