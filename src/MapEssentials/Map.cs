@@ -13,7 +13,6 @@ using Gameplay.Rebuilding.Walls;
 using Language;
 using MapEssentials.Extensions;
 using MapEssentials.Generators;
-using MapEssentials.Loaders;
 using MapEssentials.MapObjects.Modifiers;
 using MapEssentials.Providers;
 using Newtonsoft.Json.Linq;

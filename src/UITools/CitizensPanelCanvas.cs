@@ -18,7 +18,7 @@ namespace UITools
 {
     public class CitizensPanelCanvas : HiddenUIObject
     {
-        [SerializeField] private TabSystem.TabElements peopleTab;
+        [SerializeField] private TabElements peopleTab;
         [SerializeField] private WorkersPanelController workersPanel;
         [SerializeField] private Button closePeoplePanelBtn;
         [SerializeField] private AreaWorkButton areaWorkButton;

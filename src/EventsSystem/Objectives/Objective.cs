@@ -24,9 +24,7 @@ using TransmissionSystem;
 using UI;
 using UnityEngine;
 using Zenject;
-using TimeOfDayType = TimesOfDayContainer.TimeOfDayType;
 using PlaceTypeToSpawn = SpawnSystem.SpawnSettings.PlaceTypeToSpawn;
-using ContentStateController = SaveHandler.SaveData.ContentStateController;
 
 namespace EventsSystem.Objectives
 {
@@ -276,7 +274,7 @@ namespace EventsSystem.Objectives
                     break;
 
                 case ObjectiveType.UnlockContent:
-                    ContentStateController.OnContentStateChanged += CheckIsContentUnlocked;
+                    SaveHandler.SaveData.ContentStateController.OnContentStateChanged += CheckIsContentUnlocked;
                     break;
 
                 case ObjectiveType.ScavengeResource:
@@ -462,7 +460,7 @@ namespace EventsSystem.Objectives
         {
             if (changedContentState.Unlocked && changedContentState.Id == contentId)
             {
-                ContentStateController.OnContentStateChanged -= CheckIsContentUnlocked;
+                SaveHandler.SaveData.ContentStateController.OnContentStateChanged -= CheckIsContentUnlocked;
                 Complete();
             }
         }

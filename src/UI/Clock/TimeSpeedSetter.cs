@@ -72,7 +72,7 @@ namespace UI.Clock
                     return;
             }
 
-            if (timeSpeedType is TimeSpeedType.None)
+            if (timeSpeedType is TimeSpeedType.Pause)
             {
                 // None stands for pause.
                 PauseGame();
