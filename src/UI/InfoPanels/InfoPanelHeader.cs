@@ -21,6 +21,8 @@ using Zenject;
 
 namespace UI.InfoPanels
 {
+    using AreaWork = Gameplay.Units.Workers.AreaWork;
+
     /// <summary>
     /// Header strip of an info panel: name field, concept picture, icon, integrity bar, warning
     /// list and next/previous buttons for the structure, vehicle or area work shown.

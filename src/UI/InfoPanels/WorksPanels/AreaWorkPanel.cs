@@ -13,6 +13,8 @@ using UI.InfoPanels.NestedUIElements;
 
 namespace UI.InfoPanels.WorksPanels
 {
+    using AreaWork = Gameplay.Units.Workers.AreaWork;
+
     /// <summary>
     /// Panel for an area scavenging work: shows, for each resource, how much has been recovered out
     /// of the starting amount.
