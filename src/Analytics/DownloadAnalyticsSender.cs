@@ -3,17 +3,23 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Providers;
 using MapOperator.Runtime.Providers.Settings;
+using ZenjectExtensions.Installers;
 
 namespace Analytics
 {
     /// <summary>
     /// Gathers the load records of every map-server user of the game and reports their totals
-    /// (requests, cache hits, time) once when the game scene ends.
+    /// (requests, cache hits, time) once, when the game scene is left or the container is disposed.
     /// </summary>
     [UsedImplicitly]
     public class DownloadAnalyticsSender : IDisposable
     {
         private readonly List<IServerUser> _users = new List<IServerUser>();
+
+        public DownloadAnalyticsSender()
+        {
+            ScenesManager.SceneChanged += OnSceneChanged;
+        }
 
         public void RegisterServerUser(IServerUser user)
         {
@@ -25,6 +31,7 @@ namespace Analytics
 
         public void Dispose()
         {
+            ScenesManager.SceneChanged -= OnSceneChanged;
             int requests = 0;
             int fromCache = 0;
             TimeSpan elapsed = TimeSpan.Zero;
@@ -53,6 +60,14 @@ namespace Analytics
                 { "from_cache", fromCache },
                 { "seconds", elapsed.TotalSeconds }
             });
+        }
+
+        private void OnSceneChanged(string sceneName)
+        {
+            if (sceneName != ScenesManager.GameScene)
+            {
+                Dispose();
+            }
         }
     }
 }
