@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using MapOperator.Runtime.MapObjects.Modifiers;
 using Unity.Mathematics;
-using Vectors.Utils;
 
 namespace MapEssentials.MapObjects.Modifiers
 {
