@@ -11,7 +11,8 @@ using Gameplay.Units;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
-using Gameplay.Vehicles;
+using Vehicle = Gameplay.Vehicles.Vehicle;
+using Building = Gameplay.Buildings.Building;
 
 namespace Gameplay.ObjectsSearching
 {
