@@ -27,6 +27,14 @@ namespace Controllers
 
         public VideoPlayer VideoPlayer => videoPlayer;
 
+        private void Awake()
+        {
+            if (videoPlayer == null && !TryGetComponent(out videoPlayer))
+            {
+                videoPlayer = gameObject.AddComponent<VideoPlayer>();
+            }
+        }
+
         /// <summary>
         /// Plays the clip named videoName; onFinished runs when it ends, onSkipped first when Return or a
         /// click cuts it short (only when skippable).
@@ -38,8 +46,10 @@ namespace Controllers
             VideoClip clip = FindClip(videoName);
             if (clip == null || videoPlayer == null)
             {
+                // Finishing waits a frame, as playback would, so callers that subscribe right
+                // after Play still hear of it.
                 Debug.LogWarning("No video to play: " + videoName);
-                Finish();
+                _playing = StartCoroutine(FinishNextFrame());
                 return;
             }
 
@@ -58,7 +68,11 @@ namespace Controllers
 
             StopCoroutine(_playing);
             _playing = null;
-            videoPlayer.Stop();
+            if (videoPlayer != null)
+            {
+                videoPlayer.Stop();
+            }
+
             OnStopVideo?.Invoke();
         }
 
@@ -80,6 +94,13 @@ namespace Controllers
             _playing = null;
             videoPlayer.Stop();
             OnStopVideo?.Invoke();
+            Finish();
+        }
+
+        private IEnumerator FinishNextFrame()
+        {
+            yield return null;
+            _playing = null;
             Finish();
         }
 
