@@ -16,6 +16,7 @@ using System;
 using Gameplay.InGameResources;
 using TileMapSystemCamera.Extensions;
 using Zenject;
+using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.GameResources
 {

@@ -4,6 +4,7 @@ using MapOperator.Runtime.Utils.Mesh;
 using TileMapSystemCamera.Extensions;
 using UnityEngine;
 using UnityEngine.Rendering;
+using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.Units.LineOfSlight
 {

@@ -14,6 +14,7 @@ using Utilities.Extensions;
 using TileMapSystemCamera.Extensions;
 using Unity.Mathematics;
 using Random = Unity.Mathematics.Random;
+using MapOperator.Runtime.Utils.Extensions;
 
 // ReSharper disable once CheckNamespace
 namespace Gameplay.Units.AI.Tasks.AttackBehavior

@@ -13,6 +13,7 @@ using TileMapSystemCamera.Extensions;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
+using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.Units.Workers.WorkSystem.Works
 {
