@@ -5,6 +5,7 @@ using Gameplay.Units.Characters;
 using Language;
 using TMPro;
 using UnityEngine;
+using Utilities.Extensions;
 
 /// <summary>
 /// Lists the citizens living in a building and shows occupancy as "living / capacity".

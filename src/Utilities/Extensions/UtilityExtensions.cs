@@ -118,7 +118,7 @@ namespace Utilities.Extensions
 
     public static class DirectoryExtensions
     {
-        public static void CreateIfNotExists(string path)
+        public static void CreateIfNotExists(this string path)
         {
             // CreateDirectory also makes any missing parent folders.
             if (!Directory.Exists(path))
