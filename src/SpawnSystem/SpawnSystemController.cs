@@ -120,6 +120,26 @@ namespace SpawnSystem
             InitAvailableBuildings();
         }
 
+        /// <summary>
+        /// Gathers the nodes of every road graph; street spawns pick their points on them.
+        /// </summary>
+        private void AddRoadGraphNodes()
+        {
+            _roadGraphNodes = new List<GraphNode>();
+            if (AstarPath.active == null)
+            {
+                return;
+            }
+
+            foreach (NavGraph graph in AstarPath.active.data.graphs)
+            {
+                if (graph is RoadGraph)
+                {
+                    graph.GetNodes(node => _roadGraphNodes.Add(node));
+                }
+            }
+        }
+
         private void InitAvailableBuildings()
         {
             // Dictionary.Add throws if two buildings share an ID. This runs on every map
