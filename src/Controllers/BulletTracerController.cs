@@ -20,7 +20,7 @@ namespace Controllers
             _bulletTracerPool = bulletTracerPool;
         }
 
-        public void ShowTrace(Vector3 startPoint, Vector3 finishPoint, bool isDefaultWeapon)
+        public void ShowTrace(Vector3 startPoint, Vector3 finishPoint, bool isDefaultWeapon = false)
         {
             var bulletTracer = _bulletTracerPool.Spawn();
             if (isDefaultWeapon) bulletTracer.SetBowTrail();

@@ -69,7 +69,7 @@ namespace Controllers
         /// While blocked, panels get prepared without being shown; unblocking reactivates any panel
         /// that was hidden in that state.
         /// </summary>
-        public void BlockInfoPanels(bool state)
+        public void BlockInfoPanels(bool state = true)
         {
             _blockShowingInfoPanel = state;
             if (!state && CurrentDisplayedPanel && !CurrentDisplayedPanel.gameObject.activeSelf)
@@ -184,7 +184,7 @@ namespace Controllers
         /// <summary>
         /// Returns null while info panels are disabled in the UI config.
         /// </summary>
-        public SpecificPanelInfo ShowInfoPanelType(InfoPanelType infoPanelType, Structure structure,
+        public SpecificPanelInfo ShowInfoPanelType(InfoPanelType infoPanelType, Structure structure = null,
                 Transform transformToCenterCam = null, bool showFirstInfoPanel = true)
         {
             SpecificPanelInfo panelPrefab = null;

@@ -314,7 +314,7 @@ namespace Gameplay.Units.Characters
         /// Leaving the old group turns path finding back on; joining a group turns it off, since
         /// the group moves its members. indexToAssign -1 is passed through to AddCharacter.
         /// </summary>
-        public void AssignGroup(Group group, bool silent, int indexToAssign = -1)
+        public void AssignGroup(Group group, bool silent = false, int indexToAssign = -1)
         {
             if (Group != null)
             {
