@@ -5,7 +5,7 @@ namespace Gameplay.Core
     /// </summary>
     public interface IFightable
     {
-        bool ArePlayerEnemiesInside(bool checkVisibility);
+        bool ArePlayerEnemiesInside(bool checkVisibility = false);
         bool AreInfectedInside();
     }
 }
