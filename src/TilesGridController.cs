@@ -3,13 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Analytics;
-using CallGPT;
 using DecisionPopup;
 using DG.Tweening;
 using Earth;
 using Gameplay;
 using GameCustomization;
-using GameSession;
 using JutsuGamesConfig.Runtime;
 using Language;
 using MapOperator.Runtime.Configs;
@@ -442,7 +440,7 @@ public class TilesGridController : MonoBehaviour, ITilesController
                 ShowIslandAreaWarning();
                 return;
             }
-            if((result.type == TileValidator.ValidationResultType.IsPlayable) || suggestedMapContainer.IsSuggested(currentTileCoord))
+            if((result.type == TileValidator.ValidationResultType.TileIsPlayable) || suggestedMapContainer.IsSuggested(currentTileCoord))
             {
                 _customizeController.Show(tileSelector.CurrentCityName);
             }
@@ -603,7 +601,7 @@ public class TilesGridController : MonoBehaviour, ITilesController
         canvasGroup.alpha = alphaValue;
     }
 
-    public void Init(GoogleGeoTileCoordinate coords, int startZoom, bool blockSelector, bool selectCurrentTile, GeoCoordinate hqCoordinate = default)
+    public void Init(GoogleGeoTileCoordinate coords, int startZoom, bool blockSelector = false, bool selectCurrentTile = false, GeoCoordinate hqCoordinate = default)
     {
         IsActive = true;
         IsCurrentLocationSuggested = blockSelector;

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using EventsSystem.Actions;
 using EventsSystem.Conditions;
-using EventsSystem.Shared;
 using EventsSystem.Triggers;
 using Gameplay.Immigrants;
 using Newtonsoft.Json;
 using UnityEngine;
+using ConditionsType = EventsSystem.Conditions.ConditionsType;
 
 namespace EventsSystem
 {
@@ -132,7 +132,7 @@ namespace EventsSystem
 				{
 					isAllowedToTrigger = isCurrentConditionSuccessful;
 				}
-				else if (conditionsExpressions[i - 1].mathOperator == MathOperator.AND)
+				else if (conditionsExpressions[i - 1].mathOperator == MathOperator.And)
 				{
 					isAllowedToTrigger &= isCurrentConditionSuccessful;
 				}

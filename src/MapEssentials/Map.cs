@@ -13,7 +13,6 @@ using Gameplay.Rebuilding.Walls;
 using Language;
 using MapEssentials.Extensions;
 using MapEssentials.Generators;
-using MapEssentials.Loaders;
 using MapEssentials.MapObjects.Modifiers;
 using MapEssentials.Providers;
 using Newtonsoft.Json.Linq;
@@ -67,7 +66,7 @@ using Cameras;
 using Controllers;
 using Controllers.Time;
 using Controllers.Weather;
-using Name;
+using Coordinates = MapOperator.Runtime.Geography.Coordinates;
 
 namespace MapEssentials
 {

@@ -4,10 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Controllers;
 using EventsSystem;
-using EventsSystem.Configuration;
-using Gameplay.BehaviourTrees;
 using Gameplay.Buildings;
-using Gameplay.Factories.Archetypes;
 using Gameplay.ObjectsSearching;
 using Gameplay.Rebuilding;
 using Gameplay.Rebuilding.Farmlands;
@@ -26,6 +23,9 @@ using UnityEngine;
 using Utilities;
 using Utilities.Extensions;
 using Zenject;
+using CustomBuildings = Gameplay.Rebuilding.CustomBuildings;
+using Towers = Gameplay.Rebuilding.Towers;
+using Walls = Gameplay.Rebuilding.Walls;
 
 namespace SpawnSystem
 {
@@ -118,6 +118,26 @@ namespace SpawnSystem
         {
             AddRoadGraphNodes();
             InitAvailableBuildings();
+        }
+
+        /// <summary>
+        /// Gathers the nodes of every road graph; street spawns pick their points on them.
+        /// </summary>
+        private void AddRoadGraphNodes()
+        {
+            _roadGraphNodes = new List<GraphNode>();
+            if (AstarPath.active == null)
+            {
+                return;
+            }
+
+            foreach (NavGraph graph in AstarPath.active.data.graphs)
+            {
+                if (graph is RoadGraph)
+                {
+                    graph.GetNodes(node => _roadGraphNodes.Add(node));
+                }
+            }
         }
 
         private void InitAvailableBuildings()

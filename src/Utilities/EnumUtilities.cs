@@ -4,6 +4,7 @@ using EventsSystem.Conditions;
 using Gameplay.Units.Orders;
 using Unity.Mathematics;
 using Random = UnityEngine.Random;
+using ConditionsType = EventsSystem.Conditions.ConditionsType;
 
 namespace Utilities
 {
@@ -30,7 +31,7 @@ namespace Utilities
       /// <summary>
       /// Unknown or null strings fall back to Equal rather than throwing.
       /// </summary>
-      public static ConditionsType.MathSign ToMathSign(string value)
+      public static ConditionsType.MathSign ToMathSign(this string value)
       {
          return value switch
          {

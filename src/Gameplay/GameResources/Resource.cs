@@ -5,10 +5,8 @@ using GameInput;
 using Gameplay.LevelOfDetail;
 using Gameplay.Signals;
 using Gameplay.GameResources;
-using Gameplay.Level.Actions;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
-using MeshAnimator;
 using Serialization.Data;
 using UnityEngine;
 using Data.Resorces;
@@ -18,6 +16,7 @@ using System;
 using Gameplay.InGameResources;
 using TileMapSystemCamera.Extensions;
 using Zenject;
+using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.GameResources
 {

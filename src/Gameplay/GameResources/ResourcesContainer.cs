@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Gameplay.Controllers.Dragging.Strategies;
-using Gameplay.Data.Resorces;
 using Gameplay.InGameResources;
-using Gameplay.ScriptableObjects.MapNodes;
 using Gameplay.Signals;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Equipment;
@@ -12,6 +9,8 @@ using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Extensions;
 using Pathfinding;
 using UnityEngine;
+using Controllers.Dragging.Strategies;
+using Data.Resorces;
 
 namespace Gameplay.GameResources
 {

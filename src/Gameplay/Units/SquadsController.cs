@@ -6,7 +6,6 @@ using Controllers.CharacterLogic;
 using Expedition;
 using Cameras;
 using Gameplay.Buildings;
-using Gameplay.Fractions;
 using Gameplay.ObjectsSearching;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Cursors;
@@ -228,7 +227,7 @@ namespace Gameplay.Units
         private void OnGroupCreated(GroupCreateSignal groupCreateSignal)
         {
             // Only squads of Fraction.First are tracked; groups of other fractions are ignored.
-            if(groupCreateSignal.Group.Fraction != Fraction.First)
+            if(groupCreateSignal.Group.Fraction != Fraction.Player)
                 return;
 
             var squad = groupCreateSignal.Group;
@@ -259,7 +258,7 @@ namespace Gameplay.Units
             _signalBus.Fire<SquadStateChangedSignal>();
         }
 
-        public void OnSquadClicked(Group squad, ICursor cursor, bool b)
+        public void OnSquadClicked(Group squad, ICursor cursor, bool b = false)
         {
             if(squad.SelectionHandler.Selected)
             {

@@ -37,6 +37,7 @@ using UnityEngine.Serialization;
 using Zenject;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
+using Gameplay.Units.Movements;
 
 namespace Gameplay.Vehicles
 {

@@ -1,6 +1,5 @@
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
-using JutsuGames.Utils;
 using MapOperator.Runtime.Jobs.GameJobs.Vehicles;
 using UnityEngine;
 

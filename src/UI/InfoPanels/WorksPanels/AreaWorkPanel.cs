@@ -1,22 +1,20 @@
 using System.Collections.Generic;
 using Data.Resorces;
 using Gameplay;
-using Gameplay.Data;
 using Gameplay.GameResources;
-using Gameplay.Groups;
 using Gameplay.Notifications;
-using Gameplay.Services;
 using Gameplay.Units.Workers;
 using ModestTree;
 using UI.Panels.WorksPanels;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using UI.DragButton;
 using UI.InfoPanels.NestedUIElements;
 
 namespace UI.InfoPanels.WorksPanels
 {
+    using AreaWork = Gameplay.Units.Workers.AreaWork;
+
     /// <summary>
     /// Panel for an area scavenging work: shows, for each resource, how much has been recovered out
     /// of the starting amount.

@@ -6,7 +6,6 @@ using Gameplay.Rebuilding;
 using Gameplay.Units;
 using Gameplay.Units.AI.Tasks;
 using Gameplay.Units.Characters;
-using Gameplay.Units.Characters.StateMachine;
 using Gameplay.Units.Characters.States;
 using Gameplay.Units.Interfaces;
 using JetBrains.Annotations;
@@ -15,6 +14,7 @@ using Utilities.Extensions;
 using TileMapSystemCamera.Extensions;
 using Unity.Mathematics;
 using Random = Unity.Mathematics.Random;
+using MapOperator.Runtime.Utils.Extensions;
 
 // ReSharper disable once CheckNamespace
 namespace Gameplay.Units.AI.Tasks.AttackBehavior

@@ -7,13 +7,13 @@ using Gameplay.GameResources;
 using Gameplay.ObjectOnMap;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player.Workers.WorkSystem;
-using Gameplay.Mission;
 using JetBrains.Annotations;
 using ScriptableObjectScripts.UI;
 using TileMapSystemCamera.Extensions;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
+using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.Units.Workers.WorkSystem.Works
 {
