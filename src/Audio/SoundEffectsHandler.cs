@@ -121,7 +121,7 @@ namespace Audio
                 return;
             }
                 
-            if (obj.TimeOfDayType == TimesOfDayContainer.TimeOfDayType.Sunrise)
+            if (obj.TimeOfDayType == TimeOfDayType.Day)
             {
                 if (FmodHelper.UnityAudioDisabled)
                 {

@@ -17,7 +17,7 @@ namespace UITools
 {
     public class CitizensPanelCanvas : HiddenUIObject
     {
-        [SerializeField] private TabSystem.TabElements peopleTab;
+        [SerializeField] private UI.TabSystem.TabElements peopleTab;
         [SerializeField] private WorkersPanelController workersPanel;
         [SerializeField] private Button closePeoplePanelBtn;
         [SerializeField] private AreaWorkButton areaWorkButton;

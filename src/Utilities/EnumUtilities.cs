@@ -30,7 +30,7 @@ namespace Utilities
       /// <summary>
       /// Unknown or null strings fall back to Equal rather than throwing.
       /// </summary>
-      public static ConditionsType.MathSign ToMathSign(string value)
+      public static ConditionsType.MathSign ToMathSign(this string value)
       {
          return value switch
          {

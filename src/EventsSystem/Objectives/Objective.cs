@@ -26,7 +26,6 @@ using TransmissionSystem;
 using UI;
 using UnityEngine;
 using Zenject;
-using TimeOfDayType = TimesOfDayContainer.TimeOfDayType;
 using PlaceTypeToSpawn = SpawnSystem.SpawnSettings.PlaceTypeToSpawn;
 using ContentStateController = SaveHandler.SaveData.ContentStateController;
 

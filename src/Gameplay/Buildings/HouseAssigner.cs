@@ -104,7 +104,7 @@ namespace Gameplay.Buildings
         {
             OnWorkersReassigned?.Invoke();
             // In the day the reassign event still fires, but no one is moved.
-            if (timeOfDay.TimeOfDayType == TimesOfDayContainer.TimeOfDayType.Day)
+            if (timeOfDay.TimeOfDayType == TimeOfDayType.Day)
             {
                 return;
             }

@@ -22,7 +22,7 @@ namespace Gameplay.MapLayers
             _viewLayersController.OnLayersUpdated -= OnLayerChanged;
         }
 
-        private void OnLayerChanged(ViewLayersController.ViewLayersData viewLayersData)
+        private void OnLayerChanged(ViewLayersData viewLayersData)
         {
             bool isOutlineLayerEnabled = viewLayersData.IsSpecificLayerActive(SpecificViewLayerType.OutlinesLayer);
             // Inverted mapping: an active outline layer writes 0 and an inactive one writes 1.

@@ -7,7 +7,7 @@ namespace Gameplay.MapLayers
     {
         [Inject] private readonly ViewLayersController _layersController;
 
-        private ViewLayersController.ViewLayersData _previousLayers;
+        private ViewLayersData _previousLayers;
         
         /// <summary>
         /// Static, so it is shared by every instance and read as a global flag.

@@ -44,6 +44,7 @@ using Gameplay.Units.Orders;
 using Gameplay.Units.Player;
 using Gameplay.Units.Spawning;
 using Gameplay.Units.States;
+using IdleState = Gameplay.Units.States.IdleState;
 using Gameplay.Units.Virtual;
 using Gameplay.Vehicles;
 using GameInput.Interfaces;

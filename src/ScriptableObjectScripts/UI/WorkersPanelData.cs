@@ -10,7 +10,7 @@ namespace ScriptableObjectScripts.UI
         menuName = "Game Settings Containers/General/UI/WorkersPanelData")]
     public class WorkersPanelData : ScriptableObject
     {
-        [SerializeField] private WorkersLabel labelPrefab;
+        [SerializeField] private global::WorkersLabel labelPrefab;
         [SerializeField] private Color normalLabelColor;
         [SerializeField] private Color selectedLabelColor;
         [SerializeField] private Color selectedLabelHeaderColor;
@@ -18,7 +18,7 @@ namespace ScriptableObjectScripts.UI
         [SerializeField] private Material buttonPressedMaterial;
         public Material ButtonButtonInactiveMaterial => buttonInactiveMaterial;
         public Material ButtonPressedMaterial => buttonPressedMaterial;
-        public WorkersLabel LabelPrefab => labelPrefab;
+        public global::WorkersLabel LabelPrefab => labelPrefab;
         public Color NormalLabelColor => normalLabelColor;
         public Color SelectedLabelColor => selectedLabelColor;
         public Color SelectedLabelHeaderColor => selectedLabelHeaderColor;

@@ -177,9 +177,9 @@ namespace UI.InfoPanels
                 return;
             }
             
-            // For an occupied bed, the occupied icon is visible only in the morning time of day
-            // and hidden at every other time of day.
-            if (newTimeOfDay.TimeOfDayType == TimesOfDayContainer.TimeOfDayType.Morning)
+            // For an occupied bed, the occupied icon is visible only in the day and hidden at
+            // night.
+            if (newTimeOfDay.TimeOfDayType == TimeOfDayType.Day)
             {
                 _occupiedBedIcon.gameObject.SetActive(true);
             }

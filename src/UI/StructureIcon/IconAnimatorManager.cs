@@ -19,7 +19,7 @@ namespace UI.StructureIcon
         private readonly List<IconAnimationCommandBase> _animationCommandsToBePlayed = new();
         private IconAnimationCommandBase _currentAnimatingAnimationCommand;
         protected NoPathIconAnimationCommand NoPathIconAnimationCommand;
-        protected Gameplay.Rebuilding.Notifications.NotificationType _previousNotificationType;
+        protected Gameplay.Notifications.NotificationType _previousNotificationType;
         
         protected IconAnimatorManager(IconAnimatorController iconAnimatorController, CoroutineRunner coroutineRunner)
         {
@@ -28,8 +28,8 @@ namespace UI.StructureIcon
             NoPathIconAnimationCommand = new NoPathIconAnimationCommand(iconAnimatorController);
         }
 
-        public abstract void ShowNotification(Gameplay.Rebuilding.Notifications.NotificationType notificationType, ResourceID resourceID = ResourceID.None);
-        public abstract void WithdrawPreviousNotification(Gameplay.Rebuilding.Notifications.NotificationType newType);
+        public abstract void ShowNotification(Gameplay.Notifications.NotificationType notificationType, ResourceID resourceID = ResourceID.None);
+        public abstract void WithdrawPreviousNotification(Gameplay.Notifications.NotificationType newType);
         
         protected void TryAddAnimationCommand(IconAnimationCommandBase animationCommand)
         {

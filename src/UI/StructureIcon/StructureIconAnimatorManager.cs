@@ -1,5 +1,5 @@
 using Gameplay.GameResources;
-using Gameplay.Rebuilding.Notifications;
+using Gameplay.Notifications;
 using UI.StructureIcon.Commands;
 
 namespace UI.StructureIcon

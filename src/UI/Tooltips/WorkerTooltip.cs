@@ -81,14 +81,14 @@ namespace UI.Tooltips
                     workerJob.text = _unemployedTranslation;
                     // Find returns default when no label matches the employment type. The icon
                     // lookup then depends on WorkersLabel being set up for every type used.
-                    WorkersLabel thisWorkerWork = workersData.labels.Find(p => p.id == Employment.Unemployed);
+                    var thisWorkerWork = workersData.labels.Find(p => p.id == Employment.Unemployed);
                     workIcon.sprite = thisWorkerWork.icon;
                 }
             }
             else
             {
                 workerJob.text = LEManager.Get(worker.WorkModule.CurrentWork.EmploymentType().ToString());
-                WorkersLabel thisWorkerWork = workersData.labels.Find(p => p.id == worker.WorkModule.CurrentWork.EmploymentType());
+                var thisWorkerWork = workersData.labels.Find(p => p.id == worker.WorkModule.CurrentWork.EmploymentType());
                 workIcon.sprite = thisWorkerWork.icon;
             }
 

@@ -19,7 +19,7 @@ namespace Gameplay.CollisionDetections.Reactions
             SetLeaderBuffState(false);
         }
 
-        protected override void OnObjectDetected(Core.ExtendedMonoBehavior obj)
+        protected override void OnObjectDetected(global::Core.ExtendedMonoBehavior obj)
         {
             if (obj is not Group leader) return;
             if (!leader.Draft.FractionLeader) return;
@@ -33,7 +33,7 @@ namespace Gameplay.CollisionDetections.Reactions
             }
         }
 
-        protected override void OnObjectUndetected(Core.ExtendedMonoBehavior obj)
+        protected override void OnObjectUndetected(global::Core.ExtendedMonoBehavior obj)
         {
             if (obj is not Group leader) return;
 

@@ -41,7 +41,7 @@ namespace Gameplay.CollisionDetections.Reactions
             Group.ReactToGroupSpotted(group);
         }
 
-        protected override void OnObjectDetected(ExtendedMonoBehavior obj)
+        protected override void OnObjectDetected(global::Core.ExtendedMonoBehavior obj)
         {
             if (obj is Vehicle vehicle)
             {
@@ -49,7 +49,7 @@ namespace Gameplay.CollisionDetections.Reactions
             }
         }
 
-        protected override void OnObjectUndetected(ExtendedMonoBehavior obj)
+        protected override void OnObjectUndetected(global::Core.ExtendedMonoBehavior obj)
         {
         
         }

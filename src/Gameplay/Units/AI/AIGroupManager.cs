@@ -2,7 +2,6 @@ using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.Rebuilding;
-using Gameplay.Rebuilding.Notifications;
 using Gameplay.Units.Enemy.TargetAppetite;
 using Gameplay.Units.Targets;
 using JetBrains.Annotations;

@@ -32,6 +32,7 @@ using Gameplay.Units.Modifiers;
 using Gameplay.Units.Movements;
 using Gameplay.Units.Player;
 using Gameplay.Units.States;
+using IdleState = Gameplay.Units.Characters.States.IdleState;
 using Gameplay.Units.Virtual;
 using Gameplay.Units.Views;
 using Gameplay.Units.Workers;

@@ -80,7 +80,7 @@ namespace Gameplay.Units.Icons
             weaponIcon.gameObject.SetActive(active);
         }
 
-        public override void ShowTooltipPopup(Radio.RadioMessage radioMessage)
+        public override void ShowTooltipPopup(global::Radio.RadioMessage radioMessage)
         {
             string message = radioMessage.GetTooltipText(); ;
             unitRadioPopup.SetOutlineColor(radioMessage);

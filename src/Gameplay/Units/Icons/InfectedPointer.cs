@@ -37,7 +37,7 @@ namespace Gameplay.Units.Icons
         {
         }
 
-        public override void ShowTooltipPopup(Radio.RadioMessage radioMessage)
+        public override void ShowTooltipPopup(global::Radio.RadioMessage radioMessage)
         {
         }
 

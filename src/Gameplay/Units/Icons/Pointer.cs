@@ -73,7 +73,7 @@ namespace Gameplay.Units.Icons
         public abstract void UpdateStatusIcon(PlayerGroupStatusHandler playerGroupStatusHandler);
         public abstract void SetWeaponIcon(Sprite icon);
         public abstract void SetWeaponIconState(bool active);
-        public abstract void ShowTooltipPopup(Radio.RadioMessage radioMessage);
+        public abstract void ShowTooltipPopup(global::Radio.RadioMessage radioMessage);
         public abstract void UpdateSquadCount(int count, int countMax);
         public abstract void SetTargetType(bool targetIsBuilding);
         public abstract void ShowStatuses();

@@ -2,6 +2,6 @@ namespace Gameplay.Units.Movements
 {
     public interface IMovable
     {
-        CharacterMovement Movement { get; }
+        Movement Movement { get; }
     }
 }
