@@ -11,6 +11,7 @@ using MapOperator.Runtime.Providers.Downloaders;
 using MapOperator.Runtime.Utils.Async;
 using MapTiler.TileValidation;
 using UnityEngine;
+using MapConfig = MapEssentials.MapConfig;
 
 public class TileSelectConfirmSender : MonoBehaviour
 {

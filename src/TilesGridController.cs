@@ -36,6 +36,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Zenject;
+using MapConfig = MapEssentials.MapConfig;
 
 public class TilesGridController : MonoBehaviour, ITilesController
 {

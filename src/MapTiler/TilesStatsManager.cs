@@ -14,6 +14,7 @@ using MapOperator.Runtime.Providers.Downloaders;
 using MapOperator.Runtime.ResultHandlers;
 using MapOperator.Runtime.Utils.Async;
 using UnityEngine;
+using MapConfig = MapEssentials.MapConfig;
 
 namespace MapTiler
 {

@@ -27,7 +27,6 @@ using UI;
 using UnityEngine;
 using Zenject;
 using PlaceTypeToSpawn = SpawnSystem.SpawnSettings.PlaceTypeToSpawn;
-using ContentStateController = SaveHandler.SaveData.ContentStateController;
 
 namespace EventsSystem.Objectives
 {
@@ -277,7 +276,7 @@ namespace EventsSystem.Objectives
                     break;
 
                 case ObjectiveType.UnlockContent:
-                    ContentStateController.OnContentStateChanged += CheckIsContentUnlocked;
+                    SaveHandler.SaveData.ContentStateController.OnContentStateChanged += CheckIsContentUnlocked;
                     break;
 
                 case ObjectiveType.ScavengeResource:
@@ -463,7 +462,7 @@ namespace EventsSystem.Objectives
         {
             if (changedContentState.Unlocked && changedContentState.Id == contentId)
             {
-                ContentStateController.OnContentStateChanged -= CheckIsContentUnlocked;
+                SaveHandler.SaveData.ContentStateController.OnContentStateChanged -= CheckIsContentUnlocked;
                 Complete();
             }
         }

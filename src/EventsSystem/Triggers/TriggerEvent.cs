@@ -72,7 +72,7 @@ namespace EventsSystem.Triggers
 		public bool notMarkedByDifferentMarker = true;
 
 		[ShowIf("GroupIdRelated")]
-		[ValueDropdown("@"+nameof(ActionDraft) + "." + nameof(ActionDraft.GroupIds))]
+		[ValueDropdown("@"+nameof(ActionDraft) + "." + nameof(ActionDraft.GetGroupTypes))]
 		public string groupId;
 
 		[ShowIf("ScavengeStarted")] public string specificPoiGroup;

@@ -11,6 +11,7 @@ using Zenject;
 using Utilities;
 using Utilities.Extensions;
 using Utilities.ValueTypes;
+using static Utilities.PathfindingUtils;
 
 namespace Gameplay.Rebuilding
 {

@@ -204,7 +204,7 @@ namespace UI.InfoPanels
             }
         }
         
-        public void ShowModule(AreaWork areaWork)
+        public void ShowModule(Gameplay.Units.Workers.AreaWork areaWork)
         {
             _notificationSource = areaWork;
             if (_notificator != null)

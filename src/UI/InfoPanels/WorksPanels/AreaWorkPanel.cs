@@ -27,7 +27,7 @@ namespace UI.InfoPanels.WorksPanels
         [SerializeField] private RectTransform scavengedResourcesContainer;
         [HideInInspector] public ResourcesDataContainer ResourcesDataContainer;
         
-        private AreaWork _areaWork;
+        private Gameplay.Units.Workers.AreaWork _areaWork;
 
         private readonly Dictionary<ResourceData, float> _resources =
             new Dictionary<ResourceData, float>();
@@ -64,7 +64,7 @@ namespace UI.InfoPanels.WorksPanels
 
             // When the work is not an AreaWork the panel keeps the base setup but shows no
             // resources.
-            _areaWork = workBase as AreaWork;
+            _areaWork = workBase as Gameplay.Units.Workers.AreaWork;
 
             if (_areaWork == null)
                 return;
@@ -90,7 +90,7 @@ namespace UI.InfoPanels.WorksPanels
             base.ClosePanel();
         }
 
-        private void SetResources(AreaWork areaWork)
+        private void SetResources(Gameplay.Units.Workers.AreaWork areaWork)
         {
             foreach (var resource in areaWork.Profit)
             {
@@ -103,7 +103,7 @@ namespace UI.InfoPanels.WorksPanels
         /// Profit holds what is left; recovered is starting minus remaining. Example: starting 40
         /// and remaining 15 show 25 of 40.
         /// </summary>
-        private void UpdateResources(AreaWork areaWork)
+        private void UpdateResources(Gameplay.Units.Workers.AreaWork areaWork)
         {
             UpdateResources(areaWork.Profit);
 
