@@ -40,7 +40,7 @@ namespace Gameplay.ObjectsSearching
         
         public Fraction Fraction;
         public string MarkerID;
-        public Core.States.StateType StateType;
+        public global::Core.States.StateType StateType;
         public string PoiGroup;
         public bool ConditionSpecificId => ContainsCondition(Gameplay.ObjectsSearching.SearchConditions.SpecificId);
         public bool ConditionSpecificType => ContainsCondition(Gameplay.ObjectsSearching.SearchConditions.SpecificType);

@@ -87,7 +87,7 @@ namespace Gameplay.Vehicles.Collision
             if (c.IsInsideEnterable())
                 return false;
             
-            if (c.IsInGroup && c.Group.StateMachine.InState(Core.States.StateType.Hiding))
+            if (c.IsInGroup && c.Group.StateMachine.InState(global::Core.States.StateType.Hiding))
                 return false;
 
             return true;

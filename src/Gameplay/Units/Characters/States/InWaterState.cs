@@ -4,7 +4,7 @@ namespace Gameplay.Units.Characters.States
 	{
 		public InWaterState(Character character) : base(character) {}
         
-		public override Core.States.StateType Type => Core.States.StateType.InWater;
+		public override global::Core.States.StateType Type => global::Core.States.StateType.InWater;
 
 		/// <summary>
 		/// Movement stays enabled only while in water; OnEnd switches it off again, so the state

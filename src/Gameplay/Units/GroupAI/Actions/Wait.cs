@@ -14,7 +14,7 @@ namespace Gameplay.Units.GroupAI.Actions
 
 		public Wait(float seconds) => _seconds = seconds;
 
-		protected override global::AI.BehaviourTreeStatus OnTick()
+		protected override BehaviourTreeStatus OnTick()
 		{
 			// Gameplay time is used, so a paused game does not count down.
 			if ((_currentTime -= TimeController.GameplayDeltaTime) > 0f)

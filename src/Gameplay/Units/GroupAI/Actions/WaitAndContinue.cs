@@ -13,7 +13,7 @@ namespace Gameplay.Units.GroupAI.Actions
 
 		public WaitAndContinue(float time) => this.time = time;
 
-		protected override global::AI.BehaviourTreeStatus OnTick()
+		protected override BehaviourTreeStatus OnTick()
 		{
 			if ((currentTime -= TimeController.GameplayDeltaTime) > 0f)
 				return BehaviourTreeStatus.Failure;

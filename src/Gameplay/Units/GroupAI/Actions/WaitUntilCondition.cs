@@ -15,7 +15,7 @@ namespace Gameplay.Units.GroupAI.Actions
 			_condition = condition;
 		}
 
-		protected override global::AI.BehaviourTreeStatus OnTick()
+		protected override BehaviourTreeStatus OnTick()
 		 => _condition() ? BehaviourTreeStatus.Success : BehaviourTreeStatus.Running;
 	}
 }

@@ -17,7 +17,7 @@ namespace Gameplay.Units.IndividualAI.Controls
 				_character = character;
 			}
 
-			protected override global::AI.BehaviourTreeStatus OnTick()
+			protected override BehaviourTreeStatus OnTick()
 			{
 				// Exit is called on every tick until the character is no longer inside.
 				_character.Exit();

@@ -12,7 +12,7 @@ namespace Gameplay.Units.IndividualAI.Controls
 			_character = character;
 		}
 
-		protected override global::AI.BehaviourTreeStatus OnTick()
+		protected override BehaviourTreeStatus OnTick()
 		{
 			// Running until the destination is reached; it never fails.
 			return !_character.Movement.HasReachedDestination() ? BehaviourTreeStatus.Running :

@@ -18,7 +18,7 @@ namespace Gameplay.Units.IndividualAI.Controls
 			this.worker = worker;
 		}
 
-		protected override global::AI.BehaviourTreeStatus OnTick()
+		protected override BehaviourTreeStatus OnTick()
 		{
 			if (canSpeak && !worker.ResourceInHandModule.DoesAnyStockroomHasFreeSpace())
 			{
