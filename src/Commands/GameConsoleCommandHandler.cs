@@ -66,13 +66,11 @@ using Gameplay.CollisionDetections;
 using Gameplay.GameResources.ResourceCratesAlignment;
 using Gameplay.PathfindingSystems.Requests;
 using Gameplay.Units.Enemy;
-using Laungage;
 using Controllers.Time;
 using Controllers.Weather;
 using Expedition;
 using GameSeek;
 using JutsuGamesConfig.Runtime;
-using JutsuGamesConfig.Runtime.Config.Runtime;
 using Launcher;
 using MapEssentials;
 using MapEssentials.TileCulling;
@@ -109,6 +107,7 @@ using Opencoding.CommandHandlerSystem;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using Tree = Gameplay.ObjectOnMap.Tree;
+using ConditionsType = EventsSystem.Conditions.ConditionsType;
 using static LogPrinter;
 
 namespace Commands

@@ -71,7 +71,6 @@ using Gameplay.Networking.Server;
 using Gameplay.Tutorials;
 using GameOpsReporter;
 using Gameplay.MapResources;
-using JutsuGamesConfig.Data;
 using Opencoding.Console;
 
 
@@ -127,7 +126,7 @@ namespace Gameplay.Rebuilding
         #endregion
 
 
-        public OpponentsContainer OpponentsContainer { get; } = new OpponentsContainer();
+        public TargetableComponent OpponentsContainer { get; } = new TargetableComponent();
         public abstract TargetType TargetType { get; }
 
         public int OpponentNumber => OpponentsContainer.TargetedBy.Count;
