@@ -7,6 +7,7 @@ using MapOperator.Runtime.Data;
 using MapOperator.Runtime.MapObjects;
 using UnityEngine;
 using MapOperator.Runtime.Utils.Extensions;
+using Building = Gameplay.Buildings.Building;
 
 /// <summary>
 /// Chooses buildings by footprint surface and height, with an extended tolerance band used when the

@@ -32,8 +32,14 @@ namespace MapEssentials.Generators
         private float _tilesDone;
         
         private ServerUserData _serverUserData;
+        private readonly MapOperator.Runtime.Providers.Downloaders.IRequestsDispatcher _requestsDispatcher;
 
         public ServerUserData ServerUserData => _serverUserData;
+
+        public IEnumerable<MapOperator.Runtime.Providers.Downloaders.IRequestsDispatcher> GetDispatchers()
+        {
+            yield return _requestsDispatcher;
+        }
 
         public ExpeditionTilesGenerator(TileGrid tileGrid, 
             MapOperator.Runtime.Providers.Downloaders.DataRequestsDispatcher requestsDispatcher,
@@ -43,6 +49,7 @@ namespace MapEssentials.Generators
             _stats = new ConcurrentDictionary<GoogleGeoTileCoordinate, TileStats>();
             _tiles = new List<Provider<TileStats>>();
             _statsManager = statsManager;
+            _requestsDispatcher = requestsDispatcher;
             CreateProvidersCollection(tileGrid, requestsDispatcher, tileStatsGeneratorConfig);
             // The stats manager is disposed right after its entries are copied in the constructor,
             // so it is not used after this point.

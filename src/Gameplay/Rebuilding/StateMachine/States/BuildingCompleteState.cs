@@ -11,6 +11,7 @@ using MapOperator.Runtime.MapObjects;
 using UI.InfoPanels.WorksPanels;
 using UnityEngine;
 using Zenject;
+using Building = Gameplay.Buildings.Building;
 
 namespace Gameplay.Rebuilding.StateMachine.States {
 	public class BuildingCompleteState : CompleteState {
