@@ -22,7 +22,7 @@ namespace Serialization.Data.Citizens
         public Vector3 Position { get; private set; }
 
         [JsonProperty]
-        public SerializedData ResourceInHand { get; private set; }
+        public Resource.SerializedData ResourceInHand { get; private set; }
 
         /// <summary>
         /// Parameterless constructor for deserialization; _character stays null on this path.
