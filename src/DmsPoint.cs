@@ -15,5 +15,5 @@ public class DmsPoint
     /// Minutes and Seconds print as stored.
     /// </summary>
     public override string ToString() =>
-        $"{Math.Abs(Degrees)}º{Minutes}'{Seconds}{(Type == PointType.Latitude ? Degrees < 0 ? "S" : "N" : Degrees < 0 ? "W" : "E")}";
+        $"{Math.Abs(Degrees)}º{Minutes}'{Seconds}{(Type == PointType.Lat ? Degrees < 0 ? "S" : "N" : Degrees < 0 ? "W" : "E")}";
 }

@@ -27,8 +27,8 @@ public class PoiColorHandler : MonoBehaviour
 
     public void SetColor(GameplayPoiGroup group)
     {
-        // A null group and a Neutral group both get the default colouring.
-        if (group != null && group.Archetype != GameplayPoiGroup.POIArchetype.Neutral)
+        // A null group and a group without archetype both get the default colouring.
+        if (group != null && group.Archetype != Gameplay.ObjectOnMap.POI.PoiArchetype.None)
             SetGroupColor(group);
         else SetDefaultColor();
     }

@@ -69,7 +69,7 @@ namespace Scripts.UI.Buttons
             {
                 _decisionPopupController.Show(
                     TranslationHelper.NotAvailableInVS,
-                    new PopupButtonSettings("Code.popup_ok"),
+                    new PopupButtonSettings("Code.popup_ok", null),
                     null,
                     "Not_Avaiable_VS"
                 );
