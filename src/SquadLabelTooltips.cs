@@ -41,8 +41,8 @@ public class SquadLabelTooltips : MonoBehaviour
 
     public void OnStatusChange(PlayerGroupStatus playerGroupStatus)
     {
-        // While the status is Free, the status tooltip keeps its last text.
-        if (playerGroupStatus == PlayerGroupStatus.Free)
+        // While the status is None, the status tooltip keeps its last text.
+        if (playerGroupStatus == PlayerGroupStatus.None)
             return;
 
         var baseWeaponString = Language.LEManager.Get(StatusUiElementID);

@@ -152,7 +152,7 @@ namespace Audio
                 return;
             }
 
-            AudioClip clip = type == CharacterType.Soldier
+            AudioClip clip = type == CharacterType.Human
                 ? SoundEffectsHandler.VoicesSfxHandler.GetSquadMemberDieRandomClip()
                 : SoundEffectsHandler.VoicesSfxHandler.GetHordeDieRandomClip(_groupDraft);
 

@@ -1344,7 +1344,7 @@ namespace EventsSystem
         {
             // Nothing is reassigned unless a shared weapon or per-member weapons are set. Only
             // members still holding the default melee weapon are re-armed.
-            if (actionDraft.weaponId == ResourceID.nothing && actionDraft.membersWeapon.IsNullOrEmpty())
+            if (actionDraft.weaponId == ResourceID.None && actionDraft.membersWeapon.IsNullOrEmpty())
             {
                 return;
             }

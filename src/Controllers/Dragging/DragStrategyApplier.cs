@@ -28,7 +28,7 @@ namespace Controllers.Dragging
                 UseUnhoveredStrategy(dragData);
                 return;
             }
-            if (dragData.DraggedResource != ResourceID.NotSet)
+            if (dragData.DraggedResource != ResourceID.None)
             {
                 UseResourceStrategy(dragData, hoveredUiObjects);
                 return;

@@ -68,9 +68,9 @@ namespace Controllers.Exchange
 
 		private void HandleSquadStatusChanged()
 		{
-			// Idle and Passive are the only statuses compatible with an ongoing exchange.
+			// Idle and None are the only statuses compatible with an ongoing exchange.
 			if (SquadInExchange.PlayerGroupStatusHandler.Status != PlayerGroupStatus.Idle &&
-			    SquadInExchange.PlayerGroupStatusHandler.Status != PlayerGroupStatus.Passive)
+			    SquadInExchange.PlayerGroupStatusHandler.Status != PlayerGroupStatus.None)
 			{
 				InterruptExchange();
 			}

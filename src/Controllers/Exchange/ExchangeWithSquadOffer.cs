@@ -112,11 +112,11 @@ namespace Controllers.Exchange
 
 
         /// <summary>
-        /// Both Idle and OutOfMapIdle keep the exchange alive. Any other status ends it.
+        /// Both Idle and None keep the exchange alive. Any other status ends it.
         /// </summary>
         private void HandleSecondSquadStatusChanged()
         {
-            if (_secondSquad.PlayerGroupStatusHandler.Status != Gameplay.Units.Player.PlayerGroupStatus.Idle && _secondSquad.PlayerGroupStatusHandler.Status != Gameplay.Units.Player.PlayerGroupStatus.OutOfMapIdle)
+            if (_secondSquad.PlayerGroupStatusHandler.Status != Gameplay.Units.Player.PlayerGroupStatus.Idle && _secondSquad.PlayerGroupStatusHandler.Status != Gameplay.Units.Player.PlayerGroupStatus.None)
             {
                 InterruptExchange();
             }

@@ -29,7 +29,7 @@ namespace Gameplay.Units
 
         private void TellOnRadio(RadioTellingInfo radioTellingInfo)
         {
-            if(group.Fraction is not FractionID.player || _isTurnedOff) return;
+            if(group.Fraction is not Fraction.Player || _isTurnedOff) return;
             // The tooltip is shown when the controller plays the message, not when it is queued.
             radioTellingInfo.RadioAction = () =>
             {

@@ -350,7 +350,7 @@ namespace UI.InfoPanels
         {
             if (ColorsMaterialsConfig.Instance.dictionaryColors.SquadStatus.ContainsKey(playerGroupStatusHandler.Status))
             {
-                if (playerGroupStatusHandler.Status == PlayerGroupStatus.InFight ||
+                if (playerGroupStatusHandler.Status == PlayerGroupStatus.Attack ||
                     playerGroupStatusHandler.Status == PlayerGroupStatus.Idle)
                 {
                     _warningsContainer.RemoveWarning(SquadStatusTranslationKey);

@@ -663,7 +663,7 @@ namespace UI.InfoPanels
             }
 
             // Unknown or empty resource types cannot be discarded.
-            if (resourcePanel.ResourceCrate.ResourceID == ResourceID.res_unknown || resourcePanel.ResourceCrate.ResourceID == ResourceID.none)
+            if (resourcePanel.ResourceCrate.ResourceID == ResourceID.res_unknown || resourcePanel.ResourceCrate.ResourceID == ResourceID.None)
             {
                 return;
             }

@@ -16,7 +16,7 @@ namespace UI.InfoPanels
             foreach (ResourceID resource in resourcesContainer.Resources.Keys)
             {
                 // Zero or negative amounts, res_none and the basic melee weapon never get a slot.
-                if (resourcesContainer.Resources[resource] <= 0 || resource == ResourceID.res_none || resource == ResourceID.eq_basic_melee_weapon) continue;
+                if (resourcesContainer.Resources[resource] <= 0 || resource == ResourceID.None || resource == ResourceID.eq_basic_melee_weapon) continue;
 
                 for (int i = 0; i < resourcesContainer.Resources[resource]; i++)
                 {

@@ -194,7 +194,7 @@ namespace UI.InfoPanels
             for (int i = 0; i < _resourcesTypesInContainer.Count; i++)
             {
                 if (resourcesContainer.Resources[_resourcesTypesInContainer[i]] <= 0 ||
-                    _resourcesTypesInContainer[i] == ResourceID.res_none ||
+                    _resourcesTypesInContainer[i] == ResourceID.None ||
                     _resourcesTypesInContainer[i] == ResourceID.eq_basic_melee_weapon)
                     continue;
 

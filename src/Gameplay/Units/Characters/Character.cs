@@ -698,7 +698,7 @@ namespace Gameplay.Units.Characters
         /// </summary>
         private bool IsCharacterWorker()
         {
-            return Type == CharacterType.Workers && _group == null &&
+            return Type == CharacterType.Human && _group == null &&
                    (GameInput.CursorsManager.IsCursorDefault() || (GameInput.CursorsManager.CurrentCursor as SquadCursor) != null);
         }
 
@@ -784,12 +784,12 @@ namespace Gameplay.Units.Characters
             return Vector3.Magnitude(Position - position) <= Stats.NightViewRange;
         }
 
-        public bool IsWorker => Type == CharacterType.Workers && !IsInGroup;
+        public bool IsWorker => Type == CharacterType.Human && !IsInGroup;
 
         /// <summary>
         /// Only a Workers-type character in a player-fraction group counts as a soldier.
         /// </summary>
-        public bool IsSoldier => Type == CharacterType.Workers && IsInGroup && Group.Fraction == Fraction.Player;
+        public bool IsSoldier => Type == CharacterType.Human && IsInGroup && Group.Fraction == Fraction.Player;
 
         public bool IsChild => _characterInfo.Age < _charactersConfig.adultAge;
 

@@ -384,7 +384,7 @@ namespace Gameplay.Units.Movements
 		{
 			ResetTarget();
 			_group.Pointer.SetTargetType(true);
-			_pathDrawer.SetLineType(_group.TargetHandler.HasTarget() ? LineType.Retarget : LineType.Normal);
+			_pathDrawer.SetLineType(_group.TargetHandler.HasTarget() ? LineType.Attack : LineType.Normal);
 			_enterableTarget = enterable;
 			MarkEnterableAsTarget();
 			if (_group.VehicleHandler.HaveVehicle())

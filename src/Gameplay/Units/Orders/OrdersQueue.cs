@@ -203,13 +203,13 @@ namespace Gameplay.Units.Orders
             if (_currentOrder != null)
             {
                 _result.Add(new OrderLine(_currentOrder.GetTargetPosition(),
-                    _currentOrder is AttackGroupOrder ? LineType.AttackLine : LineType.DefaultLine));
+                    _currentOrder is AttackGroupOrder ? LineType.Attack : LineType.Normal));
             }
 
             foreach (Order order in _orders)
             {
                 _result.Add(new OrderLine(order.GetTargetPosition(),
-                    order is AttackGroupOrder ? LineType.AttackLine : LineType.DefaultLine));
+                    order is AttackGroupOrder ? LineType.Attack : LineType.Normal));
             }
 
             return _result;
