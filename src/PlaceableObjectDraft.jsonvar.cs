@@ -603,7 +603,7 @@ public class PlaceableObjectDraft : SerializedScriptableObject
     /// </summary>
     public bool IsPlaceableStructure()
     {
-        return PlaceableObjectType != PlaceableObjectType.BuildingAbandoned &&
+        return PlaceableObjectType != PlaceableObjectType.Building &&
                PlaceableObjectType != PlaceableObjectType.AdoptBuilding;
     }
 

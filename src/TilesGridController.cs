@@ -443,7 +443,7 @@ public class TilesGridController : MonoBehaviour, ITilesController
                 ShowIslandAreaWarning();
                 return;
             }
-            if((result.type == TileValidator.ValidationResultType.IsPlayable) || suggestedMapContainer.IsSuggested(currentTileCoord))
+            if((result.type == TileValidator.ValidationResultType.TileIsPlayable) || suggestedMapContainer.IsSuggested(currentTileCoord))
             {
                 _customizeController.Show(tileSelector.CurrentCityName);
             }

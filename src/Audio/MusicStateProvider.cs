@@ -102,24 +102,24 @@ namespace Audio
         }
 
         /// <summary>
-        /// Day tension is only Default or MaxTense. Night and megastorm tension can be Default,
-        /// WaitingInFight or InFight, and fighting overrides a visible horde.
+        /// Day tension is only Calm or InFight. Night and megastorm tension can be Calm,
+        /// InVisibleArea or InFight, and fighting overrides a visible horde.
         /// </summary>
         void SetTensionParam()
         {
-            var tension = MusicTension.Default;
+            var tension = MusicTension.Calm;
             if (_weatherController.CurrentWeather.IsMegaStorm())
             {
-                tension = _isHordeVisible ? MusicTension.WaitingInFight : MusicTension.Default;
+                tension = _isHordeVisible ? MusicTension.InVisibleArea : MusicTension.Calm;
                 tension = _inFightTension ? MusicTension.InFight : tension;
             }
             else if (_isDayTime)
             {
-                tension = _inFightTension ? MusicTension.MaxTense : MusicTension.Default;
+                tension = _inFightTension ? MusicTension.InFight : MusicTension.Calm;
             }
             else
             {
-                tension = _isHordeVisible ? MusicTension.WaitingInFight : MusicTension.Default;
+                tension = _isHordeVisible ? MusicTension.InVisibleArea : MusicTension.Calm;
                 tension = _inFightTension ? MusicTension.InFight : tension;
             }
             

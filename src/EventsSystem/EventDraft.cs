@@ -133,7 +133,7 @@ namespace EventsSystem
 				{
 					isAllowedToTrigger = isCurrentConditionSuccessful;
 				}
-				else if (conditionsExpressions[i - 1].mathOperator == MathOperator.AND)
+				else if (conditionsExpressions[i - 1].mathOperator == MathOperator.And)
 				{
 					isAllowedToTrigger &= isCurrentConditionSuccessful;
 				}

@@ -307,8 +307,8 @@ namespace EventsSystem
                     _markersController.SpawnMarker(group.Position, triggerSettings.markerId,
                             triggerSettings.markerHidden,
                             group.Clickable,
-                            group.Fraction == Fraction.Player ? SpawnSystem.SpawnSettings.PlaceTypeToSpawn.FriendlyCivilian :
-                            SpawnSystem.SpawnSettings.PlaceTypeToSpawn.EnemyInfected);
+                            group.Fraction == Fraction.Player ? SpawnSystem.SpawnSettings.PlaceTypeToSpawn.Squad :
+                            SpawnSystem.SpawnSettings.PlaceTypeToSpawn.Horde);
                     break;
                 case ExpeditionTilerTile expeditionTile:
                     _markersController.SpawnMarker(expeditionTile.Pivot, triggerSettings.markerId,

@@ -56,7 +56,7 @@ namespace EventsSystem
                     // trigger, so the list can hold duplicates.
                     foreach (var triggerEvent in eventDraft.triggers)
                     {
-                        if (triggerEvent.triggerType == EventsSystem.Triggers.TriggerType.OnGameStarted)
+                        if (triggerEvent.triggerType == EventsSystem.Triggers.TriggerType.GameStarted)
                         {
                             result.Add(eventDraft);
                         }

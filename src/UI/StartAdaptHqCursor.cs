@@ -60,7 +60,7 @@ namespace UI
 
             // Press starts a horizontal partial adapt; selection for the headquarters happens on
             // release.
-            if (_activeBuildingUnderCursor != null && _activeBuildingUnderCursor.FirstHqPossibility == FirstHqPossibility.Allowed && _hqSetterController.CanBeHorizontallyAdapted(_activeBuildingUnderCursor))
+            if (_activeBuildingUnderCursor != null && _activeBuildingUnderCursor.FirstHqPossibility == FirstHqPossibility.CouldBe && _hqSetterController.CanBeHorizontallyAdapted(_activeBuildingUnderCursor))
             {
                 _hqSetterController.StartHorizontalPartialAdapt(
                     _activeBuildingUnderCursor,
@@ -86,7 +86,7 @@ namespace UI
             if (_activeBuildingUnderCursor == null)
                 return;
 
-            if (_activeBuildingUnderCursor.FirstHqPossibility == FirstHqPossibility.Allowed)
+            if (_activeBuildingUnderCursor.FirstHqPossibility == FirstHqPossibility.CouldBe)
                 OnBuildingForHqSelected?.Invoke(_activeBuildingUnderCursor,
                     _firstHqConfig.AdaptValueFor(_activeBuildingUnderCursor));
         }
@@ -105,7 +105,7 @@ namespace UI
                 {
                     // Every hovered building is tracked and shown in the tooltip; only allowed
                     // ones get the headquarters outline.
-                    if (building.FirstHqPossibility == FirstHqPossibility.Allowed)
+                    if (building.FirstHqPossibility == FirstHqPossibility.CouldBe)
                     {
                         building.Outline.SetAsSelectingForHq();
                     }

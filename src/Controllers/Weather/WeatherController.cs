@@ -130,10 +130,10 @@ namespace Controllers.Weather
             Shader.SetGlobalFloat(_frostId, 0);
             Shader.SetGlobalFloat(_grassId, 1);
 
-            // With the Infinite generation method only the shader globals and save signal are set
+            // With weather generation Disabled only the shader globals and save signal are set
             // up; no time, map or precipitation hooks are made, and Start and OnDestroy return
             // early to match.
-            if (_weatherType == WeatherConfig.WeatherType.Infinite) return;
+            if (_weatherType == WeatherConfig.WeatherType.Disabled) return;
             _timeController = timeController;
             _timeChangerController = timeChangerController;
             _timeChangerController.OnTimeSpeedChange += ChangeWeatherSpeed;
@@ -170,7 +170,7 @@ namespace Controllers.Weather
 
         private void Start()
         {
-            if (_weatherType == WeatherConfig.WeatherType.Infinite) return;
+            if (_weatherType == WeatherConfig.WeatherType.Disabled) return;
             _timeController.OnDayChanged += UpdateForecast;
             _timeController.OnHourChangedManually += HourChangedManually;
             GameCamera.Active.OnZoomChange += rain.UpdatePosition;
@@ -595,7 +595,7 @@ namespace Controllers.Weather
 
         private void OnDestroy()
         {
-            if (_weatherType == WeatherConfig.WeatherType.Infinite) return;
+            if (_weatherType == WeatherConfig.WeatherType.Disabled) return;
             _timeController.AtSunrise -= Sunrise;
             _timeController.AtSunset -= Sunset;
             _timeController.OnDayChanged -= UpdateForecast;

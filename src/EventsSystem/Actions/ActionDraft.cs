@@ -200,7 +200,7 @@ namespace EventsSystem.Actions
 
         private bool ActionRelatedToMission => actionType is ActionType.StartMission or ActionType.AddMarker or ActionType.SpawnHorde;
 
-        private bool ActionRelatedToBuilding => actionType is ActionType.ChangeBuildingType or ActionType.SelectBuildingType or ActionType.PrepareToAdapt;
+        private bool ActionRelatedToBuilding => actionType is ActionType.SelectBuildingType or ActionType.PrepareToAdapt;
 
         public static IEnumerable GetBuildingsTypes => ObjectiveTypesData.BuildingObjectiveData.GetBuildingsTypes();
 

@@ -43,7 +43,7 @@ namespace Gameplay.Units {
       SetVehicle(vehicle);
       VehicleToTake = null;
       switch (vehicle.VehicleState) {
-        case Vehicle.VehicleStates.Normal:
+        case Vehicle.VehicleStates.Recovered:
           this.Group.Radio.SayVehicleTakenOver();
           break;
       }
@@ -314,7 +314,7 @@ namespace Gameplay.Units {
         this.Group.VehicleHandler.OpenCarAnimationSoldier();
       }
 
-      if (VehicleToTake.VehicleState == Vehicle.VehicleStates.Normal) {
+      if (VehicleToTake.VehicleState == Vehicle.VehicleStates.Recovered) {
         _takeVehicleTime = VehicleToTake.Data.TakeVehicleTime;
       } else if (VehicleToTake.VehicleState == Vehicle.VehicleStates.BrokenDown) {
         _takeVehicleTime = VehicleToTake.Data.RepairVehicleTime;

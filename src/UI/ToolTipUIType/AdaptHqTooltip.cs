@@ -90,7 +90,7 @@ namespace UI.ToolTipUIType
             {
                 ShowSelectionDescription();
             }
-            else if (building.FirstHqPossibility == FirstHqPossibility.Possible)
+            else if (building.FirstHqPossibility == FirstHqPossibility.CouldBe)
             {
                 ShowAdaptHqDescription(draft, building, adaptProgress);
             }

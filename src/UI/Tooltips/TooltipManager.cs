@@ -68,7 +68,7 @@ namespace UI.Tooltips
             {
                 TooltipType tooltipType = tooltipTypesContainer.GetByIndex(i);
 
-                if (tooltipType.AppStateToShowTooltip == AppStatesToShowTooltip.AnyState
+                if (tooltipType.AppStateToShowTooltip == AppStatesToShowTooltip.Global
                 || tooltipType.AppStateToShowTooltip == appStatesToShowTooltip)
                 {
                     GameObject prefab = tooltipType.Prefab;

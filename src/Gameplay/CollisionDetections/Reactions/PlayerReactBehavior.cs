@@ -81,7 +81,7 @@ namespace Gameplay.CollisionDetections.Reactions
         
             // The spotted signal fires only while the immigrants are not speaking and their
             // transmission has not played, so a repeated collision does not restart it.
-            if (immigrants.ImmigrantsState == ImmigrantsState.NotSpeaking && !immigrants.ImmigrantsTransmissionPlayed)
+            if (immigrants.ImmigrantsState == ImmigrantsState.None && !immigrants.ImmigrantsTransmissionPlayed)
             {
                 _signalBus.Fire(new ImmigrantsSpottedSignal(immigrants));
             }

@@ -191,7 +191,7 @@ namespace Gameplay.Research.UI
 
             // Tree and info are filled only when the research belongs to a type; for None only the
             // panel is opened.
-            if (researchTypeId != ResearchTypeID.None)
+            if (researchTypeId != ResearchTypeID.none)
             {
                 HighlightResearchType(researchGroup, researchTypeId);
                 DisplayResearchTree(researchGroup, researchTypeId);

@@ -153,7 +153,7 @@ namespace Gameplay.Research.UI
             _researchGroup = group;
 
             // Only the research group shows a scientific materials counter; laws keep it hidden.
-            if (group == ResearchGroup.research)
+            if (group == ResearchGroup.technology)
             {
                 scientificMaterialsParent.SetActive(true);
                 resourceTooltipTrigger.SetId(LEManager.Get(scientificMaterialsTranslationKey));

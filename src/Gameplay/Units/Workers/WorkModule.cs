@@ -267,8 +267,8 @@ namespace Gameplay.Units.Workers
         private void ExecuteWork(IWorkWithCost workWithCost)
         {
             GiveResource(workWithCost);
-            // On Resigned, the dispatcher is asked for a new resource for this worker.
-            if (workWithCost.Execute(_character) == WorkStatus.Resigned)
+            // On NoResources, the dispatcher is asked for a new resource for this worker.
+            if (workWithCost.Execute(_character) == WorkStatus.NoResources)
             {
                 workWithCost.GetResourcesDispatcher().AssignResource(_character);
             }

@@ -478,7 +478,7 @@ namespace MapEssentials.MapObjects.Modifiers
                 SetEntrancesColor(_building.Data.Color);
                 
                 FacadeType facade = _buildingMaterialsData.GetFacade(_building.Data.Tags);
-                if (facade == FacadeType.None)
+                if (facade == FacadeType.none)
                 {
                     var buildingScaleType = _abandonedScaleInformer.GetBuildingScaleTypeType(mapObject.Height, mapObject.Data.Surface);
                     BuildingMaterialsDataContainer.FacadeChance[] facadesChance = null;
