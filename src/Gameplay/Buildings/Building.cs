@@ -2049,6 +2049,14 @@ namespace Gameplay.Buildings
             SetValueToDecorationMaterial( fillValue, isUnderConstruction, RawBuilding.Balconies );
         }
 
+        public void DestroyDecorations()
+        {
+            foreach (MapObject decoration in RawBuilding.RoofElements.Concat<MapObject>(RawBuilding.Entrances).Concat(RawBuilding.Balconies))
+            {
+                decoration.Destroy();
+            }
+        }
+
         private void SetValueToDecorationMaterial( bool fillValue, bool isUnderConstruction, IEnumerable<MapObject> gpuMapObjects )
         {
             var fillValueName = "_AdaptationFill";

@@ -253,7 +253,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     {
                         return false;
                     }
-                    character.FightModule.Attack(attackBuilding, moveThrough: false, playIdle: false, dontMove: false);
+                    character.FightModule.Attack(attackBuilding);
                     return true;
                 }
             }
@@ -281,7 +281,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                 character.transform.rotation = Quaternion.LookRotation(dir);
             }
             
-            character.FightModule.Attack(attackable, moveThrough: false, playIdle: false, dontMove: false);
+            character.FightModule.Attack(attackable);
             return true;
         }
 
@@ -324,7 +324,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     points[i] = targetPoint.SetY(0f);
                     if (hit && character.FightModule.CanAttack(targetPoint))
                     {
-                        character.FightModule.Attack(structure, moveThrough: false, playIdle: false, dontMove: false);
+                        character.FightModule.Attack(structure);
                     }
                 }
                 else
@@ -378,7 +378,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     endPoints[endPointIndex] = character.Movement.Position;
                 }
                 
-                character.FightModule.Attack(structureTarget, moveThrough: false, playIdle: false, dontMove: false);
+                character.FightModule.Attack(structureTarget);
             }
             else if (canShoot == false && character.FightModule.IsAttackOnCooldown() == false)
             {
@@ -465,7 +465,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     
                     if (target.IsInsideEnterable() == false && character.FightModule.CanAttack(target, dontMove: true))
                     {
-                        character.FightModule.Attack(target, moveThrough: false, playIdle: false, dontMove: false);
+                        character.FightModule.Attack(target);
                     }
                 }
                 // If every character is already in range with a clear shot, the group holds
