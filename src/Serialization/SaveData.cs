@@ -243,13 +243,13 @@ namespace Serialization
             };
             foreach (TransmissionSystem.LogElementData logElement in data.TransmissionLog.LogElements)
             {
-                TransmissionLogLogic.LogDialogueLineData[] dialogueLineData = 
-                    new TransmissionLogLogic.LogDialogueLineData[logElement.LogDialogueLines.Length];
+                UI.TransmissionLogLogic.LogDialogueLineData[] dialogueLineData = 
+                    new UI.TransmissionLogLogic.LogDialogueLineData[logElement.LogDialogueLines.Length];
                 
                 for (int i = 0; i < logElement.LogDialogueLines.Length; i++)
                 {
                     var dialogueLine = logElement.LogDialogueLines[i];
-                    dialogueLineData[i] = new TransmissionLogLogic.LogDialogueLineData();
+                    dialogueLineData[i] = new UI.TransmissionLogLogic.LogDialogueLineData();
                     dialogueLineData[i].SetSpeaker(dialogueLine.Speaker);
                     dialogueLineData[i].SetTextToShow(dialogueLine.TextToShow);
                     if (dialogueLine.ShouldShowPosition)

@@ -473,12 +473,12 @@ namespace SpawnSystem
             IClickable clickable = searchableObject switch
             {
                 EventMarker x => x,
-                CustomBuildings.CustomBuildingMonoBehaviour x => x,
+                Gameplay.Rebuilding.CustomBuildings.CustomBuildingMonoBehaviour x => x,
                 Building x => x,
                 Farmland x => x,
-                Towers.Tower x => x,
-                Walls.MedievalWall x => x,
-                Walls.Wall x => x,
+                Gameplay.Rebuilding.Towers.Tower x => x,
+                Gameplay.Rebuilding.Walls.MedievalWall x => x,
+                Gameplay.Rebuilding.Walls.Wall x => x,
                 Group x => x.Clickable,
                 Vehicle x => x,
                 _ => null
