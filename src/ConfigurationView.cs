@@ -71,8 +71,7 @@ public class ConfigurationView : MonoBehaviour
         {
             if (_tilesGridController.tileSelector.CurrentTileCoord != Vector3Int.zero)
             {
-                MapEssentials.From112.WebServices.ConfigurationData configuratData = PrepareConfiguratData();
-                _tilesGridController.LoadTile(configuratData);
+                _tilesGridController.LoadTile();
                 Hide();
             }
         }

@@ -97,7 +97,7 @@ public class SquadCanvas : HiddenUIObject
 
     private void HideSquadPanel()
     {
-        squadTab.ChangePanelState(newPanelState: false);
+        squadTab.ChangePanelState(false);
     }
 
     public override void BlockInteraction()
@@ -123,7 +123,7 @@ public class SquadCanvas : HiddenUIObject
         }
         else if (SquadsController.SelectedSquadsCount == 1)
         {
-            _squadsController.ShowSquadInfoPanel(_squadsController.SelectedSquads[0], animate: true);
+            _squadsController.ShowSquadInfoPanel(_squadsController.SelectedSquads[0]);
         }
         if (!(CursorsManager.CurrentCursor is SquadCursor))
         {

@@ -604,7 +604,7 @@ public class TilesGridController : MonoBehaviour, ITilesController
         canvasGroup.alpha = alphaValue;
     }
 
-    public void Init(GoogleGeoTileCoordinate coords, int startZoom, bool blockSelector, bool selectCurrentTile, GeoCoordinate hqCoordinate = default)
+    public void Init(GoogleGeoTileCoordinate coords, int startZoom, bool blockSelector = false, bool selectCurrentTile = false, GeoCoordinate hqCoordinate = default)
     {
         IsActive = true;
         IsCurrentLocationSuggested = blockSelector;

@@ -284,7 +284,7 @@ namespace Commands
             {
                 // The save runs asynchronously without being awaited. Errors are routed through
                 // WrapErrors so they are not lost.
-                _ = SaveHandler.SaveGame(_map).WrapErrors();
+                SaveHandler.SaveGame(_map).WrapErrors();
             }
             else
             {

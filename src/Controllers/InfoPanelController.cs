@@ -70,7 +70,7 @@ namespace Controllers
         /// While blocked, panels get prepared without being shown; unblocking reactivates any panel
         /// that was hidden in that state.
         /// </summary>
-        public void BlockInfoPanels(bool state)
+        public void BlockInfoPanels(bool state = true)
         {
             _blockShowingInfoPanel = state;
             if (!state && CurrentDisplayedPanel && !CurrentDisplayedPanel.gameObject.activeSelf)

@@ -42,7 +42,7 @@ namespace Controllers
         private void OnDestroy() =>
             GameSettings.Instance.OnKeybindingsChanged -= HandleKeybindingsChanged;
 
-        public void BlockInputTips(bool block)
+        public void BlockInputTips(bool block = true)
         {
             _blockInputTips = block;
 

@@ -97,7 +97,7 @@ namespace DecisionPopup
             decisionPopupWindow.gameObject.SetActive(visible);
         }
 
-        public void ShowThereIsNoSpacePopup(Action onConfirm)
+        public void ShowThereIsNoSpacePopup(Action onConfirm = null)
         {
             Show(Language.LEManager.Get("StaticTranslate.NoFreeSpace", false), new PopupButtonSettings("Code.popup_confirm", onConfirm), null, "NoFreeSpace");
         }

@@ -133,7 +133,7 @@ namespace Utilities.BugDetector
             ApplicationUtility.QuitGame();
         }
 
-        public void ShowBugReporter(string stacktrace)
+        public void ShowBugReporter(string stacktrace = null)
         {
             _isActive = true;
             // No GameManager may exist in the current scene, so pausing is skipped.
