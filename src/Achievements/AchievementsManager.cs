@@ -108,7 +108,7 @@ namespace Achievements
             // their per-save progress.
             CurrentSaveId = SaveHandler.LastMapPlayed;
             
-            LogPrinter.LogPrinter
+            LogPrinter
                 .PrintLogEditorOrDevBuild(
                     $"OnGameSaved: {CurrentSaveId} | SaveOverriden: {signal.SaveOverriden}",
                     LogPrefix);

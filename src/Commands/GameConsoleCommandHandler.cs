@@ -1809,7 +1809,7 @@ namespace Commands
             for (int i = 0; i < groups.Count; i++)
             {
                 // Each group gets its own order instance with the same distance and priority.
-                var order = new MoveToZoneOrder(distance);
+                var order = new MoveToZoneOrder(distance, false);
                 order.PriorityOverTargetSelector = priorityOverTargetSelector;
                 groups[i].OrdersHandlers.GiveOrder(order);
             }
@@ -1875,7 +1875,7 @@ namespace Commands
                     // Unity's integer Random.Range excludes the upper bound. For example, min 5
                     // and max 10 subtracts 5 to 9 per character, and each character rolls
                     // separately.
-                    group.ICharacters[j].SubtractHp(Random.Range(min, max));
+                    group.ICharacters[j].SubtractHp(Random.Range(min, max), SubtractionHpReason.None);
                 }
             }
         }

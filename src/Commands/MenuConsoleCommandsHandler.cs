@@ -338,7 +338,7 @@ namespace Commands
             EventsSystem.EventsSystemController eventsSystemController = Object.FindObjectOfType<EventsSystem.EventsSystemController>();
             if (eventsSystemController)
             {
-                eventsSystemController.SetActive(false);
+                eventsSystemController.SetActive(false, false);
             }
         }
 

@@ -185,7 +185,7 @@ namespace Controllers
         /// <summary>
         /// Returns null while info panels are disabled in the UI config.
         /// </summary>
-        public SpecificPanelInfo ShowInfoPanelType(InfoPanelType infoPanelType, Structure structure,
+        public SpecificPanelInfo ShowInfoPanelType(InfoPanelType infoPanelType, Structure structure = null,
                 Transform transformToCenterCam = null, bool showFirstInfoPanel = true)
         {
             SpecificPanelInfo panelPrefab = null;

@@ -85,7 +85,7 @@ namespace MapSelector
                                 Destroy(label.gameObject);
                             }),
                         new PopupButtonSettings(
-                            "Code.popup_no"));
+                            "Code.popup_no", null));
                 },
                 latLon.Latitude,
                 latLon.Longitude,

@@ -519,7 +519,7 @@ namespace EventsSystem.Objectives
 
             var resourceObjective = resourceObjectiveData.requiredResource;
             var abandonedBuildingResourcesToInsert = new List<ResourceCrate>();
-            for (int i = 0, requiredResourcesCount = resourceObjective.value / buildingCountToVisit;
+            for (int i = 0, requiredResourcesCount = (int)(resourceObjective.value / buildingCountToVisit);
                  i < requiredResourcesCount;
                  i++)
             {

@@ -11,6 +11,7 @@ using Gameplay.Units;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
+using Building = Gameplay.Buildings.Building;
 
 namespace Gameplay.ObjectsSearching
 {

@@ -349,7 +349,7 @@ namespace Serialization.SaveLoaders
             productionWork.SetCurrentProductionTime(productionSerializedInfo.CurrentProductionTime);
             // The current production is set first, then the queued next production (flagged true),
             // so the second call cannot take the place of the first.
-            productionWork.SetProductionData(productionSerializedInfo.CurrentProductionId);
+            productionWork.SetProductionData(productionSerializedInfo.CurrentProductionId, false);
             productionWork.SetProductionData(productionSerializedInfo.NextProductionId, true);
 
             return productionWork;
@@ -417,7 +417,7 @@ namespace Serialization.SaveLoaders
 
             // The area work is created only once all sub-works exist, and its own saved state is
             // loaded after them.
-            AreaWork areaWorkCreated = _areaWorkController.CreateAreaWork(workType, works);
+            AreaWork areaWorkCreated = _areaWorkController.CreateAreaWork(workType, works, 0);
             areaWorkCreated.Load(areaWorkSerializedInfo);
 
             return areaWorkCreated;

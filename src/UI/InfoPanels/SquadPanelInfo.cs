@@ -642,7 +642,7 @@ namespace UI.InfoPanels
             vehicle.InitRepairWork(true);
             vehicle.AssignWorkers();
             var panel = (VehicleInRepairPanel)InfoPanelController.Instance
-                .ShowInfoPanelType(InfoPanelType.vehicle_in_repair, allowMoveOtherInfoPanel:true);
+                .ShowInfoPanelType(InfoPanelType.vehicle_in_repair);
             panel.PreparePanel(vehicle);
         }
 

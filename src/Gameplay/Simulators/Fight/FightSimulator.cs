@@ -226,13 +226,13 @@ namespace Gameplay.Simulators.Fight
             // An existing enemy is kept; a random opponent is chosen only when there is none.
             if (characterFightHandler.HaveEnemy())
             {
-                characterFightHandler.Attack(characterFightHandler.Enemy, debug: false);
+                characterFightHandler.Attack(characterFightHandler.Enemy);
                 return;
             }
 
             if (TryGetRandomOpponent(character, out ICharacter opponent))
             {
-                characterFightHandler.Attack(opponent, debug: false);
+                characterFightHandler.Attack(opponent);
             }
         }
 

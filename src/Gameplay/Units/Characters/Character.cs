@@ -1326,7 +1326,7 @@ namespace Gameplay.Units.Characters
                     return TargetType.None;
                 }
 
-                if (!building.DoseFightOccuredInsideIn())
+                if (!building.DoseFightOccuredInsideIn(1))
                 {
                     return TargetType.HumanInAbandoned;
                 }

@@ -32,7 +32,7 @@ namespace Gameplay.Units.Characters.States
         public override void OnStart()
         {
             Climbed = false;
-            _character.AnimationController.Climb();
+            _character.AnimationController.Climb(true);
 
             // Ground height is fixed at y=0 before the rise.
             _character.Movement.Teleport(new Vector3(_climbPoint.x, 0f, _climbPoint.z), true);
