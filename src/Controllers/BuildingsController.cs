@@ -543,7 +543,7 @@ namespace Controllers
             return capacity;
         }
 
-        public void PrepareAdaptCursor(PlaceableObjectDraft buildingDraft, Action OnCursorDeselected)
+        public void PrepareAdaptCursor(PlaceableObjectDraft buildingDraft, Action OnCursorDeselected = null)
         {
             _signalBus.Fire<ClearAllSelectedObjectsSignal>();
             AdaptCursor.SetObjectToAdapt(buildingDraft);

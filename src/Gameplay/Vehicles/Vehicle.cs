@@ -199,7 +199,7 @@ namespace Gameplay.Vehicles
 
         private void HealthSubtracted(SubtractionHpReason subtractionHpReason, float f)
         {
-            _vehiclePointer.Animator.PlayDamaged();
+            _vehiclePointer.Animator.PlayDamaged(Health.GetHealthAmount01());
         }
 
         private void SpawnPointer(GroupIconsPool groupIconsPool)

@@ -72,9 +72,8 @@ namespace UI.Clock
                     return;
             }
 
-            if (timeSpeedType is TimeSpeedType.None)
+            if (timeSpeedType is TimeSpeedType.Pause)
             {
-                // None stands for pause.
                 PauseGame();
             }
             else

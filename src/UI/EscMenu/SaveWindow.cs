@@ -47,7 +47,7 @@ namespace UI.EscMenu
 
                 _decisionPopupController.Show(Language.LEManager.Get(_endTransmissionPopupKey),
                     new PopupButtonSettings("Code.popup_confirm", OnPopupClosed),
-                    idKey: _endTransmissionPopupKey);
+                    label: _endTransmissionPopupKey);
             }
             else if (!IsNewSave(directoryName))
             {
@@ -87,7 +87,7 @@ namespace UI.EscMenu
         private IEnumerator SaveCoroutine(string directoryName, string saveName)
         {
             // Lock saving process
-            _decisionPopupController.Show(Language.LEManager.Get(_savingPopupKey), idKey: _savingPopupKey);
+            _decisionPopupController.Show(Language.LEManager.Get(_savingPopupKey), label: _savingPopupKey);
 
             yield return null;
             
@@ -149,7 +149,7 @@ namespace UI.EscMenu
                     if (success)
                     {
                         SetEmptyKeyboardController();
-                        _decisionPopupController.Show(GetConfirmMessage(saveName), new PopupButtonSettings("Code.popup_confirm", OnPopupClosed), idKey: _savedAsPopupKey);
+                        _decisionPopupController.Show(GetConfirmMessage(saveName), new PopupButtonSettings("Code.popup_confirm", OnPopupClosed), label: _savedAsPopupKey);
                     }
                     else
                     {
@@ -181,7 +181,7 @@ namespace UI.EscMenu
         {
             SetEmptyKeyboardController();
             _decisionPopupController.Show(TranslationHelper.ErrorText,
-                new PopupButtonSettings("Code.popup_confirm", OnPopupClosed), idKey: "SaveError");
+                new PopupButtonSettings("Code.popup_confirm", OnPopupClosed), label: "SaveError");
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Gameplay.Units.States
 
             foreach (var character in Group.Characters)
             {
-                character.RefreshCircleColor(disableCircle: false);
+                character.RefreshCircleColor(false);
                 character.Movement.enabled = false;
             }
         }
@@ -46,7 +46,7 @@ namespace Gameplay.Units.States
 
             foreach (var character in Group.Characters)
             {
-                character.RefreshCircleColor(disableCircle: false);
+                character.RefreshCircleColor(false);
                 character.Movement.enabled = true;
             }
         }

@@ -16,7 +16,7 @@ namespace UI.StructureIcon.Commands
 
         protected override Sequence PlayAnimation()
         {
-            return ((AreaWorkAnimatorController)_iconAnimatorController).PlayNightIconAnimation(null);
+            return ((AreaWorkAnimatorController)_iconAnimatorController).PlayNightIconAnimation();
         }
     }
 }
