@@ -288,7 +288,7 @@ namespace Cameras
         }
 
 
-        public void MoveToWithTime(Vector3 position, float time, System.Action onAnimationComplete)
+        public void MoveToWithTime(Vector3 position, float time, System.Action onAnimationComplete = null)
         {
             transform.DOMove(position, time).OnComplete(() =>
             {

@@ -480,7 +480,7 @@ namespace Expedition
             {
                 if (!_resourceIcons.ContainsKey(resource))
                 {
-                    var icon = _resourceIconsFactory.Create(resource, amount, Pivot);
+                    var icon = _resourceIconsFactory.Create(resource, amount, Pivot, null);
                     icon.SetContainer(ResourcesContainer);
                     _resourceIcons.Add(resource, icon);
                     return;

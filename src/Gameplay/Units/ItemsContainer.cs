@@ -116,7 +116,7 @@ namespace Gameplay.Units
         /// With onlyAmmo, weapon and gear stay as they are and only ammo is refilled. The items
         /// event fires for weapon or gear changes only, never for ammo.
         /// </summary>
-        public void TryTakeFromResourceContainer(ResourcesContainer resourcesContainer, bool onlyAmmo)
+        public void TryTakeFromResourceContainer(ResourcesContainer resourcesContainer, bool onlyAmmo = false)
         {
             if(!_character.Draft.CanPickUpItems) return;
 

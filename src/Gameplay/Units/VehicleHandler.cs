@@ -55,7 +55,7 @@ namespace Gameplay.Units {
       }
 
       SetVehicleOwner(vehicle, this.Group);
-      this.Group.SetIcon(GroupIconType.Vehicle);
+      this.Group.SetIcon(GroupIconType.Vehicle, this.Group.Draft.SpecificViewLayerType);
       this.Group.UpdateGroupCount();
       VehicleWaiting = null;
       // Vehicle was just set, so this clears the waiting flag on the newly taken vehicle.
@@ -135,7 +135,7 @@ namespace Gameplay.Units {
       // receive the vehicle that was left.
       Vehicle vehicle = Vehicle;
       ResetVehicle();
-      this.Group.SetIcon(GroupIconType.Human);
+      this.Group.SetIcon(GroupIconType.Human, this.Group.Draft.SpecificViewLayerType);
       OnVehicleChanged?.Invoke(vehicle);
       this.Group.UpdateGroupCount();
       var squadPanelInfo = MonoBehaviourSingleton<Controllers.InfoPanelController>.Instance.CurrentDisplayedPanel as SquadPanelInfo;

@@ -518,7 +518,7 @@ namespace UI.InfoPanels
         protected override void CloseMe()
         {
             // Closing goes through the squads controller with a null target.
-            _squadsController.OnSquadClicked(Squad, null);
+            _squadsController.OnSquadClicked(Squad, null, false);
         }
 
         private void UpdateSoldiers()
@@ -557,7 +557,7 @@ namespace UI.InfoPanels
 
         private void DisbandSquad()
         {
-            Squad.OrdersHandlers.GiveOrder(new DisbandOrder(), disbanding: true);
+            Squad.OrdersHandlers.GiveOrder(new DisbandOrder());
         }
 
         private void HandleReplenishClicked()

@@ -89,7 +89,7 @@ namespace Gameplay.Rebuilding.StateMachine
             if (building != null)
             {
                 var abandonDraft = GetAbandonBuildingDraft(building);
-                int capacity = abandonDraft.GetCapacity(building.Volume);
+                int capacity = abandonDraft.GetCapacity(building.Volume, 1f);
                 building.StructureResourceContainer.SetCapacity(capacity);
             }
         }

@@ -102,8 +102,8 @@ namespace Gameplay.Units.Player
 
         public void GoToHq()
         {
-            // Goes to the headquarters' first entrance; the player may overwrite this order.
-            GiveOrder(new MoveOrder(BuildingsController.MainHeadquarter.GetEntrances()[0], canPlayerOverwriteOrder: true));
+            // Goes to the headquarters' first entrance.
+            GiveOrder(new MoveOrder(BuildingsController.MainHeadquarter.GetEntrances()[0]));
         }
 
         public void ClearOrders()
@@ -126,8 +126,8 @@ namespace Gameplay.Units.Player
             }
             
             _ordersQueue.AddFirstOrder(new ReplenishOrder());
-            LogPrinter.PrintLog(text: "Replenish procedure started, concerns group with id: " + _group.Id,
-                obj: null, fileType: "Player Action - ");
+            LogPrinter.PrintLog("Replenish procedure started, concerns group with id: " + _group.Id,
+                "Player Action - ");
         }
 
         public void Block()

@@ -65,7 +65,7 @@ namespace Gameplay.Units.Views
                 fromPosition = _character.ShotRaycaster.transform.position;
             }
 
-            _bulletTracerController.ShowTrace(fromPosition, opponent.Position);
+            _bulletTracerController.ShowTrace(fromPosition, opponent.Position, false);
         }
 
         private void PlayAudio()

@@ -117,7 +117,7 @@ namespace UI.InfoPanels.NestedUIElements
                 resourcePanel.DragCaller.SetStatus(true);
                 resourcePanel.TriggerValueVisibility(true);
                 resourcePanel.SetRaycastTarget(false);
-                resourcePanel.SetResourceCrates(new Gameplay.GameResources.ResourceCrate(productionCostPair.Key.ResourceType, productionCostPair.Value), productionCostPair.Value);
+                resourcePanel.SetResourceCrates(new Gameplay.GameResources.ResourceCrate(productionCostPair.Key.ResourceType, productionCostPair.Value), productionCostPair.Value, null);
                 resourcePanel.SetResourceContainer(null);
                 
                 if (SaveHandler.SaveData.ContentStateController.IsContentUnlocked(_productionData.Id))
