@@ -252,7 +252,7 @@ namespace Gameplay.Units.Workers.WorkSystem.Works
 
             if (_structure.Health.Hp - damage > 0)
             {
-                _structure.Health.SubtractHp(damage);
+                _structure.Health.SubtractHp(damage, SubtractionHpReason.None);
             }
         }
 
@@ -406,7 +406,7 @@ namespace Gameplay.Units.Workers.WorkSystem.Works
                 return false;
             }
 
-            if (_structure is IFightable fightable && fightable.ArePlayerEnemiesInside())
+            if (_structure is IFightable fightable && fightable.ArePlayerEnemiesInside(false))
             {
                 return false;
             }
