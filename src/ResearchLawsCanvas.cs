@@ -1,7 +1,5 @@
 using System;
 using Controllers.Weather;
-using EventsSystem.Choices.TemperatureController;
-using Gameplay.CursorsLogic;
 using Gameplay.Research;
 using Gameplay.Units.Cursors;
 using Settings;
@@ -230,7 +228,7 @@ public class ResearchLawsCanvas : HiddenUIObject
     {
         _lastTemperature = newTemperature;
 
-        if (GameSettings.Instance.Temperature == TemperatureType.C)
+        if (GameSettings.Instance.Temperature == TemperatureUnits.Celsius)
         {
             temperatureUnitDisplay.text = "°C";
             temperatureDisplay.text = NumbersContainer.GetTruncateFloatAsString(newTemperature);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DevelopmentTools;
 using Gameplay.MapLayers;
 using Gameplay.Rebuilding;
 using UI;

@@ -26,6 +26,7 @@ using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;
+using Coordinates = MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Generators;
@@ -66,7 +67,6 @@ using Cameras;
 using Controllers;
 using Controllers.Time;
 using Controllers.Weather;
-using Name;
 
 namespace MapEssentials
 {
@@ -584,7 +584,7 @@ namespace MapEssentials
                 .BindGenerator<DebrisGenerator>()
                 .BindGenerator<NavAreaLinksGenerator>();
 
-            if (_weatherConfig.weatherGenerationMethod != WeatherGenerationMethod.Disabled)
+            if (_weatherConfig.weatherGenerationMethod != WeatherConfig.WeatherType.Disabled)
             {
                 mapGeneratorBuilder.BindGenerator<WeatherGenerator>();
             }

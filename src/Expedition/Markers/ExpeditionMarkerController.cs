@@ -1,14 +1,8 @@
 using System.Collections.Generic;
-using Expedition.Signals;
-using Gameplay.ExceptionsHandler;
 using JutsuGamesConfig.Runtime;
-using Logs;
 using MapEssentials;
-using MapEssentials.From112.LocationTitle;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Models;
-using Opencoding.CommandHandlerSystem.Commands;
-using UI.Markers;
 using UnityEngine;
 using Utilities;
 using Zenject;

@@ -16,9 +16,6 @@ using Gameplay.Core.EnterableSystem;
 using Gameplay.Core.EnterableSystem.EnterExitStrategies;
 using Gameplay.Core.EnterableSystem.Signals;
 using Gameplay.Core.Icons;
-using Gameplay.Data.Buildings;
-using Gameplay.Data.Buildings.Operations;
-using Gameplay.Data.Resources;
 using Gameplay.GameResources;
 using Gameplay.Guns;
 using Gameplay.InGameResources;
@@ -38,7 +35,6 @@ using Gameplay.Units.States;
 using Gameplay.Units.Virtual;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using JetBrains.Annotations;
-using Managers;
 using MapEssentials.Extensions;
 using MapEssentials.Temp;
 using MapOperator.Runtime.Data.ConvertedData;
@@ -59,6 +55,7 @@ using Utilities;
 using Utilities.Extensions;
 using Zenject;
 using Random = Unity.Mathematics.Random;
+using Cameras;
 
 
 namespace Gameplay.Buildings

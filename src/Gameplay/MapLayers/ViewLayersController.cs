@@ -1,7 +1,6 @@
 using System;
 using ScriptableObjectScripts.UI;
 using Serialization;
-using UI.Info;
 using Object = UnityEngine.Object;
 
 namespace Gameplay.MapLayers

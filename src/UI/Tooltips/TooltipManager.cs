@@ -1,4 +1,3 @@
-using ScriptableObjectScripts.UI.PoiGroup;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;

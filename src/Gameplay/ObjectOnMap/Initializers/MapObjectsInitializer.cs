@@ -30,6 +30,7 @@ using Data.Resorces;
 using Pathfinding;
 using Utilities.Physic;
 using Object = UnityEngine.Object;
+using MapOperator.Runtime.Generators;
 
 namespace Gameplay.ObjectOnMap.Initializers
 {
