@@ -50,7 +50,7 @@ namespace DecisionPopup
             }
         }
 
-        public void Show(string text, PopupButtonSettings onConfirmSettings, PopupButtonSettings onDenySettings, string label = "")
+        public void Show(string text, PopupButtonSettings onConfirmSettings = null, PopupButtonSettings onDenySettings = null, string label = "")
         {
             // A null onDenySettings is passed on as a null entry in the buttons array.
             Show(text, new[] { onConfirmSettings, onDenySettings }, label);

@@ -12,6 +12,7 @@ using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
 using Building = Gameplay.Buildings.Building;
+using Vehicle = Gameplay.Vehicles.Vehicle;
 using Gameplay.Vehicles;
 
 namespace Gameplay.ObjectsSearching

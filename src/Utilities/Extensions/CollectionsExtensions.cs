@@ -45,7 +45,7 @@ namespace Utilities.Extensions
         /// A null path gives PositiveInfinity, so it compares longer than any real path. A path of
         /// 0 or 1 points gives 0. For example, (0,0,0),(3,4,0),(3,4,2) gives 5 + 2 = 7.
         /// </summary>
-        public static float GetLength(this IList<Vector3> vectorPath)
+        public static float GetLength(this List<Vector3> vectorPath)
         {
             if (vectorPath == null)
                 return float.PositiveInfinity;
