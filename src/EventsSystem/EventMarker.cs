@@ -173,7 +173,8 @@ namespace EventsSystem
 			{
 				foreach (var squad in building.GroupsInside)
 				{
-					result.Add(squad);
+					if (squad is ISearchableObject searchableSquad)
+						result.Add(searchableSquad);
 				}
 			}
 		}

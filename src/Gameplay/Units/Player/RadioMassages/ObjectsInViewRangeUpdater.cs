@@ -5,6 +5,7 @@ using Gameplay.Core.EnterableSystem;
 using Gameplay.ObjectFinder;
 using Gameplay.Units.Characters;
 using Gameplay.Units.IndividualAI.Controls;
+using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using Gameplay.Units.Interfaces;
 
@@ -61,7 +62,7 @@ namespace Gameplay.Units.Player.RadioMassages
 
         private void Refresh()
         {
-            _viewRange = _group.GetViewRange();
+            _viewRange = _group.Position.ToVector2XZ().FromPosition(_group.GetViewRange() * 2f);
             var newGroups = _objectFinder.GetObjectsIn(_viewRange);
             
             // A null lookup keeps the previous list and raises no event.
