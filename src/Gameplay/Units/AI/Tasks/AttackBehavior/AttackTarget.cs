@@ -266,7 +266,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
 
         private bool TryAttacking(Character character, IAttackable attackable, Vector3 attackPoint)
         {
-            if (!character.FightModule.CanAttack(attackPoint))
+            if (!character.FightModule.CanAttack(attackPoint, true))
             {
                 return false;
             }
@@ -321,7 +321,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     }
 
                     points[i] = targetPoint.SetY(0f);
-                    if (hit && character.FightModule.CanAttack(targetPoint))
+                    if (hit && character.FightModule.CanAttack(targetPoint, true))
                     {
                         character.FightModule.Attack(structure);
                     }
@@ -462,7 +462,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                         recalculatePosition = true;
                     }
                     
-                    if (target.IsInsideEnterable() == false && character.FightModule.CanAttack(target, dontMove: true))
+                    if (target.IsInsideEnterable() == false && character.FightModule.CanAttack(target, true))
                     {
                         character.FightModule.Attack(target);
                     }
