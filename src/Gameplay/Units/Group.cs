@@ -2259,7 +2259,7 @@ namespace Gameplay.Units
 
         #endregion
 
-        public float GetSpeed() => Movement.Settings.MaxSpeed;
+        public float GetSpeed() => Characters[0].Movement.MaxSpeed;
 
         private bool _markToDestroySilence;
 
