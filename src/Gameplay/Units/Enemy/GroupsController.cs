@@ -47,14 +47,13 @@ namespace Gameplay.Units.Enemy
             _signalBus = signalBus;
             _textureRandomizerController = textureRandomizerController;
             
-            // Groups register through the signal; neutral ones are never tracked.
+            // Groups register through the signal.
             _signalBus.Subscribe<GroupCreateSignal>(TryAddGroup);
         }
 
         private void TryAddGroup(GroupCreateSignal signal)
         {
             Group group = signal.Group;
-            if (group.Fraction == Fraction.Neutral) { return; }
             AddGroup(group);
         }
 
