@@ -31,13 +31,13 @@ namespace Gameplay.Units.AI.Tasks
 
             // A lair that cannot be reached is blacklisted, but the task keeps running until
             // LairFinder picks a different lair.
-            if (_group.Movement.PathFailed == true)
+            if (_group.Movement.CurrentPathFailed)
             {
                 _group.LairFinder.InvalidLairs.Add(_group.LairFinder.Lair);
                 return TaskStatus.Running;
             }
 
-            _group.MoveTo(_group.LairFinder.Lair);
+            _group.Movement.MoveTo(_group.LairFinder.Lair);
             return TaskStatus.Running;
         }
     }

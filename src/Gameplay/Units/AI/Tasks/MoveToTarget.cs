@@ -36,7 +36,7 @@ namespace Gameplay.Units.AI.Tasks
             {
                 if (structure.IsNull() == false)
                 {
-                    _group.MoveTo(structure.Enterable);
+                    _group.Movement.MoveTo(structure.Enterable);
                 }
                 else
                 {
@@ -47,7 +47,7 @@ namespace Gameplay.Units.AI.Tasks
 
         public override TaskStatus OnUpdate()
         {
-            if (_group.Movement.PathFailed == true)
+            if (_group.Movement.CurrentPathFailed)
             {
                 RefreshMovement();
                 return TaskStatus.Running;
