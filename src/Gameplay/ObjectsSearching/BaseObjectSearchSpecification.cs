@@ -11,9 +11,8 @@ using Gameplay.Units;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
-using Building = Gameplay.Buildings.Building;
 using Vehicle = Gameplay.Vehicles.Vehicle;
-using Gameplay.Vehicles;
+using Building = Gameplay.Buildings.Building;
 
 namespace Gameplay.ObjectsSearching
 {
