@@ -93,9 +93,9 @@ namespace MapEssentials
 
         public TileGrid TileGrid { get; }
         public Dictionary<UnityTile, TileStats> TileStats { get; private set; }
-        public Dictionary<GoogleGeoTileCoordinate, TileStats> ExpeditionTileStats { get; private set; }
+        public Dictionary<Coordinates.GoogleGeoTileCoordinate, TileStats> ExpeditionTileStats { get; private set; }
 
-        public IReadOnlyDictionary<GoogleGeoTileCoordinate, bool> CheckedTilesData => _checkedTilesData;
+        public IReadOnlyDictionary<Coordinates.GoogleGeoTileCoordinate, bool> CheckedTilesData => _checkedTilesData;
         public WebMercatorMapper Mapper { get; }
         public float TileSize { get; }
         public Rect BoundExtend { get; }
@@ -133,7 +133,7 @@ namespace MapEssentials
 
         public static MetricUnits MetricUnits;
 
-        private Dictionary<GoogleGeoTileCoordinate, bool> _checkedTilesData;
+        private Dictionary<Coordinates.GoogleGeoTileCoordinate, bool> _checkedTilesData;
 
         private StringBuilder _stringBuilder;
 
@@ -157,7 +157,7 @@ namespace MapEssentials
 
         private readonly List<Vector2Int> _zoneCoords;
 
-        public static void SetData(GoogleGeoTileCoordinate coordinate, Vector2Int size, CacheParameters cacheParameters, Vector2 hqPosition)
+        public static void SetData(Coordinates.GoogleGeoTileCoordinate coordinate, Vector2Int size, CacheParameters cacheParameters, Vector2 hqPosition)
         {
             _coordinateToLoad = coordinate;
             _sizeToLoad = size;
@@ -173,7 +173,7 @@ namespace MapEssentials
             {
                 LoadingScreenCanvas.Instance.MarkIntroToBeSkipped();
                 LoadingScreenCanvas.Instance.Show();
-                SetData(new GoogleGeoTileCoordinate(9405, 12519, 15), Vector2Int.one, null, Vector2.zero);
+                SetData(new Coordinates.GoogleGeoTileCoordinate(9405, 12519, 15), Vector2Int.one, null, Vector2.zero);
             }
 
             _stringBuilder = new StringBuilder();
@@ -351,7 +351,7 @@ namespace MapEssentials
             }
         }
 
-        private async Task GenerateMap(GoogleGeoTileCoordinate coordinate, CancellationTokenSource cts)
+        private async Task GenerateMap(Coordinates.GoogleGeoTileCoordinate coordinate, CancellationTokenSource cts)
         {
             // A non-null cache parameter object is what marks the map as loaded from a save; it
             // also decides the progress scale and the generation mode below.
@@ -368,7 +368,7 @@ namespace MapEssentials
                 // Saved maps read their tile data from a file instead of downloading it, so no
                 // load progress is reported on this path.
                 await Data.LoadFromFile(TileGrid, _cacheParameters, SerializerType.JsonLz, cts.Token);
-                _checkedTilesData = new Dictionary<GoogleGeoTileCoordinate, bool>();
+                _checkedTilesData = new Dictionary<Coordinates.GoogleGeoTileCoordinate, bool>();
                 SaveHandler.LoadAvailableTilesData(_checkedTilesData);
                 
                 var saveData = SaveHandler.SaveData;
@@ -411,7 +411,7 @@ namespace MapEssentials
 
                 // Copied so later changes to the island checker's dictionary do not reach this
                 // map's checked tile data.
-                _checkedTilesData = new Dictionary<GoogleGeoTileCoordinate, bool>(_islandAreaChecker.CheckedTilesData);
+                _checkedTilesData = new Dictionary<Coordinates.GoogleGeoTileCoordinate, bool>(_islandAreaChecker.CheckedTilesData);
                 loadProgress = null;
             }
 
@@ -457,7 +457,7 @@ namespace MapEssentials
                 // Copied out of the concurrent results into plain dictionaries before the
                 // generator is disposed.
                 TileStats = mapGenerator.GetResult<ConcurrentDictionary<UnityTile, TileStats>>().ToDictionary(pair => pair.Key, pair => pair.Value);
-                ExpeditionTileStats = mapGenerator.GetResult<ConcurrentDictionary<GoogleGeoTileCoordinate, TileStats>>().ToDictionary(pair => pair.Key, pair => pair.Value);
+                ExpeditionTileStats = mapGenerator.GetResult<ConcurrentDictionary<Coordinates.GoogleGeoTileCoordinate, TileStats>>().ToDictionary(pair => pair.Key, pair => pair.Value);
 
                 stopwatch.Stop();
                 var dictionary = new Dictionary<string, object>
