@@ -57,7 +57,7 @@ namespace Gameplay.Rebuilding
     /// Base for all buildings. It owns health, the build, repair and deconstruction works, resource
     /// containers, selection input and info panels.
     /// </summary>
-    public abstract class Structure : ExtendedMonoBehavior, IInfoPanelClickable, IClickable, ICameraCentralizable,
+    public abstract class Structure : ExtendedMonoBehavior, IInfoPanelClickable, ICameraCentralizable,
         IAttackable, IHealthUser, IPositionUser, IResourcesHolder, ITargetable, INotificationSource, ICenterSelectable
     {
         protected internal string StructureName;
