@@ -102,8 +102,8 @@ namespace Audio
         }
 
         /// <summary>
-        /// Day tension is only Default or MaxTense. Night and megastorm tension can be Default,
-        /// WaitingInFight or InFight, and fighting overrides a visible horde.
+        /// Day tension is only Calm or InFight. Night and megastorm tension can be Calm,
+        /// InVisibleArea or InFight, and fighting overrides a visible horde.
         /// </summary>
         void SetTensionParam()
         {

@@ -517,7 +517,7 @@ namespace EventsSystem.Objectives
 
             var resourceObjective = resourceObjectiveData.requiredResource;
             var abandonedBuildingResourcesToInsert = new List<ResourceCrate>();
-            for (int i = 0, requiredResourcesCount = resourceObjective.value / buildingCountToVisit;
+            for (int i = 0, requiredResourcesCount = (int)(resourceObjective.value / buildingCountToVisit);
                  i < requiredResourcesCount;
                  i++)
             {
@@ -577,8 +577,8 @@ namespace EventsSystem.Objectives
 
         private void HandleCreateSquad(GroupCreateSignal signal)
         {
-            // Only squads of the Civilians fraction count.
-            if (signal.Group.Fraction != Fraction.Civilians)
+            // Only squads of the Player fraction count.
+            if (signal.Group.Fraction != Fraction.Player)
                 return;
 
             _signalBus.Unsubscribe<GroupCreateSignal>(HandleCreateSquad);

@@ -42,6 +42,7 @@ using Gameplay.Units.Orders;
 using Gameplay.Units.Player;
 using Gameplay.Units.Spawning;
 using Gameplay.Units.States;
+using IdleState = Gameplay.Units.States.IdleState;
 using Gameplay.Units.Virtual;
 using Gameplay.Vehicles;
 using GameInput.Interfaces;
@@ -2258,7 +2259,7 @@ namespace Gameplay.Units
 
         #endregion
 
-        public float GetSpeed() => Movement.Settings.MaxSpeed;
+        public float GetSpeed() => Characters[0].Movement.MaxSpeed;
 
         private bool _markToDestroySilence;
 
