@@ -25,7 +25,7 @@ namespace MapOperator.Runtime.Utils.Extensions
         /// <summary>
         /// Shuffles the list in place (Fisher-Yates) and returns it.
         /// </summary>
-        public static IList<T> Shuffle<T>(this IList<T> list)
+        public static List<T> Shuffle<T>(this List<T> list)
         {
             for (int i = list.Count - 1; i > 0; i--)
             {
@@ -45,6 +45,36 @@ namespace MapOperator.Runtime.Utils.Extensions
             T item = list[index];
             list.RemoveAt(index);
             return item;
+        }
+
+        /// <summary>
+        /// Shuffles the list in place with the given generator, which is advanced.
+        /// </summary>
+        public static List<T> Shuffle<T>(this List<T> list, ref Unity.Mathematics.Random random)
+        {
+            for (int i = list.Count - 1; i > 0; i--)
+            {
+                int j = random.NextInt(0, i + 1);
+                (list[i], list[j]) = (list[j], list[i]);
+            }
+
+            return list;
+        }
+
+        /// <summary>
+        /// A random element drawn with Unity's random generator; default for an empty list.
+        /// </summary>
+        public static T GetRandom<T>(this IReadOnlyList<T> list)
+        {
+            return list.Count == 0 ? default : list[UnityEngine.Random.Range(0, list.Count)];
+        }
+
+        /// <summary>
+        /// A random element drawn with the given generator, which is advanced.
+        /// </summary>
+        public static T GetRandom<T>(this IReadOnlyList<T> list, ref Unity.Mathematics.Random random)
+        {
+            return list[random.NextInt(0, list.Count)];
         }
 
         public static void AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
