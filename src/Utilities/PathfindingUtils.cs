@@ -88,7 +88,7 @@ namespace Utilities
             return graphNode.Tag == RoadTag || graphNode.Tag == PointRoadTag;
         }
 
-        public static Vector3 ClampToNavigation(Vector3 position, NNConstraint constraint)
+        public static Vector3 ClampToNavigation(this Vector3 position, NNConstraint constraint)
         {
             // Distance limits are turned off for this lookup so a point far from the mesh still
             // gets a node. The caller's setting is put back afterwards because the constraint
@@ -101,7 +101,7 @@ namespace Utilities
             return node?.ClosestPointOnNode(position) ?? position;
         }
 
-        public static Vector3 ClampToNavigation(Vector3 position)
+        public static Vector3 ClampToNavigation(this Vector3 position)
         {
             return GetNearest(position).node?.ClosestPointOnNode(position) ?? position;
         }

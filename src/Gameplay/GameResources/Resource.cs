@@ -16,7 +16,7 @@ using UI.MapIcons;
 using Core;
 using System;
 using Gameplay.InGameResources;
-using TileMapSystemCamera.Extensions;
+using MapOperator.Runtime.Utils.Extensions;
 using Zenject;
 
 namespace Gameplay.GameResources

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Mesh;
-using TileMapSystemCamera.Extensions;
+using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.Rendering;
 

@@ -12,7 +12,7 @@ using Gameplay.Units.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 using Utilities.Extensions;
-using TileMapSystemCamera.Extensions;
+using MapOperator.Runtime.Utils.Extensions;
 using Unity.Mathematics;
 using Random = Unity.Mathematics.Random;
 

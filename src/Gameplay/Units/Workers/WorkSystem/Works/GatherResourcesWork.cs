@@ -10,7 +10,7 @@ using Gameplay.Units.Player.Workers.WorkSystem;
 using Gameplay.Mission;
 using JetBrains.Annotations;
 using ScriptableObjectScripts.UI;
-using TileMapSystemCamera.Extensions;
+using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
