@@ -7,6 +7,7 @@ using Pathfinding;
 using Sirenix.Utilities;
 using Utilities.Extensions;
 using Zenject;
+using Gameplay.Units.Movements;
 
 namespace Expedition
 {

@@ -55,7 +55,7 @@ namespace Gameplay.ObjectOnMap
             // Built once here and reused by every fall, since the stay time comes from a config
             // that does not change afterwards.
             _waitForFall = new WaitForSeconds(_fallAnimConfig.ModelStayTimeRTS);
-            if (GameSettings.Instance.ShadowLevel == ShadowLevel.StarBlobShadows)
+            if (GameSettings.Instance.ShadowLevel == SettingLevel.Off)
             {
                 _shadowBlob.SetActive(true);
             }

@@ -10,7 +10,6 @@ using Controllers.Weather;
 using Core;
 using Core.States;
 using Expedition;
-using Expedition.Platform;
 using Gameplay.Buildings;
 using Gameplay.CollisionDetections;
 using Gameplay.CollisionDetections.Reactions;
@@ -39,7 +38,6 @@ using Gameplay.Units.LineOfSlight;
 using Gameplay.Units.MouseEventHandlers;
 using Gameplay.Units.Movements;
 using Gameplay.Units.Movements.Paths;
-using Gameplay.Units.Movements.PathStrategy;
 using Gameplay.Units.Orders;
 using Gameplay.Units.Player;
 using Gameplay.Units.Spawning;
@@ -48,10 +46,8 @@ using Gameplay.Units.Virtual;
 using Gameplay.Vehicles;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
-using Jobs;
 using Pathfinding;
 using ScriptableObjectScripts.Containers;
-using ScriptableObjectScripts.ItemToPlaceData;
 using ScriptableObjectScripts.UI;
 using Unity.Mathematics;
 using UnityEngine;
@@ -66,10 +62,6 @@ using UI.InfoPanels;
 using EventsSystem;
 using EventsSystem.EventMethods.Attributes;
 using EventsSystem.Triggers;
-using GameInput.ClickableTypes;
-using Gameplay.Immigrants.ImmigrationAttackers;
-using Gameplay.Units.AI.BTrees.Extensions;
-using Gameplay.Units.States.Player.Extensions;
 
 namespace Gameplay.Units
 {
@@ -132,7 +124,7 @@ namespace Gameplay.Units
         private CollisionReactBehaviour _collisionReactBehaviour;
         private ScavengeHandler _scavengeHandler;
         private EnemiesProvider _enemiesProvider;
-        public OpponentsContainer OpponentsContainer { get; } = new OpponentsContainer();
+        public TargetableComponent OpponentsContainer { get; } = new TargetableComponent();
         /// <summary>
         /// The very large initial capacity is lowered to the member count on the first member add.
         /// </summary>

@@ -10,12 +10,12 @@ using Gameplay.Units.Workers.WorkSystem.Works;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.ConvertedData.Interfaces;
 using MapOperator.Runtime.Utils.Extensions;
-using SaveSystem;
 using Unity.Mathematics;
 using UnityEngine;
 using Zenject;
 using Utilities;
 using Utilities.Extensions;
+using MapOperator.Runtime.Generators;
 
 namespace MapEssentials.Temp
 {

@@ -3,7 +3,6 @@ using System.Globalization;
 using Gameplay.GameResources;
 using Gameplay.Units;
 using Gameplay.Units.Cursors;
-using DrareZo.ZenjectExtension.Core.Resolvers;
 using GameInput;
 using GameInput.Interfaces;
 using JetBrains.Annotations;

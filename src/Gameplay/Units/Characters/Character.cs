@@ -38,8 +38,6 @@ using Gameplay.Units.Workers;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Extensions;
 using Navigation.Paths;
-using Navigation.Paths.Core;
-using Navigation.Paths.Nodes;
 using ScriptableObjectScripts.Radio;
 using ScritableObjectData.Face;
 using Serialization.Data.Citizens;
@@ -697,7 +695,7 @@ namespace Gameplay.Units.Characters
         /// </summary>
         private bool IsCharacterWorker()
         {
-            return Type == CharacterType.Workers && _group == null &&
+            return Type == CharacterType.Human && _group == null &&
                    (GameInput.CursorsManager.IsCursorDefault() || (GameInput.CursorsManager.CurrentCursor as SquadCursor) != null);
         }
 
@@ -783,12 +781,12 @@ namespace Gameplay.Units.Characters
             return Vector3.Magnitude(Position - position) <= Stats.NightViewRange;
         }
 
-        public bool IsWorker => Type == CharacterType.Workers && !IsInGroup;
+        public bool IsWorker => Type == CharacterType.Human && !IsInGroup;
 
         /// <summary>
         /// Only a Workers-type character in a player-fraction group counts as a soldier.
         /// </summary>
-        public bool IsSoldier => Type == CharacterType.Workers && IsInGroup && Group.Fraction == Fraction.Player;
+        public bool IsSoldier => Type == CharacterType.Human && IsInGroup && Group.Fraction == Fraction.Player;
 
         public bool IsChild => _characterInfo.Age < _charactersConfig.adultAge;
 
@@ -1414,7 +1412,7 @@ namespace Gameplay.Units.Characters
             }
         }
 
-        public OpponentsContainer OpponentsContainer { get; } = new OpponentsContainer();
+        public TargetableComponent OpponentsContainer { get; } = new TargetableComponent();
         /// <summary>
         /// A character counts as a threat to a hostile group within its fight range, or at any
         /// distance when that group is not hiding.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Controllers.Saving;
 using Controllers.Weather;
 using Gameplay.Immigrants;
 using JetBrains.Annotations;

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
+using UITools;
 
 namespace UI.InfoPanels.NestedUIElements
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Controllers;
 using Controllers.CharacterLogic;
-using Controllers.Esenin;
 using Controllers.Time;
 using Game;
 using Gameplay.GameResources;
