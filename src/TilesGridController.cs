@@ -34,6 +34,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Zenject;
+using MapConfig = MapEssentials.MapConfig;
 
 public class TilesGridController : MonoBehaviour, ITilesController
 {
@@ -440,7 +441,7 @@ public class TilesGridController : MonoBehaviour, ITilesController
                 ShowIslandAreaWarning();
                 return;
             }
-            if((result.type == TileValidator.ValidationResultType.IsPlayable) || suggestedMapContainer.IsSuggested(currentTileCoord))
+            if((result.type == TileValidator.ValidationResultType.TileIsPlayable) || suggestedMapContainer.IsSuggested(currentTileCoord))
             {
                 _customizeController.Show(tileSelector.CurrentCityName);
             }
@@ -601,7 +602,7 @@ public class TilesGridController : MonoBehaviour, ITilesController
         canvasGroup.alpha = alphaValue;
     }
 
-    public void Init(GoogleGeoTileCoordinate coords, int startZoom, bool blockSelector, bool selectCurrentTile, GeoCoordinate hqCoordinate = default)
+    public void Init(GoogleGeoTileCoordinate coords, int startZoom, bool blockSelector = false, bool selectCurrentTile = false, GeoCoordinate hqCoordinate = default)
     {
         IsActive = true;
         IsCurrentLocationSuggested = blockSelector;

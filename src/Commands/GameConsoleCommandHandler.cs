@@ -262,7 +262,7 @@ namespace Commands
             {
                 // The save runs asynchronously without being awaited. Errors are routed through
                 // WrapErrors so they are not lost.
-                _ = SaveHandler.SaveGame(_map).WrapErrors();
+                SaveHandler.SaveGame(_map).WrapErrors();
             }
             else
             {
@@ -1787,7 +1787,7 @@ namespace Commands
             for (int i = 0; i < groups.Count; i++)
             {
                 // Each group gets its own order instance with the same distance and priority.
-                var order = new MoveToZoneOrder(distance);
+                var order = new MoveToZoneOrder(distance, false);
                 order.PriorityOverTargetSelector = priorityOverTargetSelector;
                 groups[i].OrdersHandlers.GiveOrder(order);
             }
@@ -1853,7 +1853,7 @@ namespace Commands
                     // Unity's integer Random.Range excludes the upper bound. For example, min 5
                     // and max 10 subtracts 5 to 9 per character, and each character rolls
                     // separately.
-                    group.ICharacters[j].SubtractHp(Random.Range(min, max));
+                    group.ICharacters[j].SubtractHp(Random.Range(min, max), SubtractionHpReason.None);
                 }
             }
         }

@@ -98,6 +98,7 @@ namespace Gameplay.Buildings
         public DeadaptationWork DeadaptationWork { get; private set; }
         public ExtraAdaptationWork ExtraAdaptationWork { get; private set; }
         public MapOperator.Runtime.MapObjects.Building RawBuilding { get; private set; }
+        public Rect AABB => RawBuilding.AABB;
         public WallsManager WallsHandler { get; private set; }
         public int MaxHordesInBuilding { get; private set; }
         public FirstHqPossibility FirstHqPossibility { get; private set; }
@@ -2043,6 +2044,14 @@ namespace Gameplay.Buildings
             SetValueToDecorationMaterial( fillValue, isUnderConstruction, RawBuilding.RoofElements );
             SetValueToDecorationMaterial( fillValue, isUnderConstruction, RawBuilding.Entrances );
             SetValueToDecorationMaterial( fillValue, isUnderConstruction, RawBuilding.Balconies );
+        }
+
+        public void DestroyDecorations()
+        {
+            foreach (MapObject decoration in RawBuilding.RoofElements.Concat<MapObject>(RawBuilding.Entrances).Concat(RawBuilding.Balconies))
+            {
+                decoration.Destroy();
+            }
         }
 
         private void SetValueToDecorationMaterial( bool fillValue, bool isUnderConstruction, IEnumerable<MapObject> gpuMapObjects )

@@ -12,6 +12,7 @@ using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
 using Gameplay.Vehicles;
+using Building = Gameplay.Buildings.Building;
 
 namespace Gameplay.ObjectsSearching
 {

@@ -204,7 +204,7 @@ namespace UI.InfoPanels
             }
         }
         
-        public void ShowModule(AreaWork areaWork)
+        public void ShowModule(Gameplay.Units.Workers.AreaWork areaWork)
         {
             _notificationSource = areaWork;
             if (_notificator != null)
@@ -350,7 +350,7 @@ namespace UI.InfoPanels
         {
             if (ColorsMaterialsConfig.Instance.dictionaryColors.SquadStatus.ContainsKey(playerGroupStatusHandler.Status))
             {
-                if (playerGroupStatusHandler.Status == PlayerGroupStatus.InFight ||
+                if (playerGroupStatusHandler.Status == PlayerGroupStatus.Attack ||
                     playerGroupStatusHandler.Status == PlayerGroupStatus.Idle)
                 {
                     _warningsContainer.RemoveWarning(SquadStatusTranslationKey);

@@ -252,7 +252,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     {
                         return false;
                     }
-                    character.FightModule.Attack(attackBuilding, moveThrough: false, playIdle: false, dontMove: false);
+                    character.FightModule.Attack(attackBuilding);
                     return true;
                 }
             }
@@ -280,7 +280,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                 character.transform.rotation = Quaternion.LookRotation(dir);
             }
             
-            character.FightModule.Attack(attackable, moveThrough: false, playIdle: false, dontMove: false);
+            character.FightModule.Attack(attackable);
             return true;
         }
 
@@ -323,7 +323,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     points[i] = targetPoint.SetY(0f);
                     if (hit && character.FightModule.CanAttack(targetPoint))
                     {
-                        character.FightModule.Attack(structure, moveThrough: false, playIdle: false, dontMove: false);
+                        character.FightModule.Attack(structure);
                     }
                 }
                 else
@@ -377,7 +377,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     endPoints[endPointIndex] = character.Movement.Position;
                 }
                 
-                character.FightModule.Attack(structureTarget, moveThrough: false, playIdle: false, dontMove: false);
+                character.FightModule.Attack(structureTarget);
             }
             else if (canShoot == false && character.FightModule.IsAttackOnCooldown() == false)
             {
@@ -464,7 +464,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     
                     if (target.IsInsideEnterable() == false && character.FightModule.CanAttack(target, dontMove: true))
                     {
-                        character.FightModule.Attack(target, moveThrough: false, playIdle: false, dontMove: false);
+                        character.FightModule.Attack(target);
                     }
                 }
                 // If every character is already in range with a clear shot, the group holds
