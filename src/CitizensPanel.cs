@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Gameplay.Buildings;
 using Gameplay.Rebuilding;
 using Gameplay.Units.Characters;
+using Utilities.Extensions;
 using Language;
 using TMPro;
 using UnityEngine;

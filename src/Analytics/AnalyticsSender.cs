@@ -743,7 +743,7 @@ namespace Analytics
 
             Group group = signal.Group;
 
-            if (group.Fraction == Fraction.Heroes)
+            if (group.Fraction == Fraction.Player)
             {
                 analyticsParams.Clear();
                 analyticsParams.Add("squadsCount", SquadsController.AllSquadCount);

@@ -1163,7 +1163,7 @@ namespace Commands
         [EventMethod("HasSquadInBuildingResource")]
         public bool HasSquadInBuildingResource(Building building, ResourceID resourceID, float quantity)
         {
-            foreach (var group in building.GroupsInside)
+            foreach (Group group in building.GroupsInside)
             {
                 // Only player immigrant groups count; other fractions inside the building are
                 // ignored.
@@ -1187,7 +1187,7 @@ namespace Commands
         {
             var numberWeapons = 0;
             var numberGroups = 0;
-            foreach (var group in building.GroupsInside)
+            foreach (Group group in building.GroupsInside)
             {
                 if(group.Fraction != Fraction.Immigrants)
                     continue;

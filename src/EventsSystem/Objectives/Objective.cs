@@ -577,8 +577,8 @@ namespace EventsSystem.Objectives
 
         private void HandleCreateSquad(GroupCreateSignal signal)
         {
-            // Only squads of the Civilians fraction count.
-            if (signal.Group.Fraction != Fraction.Civilians)
+            // Only squads of the Player fraction count.
+            if (signal.Group.Fraction != Fraction.Player)
                 return;
 
             _signalBus.Unsubscribe<GroupCreateSignal>(HandleCreateSquad);

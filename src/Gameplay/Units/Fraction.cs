@@ -15,6 +15,7 @@ namespace Gameplay.Units
         Army,
         Survivors,
         Immigrants,
-        Bandits_ransom
+        Bandits_ransom,
+        Neutral
     }
 }

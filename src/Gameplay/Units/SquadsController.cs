@@ -30,7 +30,7 @@ using Zenject;
 namespace Gameplay.Units
 {
     /// <summary>
-    /// Tracks player squads (only groups of Fraction.First), their selection, and nine numbered
+    /// Tracks player squads (only groups of Fraction.Player), their selection, and nine numbered
     /// quick-select groups, and issues orders to the selected squads.
     /// </summary>
     public class SquadsController : SerializableType, IUpdatable, IHasLoopingList, IObjectsContainer
@@ -226,8 +226,8 @@ namespace Gameplay.Units
 
         private void OnGroupCreated(GroupCreateSignal groupCreateSignal)
         {
-            // Only squads of Fraction.First are tracked; groups of other fractions are ignored.
-            if(groupCreateSignal.Group.Fraction != Fraction.First)
+            // Only squads of Fraction.Player are tracked; groups of other fractions are ignored.
+            if(groupCreateSignal.Group.Fraction != Fraction.Player)
                 return;
 
             var squad = groupCreateSignal.Group;

@@ -4,7 +4,7 @@ namespace Utilities.Extensions
 {
 	public static class MaskableGraphicColorHandler
 	{
-		public static void SetAlpha(MaskableGraphic maskableGraphic, float alpha)
+		public static void SetAlpha(this MaskableGraphic maskableGraphic, float alpha)
 		{
 			// Color is a struct, so the edited copy must be assigned back.
 			var color = maskableGraphic.color;

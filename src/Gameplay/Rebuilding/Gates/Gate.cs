@@ -56,6 +56,10 @@ namespace Gameplay.Rebuilding.Gates
         protected override Vector3 Extents => BoxCollider.size * 0.5f;
         public override Rect Size => _collider.bounds.ToRect();
         public Segment3 Segment { get; private set; }
+
+        public IWall FirstNeighbour { get; set; }
+
+        public IWall SecondNeighbour { get; set; }
         public bool IsFightInside { get; set; }
         public float FightTime { get; set; }
         public ResourcesContainer ResContainer => ResourcesContainer;

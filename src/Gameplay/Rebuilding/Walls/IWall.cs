@@ -13,5 +13,9 @@ namespace Gameplay.Rebuilding.Walls
         void UpdateSegment();
         
         Segment3 Segment { get; }
+
+        IWall FirstNeighbour { get; set; }
+
+        IWall SecondNeighbour { get; set; }
     }
 }

@@ -76,6 +76,10 @@ namespace Gameplay.Rebuilding.Walls
         public event Action<Wall> OnPlaced;
         public Segment3 Segment { get; private set; }
 
+        public IWall FirstNeighbour { get; set; }
+
+        public IWall SecondNeighbour { get; set; }
+
         protected override void Awake()
         {
             base.Awake();

@@ -160,7 +160,7 @@ namespace Gameplay.Units.Workers
             EmptyBeds();
             var charactersList = new List<Character>();
 
-            foreach (var group in _building.GroupsInside)
+            foreach (Group group in _building.GroupsInside)
             {
                 if (GetAvailableBedsCount() == 0) break;
                 // The loop stops at the first hostile group, so later groups are not considered

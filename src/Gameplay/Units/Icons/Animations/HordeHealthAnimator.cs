@@ -86,9 +86,9 @@ namespace Gameplay.Units.Icons.Animations
             _blinkSequence?.Kill(true);
             _takeDamageSequence?.Kill(true);
             
-            _healthBar.Renderer.color = _healthBar.Renderer.color.A(1f);
-            _healthOverlay.Renderer.color = _healthOverlay.Renderer.color.A(0f);
-            _iconOverlay.color =_iconOverlay.color.A(0f);
+            _healthBar.Renderer.color = _healthBar.Renderer.color.ChangeAlpha(1f);
+            _healthOverlay.Renderer.color = _healthOverlay.Renderer.color.ChangeAlpha(0f);
+            _iconOverlay.color =_iconOverlay.color.ChangeAlpha(0f);
             _healthLost.Renderer.ChangeAlpha(0f);
         }
     }
