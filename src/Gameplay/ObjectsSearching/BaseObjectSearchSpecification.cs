@@ -11,8 +11,9 @@ using Gameplay.Units;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
-using Gameplay.Vehicles;
 using Building = Gameplay.Buildings.Building;
+using Vehicle = Gameplay.Vehicles.Vehicle;
+using Gameplay.Vehicles;
 
 namespace Gameplay.ObjectsSearching
 {
