@@ -3,5 +3,5 @@ public enum AppStage
     /// <summary>
     /// Build stages the launcher can run as.
     /// </summary>
-    ALPHA, DEMO, PROLOGUE
+    ALPHA, DEMO, PROLOGUE, GamePlay
 }

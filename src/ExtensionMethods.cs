@@ -56,6 +56,17 @@ internal static class DictionaryExtensions
         dictionary[key] += value;
     }
 
+    /// <summary>
+    /// Adds every value of the other dictionary to this one, key by key.
+    /// </summary>
+    public static void Merge<TK>(this Dictionary<TK, int> dictionary, Dictionary<TK, int> other)
+    {
+        foreach (KeyValuePair<TK, int> pair in other)
+        {
+            dictionary.SafeAddOrIncrease(pair.Key, pair.Value);
+        }
+    }
+
     public static void SafeAddOrIncrease<TK>(this Dictionary<TK, uint> dictionary, TK key, uint value)
     {
         if (!dictionary.ContainsKey(key))
@@ -153,7 +164,7 @@ public static class ProcessExtensions
     /// Process can require Administration Rights to get access, app please mind that.
     /// </summary>
     /// <param name="fullPath">Full path containing to check process file</param>
-    public static bool IsProcessOpen(string fullPath)
+    public static bool IsProcessOpen(this string fullPath)
     {
         if (string.IsNullOrEmpty(fullPath))
             return false;

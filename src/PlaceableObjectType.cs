@@ -9,4 +9,5 @@ public enum PlaceableObjectType
     Wall,
     Gate,
     Farm,
+    Decoration,
 }

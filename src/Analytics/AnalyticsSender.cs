@@ -142,7 +142,7 @@ namespace Analytics
                 // Union drops structure entries that appear in both lists, so each entry is kept
                 // once.
                 _saveLoadedBuildings.AddRange(SaveHandler.SaveData.BuildingsControllerSerialized.BuildingsWithInteraction
-                    .Union(SaveHandler.SaveData.BuildingsControllerSerialized.BuildingsMarkedForScavenge));
+                    .Union<SerializedStructureInfo>(SaveHandler.SaveData.BuildingsControllerSerialized.BuildingsMarkedForScavenge));
             }
 
             signalBus.Subscribe<StructureStateChangedSignal>(OnStructureStateChanged);

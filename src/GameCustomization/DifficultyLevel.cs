@@ -43,6 +43,8 @@ namespace GameCustomization
         private SliderSettings _resourcesSettings;
         private SliderSettings _hordesNumberSettings;
 
+        public event Action<int> OnLevelChanged;
+
         void Start()
         {
             _peopleSettings = new(peopleSlider, peopleAmountLabel, peopleLabel, _config.peopleSettings, _customize.LoadPeopleSettings);
@@ -95,6 +97,7 @@ namespace GameCustomization
             {
                 _currentLevel = (int)level;
                 _emblemMaterial.SetDifficulty((int)level);
+                OnLevelChanged?.Invoke(_currentLevel);
             }
         }
 

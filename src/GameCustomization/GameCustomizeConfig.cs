@@ -22,6 +22,7 @@ namespace GameCustomization
         public MoreSettings.MoreSettingsConfig moreSettings;
         public StartMonthSettings.StartMonthConfig startMonthSettings;
         public DifficultyLevel.DifficultyLevelConfig difficultyLevel;
+        public LevelBackground.LevelBackgroundConfig levelBackground;
         public EventToggle.EventConfig tutorialEvents;
         public EventToggle.EventConfig storyEvents;
         public Emblem.Emblem.EmblemConfig emblem;

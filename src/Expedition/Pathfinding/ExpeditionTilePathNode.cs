@@ -41,6 +41,14 @@ namespace Expedition.Pathfinding
             FCost = GCost + HCost;
         }
 
+        /// <summary>
+        /// Marks whether the tile can be walked through; the area type is not kept.
+        /// </summary>
+        public void Validate(ExpeditionTileValidator.TileAreaType areaType, bool isWalkable)
+        {
+            IsWalkable = isWalkable;
+        }
+
         public override string ToString()
         {
             return X + "," + Y;

@@ -9,6 +9,7 @@ namespace MapEssentials.Temp
         House,
         Mid,
         Hall,
-        Tall
+        Tall,
+        NonInteractable
     }
 }

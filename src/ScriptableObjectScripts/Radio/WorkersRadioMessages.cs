@@ -18,6 +18,7 @@ namespace ScriptableObjectScripts.Radio
         rvoice_worker_missing_path,
         rvoice_worker_under_attack,
         rvoice_hq_down,
-        rvoice_worker_warehouse_full
+        rvoice_worker_warehouse_full,
+        rvoice_foundations_built
     }
 }

@@ -21,6 +21,22 @@ namespace Utilities.Extensions
             return vectors;
         }
 
+        /// <summary>
+        /// The objects standing inside the rect on the ground plane (x, z) that meet the
+        /// condition; a null condition lets every one through.
+        /// </summary>
+        public static IEnumerable<T> GetObjectsIn<T>(this IEnumerable<T> objects, Rect rect, Func<T, bool> condition)
+            where T : MonoBehaviour
+        {
+            foreach (T obj in objects)
+            {
+                if (rect.Contains(obj.transform.position.ToVector2XZ()) && (condition == null || condition(obj)))
+                {
+                    yield return obj;
+                }
+            }
+        }
+
         public static T GetLast<T>(this IList<T> list)
         {
             if (list == null)

@@ -9,7 +9,8 @@ namespace Controllers.Dragging.Strategies
     public enum DragStyle
     {
         Placing, //building, struktury
-        Swapping //storage
+        Swapping, //storage
+        Dropping
     } 
 
     /// <summary>

@@ -39,6 +39,11 @@ namespace DialogueSystem.Runtime.Core
         public List<string> Actions { get; } = new List<string>();
 
         /// <summary>
+        /// The function calls run when the line plays, as one text; null when there are none.
+        /// </summary>
+        public string ActionOnEnd => Actions.Count == 0 ? null : string.Join(";", Actions);
+
+        /// <summary>
         /// A function call that must return true for the line to be played or offered; empty when
         /// the line always can be.
         /// </summary>

@@ -164,7 +164,7 @@ namespace Gameplay.Units.Player
         private void UpdateMagazine()
         {
             DropOverflowAmmo();
-            Ammunition.SetMaxQuantity(_currentWeapon.magazineCapacity / Ammunition.ResourceID.GetTrueQuantity());
+            Ammunition.SetMaxQuantity(_currentWeapon.magazineCapacity / Ammunition.ResourceID.GetTrueMaxQuantity());
         }
 
         public void SetCapacity(float capacity)

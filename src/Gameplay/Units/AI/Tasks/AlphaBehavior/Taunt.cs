@@ -30,7 +30,7 @@ namespace Gameplay.Units.AI.Tasks.AlphaBehavior
             
             for (int i = 0; i < Behaviour.Characters.Count; i++)
             {
-                ICharacter character = Behaviour.Characters[i];
+                Character character = Behaviour.Characters[i];
                 character.AnimationController.Taunt(true);
             }
 
@@ -74,7 +74,7 @@ namespace Gameplay.Units.AI.Tasks.AlphaBehavior
             _frame = 0;
             for (int i = 0; i < Behaviour.Characters.Count; i++)
             {
-                ICharacter character = Behaviour.Characters[i];
+                Character character = Behaviour.Characters[i];
                 character.AnimationController.Taunt(false);
             }
         }
