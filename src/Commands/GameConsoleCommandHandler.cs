@@ -1210,7 +1210,7 @@ namespace Commands
                 {
                     // This counts every weapon resource, melee included, so crates and equipped
                     // weapons are treated differently.
-                    if (resource.Key.IsWeapon())
+                    if (resource.Key.IsWeapon(true))
                     {
                         // Weapon crates carried by the group are added by crate count, not by
                         // resource quantity.

@@ -3,7 +3,7 @@ namespace GameInput
     /// <summary>
     /// A clickable whose info panel centres the camera on it when the panel switches to it.
     /// </summary>
-    public interface IInfoPanelClickable : ICameraCentralizable
+    public interface IInfoPanelClickable : IClickable, ICameraCentralizable
     {
     }
 }

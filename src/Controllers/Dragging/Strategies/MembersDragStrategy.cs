@@ -17,14 +17,14 @@ namespace Controllers.Dragging.Strategies
             
             // The character leaves its old group and that group's vehicle before joining the new
             // one, so it is never counted in both.
-            firstGroup.RemoveCharacter(firstCharacter, isForceRemove: true);
+            firstGroup.RemoveCharacter(firstCharacter, ignoreEmpty: true);
             
             if (firstGroup.VehicleHandler.HaveVehicle())
             {
                 firstCharacter.VehicleModule.ExitVehicle();
             }
             
-            firstCharacter.AssignGroup(secondGroup, isAssignTransform: true, index);
+            firstCharacter.AssignGroup(secondGroup, silent: true, index);
 
             if (secondGroup.VehicleHandler.HaveVehicle())
             {
@@ -63,11 +63,11 @@ namespace Controllers.Dragging.Strategies
                     secondCharacter.VehicleModule.ExitVehicle();
                 }
                 
-                firstGroup.RemoveCharacter(firstCharacter, isForceRemove: true);
-                secondGroup.RemoveCharacter(secondCharacter, isForceRemove: true);
+                firstGroup.RemoveCharacter(firstCharacter, ignoreEmpty: true);
+                secondGroup.RemoveCharacter(secondCharacter, ignoreEmpty: true);
 
-                firstCharacter.AssignGroup(secondGroup, isAssignTransform: true, secondMemberStartIndex);
-                secondCharacter.AssignGroup(firstGroup, isAssignTransform: true, firstMemberStartIndex);
+                firstCharacter.AssignGroup(secondGroup, silent: true, secondMemberStartIndex);
+                secondCharacter.AssignGroup(firstGroup, silent: true, firstMemberStartIndex);
 
                 // Vehicle checks run after the group change, so each character enters the vehicle
                 // of the group it joined.

@@ -26,7 +26,7 @@ namespace Gameplay.Units.Characters
         /// </summary>
         public void ConvertToWorker(Character character)
         {
-            character.AssignGroup(null);
+            character.AssignGroup(null, false);
             character.SetData(_workersConfig.WorkerDraft);
 
             if (character.Flashlight != null)
