@@ -171,7 +171,7 @@ namespace EventsSystem
 
 			if (Clickable is Building building)
 			{
-				foreach (var squad in building.GroupsInside)
+				foreach (Group squad in building.GroupsInside)
 				{
 					result.Add(squad);
 				}

@@ -421,7 +421,7 @@ public class TransmissionManager : MonoBehaviour
         _speakerTransform = speakerTransform;
         _result = result;
 
-        _transmissionCanvas.RunDialogueShowCloudSequence(_incomingCallLabel, callInterferenceLength);
+        _transmissionCanvas.RunDialogueShowCloudSequence(_incomingCallLabel, callInterferenceLength, null, null);
         // From here until the panel shows, the push-to-talk button or a click on the cloud may
         // skip the wait.
         _canInterruptCloudStartingTransmission = true;

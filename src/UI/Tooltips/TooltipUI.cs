@@ -52,7 +52,7 @@ namespace UI.Tooltips
         /// is correct. Position is then set before activating, so the tooltip never appears at its
         /// old spot.
         /// </summary>
-        public virtual void Show(string uiElementID, EToolTipCursorAnchor tooltipAnchor)
+        public virtual void Show(string uiElementID, EToolTipCursorAnchor tooltipAnchor = EToolTipCursorAnchor.None)
         {
             if (TooltipManager.Instance.PermanentTooltip != null)
             {

@@ -28,7 +28,7 @@ namespace Gameplay.Rebuilding.Farmlands
     /// work, and stores produce that workers can take.
     /// </summary>
     [RequireComponent(typeof(FarmlandAppearance))]
-    public class Farmland : ValidatableStructure, ISingleLinePlaceableCursorUser, IStorage
+    public class Farmland : ValidatableStructure, ISingleLinePlaceableCursorUser, IStorage, ISearchableObject
     {
         [SerializeField] private FarmlandAppearance farmlandAppearance;
 

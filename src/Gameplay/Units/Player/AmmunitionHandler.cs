@@ -178,7 +178,7 @@ namespace Gameplay.Units.Player
                 return;
 
             // The excess is converted from rounds back to crate units before it goes into a crate.
-            var quantityToDrop = Ammunition.GetTrueQuantity() - _currentWeapon.magazineCapacity;
+            float quantityToDrop = Ammunition.GetTrueQuantity() - _currentWeapon.magazineCapacity;
             quantityToDrop /= Ammunition.GetTrueQuantity(1);
             ResourceCrate resourceCrate = new ResourceCrate(ResourceID.res_ammo, quantityToDrop);
 

@@ -209,7 +209,7 @@ namespace Gameplay.Units.Player
         /// </summary>
         public void MoveToNearestStockroomWithResource()
         {
-            if (StockroomWithResourcesNeeded != null && !StockroomWithResourcesNeeded.ResourcesContainer.HasEnoughResource(_neededResourceType))
+            if (StockroomWithResourcesNeeded != null && !StockroomWithResourcesNeeded.ResourcesContainer.HasResource(_neededResourceType))
             {
                 StockroomWithResourcesNeeded = null;
             }

@@ -37,7 +37,7 @@ namespace Gameplay.Units.AI.Tasks
                 return TaskStatus.Running;
             }
 
-            _group.MoveTo(_group.LairFinder.Lair);
+            _group.Movement.MoveTo(_group.LairFinder.Lair);
             return TaskStatus.Running;
         }
     }

@@ -36,7 +36,7 @@ namespace Gameplay.Units.AI.Tasks
             {
                 if (structure.IsNull() == false)
                 {
-                    _group.MoveTo(structure.Enterable);
+                    _group.Movement.MoveTo(structure.Enterable);
                 }
                 else
                 {

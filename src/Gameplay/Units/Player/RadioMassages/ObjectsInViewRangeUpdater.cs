@@ -61,7 +61,9 @@ namespace Gameplay.Units.Player.RadioMassages
 
         private void Refresh()
         {
-            _viewRange = _group.GetViewRange();
+            // The square on the ground plane that holds the view circle.
+            float range = _group.GetViewRange();
+            _viewRange = new Rect(_group.Position.x - range, _group.Position.z - range, range * 2f, range * 2f);
             var newGroups = _objectFinder.GetObjectsIn(_viewRange);
             
             // A null lookup keeps the previous list and raises no event.
