@@ -120,6 +120,21 @@ namespace SpawnSystem
             InitAvailableBuildings();
         }
 
+        /// <summary>
+        /// Keeps the nodes of the road graphs, where street spawn points are picked.
+        /// </summary>
+        private void AddRoadGraphNodes()
+        {
+            _roadGraphNodes = new List<GraphNode>();
+            foreach (NavGraph graph in AstarPath.active.data.graphs)
+            {
+                if (graph is RoadGraph roadGraph)
+                {
+                    roadGraph.GetNodes(node => _roadGraphNodes.Add(node));
+                }
+            }
+        }
+
         private void InitAvailableBuildings()
         {
             // Dictionary.Add throws if two buildings share an ID. This runs on every map

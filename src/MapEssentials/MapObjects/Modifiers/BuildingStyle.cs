@@ -103,6 +103,26 @@ namespace MapEssentials.MapObjects.Modifiers
             return ClampHsvColorValues(color);
         }
         
+        private static bool TryGetColor(Dictionary<string, string> tags, out Color color)
+        {
+            return TryGetTagColor(tags, "building:colour", out color);
+        }
+
+        private static bool TryGetRoofColor(Dictionary<string, string> tags, out Color color)
+        {
+            return TryGetTagColor(tags, "roof:colour", out color);
+        }
+
+        /// <summary>
+        /// The colour the tag names, as a colour name or an HTML code; false when it is missing or
+        /// cannot be read.
+        /// </summary>
+        private static bool TryGetTagColor(Dictionary<string, string> tags, string key, out Color color)
+        {
+            color = default;
+            return tags != null && tags.TryGetValue(key, out string value) && ColorUtility.TryParseHtmlString(value, out color);
+        }
+
         /// <summary>
         /// Saturation and value are clamped to the configured ranges, then the result is converted
         /// to linear space.
