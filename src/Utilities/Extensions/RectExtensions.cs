@@ -7,6 +7,14 @@ namespace Utilities.Extensions
 	public static class RectExtensions
 	{
 		/// <summary>
+		/// True when the other rect lies wholly inside this one, edges included.
+		/// </summary>
+		public static bool Contains(this Rect rect, ref Rect other)
+		{
+			return rect.xMin <= other.xMin && rect.yMin <= other.yMin && rect.xMax >= other.xMax && rect.yMax >= other.yMax;
+		}
+
+		/// <summary>
 		/// Rect x and y map to world x and z. World y passes through unchanged.
 		/// </summary>
 		public static Vector3 Clamp(this Rect rect, Vector3 vector)

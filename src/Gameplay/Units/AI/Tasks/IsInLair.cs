@@ -31,7 +31,7 @@ namespace Gameplay.Units.AI.Tasks
 
             // A lair that cannot be reached is blacklisted, but the task keeps running until
             // LairFinder picks a different lair.
-            if (_group.Movement.PathFailed == true)
+            if (_group.Movement.CurrentPathFailed == true)
             {
                 _group.LairFinder.InvalidLairs.Add(_group.LairFinder.Lair);
                 return TaskStatus.Running;

@@ -47,7 +47,7 @@ namespace Gameplay.Units.AI.Tasks
 
         public override TaskStatus OnUpdate()
         {
-            if (_group.Movement.PathFailed == true)
+            if (_group.Movement.CurrentPathFailed == true)
             {
                 RefreshMovement();
                 return TaskStatus.Running;
