@@ -121,21 +121,16 @@ namespace SpawnSystem
         }
 
         /// <summary>
-        /// Gathers the nodes of every road graph; street spawns pick their points on them.
+        /// Keeps the nodes of the road graphs, where street spawn points are picked.
         /// </summary>
         private void AddRoadGraphNodes()
         {
             _roadGraphNodes = new List<GraphNode>();
-            if (AstarPath.active == null)
-            {
-                return;
-            }
-
             foreach (NavGraph graph in AstarPath.active.data.graphs)
             {
-                if (graph is RoadGraph)
+                if (graph is RoadGraph roadGraph)
                 {
-                    graph.GetNodes(node => _roadGraphNodes.Add(node));
+                    roadGraph.GetNodes(node => _roadGraphNodes.Add(node));
                 }
             }
         }

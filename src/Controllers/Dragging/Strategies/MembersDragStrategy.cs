@@ -24,7 +24,7 @@ namespace Controllers.Dragging.Strategies
                 firstCharacter.VehicleModule.ExitVehicle();
             }
             
-            firstCharacter.AssignGroup(secondGroup, false, index);
+            firstCharacter.AssignGroup(secondGroup, silent: true, index);
 
             if (secondGroup.VehicleHandler.HaveVehicle())
             {
@@ -66,8 +66,8 @@ namespace Controllers.Dragging.Strategies
                 firstGroup.RemoveCharacter(firstCharacter, ignoreEmpty: true);
                 secondGroup.RemoveCharacter(secondCharacter, ignoreEmpty: true);
 
-                firstCharacter.AssignGroup(secondGroup, false, secondMemberStartIndex);
-                secondCharacter.AssignGroup(firstGroup, false, firstMemberStartIndex);
+                firstCharacter.AssignGroup(secondGroup, silent: true, secondMemberStartIndex);
+                secondCharacter.AssignGroup(firstGroup, silent: true, firstMemberStartIndex);
 
                 // Vehicle checks run after the group change, so each character enters the vehicle
                 // of the group it joined.
