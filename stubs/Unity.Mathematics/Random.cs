@@ -62,5 +62,13 @@ namespace Unity.Mathematics
             float angle = NextFloat() * (float)Math.PI * 2f;
             return new float2((float)Math.Cos(angle), (float)Math.Sin(angle));
         }
+
+        public float3 NextFloat3Direction()
+        {
+            float z = NextFloat() * 2f - 1f;
+            float r = (float)Math.Sqrt(Math.Max(0f, 1f - z * z));
+            float angle = NextFloat() * (float)Math.PI * 2f;
+            return new float3((float)Math.Cos(angle) * r, (float)Math.Sin(angle) * r, z);
+        }
     }
 }

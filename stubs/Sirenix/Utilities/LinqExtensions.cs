@@ -1,4 +1,4 @@
-// Stand-in for Sirenix.Utilities' collection helpers: ForEach, Convert, IsNullOrEmpty and Shuffle over sequences and lists.
+// Stand-in for Sirenix.Utilities' collection helpers: ForEach, Convert, IsNullOrEmpty, AddRange and Shuffle over sequences and lists.
 using System;
 using System.Collections.Generic;
 
@@ -27,6 +27,14 @@ namespace Sirenix.Utilities
         public static bool IsNullOrEmpty<T>(this IList<T> list)
         {
             return list == null || list.Count == 0;
+        }
+
+        public static void AddRange<T>(this HashSet<T> hashSet, IEnumerable<T> range)
+        {
+            foreach (T item in range)
+            {
+                hashSet.Add(item);
+            }
         }
 
         /// <summary>

@@ -93,11 +93,44 @@ namespace UnityEngine
             set => _height = value - _y;
         }
 
+        public Vector2 min
+        {
+            get => new Vector2(xMin, yMin);
+            set
+            {
+                xMin = value.x;
+                yMin = value.y;
+            }
+        }
+
+        public Vector2 max
+        {
+            get => new Vector2(xMax, yMax);
+            set
+            {
+                xMax = value.x;
+                yMax = value.y;
+            }
+        }
+
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 
         public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
+
+        /// <summary>
+        /// Without allowInverse a rect with a negative width or height contains nothing.
+        /// </summary>
+        public bool Contains(Vector3 point, bool allowInverse)
+        {
+            if (!allowInverse && (_width < 0f || _height < 0f))
+            {
+                return false;
+            }
+
+            return Contains(point);
+        }
 
         public static bool operator ==(Rect lhs, Rect rhs) => lhs.Equals(rhs);
         public static bool operator !=(Rect lhs, Rect rhs) => !lhs.Equals(rhs);
