@@ -5,6 +5,7 @@ using Gameplay.Buildings;
 using MapEssentials.Extensions;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.MapObjects;
+using Building = Gameplay.Buildings.Building;
 using UnityEngine;
 using MapOperator.Runtime.Utils.Extensions;
 

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using MapEssentials;
 using MapOperator.Runtime.Configs;
+using MapConfig = MapEssentials.MapConfig;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Tiles;

@@ -13,6 +13,7 @@ using GameSession;
 using JutsuGamesConfig.Runtime;
 using Language;
 using MapOperator.Runtime.Configs;
+using MapConfig = MapEssentials.MapConfig;
 using MapOperator.Runtime.Configs.Tiles;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography;

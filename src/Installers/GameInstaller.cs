@@ -79,6 +79,7 @@ using MapEssentials.TileCulling;
 using Navigation;
 using Navigation.Paths;
 using MapOperator.Runtime.Data.Dto;
+using MapOperator.Runtime.Generators;
 using MapOperator.Runtime.Utils.Async;
 using Serialization;
 using Serialization.Data;

@@ -1,4 +1,5 @@
 using System;
+using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Geography.Tiles;

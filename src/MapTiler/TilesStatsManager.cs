@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Analytics;
 using MapEssentials;
 using MapOperator.Runtime.Configs;
+using MapConfig = MapEssentials.MapConfig;
 using MapOperator.Runtime.Configs.Parameters;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography.Coordinates;

@@ -10,6 +10,7 @@ using Gameplay.Rebuilding.Walls;
 using Gameplay.Units;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
+using Building = Gameplay.Buildings.Building;
 using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.ObjectsSearching

@@ -8,7 +8,6 @@ using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Geometry;
 using UnityEngine;
 using Zenject;
-using static Map.MetricUnits;
 
 namespace MapEssentials.Extensions
 {
@@ -42,12 +41,12 @@ namespace MapEssentials.Extensions
         /// </summary>
         public static float GetVolume(this Building building)
         {
-            return building.Height * building.Data.Surface.MeterToWorldUnits();
+            return building.Height * Map.MetricUnits.MeterToWorldUnits(building.Data.Surface);
         }
 
         public static float GetVolume(this BuildingData buildingData)
         {
-            return buildingData.Height * buildingData.Surface.MeterToWorldUnits();
+            return buildingData.Height * Map.MetricUnits.MeterToWorldUnits(buildingData.Surface);
         }
 
         /// <summary>

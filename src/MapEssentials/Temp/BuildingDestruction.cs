@@ -8,6 +8,7 @@ using Gameplay.Rebuilding.StateMachine;
 using Gameplay.Units.Workers;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using MapOperator.Runtime.Data;
+using MapOperator.Runtime.Generators;
 using MapOperator.Runtime.Data.ConvertedData.Interfaces;
 using MapOperator.Runtime.Utils.Extensions;
 using SaveSystem;

@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using Map.Poi;
 using UnityEngine;
 using Zenject;
 using Gameplay.GameResources;

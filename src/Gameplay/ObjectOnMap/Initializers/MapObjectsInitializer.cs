@@ -18,6 +18,7 @@ using MapEssentials;
 using MapEssentials.Temp;
 using MapEssentials.MapObjects.Modifiers;
 using MapEssentials.TileCulling;
+using MapOperator.Runtime.Generators;
 using MapOperator.Runtime.MapObjects;
 using ScriptableObjectScripts.Containers;
 using ScriptableObjectScripts.Radio;

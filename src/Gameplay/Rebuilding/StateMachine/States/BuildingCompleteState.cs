@@ -8,6 +8,7 @@ using Gameplay.Units.Workers.WorkSystem.Signals;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using Gameplay.Weather;
 using MapOperator.Runtime.MapObjects;
+using Building = Gameplay.Buildings.Building;
 using UI.InfoPanels.WorksPanels;
 using UnityEngine;
 using Zenject;
