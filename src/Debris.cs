@@ -1,13 +1,14 @@
 using Gameplay.ObjectOnMap;
 using Gameplay.Units.Characters;
 using MapOperator.Runtime.Data.Dto;
+using MapOperator.Runtime.Utils.Collections;
 using MapOperator.Runtime.Utils.Extensions;
 using RBush;
 using UnityEngine;
 using Zenject;
 using static UnityEngine.Mathf;
 
-public class Debris : GatherableObject, ISpatialData
+public class Debris : GatherableObject, IBoundingBoxUser, ISpatialData
 {
     public class Factory : PlaceholderFactory<Vector3, bool, Debris>
     {
@@ -22,6 +23,7 @@ public class Debris : GatherableObject, ISpatialData
     /// Bounding rectangle in the XZ plane, used for spatial indexing.
     /// </summary>
     private Rect _aabb;
+    public Rect AABB => _aabb;
     private float _startingProgress;
     private float _startingScale;
 

@@ -241,6 +241,7 @@ namespace Installers
             // NonLazy, so Map exists before OnPostResolver resolves it; the Resolve there returns
             // this same instance.
             Container.Bind<Map>().AsSingle().NonLazy();
+            Container.BindInstance(_mapObjectsInitializer);
             Container.Bind<DownloadAnalyticsSender>().AsSingle().NonLazy();
         }
         

@@ -120,6 +120,7 @@ namespace MapEssentials
         [Inject] private DebrisGeneratorData _debrisGeneratorData;
         [Inject] private BiomesController _biomesController;
         [Inject] BuildingStyle _buildingStyle;
+        [Inject] private Gameplay.ObjectOnMap.Initializers.MapObjectsInitializer _mapObjectsInitializer;
         [Inject] private BugDetector _bugDetector;
         [Inject] private IslandAreaChecker _islandAreaChecker;
         [Inject] private DownloadAnalyticsSender _downloadAnalyticsSender;
@@ -545,6 +546,7 @@ namespace MapEssentials
             await _biomesController.LoadBiomeData<SELROZOBiome>(Coordinate, cts.Token);
             _biomesController.CurrentBiome.UpdateMapConfig(_config.mapGeneratorConfigs);
             mapGeneratorBuilder.BindInstance(_buildingStyle);
+            mapGeneratorBuilder.BindInstance(_mapObjectsInitializer);
             mapGeneratorBuilder.BindInstance(_mapBoundProvider);
             mapGeneratorBuilder.BindInstance(_wallConstructor);
             mapGeneratorBuilder.BindInstance(_debrisGeneratorData);

@@ -172,6 +172,7 @@ namespace Gameplay.Buildings
         public override IEnterable Enterable => this;
 
         public long ID => RawBuilding.Data.Id;
+        public Rect AABB => RawBuilding.AABB;
 
         [Inject]
         public void InjectBuilding(

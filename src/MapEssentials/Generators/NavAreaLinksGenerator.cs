@@ -39,7 +39,7 @@ namespace MapEssentials.Generators
         /// </summary>
         public static BuildingsController BuildingsController;
 
-        [GeneratorInject(false)] private MapConfig _mapConfig;
+        [GeneratorInject(false)] private MapOperator.Runtime.Configs.MapConfig _mapConfig;
         [GeneratorInject(false)] private MapData _mapData;
         [GeneratorInject(false)] private NavigationGenerator _navigationGenerator;
         [GeneratorInject(false)] private IPositionMapper _positionMapper;

@@ -1,5 +1,6 @@
 using Gameplay.ObjectOnMap;
 using Gameplay.Units.Characters;
+using MapOperator.Runtime.Utils.Collections;
 using MapOperator.Runtime.Utils.Extensions;
 using RBush;
 using UnityEngine;
@@ -7,7 +8,7 @@ using Zenject;
 
 namespace MapEssentials.Temp
 {
-    public class Debris : GatherableObject, ISpatialData
+    public class Debris : GatherableObject, IBoundingBoxUser, ISpatialData
     {
         public class Factory : PlaceholderFactory<Debris>
         {
@@ -22,6 +23,7 @@ namespace MapEssentials.Temp
         private float _startingProgress;
 
         private Rect _aabb;
+        public Rect AABB => _aabb;
         
         public override void EnableGatherAnimation(Character worker) {
             worker.AnimationController.Digging(true);

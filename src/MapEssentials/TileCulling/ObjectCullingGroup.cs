@@ -21,6 +21,7 @@ namespace MapEssentials.TileCulling
         private readonly List<CullingObject> _activeObjects = new List<CullingObject>();
         private readonly List<CullingObject> _inactiveObjects = new List<CullingObject>();
         private Rect _rect;
+        public Rect AABB => _rect;
         private bool _active;
         private Coroutine _updateRoutine;
 

@@ -8,11 +8,10 @@ namespace MapOperator.Runtime.MapObjects
     /// A generated building: its data, box on the ground plane, parts and decorations, and the
     /// points of interest inside it.
     /// </summary>
-    public class Building : MapObject
+    public class Building : CollidingMapObject
     {
         public BuildingData Data { get; }
         public float Height => Data.Height;
-        public Rect AABB { get; }
         public List<Building> BuildingsParts { get; } = new List<Building>();
         public List<SimpleMapObject> Entrances { get; } = new List<SimpleMapObject>();
         public List<RoofElement> RoofElements { get; } = new List<RoofElement>();
