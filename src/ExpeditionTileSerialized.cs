@@ -6,8 +6,6 @@ using Gameplay.GameResources;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Virtual;
 using MapOperator.Runtime.Geography.Coordinates;
-using MapOperatorExtensions.Runtime.IIM;
-using MapOperatorExtensions.Runtime.Objects;
 using Newtonsoft.Json;
 using Serialization.Data.Citizens;
 using Serialization.Data.MapObjects;

@@ -1,5 +1,4 @@
 using Gameplay.Rebuilding.StateMachine.Signals;
-using MapOperator.Runtime.MapStates.MovementDirectionStates;
 
 namespace Achievements
 {

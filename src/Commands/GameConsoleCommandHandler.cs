@@ -75,7 +75,6 @@ using MapEssentials.From112.WebServices;
 using MapOperator.Runtime;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Geography;
-using MapOperator.Runtime.Geography.Coord;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Units;
 using MapOperator.Runtime.Utils.Async;

@@ -4,7 +4,6 @@ using Gameplay.ObjectsSearching;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Utils.Extensions;
-using MapOperator.Runtime.Utils.Units;
 using UnityEngine;
 using EventMethod = EventsSystem.EventMethods.Attributes.EventMethod;
 

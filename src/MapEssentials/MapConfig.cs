@@ -5,7 +5,6 @@ using MapOperator.Runtime.Configs;
 using MapOperator.Runtime.Configs.Tiles;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.Dto;
-using MapOperator.Runtime.Data.OSM;
 using MapOperator.Runtime.Providers;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;

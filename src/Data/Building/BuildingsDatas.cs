@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using MapEssentials.Temp;
-using MapOperator.Runtime.DataFile;
 using ModestTree;
 using Sirenix.OdinInspector;
 using UnityEngine;

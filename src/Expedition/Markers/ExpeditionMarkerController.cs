@@ -6,7 +6,6 @@ using Logs;
 using MapEssentials;
 using MapEssentials.From112.LocationTitle;
 using MapOperator.Runtime.Geography.Coordinates;
-using MapOperator.Runtime.Geography.Models;
 using UI.Markers;
 using UnityEngine;
 using Utilities;

@@ -3,7 +3,7 @@ using Gameplay.MapEssentials.Temp;
 using Gameplay.Wonders;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
-using MapOperator.Runtime.MapObjects.EnvironmentObjects;
+using MapEssentials.Temp;
 using UnityEngine;
 using Utilities.Physic;
 using Zenject;

@@ -1,4 +1,3 @@
-using MapOperator.Runtime.Buildings.Constructions;
 using MapOperator.Runtime.MapObjects;
 using Gameplay.Buildings;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Linq;
 using Cameras;
 using GameInput;
 using GameInput.Interfaces;
-using MapOperator.Runtime.Scripts.Utils.Extensions;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;
 using Rebuilding.Placeable;

@@ -1,5 +1,4 @@
 using System;
-using MapOperator.API.MapSettings;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 

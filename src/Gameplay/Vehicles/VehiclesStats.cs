@@ -1,7 +1,6 @@
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
 using JutsuGames.Utils;
-using MapOperator.Runtime.Jobs.GameJobs.Vehicles;
 using UnityEngine;
 
 namespace Gameplay.Vehicles

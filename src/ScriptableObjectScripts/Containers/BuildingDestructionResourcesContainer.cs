@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Gameplay.InGameResources;
 using MapOperator.Runtime.Data;
-using MapOperator.Runtime.Providers.Buildings;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using Gameplay.InGameResources;
 using MapEssentials.Temp;
 using MapGenerators.ObjectCreation;
 using MapOperator.Runtime.Data;
-using MapOperator.Runtime.Providers.Buildings;
 using Sirenix.OdinInspector;
 using TouchScreenKeyboardScripts.Ticker;
 using UnityEngine;

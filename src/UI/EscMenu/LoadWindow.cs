@@ -1,7 +1,6 @@
 using Core.Configs;
 using DG.Tweening;
 using MapEssentials;
-using MapOperator.Runtime.Map.IO;
 using Saving;
 using UnityEngine;
 using UnityEngine.UI;

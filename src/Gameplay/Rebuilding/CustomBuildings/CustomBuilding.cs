@@ -1,6 +1,5 @@
 using System;
 using Gameplay.Rebuilding.Enums;
-using MapOperator.Enums;
 using Opencoding.Console;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

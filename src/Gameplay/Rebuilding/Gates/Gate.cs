@@ -22,7 +22,6 @@ using Gameplay.Units.Workers.WorkSystem.Works;
 using Selrozo;
 using selrozo;
 using JetBrains.Annotations;
-using MapOperator.Runtime.Structures;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;
 using UnityEngine;

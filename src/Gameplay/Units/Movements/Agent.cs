@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Gameplay.Units.Movements.SteeringBehaviors;
-using MapOperator.Runtime.Styles;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;
 using ModestTree;

@@ -8,7 +8,6 @@ using Gameplay.Core.EnterableSystem;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Movements.Paths;
 using Gameplay.Units.Movements.SteeringBehaviors;
-using MapOperator.Map.Grid.Paths;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;
 using Pathfinding;

@@ -8,7 +8,6 @@ using Pathfinding;
 using Utilities;
 using Utilities.Extensions;
 using Utilities.MyVox;
-using MapOperator.Runtime.CoreSystems.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 

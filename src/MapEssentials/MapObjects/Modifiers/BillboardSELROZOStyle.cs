@@ -1,11 +1,9 @@
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.MapObjects;
-using MapOperator.Runtime.Repositories.Mapping;
 using MapOperator.Runtime.Utils.Extensions;
 using TMPro;
 using UnityEngine;
-using MapOperator.Runtime.MapObjects.Modifiers;
 using Unity.Mathematics;
 using Vectors.Utils;
 

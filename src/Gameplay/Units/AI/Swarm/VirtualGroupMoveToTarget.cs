@@ -2,7 +2,6 @@ using BehaviorDesigner.Runtime.Tasks;
 using Gameplay.Units.AI.Tasks;
 using Gameplay.Units.Interfaces;
 using JetBrains.Annotations;
-using MapOperator.Runtime.Agents;
 using UnityEngine;
 using Utilities.Extensions;
 using Behaviour = Gameplay.Units.Virtual.VirtualGroup; 

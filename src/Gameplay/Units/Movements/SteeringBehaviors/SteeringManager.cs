@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Controllers.Time;
 using Gameplay.Rebuilding.Walls;
 using MapOperator.Runtime.Utils.Geometry;
-using MapOperator.Runtime.Units;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 

@@ -56,6 +56,16 @@ namespace MapOperator.Runtime.Utils.Extensions
         public static Vector2 SetY(this Vector2 v, float y) => new Vector2(v.x, y);
 
         /// <summary>
+        /// The rotation about the y axis that turns the forward axis from this ground point (x, z)
+        /// towards the target.
+        /// </summary>
+        public static Quaternion LookAt(this Vector2 from, Vector2 target)
+        {
+            Vector2 direction = target - from;
+            return direction == Vector2.zero ? Quaternion.identity : Quaternion.LookRotation(direction.ToVector3XZ());
+        }
+
+        /// <summary>
         /// The vector turned 90 degrees counter-clockwise.
         /// </summary>
         public static Vector2 Perp(this Vector2 v) => new Vector2(-v.y, v.x);

@@ -24,6 +24,11 @@ namespace MapOperator.Runtime.Utils.Geometry
             return true;
         }
 
+        /// <summary>
+        /// Whether the segment a1 to a2 crosses the segment b1 to b2.
+        /// </summary>
+        public static bool SegmentSegment(Vector2 a1, Vector2 a2, Vector2 b1, Vector2 b2) => GeometryUtility.SegmentsIntersect(a1, a2, b1, b2, out _);
+
         public static bool SegmentSegment(Segment2 a, Segment2 b, out Vector2 point) => GeometryUtility.SegmentsIntersect(a.a, a.b, b.a, b.b, out point);
 
         /// <summary>

@@ -6,7 +6,6 @@ using Gameplay.Defense;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding;
 using JetBrains.Annotations;
-using MapOperator.RunTime.Gameplay.Buildings;
 using UnityEngine;
 using Zenject;
 
