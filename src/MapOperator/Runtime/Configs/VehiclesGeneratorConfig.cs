@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using MapOperator.Runtime.Drafts.Vehicles;
 using UnityEngine;
 
 namespace MapOperator.Runtime.Configs

@@ -11,7 +11,7 @@ namespace MapOperator.Runtime.Generators
     {
         protected override string Category => "Decorations";
 
-        protected override SimpleMapObject Create(OsmObject osmObject, Vector3 position) => new Decoration(osmObject.OsmId, position);
+        protected override MapObject Create(OsmObject osmObject, Vector3 position) => new Decoration(osmObject.OsmId, position);
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "amenity", "bench", "fountain", "bicycle_parking") || Has(osmObject, "leisure", "picnic_table") || Has(osmObject, "man_made", "flagpole");
     }

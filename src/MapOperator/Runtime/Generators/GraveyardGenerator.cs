@@ -13,7 +13,7 @@ namespace MapOperator.Runtime.Generators
 
         protected override bool UsesWays => true;
 
-        protected override SimpleMapObject Create(OsmObject osmObject, Vector3 position) => new Tombstone(osmObject.OsmId, position);
+        protected override MapObject Create(OsmObject osmObject, Vector3 position) => new Tombstone(osmObject.OsmId, position);
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "landuse", "cemetery") || Has(osmObject, "amenity", "grave_yard");
     }

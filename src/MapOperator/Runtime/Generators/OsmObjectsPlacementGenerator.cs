@@ -21,9 +21,9 @@ namespace MapOperator.Runtime.Generators
         [GeneratorInject(false)] protected IPositionMapper PositionMapper;
         [GeneratorInject(false)] protected MapObjectsHolder Holder;
 
-        private readonly List<SimpleMapObject> _objects = new List<SimpleMapObject>();
+        private readonly List<MapObject> _objects = new List<MapObject>();
 
-        public IReadOnlyList<SimpleMapObject> Objects => _objects;
+        public IReadOnlyList<MapObject> Objects => _objects;
 
         protected override bool RunOnMainThread => true;
 
@@ -82,12 +82,12 @@ namespace MapOperator.Runtime.Generators
         /// <summary>
         /// The map object for a selected OSM object: an OSM points object for points.
         /// </summary>
-        protected virtual SimpleMapObject Create(OsmObject osmObject, Vector3 position)
+        protected virtual MapObject Create(OsmObject osmObject, Vector3 position)
         {
             return osmObject is OsmPoint point ? new OsmPointsObject(point, position) : new SimpleMapObject(osmObject.OsmId, position);
         }
 
-        protected virtual void OnPlaced(OsmObject osmObject, SimpleMapObject placed)
+        protected virtual void OnPlaced(OsmObject osmObject, MapObject placed)
         {
         }
 

@@ -11,7 +11,7 @@ namespace MapOperator.Runtime.Generators
     {
         protected override string Category => "StreetLights";
 
-        protected override SimpleMapObject Create(OsmObject osmObject, Vector3 position) => new StreetLight(osmObject.OsmId, position);
+        protected override MapObject Create(OsmObject osmObject, Vector3 position) => new StreetLight(osmObject.OsmId, position);
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "highway", "street_lamp");
     }

@@ -27,11 +27,6 @@ namespace MapOperator.Runtime.MapObjects
 
         public override long ID => Data.Id;
 
-        /// <summary>
-        /// Footprint area times height, in cubic meters.
-        /// </summary>
-        public float GetVolume() => Data.Surface * Data.Height;
-
         public override void Destroy()
         {
             foreach (var part in BuildingsParts)

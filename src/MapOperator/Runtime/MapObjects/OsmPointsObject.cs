@@ -6,13 +6,17 @@ namespace MapOperator.Runtime.MapObjects
     /// <summary>
     /// An object made from an OSM point, which it keeps.
     /// </summary>
-    public class OsmPointsObject : SimpleMapObject
+    public class OsmPointsObject : MapObject
     {
         public OsmPoint OsmPoint { get; }
+        public Vector3 Position { get; }
 
-        public OsmPointsObject(OsmPoint osmPoint, Vector3 position) : base(osmPoint.OsmId, position)
+        public OsmPointsObject(OsmPoint osmPoint, Vector3 position)
         {
             OsmPoint = osmPoint;
+            Position = position;
         }
+
+        public override long ID => OsmPoint.OsmId;
     }
 }

@@ -2,10 +2,21 @@ using UnityEngine;
 
 namespace MapOperator.Runtime.MapObjects
 {
-    public class Tombstone : SimpleMapObject
+    /// <summary>
+    /// A grave of a graveyard.
+    /// </summary>
+    public class Tombstone : MapObject
     {
-        public Tombstone(long id, Vector3 position) : base(id, position)
+        private readonly long _id;
+
+        public Vector3 Position { get; }
+
+        public Tombstone(long id, Vector3 position)
         {
+            _id = id;
+            Position = position;
         }
+
+        public override long ID => _id;
     }
 }

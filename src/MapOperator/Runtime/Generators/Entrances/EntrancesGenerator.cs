@@ -22,8 +22,11 @@ namespace MapOperator.Runtime.Generators.Entrances
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "entrance") || Has(osmObject, "door");
 
-        protected override void OnPlaced(OsmObject osmObject, SimpleMapObject placed)
+        protected override MapObject Create(OsmObject osmObject, Vector3 position) => new SimpleMapObject(osmObject.OsmId, position);
+
+        protected override void OnPlaced(OsmObject osmObject, MapObject mapObject)
         {
+            var placed = (SimpleMapObject)mapObject;
             var point = new Vector2(placed.Position.x, placed.Position.z);
             Building nearest = null;
             float best = MaxDistance;

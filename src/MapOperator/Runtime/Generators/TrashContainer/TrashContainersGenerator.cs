@@ -10,7 +10,7 @@ namespace MapOperator.Runtime.Generators.TrashContainer
     {
         protected override string Category => "TrashContainers";
 
-        protected override MapObjects.SimpleMapObject Create(OsmObject osmObject, Vector3 position) => new MapObjects.TrashContainer(osmObject.OsmId, position);
+        protected override MapObjects.MapObject Create(OsmObject osmObject, Vector3 position) => new MapObjects.TrashContainer(osmObject.OsmId, position);
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "amenity", "waste_basket", "waste_disposal", "recycling");
     }

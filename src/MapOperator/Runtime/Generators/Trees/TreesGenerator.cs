@@ -11,7 +11,7 @@ namespace MapOperator.Runtime.Generators.Trees
     {
         protected override string Category => "Trees";
 
-        protected override SimpleMapObject Create(OsmObject osmObject, Vector3 position) => new Tree(osmObject.OsmId, position);
+        protected override MapObject Create(OsmObject osmObject, Vector3 position) => new Tree(osmObject.OsmId, position);
 
         protected override bool Selects(OsmObject osmObject) => Has(osmObject, "natural", "tree");
     }

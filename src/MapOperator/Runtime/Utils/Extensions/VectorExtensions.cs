@@ -66,6 +66,15 @@ namespace MapOperator.Runtime.Utils.Extensions
         }
 
         /// <summary>
+        /// The rotation that turns the forward axis from this point towards the target.
+        /// </summary>
+        public static Quaternion LookAt(this Vector3 from, Vector3 target)
+        {
+            Vector3 direction = target - from;
+            return direction == Vector3.zero ? Quaternion.identity : Quaternion.LookRotation(direction);
+        }
+
+        /// <summary>
         /// The vector turned 90 degrees counter-clockwise.
         /// </summary>
         public static Vector2 Perp(this Vector2 v) => new Vector2(-v.y, v.x);

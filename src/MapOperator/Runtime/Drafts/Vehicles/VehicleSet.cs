@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace MapOperator.Runtime.Configs
+namespace MapOperator.Runtime.Drafts.Vehicles
 {
     /// <summary>
     /// Vehicles placed on roads of the given OSM highway types.

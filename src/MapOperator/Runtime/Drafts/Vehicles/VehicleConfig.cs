@@ -1,7 +1,6 @@
 using System;
-using MapOperator.Runtime.Drafts.Vehicles;
 
-namespace MapOperator.Runtime.Configs
+namespace MapOperator.Runtime.Drafts.Vehicles
 {
     /// <summary>
     /// A vehicle of a set with its relative chance to be picked.
