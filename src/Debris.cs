@@ -8,7 +8,7 @@ using UnityEngine;
 using Zenject;
 using static UnityEngine.Mathf;
 
-public class Debris : GatherableObject, IBoundingBoxUser, ISpatialData
+public class Debris : GatherableObject, IBoundingBoxUser
 {
     public class Factory : PlaceholderFactory<Vector3, bool, Debris>
     {

@@ -101,6 +101,7 @@ namespace Gameplay.Buildings
         public DeadaptationWork DeadaptationWork { get; private set; }
         public ExtraAdaptationWork ExtraAdaptationWork { get; private set; }
         public MapOperator.Runtime.MapObjects.Building RawBuilding { get; private set; }
+        public Rect AABB => RawBuilding.AABB;
         public WallsManager WallsHandler { get; private set; }
         public int MaxHordesInBuilding { get; private set; }
         public FirstHqPossibility FirstHqPossibility { get; private set; }
@@ -172,7 +173,6 @@ namespace Gameplay.Buildings
         public override IEnterable Enterable => this;
 
         public long ID => RawBuilding.Data.Id;
-        public Rect AABB => RawBuilding.AABB;
 
         [Inject]
         public void InjectBuilding(
