@@ -5,9 +5,9 @@ using Gameplay.Buildings;
 using MapEssentials.Extensions;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.MapObjects;
-using Building = Gameplay.Buildings.Building;
 using UnityEngine;
 using MapOperator.Runtime.Utils.Extensions;
+using Building = Gameplay.Buildings.Building;
 
 /// <summary>
 /// Chooses buildings by footprint surface and height, with an extended tolerance band used when the

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using MapEssentials;
 using MapOperator.Runtime.Configs;
-using MapConfig = MapEssentials.MapConfig;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Tiles;
@@ -12,6 +11,7 @@ using MapOperator.Runtime.Providers.Downloaders;
 using MapOperator.Runtime.Utils.Async;
 using MapTiler.TileValidation;
 using UnityEngine;
+using MapConfig = MapEssentials.MapConfig;
 
 public class TileSelectConfirmSender : MonoBehaviour
 {

@@ -13,7 +13,6 @@ using GameSession;
 using JutsuGamesConfig.Runtime;
 using Language;
 using MapOperator.Runtime.Configs;
-using MapConfig = MapEssentials.MapConfig;
 using MapOperator.Runtime.Configs.Tiles;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography;
@@ -37,6 +36,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Zenject;
+using MapConfig = MapEssentials.MapConfig;
 
 public class TilesGridController : MonoBehaviour, ITilesController
 {

@@ -79,7 +79,6 @@ using MapEssentials.TileCulling;
 using Navigation;
 using Navigation.Paths;
 using MapOperator.Runtime.Data.Dto;
-using MapOperator.Runtime.Generators;
 using MapOperator.Runtime.Utils.Async;
 using Serialization;
 using Serialization.Data;
@@ -112,6 +111,7 @@ using Core;
 using Analytics;
 using Task = System.Threading.Tasks.Task;
 using CharacterInfo = Controllers.CharacterLogic.CharacterInfo;
+using MapOperator.Runtime.Generators;
 
 namespace Installers
 {

@@ -1,11 +1,11 @@
 using System;
-using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Geography.Units;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using MapOperator.Runtime.Geography;
 
 namespace MapTiler
 {

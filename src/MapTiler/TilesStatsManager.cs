@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Analytics;
 using MapEssentials;
 using MapOperator.Runtime.Configs;
-using MapConfig = MapEssentials.MapConfig;
 using MapOperator.Runtime.Configs.Parameters;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography.Coordinates;
@@ -15,6 +14,7 @@ using MapOperator.Runtime.Providers.Downloaders;
 using MapOperator.Runtime.ResultHandlers;
 using MapOperator.Runtime.Utils.Async;
 using UnityEngine;
+using MapConfig = MapEssentials.MapConfig;
 
 namespace MapTiler
 {

@@ -3,10 +3,10 @@ using Gameplay.MapEssentials.Temp;
 using Gameplay.Wonders;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
-using MapEssentials.Temp;
 using UnityEngine;
 using Utilities.Physic;
 using Zenject;
+using MapEssentials.Temp;
 
 namespace Gameplay.Buildings
 {

@@ -10,8 +10,8 @@ using Gameplay.Rebuilding.Walls;
 using Gameplay.Units;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
-using Building = Gameplay.Buildings.Building;
 using MapOperator.Runtime.Utils.Extensions;
+using Building = Gameplay.Buildings.Building;
 
 namespace Gameplay.ObjectsSearching
 {

@@ -8,7 +8,6 @@ using Gameplay.Rebuilding.StateMachine;
 using Gameplay.Units.Workers;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using MapOperator.Runtime.Data;
-using MapOperator.Runtime.Generators;
 using MapOperator.Runtime.Data.ConvertedData.Interfaces;
 using MapOperator.Runtime.Utils.Extensions;
 using SaveSystem;
@@ -17,6 +16,7 @@ using UnityEngine;
 using Zenject;
 using Utilities;
 using Utilities.Extensions;
+using MapOperator.Runtime.Generators;
 
 namespace MapEssentials.Temp
 {

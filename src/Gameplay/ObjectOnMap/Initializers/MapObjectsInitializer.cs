@@ -18,7 +18,6 @@ using MapEssentials;
 using MapEssentials.Temp;
 using MapEssentials.MapObjects.Modifiers;
 using MapEssentials.TileCulling;
-using MapOperator.Runtime.Generators;
 using MapOperator.Runtime.MapObjects;
 using ScriptableObjectScripts.Containers;
 using ScriptableObjectScripts.Radio;
@@ -31,6 +30,7 @@ using Data.Resorces;
 using Pathfinding;
 using Utilities.Physic;
 using Object = UnityEngine.Object;
+using MapOperator.Runtime.Generators;
 
 namespace Gameplay.ObjectOnMap.Initializers
 {

@@ -8,10 +8,10 @@ using Gameplay.Units.Workers.WorkSystem.Signals;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using Gameplay.Weather;
 using MapOperator.Runtime.MapObjects;
-using Building = Gameplay.Buildings.Building;
 using UI.InfoPanels.WorksPanels;
 using UnityEngine;
 using Zenject;
+using Building = Gameplay.Buildings.Building;
 
 namespace Gameplay.Rebuilding.StateMachine.States {
 	public class BuildingCompleteState : CompleteState {
