@@ -59,9 +59,14 @@ namespace MapOperator.Runtime.Utils.Extensions
         /// The rotation about the y axis that turns the forward axis from this ground point (x, z)
         /// towards the target.
         /// </summary>
-        public static Quaternion LookAt(this Vector2 from, Vector2 target)
+        public static Quaternion LookAt(this Vector2 from, Vector2 target) => (target - from).GetRotation();
+
+        /// <summary>
+        /// The rotation about the y axis that turns the forward axis along this ground direction
+        /// (x, z); no rotation for a zero direction.
+        /// </summary>
+        public static Quaternion GetRotation(this Vector2 direction)
         {
-            Vector2 direction = target - from;
             return direction == Vector2.zero ? Quaternion.identity : Quaternion.LookRotation(direction.ToVector3XZ());
         }
 
