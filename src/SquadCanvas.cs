@@ -92,7 +92,7 @@ public class SquadCanvas : HiddenUIObject
 
     private void HideSquadPanel()
     {
-        squadTab.ChangePanelState(newPanelState: false);
+        squadTab.ChangePanelState(state: false);
     }
 
     public override void BlockInteraction()

@@ -50,10 +50,10 @@ namespace DecisionPopup
             }
         }
 
-        public void Show(string text, PopupButtonSettings onConfirmSettings, PopupButtonSettings onDenySettings, string label = "")
+        public void Show(string text, PopupButtonSettings onConfirmSettings = null, PopupButtonSettings onDenySettings = null, string idKey = "")
         {
             // A null onDenySettings is passed on as a null entry in the buttons array.
-            Show(text, new[] { onConfirmSettings, onDenySettings }, label);
+            Show(text, new[] { onConfirmSettings, onDenySettings }, idKey);
         }
 
         public void Show(string text, PopupButtonSettings[] buttons, string label = "")

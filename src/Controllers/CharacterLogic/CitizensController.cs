@@ -257,7 +257,7 @@ namespace Controllers.CharacterLogic
 
         private void SpawnChild(CharacterInfo childInfo)
         {
-            var child = _characterFactory.Create(_charactersConfig.ChildDraft, childInfo, isChild: true);
+            var child = _characterFactory.Create(_charactersConfig.ChildDraft, childInfo, true);
             _textureRandomizerController.RandomizeTextureForWorker(child);
             // Children are scaled down here; AgeAllCitizens reverses this scale when they mature.
             child.View.transform.localScale *= _charactersConfig.childModelScale;

@@ -1337,7 +1337,7 @@ namespace Gameplay.Buildings
                 OnGroupsInsideListChanged?.Invoke();
                 _buildingBillboardsHandler.Remove(
                     group.Pointer.Billboard,
-                    remove: _groupsInside.Count == 0);
+                    deleteStack: _groupsInside.Count == 0);
             }
         }
 
@@ -1442,7 +1442,7 @@ namespace Gameplay.Buildings
             HadResourcesToFind = _resourcesToFind?.Count > 0;
 
             float spaceToScavenge = GetSpaceToScavenge();
-            ScavengeWork = new ScavengeWork(resourcesToScavenge: spaceToScavenge, _resourcesToFind);
+            ScavengeWork = new ScavengeWork(spaceToScavenge, _resourcesToFind);
             ScavengeWork.OnResourceCrateFound += OnResourceFoundInside;
             ScavengeWork.OnProgressChange += progress => InvokeRefreshUI();
             ScavengeWork.OnFinish += OnScavengeFinished;

@@ -200,7 +200,7 @@ namespace Gameplay.Rebuilding.Walls
 
         public void MakeRuinSilently()
         {
-            StateMachine.ChangeTo(StructureStateType.Ruined, causedBySilentMethod: true);
+            StateMachine.ChangeTo(StructureStateType.Ruined, silently: true);
         }
 
         private void Destroy() => StartCoroutine(DestroyCoroutine());
