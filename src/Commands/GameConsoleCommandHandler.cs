@@ -63,7 +63,6 @@ using MapEssentials.From112.WebServices;
 using MapOperator.Runtime;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Geography;
-using MapOperator.Runtime.Geography.Coord;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Units;
 using MapOperator.Runtime.Utils.Async;
@@ -262,7 +261,7 @@ namespace Commands
             {
                 // The save runs asynchronously without being awaited. Errors are routed through
                 // WrapErrors so they are not lost.
-                _ = SaveHandler.SaveGame(_map).WrapErrors();
+                SaveHandler.SaveGame(_map).WrapErrors();
             }
             else
             {
@@ -1163,7 +1162,7 @@ namespace Commands
         [EventMethod("HasSquadInBuildingResource")]
         public bool HasSquadInBuildingResource(Building building, ResourceID resourceID, float quantity)
         {
-            foreach (var group in building.GroupsInside)
+            foreach (Group group in building.GroupsInside)
             {
                 // Only player immigrant groups count; other fractions inside the building are
                 // ignored.
@@ -1187,7 +1186,7 @@ namespace Commands
         {
             var numberWeapons = 0;
             var numberGroups = 0;
-            foreach (var group in building.GroupsInside)
+            foreach (Group group in building.GroupsInside)
             {
                 if(group.Fraction != Fraction.Immigrants)
                     continue;
@@ -1210,7 +1209,7 @@ namespace Commands
                 {
                     // This counts every weapon resource, melee included, so crates and equipped
                     // weapons are treated differently.
-                    if (resource.Key.IsWeapon())
+                    if (resource.Key.IsWeapon(true))
                     {
                         // Weapon crates carried by the group are added by crate count, not by
                         // resource quantity.
@@ -1787,7 +1786,7 @@ namespace Commands
             for (int i = 0; i < groups.Count; i++)
             {
                 // Each group gets its own order instance with the same distance and priority.
-                var order = new MoveToZoneOrder(distance);
+                var order = new MoveToZoneOrder(distance, false);
                 order.PriorityOverTargetSelector = priorityOverTargetSelector;
                 groups[i].OrdersHandlers.GiveOrder(order);
             }
@@ -1853,7 +1852,7 @@ namespace Commands
                     // Unity's integer Random.Range excludes the upper bound. For example, min 5
                     // and max 10 subtracts 5 to 9 per character, and each character rolls
                     // separately.
-                    group.ICharacters[j].SubtractHp(Random.Range(min, max));
+                    group.ICharacters[j].SubtractHp(Random.Range(min, max), SubtractionHpReason.None);
                 }
             }
         }

@@ -171,9 +171,10 @@ namespace EventsSystem
 
 			if (Clickable is Building building)
 			{
-				foreach (var squad in building.GroupsInside)
+				foreach (Group squad in building.GroupsInside)
 				{
-					result.Add(squad);
+					if (squad is ISearchableObject searchableSquad)
+						result.Add(searchableSquad);
 				}
 			}
 		}

@@ -121,21 +121,16 @@ namespace SpawnSystem
         }
 
         /// <summary>
-        /// Gathers the nodes of every road graph; street spawns pick their points on them.
+        /// Keeps the nodes of the road graphs, where street spawn points are picked.
         /// </summary>
         private void AddRoadGraphNodes()
         {
             _roadGraphNodes = new List<GraphNode>();
-            if (AstarPath.active == null)
-            {
-                return;
-            }
-
             foreach (NavGraph graph in AstarPath.active.data.graphs)
             {
-                if (graph is RoadGraph)
+                if (graph is RoadGraph roadGraph)
                 {
-                    graph.GetNodes(node => _roadGraphNodes.Add(node));
+                    roadGraph.GetNodes(node => _roadGraphNodes.Add(node));
                 }
             }
         }
@@ -493,12 +488,12 @@ namespace SpawnSystem
             IClickable clickable = searchableObject switch
             {
                 EventMarker x => x,
-                CustomBuildings.CustomBuildingMonoBehaviour x => x,
+                Gameplay.Rebuilding.CustomBuildings.CustomBuildingMonoBehaviour x => x,
                 Building x => x,
                 Farmland x => x,
-                Towers.Tower x => x,
-                Walls.MedievalWall x => x,
-                Walls.Wall x => x,
+                Gameplay.Rebuilding.Towers.Tower x => x,
+                Gameplay.Rebuilding.Walls.MedievalWall x => x,
+                Gameplay.Rebuilding.Walls.Wall x => x,
                 Group x => x.Clickable,
                 Vehicle x => x,
                 _ => null

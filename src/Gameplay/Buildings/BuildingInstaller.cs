@@ -1,6 +1,5 @@
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
-using MapOperator.Runtime.MapObjects.EnvironmentObjects;
 using UnityEngine;
 using Utilities.Physic;
 using Zenject;

@@ -4,7 +4,6 @@ using Gameplay.Buildings;
 using Gameplay.InGameResources;
 using MapEssentials.Temp;
 using MapOperator.Runtime.Data;
-using MapOperator.Runtime.Providers.Buildings;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -74,7 +74,6 @@ namespace UI.Clock
 
             if (timeSpeedType is TimeSpeedType.Pause)
             {
-                // None stands for pause.
                 PauseGame();
             }
             else

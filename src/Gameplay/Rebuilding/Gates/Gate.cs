@@ -16,7 +16,6 @@ using Gameplay.Units.Player.Workers.WorkSystem;
 using Gameplay.Units.Virtual;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using JetBrains.Annotations;
-using MapOperator.Runtime.Structures;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;
 using UnityEngine;
@@ -56,6 +55,10 @@ namespace Gameplay.Rebuilding.Gates
         protected override Vector3 Extents => BoxCollider.size * 0.5f;
         public override Rect Size => _collider.bounds.ToRect();
         public Segment3 Segment { get; private set; }
+
+        public IWall FirstNeighbour { get; set; }
+
+        public IWall SecondNeighbour { get; set; }
         public bool IsFightInside { get; set; }
         public float FightTime { get; set; }
         public ResourcesContainer ResContainer => ResourcesContainer;

@@ -90,20 +90,13 @@ namespace Gameplay.Rebuilding.StateMachine
             if (building != null)
             {
                 var abandonDraft = GetAbandonBuildingDraft(building);
-                int capacity = abandonDraft.GetCapacity(building.Volume);
+                int capacity = abandonDraft.GetCapacity(building.Volume, 1f);
                 building.StructureResourceContainer.SetCapacity(capacity);
             }
         }
 
         public PlaceableObjectDraft GetAbandonBuildingDraft(Building building)
         {
-            // Non-interactable buildings use a separate abandoned draft from all other scale
-            // types.
-            if (BuildingsDatas.Instance.GetBuildingScaleType(building) == BuildingScaleType.NonInteractable)
-            {
-                return BuildingsDatas.Instance.GetPlaceableObjectDraftById("bld_abandond_non_interactable");
-            }
-            
             return BuildingsDatas.Instance.GetPlaceableObjectDraftById("bld_abandoned");
         }
     }

@@ -32,6 +32,7 @@ using Gameplay.Units.Modifiers;
 using Gameplay.Units.Movements;
 using Gameplay.Units.Player;
 using Gameplay.Units.States;
+using IdleState = Gameplay.Units.Characters.States.IdleState;
 using Gameplay.Units.Virtual;
 using Gameplay.Units.Views;
 using Gameplay.Units.Workers;
@@ -1323,7 +1324,7 @@ namespace Gameplay.Units.Characters
                     return TargetType.None;
                 }
 
-                if (!building.DoseFightOccuredInsideIn())
+                if (!building.DoseFightOccuredInsideIn(1))
                 {
                     return TargetType.HumanInAbandoned;
                 }

@@ -6,7 +6,6 @@ using MapEssentials;
 using Pathfinding;
 using Utilities;
 using Utilities.Extensions;
-using MapOperator.Runtime.CoreSystems.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 

@@ -56,6 +56,30 @@ namespace MapOperator.Runtime.Utils.Extensions
         public static Vector2 SetY(this Vector2 v, float y) => new Vector2(v.x, y);
 
         /// <summary>
+        /// The rotation about the y axis that turns the forward axis from this ground point (x, z)
+        /// towards the target.
+        /// </summary>
+        public static Quaternion LookAt(this Vector2 from, Vector2 target) => (target - from).GetRotation();
+
+        /// <summary>
+        /// The rotation about the y axis that turns the forward axis along this ground direction
+        /// (x, z); no rotation for a zero direction.
+        /// </summary>
+        public static Quaternion GetRotation(this Vector2 direction)
+        {
+            return direction == Vector2.zero ? Quaternion.identity : Quaternion.LookRotation(direction.ToVector3XZ());
+        }
+
+        /// <summary>
+        /// The rotation that turns the forward axis from this point towards the target.
+        /// </summary>
+        public static Quaternion LookAt(this Vector3 from, Vector3 target)
+        {
+            Vector3 direction = target - from;
+            return direction == Vector3.zero ? Quaternion.identity : Quaternion.LookRotation(direction);
+        }
+
+        /// <summary>
         /// The vector turned 90 degrees counter-clockwise.
         /// </summary>
         public static Vector2 Perp(this Vector2 v) => new Vector2(-v.y, v.x);

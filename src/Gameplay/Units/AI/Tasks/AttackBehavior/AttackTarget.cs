@@ -11,7 +11,7 @@ using Gameplay.Units.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 using Utilities.Extensions;
-using TileMapSystemCamera.Extensions;
+using MapOperator.Runtime.Utils.Extensions;
 using Unity.Mathematics;
 using Random = Unity.Mathematics.Random;
 using MapOperator.Runtime.Utils.Extensions;
@@ -253,7 +253,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     {
                         return false;
                     }
-                    character.FightModule.Attack(attackBuilding, moveThrough: false, playIdle: false, dontMove: false);
+                    character.FightModule.Attack(attackBuilding);
                     return true;
                 }
             }
@@ -267,7 +267,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
 
         private bool TryAttacking(Character character, IAttackable attackable, Vector3 attackPoint)
         {
-            if (!character.FightModule.CanAttack(attackPoint))
+            if (!character.FightModule.CanAttack(attackPoint, true))
             {
                 return false;
             }
@@ -281,7 +281,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                 character.transform.rotation = Quaternion.LookRotation(dir);
             }
             
-            character.FightModule.Attack(attackable, moveThrough: false, playIdle: false, dontMove: false);
+            character.FightModule.Attack(attackable);
             return true;
         }
 
@@ -322,9 +322,9 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     }
 
                     points[i] = targetPoint.SetY(0f);
-                    if (hit && character.FightModule.CanAttack(targetPoint))
+                    if (hit && character.FightModule.CanAttack(targetPoint, true))
                     {
-                        character.FightModule.Attack(structure, moveThrough: false, playIdle: false, dontMove: false);
+                        character.FightModule.Attack(structure);
                     }
                 }
                 else
@@ -378,7 +378,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     endPoints[endPointIndex] = character.Movement.Position;
                 }
                 
-                character.FightModule.Attack(structureTarget, moveThrough: false, playIdle: false, dontMove: false);
+                character.FightModule.Attack(structureTarget);
             }
             else if (canShoot == false && character.FightModule.IsAttackOnCooldown() == false)
             {
@@ -463,9 +463,9 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                         recalculatePosition = true;
                     }
                     
-                    if (target.IsInsideEnterable() == false && character.FightModule.CanAttack(target, dontMove: true))
+                    if (target.IsInsideEnterable() == false && character.FightModule.CanAttack(target, true))
                     {
-                        character.FightModule.Attack(target, moveThrough: false, playIdle: false, dontMove: false);
+                        character.FightModule.Attack(target);
                     }
                 }
                 // If every character is already in range with a clear shot, the group holds

@@ -5,7 +5,6 @@ using Gameplay.Buildings;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding;
 using JetBrains.Annotations;
-using MapOperator.RunTime.Gameplay.Buildings;
 using UnityEngine;
 using Zenject;
 

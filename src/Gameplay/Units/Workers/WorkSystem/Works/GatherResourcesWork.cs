@@ -9,7 +9,7 @@ using Gameplay.Units.Characters;
 using Gameplay.Units.Player.Workers.WorkSystem;
 using JetBrains.Annotations;
 using ScriptableObjectScripts.UI;
-using TileMapSystemCamera.Extensions;
+using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
