@@ -60,7 +60,6 @@ using JutsuGamesConfig.Runtime;
 using MapEssentials;
 using MapEssentials.TileCulling;
 using MapEssentials.From112.WebServices;
-using MapOperator.Runtime;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;

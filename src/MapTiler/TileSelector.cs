@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DecisionPopup;
 using Gameplay;
-using MapOperator.Runtime;
 using MapOperator.Runtime.Data.Dto;
 using Rewired;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Audio;
-using MapOperator.Runtime;
 using UnityEngine;
 
 namespace MapTiler

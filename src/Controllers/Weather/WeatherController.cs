@@ -7,7 +7,6 @@ using Audio;
 using Cameras;
 using Controllers.Time;
 using MapEssentials;
-using MapOperator;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Generators.Weather;
 using Serialization;

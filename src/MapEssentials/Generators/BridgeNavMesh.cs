@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using MapOperator;
 using MapOperator.Runtime.Configs;
 using MapOperator.Runtime.Data.ConvertedData;
 using MapOperator.Runtime.Generators;

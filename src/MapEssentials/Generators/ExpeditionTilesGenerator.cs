@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using Expedition;
-using MapOperator;
 using MapOperator.Runtime.Configs.Parameters;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Generators.Interfaces;

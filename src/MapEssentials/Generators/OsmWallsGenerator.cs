@@ -12,7 +12,6 @@ using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Generators;
 using MapOperator.Runtime.Generators.Elevation;
 using MapOperator.Runtime.Geography.PositionMappers;
-using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Attributes;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Gameplay.GameResources;
 using JetBrains.Annotations;
-using MapOperator.Runtime;
 using MapOperator.Runtime.Utils.Extensions;
 using Sirenix.OdinInspector;
 using UI.MapIcons;

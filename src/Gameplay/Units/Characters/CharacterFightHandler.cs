@@ -1,7 +1,6 @@
 using System;
 using Gameplay.Units.Combat;
 using Gameplay.Units.Interfaces;
-using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using Utilities.Extensions;

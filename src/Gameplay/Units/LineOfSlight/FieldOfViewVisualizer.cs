@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Mesh;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Gameplay.Units.Movements.Paths;
 using JetBrains.Annotations;
-using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using Pathfinding;
 using UnityEngine;

@@ -18,7 +18,6 @@ using Gameplay.Units.Virtual;
 using GameInput;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
-using MapOperator;
 using Sirenix.Utilities;
 using UI.InfoPanels;
 using UnityEngine;

@@ -11,7 +11,6 @@ using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using GameInput;
 using JetBrains.Annotations;
-using MapOperator;
 using ScriptableObjectScripts.Radio;
 using UI.InfoPanels;
 using UI.InfoPanels.WorksPanels;

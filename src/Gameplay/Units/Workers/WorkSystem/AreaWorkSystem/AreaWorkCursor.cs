@@ -10,7 +10,6 @@ using GameInput;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
 using JutsuGamesConfig.Runtime;
-using MapOperator;
 using MapOperator.Runtime.Utils.Extensions;
 using ScriptableObjectScripts.InputTips;
 using UI.ToolTipUIType;

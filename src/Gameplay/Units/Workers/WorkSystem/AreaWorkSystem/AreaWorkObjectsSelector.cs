@@ -4,7 +4,6 @@ using Gameplay.GameResources;
 using Gameplay.ObjectOnMap;
 using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
 using Gameplay.Units.Workers.WorkSystem.Works;
-using MapOperator;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;

@@ -5,7 +5,6 @@ using Gameplay.Notifications;
 using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using JetBrains.Annotations;
-using MapOperator;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Serialization;
