@@ -131,18 +131,41 @@ namespace MapOperator.Runtime.Generators.Runners
         }
 
         /// <summary>
-        /// Every bound object with a public Apply(MapObject) method modifies the generated objects.
+        /// Every bound object with a public Apply(MapObject) method modifies the generated objects,
+        /// except one that another such object holds in a field: the holder applies it itself.
         /// </summary>
         private void RegisterModifiers()
         {
+            var modifiers = new List<(object Instance, MethodInfo Apply)>();
             foreach (var instance in _instances.Values.Distinct().ToList())
             {
                 var apply = instance.GetType().GetMethod("Apply", BindingFlags.Instance | BindingFlags.Public, null, new[] { typeof(MapObject) }, null);
                 if (apply != null && !(instance is Generator))
                 {
+                    modifiers.Add((instance, apply));
+                }
+            }
+
+            foreach (var (instance, apply) in modifiers)
+            {
+                if (!modifiers.Any(m => !ReferenceEquals(m.Instance, instance) && HoldsInField(m.Instance, instance)))
+                {
                     _holder.AddModifier(mapObject => apply.Invoke(instance, new object[] { mapObject }));
                 }
             }
+        }
+
+        private static bool HoldsInField(object holder, object value)
+        {
+            for (var type = holder.GetType(); type != null && type != typeof(object); type = type.BaseType)
+            {
+                if (type.GetFields(FieldFlags).Any(f => ReferenceEquals(f.GetValue(holder), value)))
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         private Generator GetOrCreateGenerator(Type type)
