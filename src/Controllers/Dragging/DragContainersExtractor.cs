@@ -24,10 +24,11 @@ namespace Controllers.Dragging
         public float SecondQuantity { get; private set; }
 
         /// <summary>
-        /// Placing needs two different containers, and the target has to accept placing.
+        /// Placing needs two different containers, and either the source drops or the target
+        /// accepts placing.
         /// </summary>
         public bool CanMakePlacing => FirstContainer != null && SecondContainer != null && FirstContainer != SecondContainer 
-                                               && SecondContainer.GetDragStyle() == DragStyle.Placing;
+                                               && (FirstContainer.GetDragStyle() == DragStyle.Dropping || SecondContainer.GetDragStyle() == DragStyle.Placing);
 
         /// <summary>
         /// Swapping needs both sides to use the Swapping style.

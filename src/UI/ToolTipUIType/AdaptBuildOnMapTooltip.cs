@@ -150,8 +150,9 @@ namespace UI.ToolTipUIType
             selectLabel.text = ControlsDescriptionReplacer.CheckAndReplaceControlsDescription(_adaptSelectTipText);
             dragLabel.text = ControlsDescriptionReplacer.CheckAndReplaceControlsDescription(_adaptDragTipText);
 
-            // Select and drag hints apply only to adopt-type buildings.
-            var isDecoration = draft.PlaceableObjectType == PlaceableObjectType.AdoptBuilding;
+            // Select and drag hints apply only to decorations and adopt-type buildings.
+            var isDecoration = draft.PlaceableObjectType == PlaceableObjectType.Decoration ||
+                               draft.PlaceableObjectType == PlaceableObjectType.AdoptBuilding;
             
             selectLabel.gameObject.SetActive(isDecoration);
             dragLabel.gameObject.SetActive(isDecoration);

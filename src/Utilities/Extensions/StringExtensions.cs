@@ -1,19 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace Utilities.Extensions
 {
 	public static class StringExtensions
 	{
-		/// <summary>
-		/// Makes the directory at this path, with its parents, when it is not there yet.
-		/// </summary>
-		public static void CreateIfNotExists(this string directoryPath)
-		{
-			Directory.CreateDirectory(directoryPath);
-		}
-
 		public static List<int> AllIndexesOf(this string str, string value)
 		{
 			if (String.IsNullOrEmpty(value))

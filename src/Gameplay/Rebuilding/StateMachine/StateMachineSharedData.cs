@@ -97,6 +97,13 @@ namespace Gameplay.Rebuilding.StateMachine
 
         public PlaceableObjectDraft GetAbandonBuildingDraft(Building building)
         {
+            // Non-interactable buildings use a separate abandoned draft from all other scale
+            // types.
+            if (BuildingsDatas.Instance.GetBuildingScaleType(building) == BuildingScaleType.NonInteractable)
+            {
+                return BuildingsDatas.Instance.GetPlaceableObjectDraftById("bld_abandond_non_interactable");
+            }
+            
             return BuildingsDatas.Instance.GetPlaceableObjectDraftById("bld_abandoned");
         }
     }
