@@ -66,7 +66,6 @@ using Cameras;
 using Controllers;
 using Controllers.Time;
 using Controllers.Weather;
-using Coordinates = MapOperator.Runtime.Geography.Coordinates;
 
 namespace MapEssentials
 {
