@@ -62,7 +62,6 @@ using Cameras;
 using Controllers;
 using Controllers.Time;
 using Controllers.Weather;
-using Coordinates = MapOperator.Runtime.Geography.Coordinates;
 
 namespace MapEssentials
 {
