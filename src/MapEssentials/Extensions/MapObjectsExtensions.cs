@@ -41,12 +41,12 @@ namespace MapEssentials.Extensions
         /// </summary>
         public static float GetVolume(this Building building)
         {
-            return building.Height * building.Data.Surface.MeterToWorldUnits();
+            return building.Height * Map.MetricUnits.MeterToWorldUnits(building.Data.Surface);
         }
 
         public static float GetVolume(this BuildingData buildingData)
         {
-            return buildingData.Height * buildingData.Surface.MeterToWorldUnits();
+            return buildingData.Height * Map.MetricUnits.MeterToWorldUnits(buildingData.Surface);
         }
 
         /// <summary>

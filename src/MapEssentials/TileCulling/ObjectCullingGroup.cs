@@ -33,7 +33,7 @@ namespace MapEssentials.TileCulling
 
         private void OnDrawGizmosSelected()
         {
-            AABB.DrawRect();
+            Utilities.Extensions.GizmosE.DrawRect(AABB);
             Gizmos.DrawWireSphere(transform.position, _rect.width * SizeToRadius);
         }
 
