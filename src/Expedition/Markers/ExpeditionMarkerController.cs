@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using JutsuGamesConfig.Runtime;
 using MapEssentials;
 using MapOperator.Runtime.Geography.Coordinates;
-using MapOperator.Runtime.Geography.Models;
 using UnityEngine;
 using Utilities;
 using Zenject;

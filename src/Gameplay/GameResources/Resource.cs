@@ -16,6 +16,7 @@ using System;
 using Gameplay.InGameResources;
 using MapOperator.Runtime.Utils.Extensions;
 using Zenject;
+using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.GameResources
 {

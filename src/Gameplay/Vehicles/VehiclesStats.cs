@@ -1,6 +1,5 @@
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
-using MapOperator.Runtime.Jobs.GameJobs.Vehicles;
 using UnityEngine;
 
 namespace Gameplay.Vehicles

@@ -1,5 +1,4 @@
 using System;
-using MapOperator.Enums;
 using Opencoding.Console;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

@@ -16,7 +16,6 @@ using Gameplay.Units.Player.Workers.WorkSystem;
 using Gameplay.Units.Virtual;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using JetBrains.Annotations;
-using MapOperator.Runtime.Structures;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;
 using UnityEngine;

@@ -28,7 +28,6 @@ namespace UnityEngine
 
         public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
         public void SetTriangles(List<int> inTriangles, int submesh) => triangles = inTriangles.ToArray();
-        public void SetTriangles(int[] inTriangles, int submesh) => triangles = inTriangles;
 
         public void Clear()
         {

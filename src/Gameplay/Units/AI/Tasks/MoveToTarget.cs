@@ -47,7 +47,7 @@ namespace Gameplay.Units.AI.Tasks
 
         public override TaskStatus OnUpdate()
         {
-            if (_group.Movement.CurrentPathFailed == true)
+            if (_group.Movement.CurrentPathFailed)
             {
                 RefreshMovement();
                 return TaskStatus.Running;

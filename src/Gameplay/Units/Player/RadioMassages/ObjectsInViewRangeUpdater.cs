@@ -5,6 +5,7 @@ using Gameplay.Core.EnterableSystem;
 using Gameplay.ObjectFinder;
 using Gameplay.Units.Characters;
 using Gameplay.Units.IndividualAI.Controls;
+using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using Gameplay.Units.Interfaces;
 
@@ -61,9 +62,7 @@ namespace Gameplay.Units.Player.RadioMassages
 
         private void Refresh()
         {
-            // The square on the ground plane that holds the view circle.
-            float range = _group.GetViewRange();
-            _viewRange = new Rect(_group.Position.x - range, _group.Position.z - range, range * 2f, range * 2f);
+            _viewRange = _group.Position.ToVector2XZ().FromPosition(_group.GetViewRange() * 2f);
             var newGroups = _objectFinder.GetObjectsIn(_viewRange);
             
             // A null lookup keeps the previous list and raises no event.

@@ -14,6 +14,7 @@ using Utilities.Extensions;
 using MapOperator.Runtime.Utils.Extensions;
 using Unity.Mathematics;
 using Random = Unity.Mathematics.Random;
+using MapOperator.Runtime.Utils.Extensions;
 
 // ReSharper disable once CheckNamespace
 namespace Gameplay.Units.AI.Tasks.AttackBehavior
@@ -266,7 +267,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
 
         private bool TryAttacking(Character character, IAttackable attackable, Vector3 attackPoint)
         {
-            if (!character.FightModule.CanAttack(attackPoint))
+            if (!character.FightModule.CanAttack(attackPoint, true))
             {
                 return false;
             }
@@ -321,7 +322,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     }
 
                     points[i] = targetPoint.SetY(0f);
-                    if (hit && character.FightModule.CanAttack(targetPoint))
+                    if (hit && character.FightModule.CanAttack(targetPoint, true))
                     {
                         character.FightModule.Attack(structure);
                     }
@@ -462,7 +463,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                         recalculatePosition = true;
                     }
                     
-                    if (target.IsInsideEnterable() == false && character.FightModule.CanAttack(target, dontMove: true))
+                    if (target.IsInsideEnterable() == false && character.FightModule.CanAttack(target, true))
                     {
                         character.FightModule.Attack(target);
                     }
