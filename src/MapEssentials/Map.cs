@@ -23,6 +23,7 @@ using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;
+using Coordinates = MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Generators;
