@@ -2,9 +2,11 @@ using System.Collections.Generic;
 using Gameplay.Buildings;
 using Gameplay.Rebuilding;
 using Gameplay.Units.Characters;
+using Utilities.Extensions;
 using Language;
 using TMPro;
 using UnityEngine;
+using Utilities.Extensions;
 
 /// <summary>
 /// Lists the citizens living in a building and shows occupancy as "living / capacity".

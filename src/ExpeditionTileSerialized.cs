@@ -1,17 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
-using Controllers.Expedition;
 using Expedition;
 using Gameplay.GameResources;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Virtual;
 using MapOperator.Runtime.Geography.Coordinates;
-using MapOperatorExtensions.Runtime.IIM;
-using MapOperatorExtensions.Runtime.Objects;
 using Newtonsoft.Json;
 using Serialization.Data.Citizens;
 using Serialization.Data.MapObjects;
-using Serialization.Data.Scavenge;
 using Sirenix.Utilities;
 
 /// <summary>

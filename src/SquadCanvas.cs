@@ -4,15 +4,10 @@ using GameInput;
 using Gameplay.Signals;
 using Gameplay.Units;
 using Gameplay.Units.Cursors;
-using Scripts.GameplayScripts;
 using ScriptableObjectScripts.UI;
-using Topicos;
-using Topicos.Camera;
 using UI;
 using UI.InfoPanels.NestedUIElements;
-using UI.ResearchPanel;
 using UI.TabSystem;
-using UI_Elements;
 using UITools;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -97,7 +92,7 @@ public class SquadCanvas : HiddenUIObject
 
     private void HideSquadPanel()
     {
-        squadTab.ChangePanelState(newPanelState: false);
+        squadTab.ChangePanelState(false);
     }
 
     public override void BlockInteraction()
@@ -123,7 +118,7 @@ public class SquadCanvas : HiddenUIObject
         }
         else if (SquadsController.SelectedSquadsCount == 1)
         {
-            _squadsController.ShowSquadInfoPanel(_squadsController.SelectedSquads[0], animate: true);
+            _squadsController.ShowSquadInfoPanel(_squadsController.SelectedSquads[0]);
         }
         if (!(CursorsManager.CurrentCursor is SquadCursor))
         {

@@ -3,13 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Analytics;
-using CallGPT;
 using DecisionPopup;
 using DG.Tweening;
 using Earth;
 using Gameplay;
 using GameCustomization;
-using GameSession;
 using JutsuGamesConfig.Runtime;
 using Language;
 using MapOperator.Runtime.Configs;
@@ -36,6 +34,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Zenject;
+using MapConfig = MapEssentials.MapConfig;
 
 public class TilesGridController : MonoBehaviour, ITilesController
 {
@@ -442,7 +441,7 @@ public class TilesGridController : MonoBehaviour, ITilesController
                 ShowIslandAreaWarning();
                 return;
             }
-            if((result.type == TileValidator.ValidationResultType.IsPlayable) || suggestedMapContainer.IsSuggested(currentTileCoord))
+            if((result.type == TileValidator.ValidationResultType.TileIsPlayable) || suggestedMapContainer.IsSuggested(currentTileCoord))
             {
                 _customizeController.Show(tileSelector.CurrentCityName);
             }
@@ -603,7 +602,7 @@ public class TilesGridController : MonoBehaviour, ITilesController
         canvasGroup.alpha = alphaValue;
     }
 
-    public void Init(GoogleGeoTileCoordinate coords, int startZoom, bool blockSelector, bool selectCurrentTile, GeoCoordinate hqCoordinate = default)
+    public void Init(GoogleGeoTileCoordinate coords, int startZoom, bool blockSelector = false, bool selectCurrentTile = false, GeoCoordinate hqCoordinate = default)
     {
         IsActive = true;
         IsCurrentLocationSuggested = blockSelector;

@@ -6,7 +6,6 @@ using FMOD.Studio;
 using Gameplay.GameResources;
 using Gameplay.Units;
 using Gameplay.Units.Enemy;
-using Import.Zenject;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
@@ -152,7 +151,7 @@ namespace Audio
                 return;
             }
 
-            AudioClip clip = type == CharacterType.Soldier
+            AudioClip clip = type == CharacterType.Human
                 ? SoundEffectsHandler.VoicesSfxHandler.GetSquadMemberDieRandomClip()
                 : SoundEffectsHandler.VoicesSfxHandler.GetHordeDieRandomClip(_groupDraft);
 

@@ -9,24 +9,19 @@ using DecisionPopup;
 using GameCustomization;
 using Expedition;
 using EventsSystem;
-using EventsSystem.Actions.Attributes;
-using EventsSystem.Conditions.Attributes;
 using EventsSystem.Conditions.ConditionsType;
 using EventsSystem.EventMethods.Attributes;
 using EventsSystem.Missions;
-using Gameplay.Rebuilding.Starting;
 using Gameplay.ObjectOnMap;
 using Gameplay.Rebuilding.Walls;
 using Serialization.Data;
 using Gameplay.Core.EnterableSystem;
-using Gameplay.Cursors;
 using Gameplay.Immigrants;
 using Gameplay.Mood;
 using Gameplay.ObjectsSearching;
 using GameInput.Debug;
 using Gameplay.Vehicles;
 using GameInput;
-using Gameplay.GameResources.GameEventsResources;
 using Gameplay.Military;
 using Gameplay.Rebuilding;
 using Controllers.CharacterLogic;
@@ -36,7 +31,6 @@ using Gameplay.Rebuilding.StateMachine;
 using Gameplay.Rebuilding.Towers;
 using Data.Building;
 using Gameplay.Research;
-using Gameplay.RewardOperator;
 using Gameplay.Stats;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
@@ -50,44 +44,29 @@ using Gameplay.Units.Workers;
 using Gameplay.Units.Swarms;
 using Gameplay.Units.Interfaces;
 using Gameplay.GameResources;
-using Gameplay.Units.Enemy.Config;
 using Gameplay.Units.Player.Workers;
 using JetBrains.Annotations;
 using JutsuGamesConfig.Runtime;
 using Cameras;
 using Controllers;
-using CustomMissionSystem;
 using DialogueSystem.Runtime.Core;
 using Gameplay.Buildings;
 using Gameplay.CollisionDetections;
-using Gameplay.GameResources.ResourceCratesAlignment;
-using Gameplay.PathfindingSystems.Requests;
 using Gameplay.Units.Enemy;
 using Controllers.Time;
 using Controllers.Weather;
 using Expedition;
-using GameSeek;
 using JutsuGamesConfig.Runtime;
-using Launcher;
 using MapEssentials;
 using MapEssentials.TileCulling;
 using MapEssentials.From112.WebServices;
-using MapOperator.Runtime;
 using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Geography;
-using MapOperator.Runtime.Geography.Coord;
 using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Units;
 using MapOperator.Runtime.Utils.Async;
 using MapOperator.Runtime.Utils.Extensions;
-using MeshBounds;
-using OsmOnlineData.RequestSystem;
-using Scripts.Input.Cursors;
-using Scripts.Utilities;
-using Scripts.Gameplay.PathfindingSystems.Requests;
 using SpawnSystem;
-using States;
-using Tilemap.WebLoader.RequestSystem;
 using TransmissionSystem;
 using UI.Missions.Signals;
 using UnityEngine;
@@ -97,13 +76,14 @@ using Utilities.Extensions;
 using Zenject;
 using EventMarker = EventsSystem.EventMarker;
 using EventsSystemController = EventsSystem.EventsSystemController;
-using TowerState = Gameplay.Military.TowerState;
 using Task = System.Threading.Tasks.Task;
 using EventsSystem.Conditions;
 using Opencoding.CommandHandlerSystem;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using Tree = Gameplay.ObjectOnMap.Tree;
+using ConditionsType = EventsSystem.Conditions.ConditionsType;
+using static SpawnSystem.SpawnSettings;
 using static LogPrinter;
 
 namespace Commands
@@ -280,7 +260,7 @@ namespace Commands
             {
                 // The save runs asynchronously without being awaited. Errors are routed through
                 // WrapErrors so they are not lost.
-                _ = SaveHandler.SaveGame(_map).WrapErrors();
+                SaveHandler.SaveGame(_map).WrapErrors();
             }
             else
             {
@@ -1181,7 +1161,7 @@ namespace Commands
         [EventMethod("HasSquadInBuildingResource")]
         public bool HasSquadInBuildingResource(Building building, ResourceID resourceID, float quantity)
         {
-            foreach (var group in building.GroupsInside)
+            foreach (Group group in building.GroupsInside)
             {
                 // Only player immigrant groups count; other fractions inside the building are
                 // ignored.
@@ -1205,7 +1185,7 @@ namespace Commands
         {
             var numberWeapons = 0;
             var numberGroups = 0;
-            foreach (var group in building.GroupsInside)
+            foreach (Group group in building.GroupsInside)
             {
                 if(group.Fraction != Fraction.Immigrants)
                     continue;
@@ -1228,7 +1208,7 @@ namespace Commands
                 {
                     // This counts every weapon resource, melee included, so crates and equipped
                     // weapons are treated differently.
-                    if (resource.Key.IsWeapon())
+                    if (resource.Key.IsWeapon(true))
                     {
                         // Weapon crates carried by the group are added by crate count, not by
                         // resource quantity.
@@ -1805,7 +1785,7 @@ namespace Commands
             for (int i = 0; i < groups.Count; i++)
             {
                 // Each group gets its own order instance with the same distance and priority.
-                var order = new MoveToZoneOrder(distance);
+                var order = new MoveToZoneOrder(distance, false);
                 order.PriorityOverTargetSelector = priorityOverTargetSelector;
                 groups[i].OrdersHandlers.GiveOrder(order);
             }
@@ -1871,7 +1851,7 @@ namespace Commands
                     // Unity's integer Random.Range excludes the upper bound. For example, min 5
                     // and max 10 subtracts 5 to 9 per character, and each character rolls
                     // separately.
-                    group.ICharacters[j].SubtractHp(Random.Range(min, max));
+                    group.ICharacters[j].SubtractHp(Random.Range(min, max), SubtractionHpReason.None);
                 }
             }
         }

@@ -6,12 +6,10 @@ using Cameras;
 using DialogueSystem.Runtime.Core;
 using Gameplay;
 using Gameplay.Buildings;
-using Gameplay.Clock;
 using Gameplay.Core;
 using Gameplay.Guns;
 using Gameplay.GameResources;
 using Gameplay.InGameResources;
-using Gameplay.InGameResources.InGameResourceTypes;
 using Gameplay.ObjectsSearching;
 using Gameplay.Rebuilding;
 using Gameplay.Rebuilding.StateMachine;
@@ -20,14 +18,11 @@ using Gameplay.Units.Player;
 using Gameplay.Units.Player.Workers.WorkSystem;
 using Gameplay.Units.Player.Workers.WorkSystem.Works;
 using Gameplay.Units.Workers.WorkSystem.Works;
-using GameTimeManagement;
 using JutsuGamesConfig.Runtime;
 using ScriptableObjectScripts.Radio;
 using Serialization;
 using Serialization.SaveLoaders;
 using UI;
-using UI.ToolTips;
-using Units;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
@@ -543,7 +538,7 @@ namespace Controllers
             return capacity;
         }
 
-        public void PrepareAdaptCursor(PlaceableObjectDraft buildingDraft, Action OnCursorDeselected)
+        public void PrepareAdaptCursor(PlaceableObjectDraft buildingDraft, Action OnCursorDeselected = null)
         {
             _signalBus.Fire<ClearAllSelectedObjectsSignal>();
             AdaptCursor.SetObjectToAdapt(buildingDraft);

@@ -50,7 +50,7 @@ namespace DecisionPopup
             }
         }
 
-        public void Show(string text, PopupButtonSettings onConfirmSettings, PopupButtonSettings onDenySettings, string label = "")
+        public void Show(string text, PopupButtonSettings onConfirmSettings = null, PopupButtonSettings onDenySettings = null, string label = "")
         {
             // A null onDenySettings is passed on as a null entry in the buttons array.
             Show(text, new[] { onConfirmSettings, onDenySettings }, label);
@@ -97,7 +97,7 @@ namespace DecisionPopup
             decisionPopupWindow.gameObject.SetActive(visible);
         }
 
-        public void ShowThereIsNoSpacePopup(Action onConfirm)
+        public void ShowThereIsNoSpacePopup(Action onConfirm = null)
         {
             Show(Language.LEManager.Get("StaticTranslate.NoFreeSpace", false), new PopupButtonSettings("Code.popup_confirm", onConfirm), null, "NoFreeSpace");
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Gameplay.Buildings;
-using Gameplay.Cursor;
 using Gameplay.ObjectsSearching;
 using Gameplay.Units.Cursors;
 using Gameplay.Units;
@@ -172,9 +171,10 @@ namespace EventsSystem
 
 			if (Clickable is Building building)
 			{
-				foreach (var squad in building.GroupsInside)
+				foreach (Group squad in building.GroupsInside)
 				{
-					result.Add(squad);
+					if (squad is ISearchableObject searchableSquad)
+						result.Add(searchableSquad);
 				}
 			}
 		}

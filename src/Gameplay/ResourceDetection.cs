@@ -1,10 +1,10 @@
 using System.Collections;
-using Gameplay.Data.Resorces;
 using Gameplay.GameResources;
 using Gameplay.Units;
 using Gameplay.Units.Player;
 using UnityEngine;
 using Zenject;
+using Data.Resorces;
 
 namespace Gameplay
 {
@@ -28,7 +28,7 @@ namespace Gameplay
         private void OnTriggerEnter(Collider other)
         {
             // Only player squads collect.
-            if (squad.Fraction != FractionName.Player)
+            if (squad.Fraction != Fraction.Player)
             {
                 return;
             }

@@ -13,12 +13,9 @@ using Gameplay.Rebuilding.Walls;
 using Language;
 using MapEssentials.Extensions;
 using MapEssentials.Generators;
-using MapEssentials.Loaders;
 using MapEssentials.MapObjects.Modifiers;
 using MapEssentials.Providers;
 using Newtonsoft.Json.Linq;
-using MapOperator;
-using MapOperator.Runtime;
 using MapOperator.Runtime.Configs.Building;
 using MapOperator.Runtime.Configs.Parameters;
 using MapOperator.Runtime.Configs.Tiles;
@@ -50,7 +47,6 @@ using MapOperator.Runtime.Providers;
 using MapOperator.Runtime.Providers.Poi;
 using MapOperator.Runtime.Serializers;
 using MapOperator.Runtime.Providers.Downloaders;
-using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Async;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Metrics;
@@ -67,7 +63,6 @@ using Cameras;
 using Controllers;
 using Controllers.Time;
 using Controllers.Weather;
-using Name;
 
 namespace MapEssentials
 {
@@ -120,6 +115,7 @@ namespace MapEssentials
         [Inject] private DebrisGeneratorData _debrisGeneratorData;
         [Inject] private BiomesController _biomesController;
         [Inject] BuildingStyle _buildingStyle;
+        [Inject] private Gameplay.ObjectOnMap.Initializers.MapObjectsInitializer _mapObjectsInitializer;
         [Inject] private BugDetector _bugDetector;
         [Inject] private IslandAreaChecker _islandAreaChecker;
         [Inject] private DownloadAnalyticsSender _downloadAnalyticsSender;
@@ -545,6 +541,7 @@ namespace MapEssentials
             await _biomesController.LoadBiomeData<SELROZOBiome>(Coordinate, cts.Token);
             _biomesController.CurrentBiome.UpdateMapConfig(_config.mapGeneratorConfigs);
             mapGeneratorBuilder.BindInstance(_buildingStyle);
+            mapGeneratorBuilder.BindInstance(_mapObjectsInitializer);
             mapGeneratorBuilder.BindInstance(_mapBoundProvider);
             mapGeneratorBuilder.BindInstance(_wallConstructor);
             mapGeneratorBuilder.BindInstance(_debrisGeneratorData);

@@ -1,6 +1,5 @@
 using DecisionPopup;
 using Earth;
-using DrareZo.LotioEngine;
 using Language;
 using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;
@@ -85,7 +84,7 @@ namespace MapSelector
                                 Destroy(label.gameObject);
                             }),
                         new PopupButtonSettings(
-                            "Code.popup_no"));
+                            "Code.popup_no", null));
                 },
                 latLon.Latitude,
                 latLon.Longitude,

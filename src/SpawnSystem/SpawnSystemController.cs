@@ -4,10 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Controllers;
 using EventsSystem;
-using EventsSystem.Configuration;
-using Gameplay.BehaviourTrees;
 using Gameplay.Buildings;
-using Gameplay.Factories.Archetypes;
 using Gameplay.ObjectsSearching;
 using Gameplay.Rebuilding;
 using Gameplay.Rebuilding.Farmlands;
@@ -26,6 +23,9 @@ using UnityEngine;
 using Utilities;
 using Utilities.Extensions;
 using Zenject;
+using CustomBuildings = Gameplay.Rebuilding.CustomBuildings;
+using Towers = Gameplay.Rebuilding.Towers;
+using Walls = Gameplay.Rebuilding.Walls;
 
 namespace SpawnSystem
 {
@@ -118,6 +118,21 @@ namespace SpawnSystem
         {
             AddRoadGraphNodes();
             InitAvailableBuildings();
+        }
+
+        /// <summary>
+        /// Keeps the nodes of the road graphs, where street spawn points are picked.
+        /// </summary>
+        private void AddRoadGraphNodes()
+        {
+            _roadGraphNodes = new List<GraphNode>();
+            foreach (NavGraph graph in AstarPath.active.data.graphs)
+            {
+                if (graph is RoadGraph roadGraph)
+                {
+                    roadGraph.GetNodes(node => _roadGraphNodes.Add(node));
+                }
+            }
         }
 
         private void InitAvailableBuildings()
@@ -473,12 +488,12 @@ namespace SpawnSystem
             IClickable clickable = searchableObject switch
             {
                 EventMarker x => x,
-                CustomBuildings.CustomBuildingMonoBehaviour x => x,
+                Gameplay.Rebuilding.CustomBuildings.CustomBuildingMonoBehaviour x => x,
                 Building x => x,
                 Farmland x => x,
-                Towers.Tower x => x,
-                Walls.MedievalWall x => x,
-                Walls.Wall x => x,
+                Gameplay.Rebuilding.Towers.Tower x => x,
+                Gameplay.Rebuilding.Walls.MedievalWall x => x,
+                Gameplay.Rebuilding.Walls.Wall x => x,
                 Group x => x.Clickable,
                 Vehicle x => x,
                 _ => null

@@ -12,12 +12,13 @@ using UnityEngine.UI;
 using Zenject;
 using ScriptableObjectScripts.UI;
 using Controllers.CharacterLogic;
+using UI.TabSystem;
 
 namespace UITools
 {
     public class CitizensPanelCanvas : HiddenUIObject
     {
-        [SerializeField] private TabSystem.TabElements peopleTab;
+        [SerializeField] private TabElements peopleTab;
         [SerializeField] private WorkersPanelController workersPanel;
         [SerializeField] private Button closePeoplePanelBtn;
         [SerializeField] private AreaWorkButton areaWorkButton;

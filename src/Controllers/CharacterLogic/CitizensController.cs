@@ -10,8 +10,6 @@ using Gameplay.Units.Characters;
 using Gameplay.Units.FoodConsuming;
 using Gameplay.Units.Player.Workers.AI;
 using Gameplay.GameResources;
-using Gameplay.Units.ScriptableObjects;
-using Explanation.Steps.Actions;
 using Gameplay.Immigrants;
 using Gameplay.Mood;
 using MapEssentials;
@@ -259,7 +257,7 @@ namespace Controllers.CharacterLogic
 
         private void SpawnChild(CharacterInfo childInfo)
         {
-            var child = _characterFactory.Create(_charactersConfig.ChildDraft, childInfo, isChild: true);
+            var child = _characterFactory.Create(_charactersConfig.ChildDraft, childInfo, true);
             _textureRandomizerController.RandomizeTextureForWorker(child);
             // Children are scaled down here; AgeAllCitizens reverses this scale when they mature.
             child.View.transform.localScale *= _charactersConfig.childModelScale;

@@ -1,4 +1,3 @@
-using Gameplay.Core.States;
 using Gameplay.Units;
 using UI.InfoPanels;
 using UI.InfoPanels.SquadPanelScripts;
@@ -112,11 +111,11 @@ namespace Controllers.Exchange
 
 
         /// <summary>
-        /// Both Idle and OutOfMapIdle keep the exchange alive. Any other status ends it.
+        /// Both Idle and None keep the exchange alive. Any other status ends it.
         /// </summary>
         private void HandleSecondSquadStatusChanged()
         {
-            if (_secondSquad.PlayerGroupStatusHandler.Status != Gameplay.Units.Player.PlayerGroupStatus.Idle && _secondSquad.PlayerGroupStatusHandler.Status != Gameplay.Units.Player.PlayerGroupStatus.OutOfMapIdle)
+            if (_secondSquad.PlayerGroupStatusHandler.Status != Gameplay.Units.Player.PlayerGroupStatus.Idle && _secondSquad.PlayerGroupStatusHandler.Status != Gameplay.Units.Player.PlayerGroupStatus.None)
             {
                 InterruptExchange();
             }

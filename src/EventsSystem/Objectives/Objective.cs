@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using EventsSystem.Objectives.ObjectiveTypesData;
 using Expedition;
-using Expedition.Expedition_Objects.Expedition_Tile;
 using Gameplay.GameResources;
 using Gameplay.InGameResources;
-using Gameplay.Making;
 using Gameplay.MapLayers;
 using Gameplay.Production;
 using Gameplay.Research;
@@ -26,9 +24,7 @@ using TransmissionSystem;
 using UI;
 using UnityEngine;
 using Zenject;
-using TimeOfDayType = TimesOfDayContainer.TimeOfDayType;
 using PlaceTypeToSpawn = SpawnSystem.SpawnSettings.PlaceTypeToSpawn;
-using ContentStateController = SaveHandler.SaveData.ContentStateController;
 
 namespace EventsSystem.Objectives
 {
@@ -278,7 +274,7 @@ namespace EventsSystem.Objectives
                     break;
 
                 case ObjectiveType.UnlockContent:
-                    ContentStateController.OnContentStateChanged += CheckIsContentUnlocked;
+                    SaveHandler.SaveData.ContentStateController.OnContentStateChanged += CheckIsContentUnlocked;
                     break;
 
                 case ObjectiveType.ScavengeResource:
@@ -464,7 +460,7 @@ namespace EventsSystem.Objectives
         {
             if (changedContentState.Unlocked && changedContentState.Id == contentId)
             {
-                ContentStateController.OnContentStateChanged -= CheckIsContentUnlocked;
+                SaveHandler.SaveData.ContentStateController.OnContentStateChanged -= CheckIsContentUnlocked;
                 Complete();
             }
         }
@@ -521,7 +517,7 @@ namespace EventsSystem.Objectives
 
             var resourceObjective = resourceObjectiveData.requiredResource;
             var abandonedBuildingResourcesToInsert = new List<ResourceCrate>();
-            for (int i = 0, requiredResourcesCount = resourceObjective.value / buildingCountToVisit;
+            for (int i = 0, requiredResourcesCount = (int)(resourceObjective.value / buildingCountToVisit);
                  i < requiredResourcesCount;
                  i++)
             {
@@ -581,8 +577,8 @@ namespace EventsSystem.Objectives
 
         private void HandleCreateSquad(GroupCreateSignal signal)
         {
-            // Only squads of the Civilians fraction count.
-            if (signal.Group.Fraction != Fraction.Civilians)
+            // Only squads of the Player fraction count.
+            if (signal.Group.Fraction != Fraction.Player)
                 return;
 
             _signalBus.Unsubscribe<GroupCreateSignal>(HandleCreateSquad);

@@ -16,9 +16,6 @@ using Gameplay.Core.EnterableSystem;
 using Gameplay.Core.EnterableSystem.EnterExitStrategies;
 using Gameplay.Core.EnterableSystem.Signals;
 using Gameplay.Core.Icons;
-using Gameplay.Data.Buildings;
-using Gameplay.Data.Buildings.Operations;
-using Gameplay.Data.Resources;
 using Gameplay.GameResources;
 using Gameplay.Guns;
 using Gameplay.InGameResources;
@@ -38,7 +35,6 @@ using Gameplay.Units.States;
 using Gameplay.Units.Virtual;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using JetBrains.Annotations;
-using Managers;
 using MapEssentials.Extensions;
 using MapEssentials.Temp;
 using MapOperator.Runtime.Data.ConvertedData;
@@ -59,6 +55,7 @@ using Utilities;
 using Utilities.Extensions;
 using Zenject;
 using Random = Unity.Mathematics.Random;
+using Cameras;
 
 
 namespace Gameplay.Buildings
@@ -101,6 +98,7 @@ namespace Gameplay.Buildings
         public DeadaptationWork DeadaptationWork { get; private set; }
         public ExtraAdaptationWork ExtraAdaptationWork { get; private set; }
         public MapOperator.Runtime.MapObjects.Building RawBuilding { get; private set; }
+        public Rect AABB => RawBuilding.AABB;
         public WallsManager WallsHandler { get; private set; }
         public int MaxHordesInBuilding { get; private set; }
         public FirstHqPossibility FirstHqPossibility { get; private set; }
@@ -1340,7 +1338,7 @@ namespace Gameplay.Buildings
                 OnGroupsInsideListChanged?.Invoke();
                 _buildingBillboardsHandler.Remove(
                     group.Pointer.Billboard,
-                    remove: _groupsInside.Count == 0);
+                    deleteStack: _groupsInside.Count == 0);
             }
         }
 
@@ -1445,7 +1443,7 @@ namespace Gameplay.Buildings
             HadResourcesToFind = _resourcesToFind?.Count > 0;
 
             float spaceToScavenge = GetSpaceToScavenge();
-            ScavengeWork = new ScavengeWork(resourcesToScavenge: spaceToScavenge, _resourcesToFind);
+            ScavengeWork = new ScavengeWork(spaceToScavenge, _resourcesToFind);
             ScavengeWork.OnResourceCrateFound += OnResourceFoundInside;
             ScavengeWork.OnProgressChange += progress => InvokeRefreshUI();
             ScavengeWork.OnFinish += OnScavengeFinished;
@@ -2046,6 +2044,14 @@ namespace Gameplay.Buildings
             SetValueToDecorationMaterial( fillValue, isUnderConstruction, RawBuilding.RoofElements );
             SetValueToDecorationMaterial( fillValue, isUnderConstruction, RawBuilding.Entrances );
             SetValueToDecorationMaterial( fillValue, isUnderConstruction, RawBuilding.Balconies );
+        }
+
+        public void DestroyDecorations()
+        {
+            foreach (MapObject decoration in RawBuilding.RoofElements.Concat<MapObject>(RawBuilding.Entrances).Concat(RawBuilding.Balconies))
+            {
+                decoration.Destroy();
+            }
         }
 
         private void SetValueToDecorationMaterial( bool fillValue, bool isUnderConstruction, IEnumerable<MapObject> gpuMapObjects )

@@ -1,12 +1,9 @@
-using Data.Scripts.Damage;
-using Gameplay.MapEssentials.Temp;
-using Gameplay.Wonders;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
-using MapOperator.Runtime.MapObjects.EnvironmentObjects;
 using UnityEngine;
 using Utilities.Physic;
 using Zenject;
+using MapEssentials.Temp;
 
 namespace Gameplay.Buildings
 {

@@ -5,10 +5,8 @@ using GameInput;
 using Gameplay.LevelOfDetail;
 using Gameplay.Signals;
 using Gameplay.GameResources;
-using Gameplay.Level.Actions;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
-using MeshAnimator;
 using Serialization.Data;
 using UnityEngine;
 using Data.Resorces;
@@ -16,8 +14,9 @@ using UI.MapIcons;
 using Core;
 using System;
 using Gameplay.InGameResources;
-using TileMapSystemCamera.Extensions;
+using MapOperator.Runtime.Utils.Extensions;
 using Zenject;
+using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.GameResources
 {

@@ -11,6 +11,8 @@ using Gameplay.Units;
 using JetBrains.Annotations;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Extensions;
+using Vehicle = Gameplay.Vehicles.Vehicle;
+using Building = Gameplay.Buildings.Building;
 
 namespace Gameplay.ObjectsSearching
 {
@@ -40,7 +42,7 @@ namespace Gameplay.ObjectsSearching
         
         public Fraction Fraction;
         public string MarkerID;
-        public Core.States.StateType StateType;
+        public global::Core.States.StateType StateType;
         public string PoiGroup;
         public bool ConditionSpecificId => ContainsCondition(Gameplay.ObjectsSearching.SearchConditions.SpecificId);
         public bool ConditionSpecificType => ContainsCondition(Gameplay.ObjectsSearching.SearchConditions.SpecificType);

@@ -1,36 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Attributes;
 using Audio;
-using Audio.SFX8;
 using Cameras;
 using Controllers;
-using Controllers.Cursors;
 using Controllers.Dragging.Strategies;
 using Controllers.Time;
 using Core;
 using Data.Resorces;
-using EnigmaEngineLibrary.Log;
-using EventsSystem.EventsBus;
-using EventsSystem.EventsBus.Signals;
-using Gameplay.Behaviour.Systems;
 using Gameplay.Buildings;
 using Gameplay.Core;
 using Gameplay.Core.EnterableSystem;
-using Gameplay.Core.EnterableSystem.Interfaces;
 using Gameplay.GameResources;
-using Gameplay.GameResources.Systems.Resources.Add;
-using Gameplay.GameResources.Systems.Resources.Drop;
 using Gameplay.LevelOfDetail;
-using Gameplay.Managers;
 using Gameplay.Notifications;
-using Gameplay.Planets;
 using Gameplay.Production;
 using Gameplay.Rebuilding.StateMachine;
 using Gameplay.Rebuilding.Towers;
 using Gameplay.Research;
-using Gameplay.SynteticSwarmGeneration;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Cursors;
@@ -42,9 +29,6 @@ using Gameplay.Units.Virtual;
 using Gameplay.Units.Workers;
 using Gameplay.Units.Workers.WorkSystem;
 using Gameplay.Units.Workers.WorkSystem.Works;
-using Gameplay.UserSaveData;
-using Gameplay.VehicleSystem;
-using Gameplay.Weapons;
 using Gameplay.Weather;
 using GameInput;
 using GameInput.Interfaces;
@@ -52,9 +36,6 @@ using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Geometry;
 using Pathfinding;
 using UI.MapIcons;
-using UI.Outline;
-using UI.Panels.Buildings.Infopanel;
-using UI.SFX;
 using UnityEngine;
 using UnityEngine.Events;
 using Utilities;
@@ -62,15 +43,10 @@ using Zenject;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using DG.Tweening;
-using Gameplay.Utils.Extenstions;
 using UI.InfoPanels;
 using EventsSystem.EventMethods;
 using EventsSystem.EventMethods.Attributes;
-using EventsSystem.EventsBus.StoringEvents;
-using Gameplay.Networking.Server;
-using Gameplay.Tutorials;
 using GameOpsReporter;
-using Gameplay.MapResources;
 using Opencoding.Console;
 
 
@@ -126,7 +102,7 @@ namespace Gameplay.Rebuilding
         #endregion
 
 
-        public OpponentsContainer OpponentsContainer { get; } = new OpponentsContainer();
+        public TargetableComponent OpponentsContainer { get; } = new TargetableComponent();
         public abstract TargetType TargetType { get; }
 
         public int OpponentNumber => OpponentsContainer.TargetedBy.Count;

@@ -2,15 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Gameplay.ObjectOnMap;
-using Gameplay.Respawning;
 using Gameplay.Signals;
 using MapEssentials;
-using RBush.Extensions;
 using UnityEngine;
 using Zenject;
 using Utilities;
 using Utilities.Extensions;
 using Utilities.ValueTypes;
+using static Utilities.PathfindingUtils;
 
 namespace Gameplay.Rebuilding
 {

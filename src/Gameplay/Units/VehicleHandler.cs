@@ -43,7 +43,7 @@ namespace Gameplay.Units {
       SetVehicle(vehicle);
       VehicleToTake = null;
       switch (vehicle.VehicleState) {
-        case Vehicle.VehicleStates.Normal:
+        case Vehicle.VehicleStates.Recovered:
           this.Group.Radio.SayVehicleTakenOver();
           break;
       }
@@ -55,7 +55,7 @@ namespace Gameplay.Units {
       }
 
       SetVehicleOwner(vehicle, this.Group);
-      this.Group.SetIcon(GroupIconType.Vehicle);
+      this.Group.SetIcon(GroupIconType.Vehicle, this.Group.Draft.SpecificViewLayerType);
       this.Group.UpdateGroupCount();
       VehicleWaiting = null;
       // Vehicle was just set, so this clears the waiting flag on the newly taken vehicle.
@@ -135,7 +135,7 @@ namespace Gameplay.Units {
       // receive the vehicle that was left.
       Vehicle vehicle = Vehicle;
       ResetVehicle();
-      this.Group.SetIcon(GroupIconType.Human);
+      this.Group.SetIcon(GroupIconType.Human, this.Group.Draft.SpecificViewLayerType);
       OnVehicleChanged?.Invoke(vehicle);
       this.Group.UpdateGroupCount();
       var squadPanelInfo = MonoBehaviourSingleton<Controllers.InfoPanelController>.Instance.CurrentDisplayedPanel as SquadPanelInfo;
@@ -314,7 +314,7 @@ namespace Gameplay.Units {
         this.Group.VehicleHandler.OpenCarAnimationSoldier();
       }
 
-      if (VehicleToTake.VehicleState == Vehicle.VehicleStates.Normal) {
+      if (VehicleToTake.VehicleState == Vehicle.VehicleStates.Recovered) {
         _takeVehicleTime = VehicleToTake.Data.TakeVehicleTime;
       } else if (VehicleToTake.VehicleState == Vehicle.VehicleStates.BrokenDown) {
         _takeVehicleTime = VehicleToTake.Data.RepairVehicleTime;

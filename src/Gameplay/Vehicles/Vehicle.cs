@@ -37,6 +37,7 @@ using UnityEngine.Serialization;
 using Zenject;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
+using Gameplay.Units.Movements;
 
 namespace Gameplay.Vehicles
 {
@@ -198,7 +199,7 @@ namespace Gameplay.Vehicles
 
         private void HealthSubtracted(SubtractionHpReason subtractionHpReason, float f)
         {
-            _vehiclePointer.Animator.PlayDamaged();
+            _vehiclePointer.Animator.PlayDamaged(Health.GetHealthAmount01());
         }
 
         private void SpawnPointer(GroupIconsPool groupIconsPool)

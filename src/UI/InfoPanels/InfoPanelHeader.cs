@@ -21,6 +21,8 @@ using Zenject;
 
 namespace UI.InfoPanels
 {
+    using AreaWork = Gameplay.Units.Workers.AreaWork;
+
     /// <summary>
     /// Header strip of an info panel: name field, concept picture, icon, integrity bar, warning
     /// list and next/previous buttons for the structure, vehicle or area work shown.
@@ -204,7 +206,7 @@ namespace UI.InfoPanels
             }
         }
         
-        public void ShowModule(AreaWork areaWork)
+        public void ShowModule(Gameplay.Units.Workers.AreaWork areaWork)
         {
             _notificationSource = areaWork;
             if (_notificator != null)
@@ -350,7 +352,7 @@ namespace UI.InfoPanels
         {
             if (ColorsMaterialsConfig.Instance.dictionaryColors.SquadStatus.ContainsKey(playerGroupStatusHandler.Status))
             {
-                if (playerGroupStatusHandler.Status == PlayerGroupStatus.InFight ||
+                if (playerGroupStatusHandler.Status == PlayerGroupStatus.Attack ||
                     playerGroupStatusHandler.Status == PlayerGroupStatus.Idle)
                 {
                     _warningsContainer.RemoveWarning(SquadStatusTranslationKey);

@@ -518,7 +518,7 @@ namespace UI.InfoPanels
         protected override void CloseMe()
         {
             // Closing goes through the squads controller with a null target.
-            _squadsController.OnSquadClicked(Squad, null);
+            _squadsController.OnSquadClicked(Squad, null, false);
         }
 
         private void UpdateSoldiers()
@@ -557,7 +557,7 @@ namespace UI.InfoPanels
 
         private void DisbandSquad()
         {
-            Squad.OrdersHandlers.GiveOrder(new DisbandOrder(), disbanding: true);
+            Squad.OrdersHandlers.GiveOrder(new DisbandOrder());
         }
 
         private void HandleReplenishClicked()
@@ -642,7 +642,7 @@ namespace UI.InfoPanels
             vehicle.InitRepairWork(true);
             vehicle.AssignWorkers();
             var panel = (VehicleInRepairPanel)InfoPanelController.Instance
-                .ShowInfoPanelType(InfoPanelType.vehicle_in_repair, allowMoveOtherInfoPanel:true);
+                .ShowInfoPanelType(InfoPanelType.vehicle_in_repair);
             panel.PreparePanel(vehicle);
         }
 
@@ -663,7 +663,7 @@ namespace UI.InfoPanels
             }
 
             // Unknown or empty resource types cannot be discarded.
-            if (resourcePanel.ResourceCrate.ResourceID == ResourceID.res_unknown || resourcePanel.ResourceCrate.ResourceID == ResourceID.none)
+            if (resourcePanel.ResourceCrate.ResourceID == ResourceID.res_unknown || resourcePanel.ResourceCrate.ResourceID == ResourceID.None)
             {
                 return;
             }

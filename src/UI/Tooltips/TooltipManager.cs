@@ -1,4 +1,3 @@
-using ScriptableObjectScripts.UI.PoiGroup;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -68,7 +67,7 @@ namespace UI.Tooltips
             {
                 TooltipType tooltipType = tooltipTypesContainer.GetByIndex(i);
 
-                if (tooltipType.AppStateToShowTooltip == AppStatesToShowTooltip.AnyState
+                if (tooltipType.AppStateToShowTooltip == AppStatesToShowTooltip.Global
                 || tooltipType.AppStateToShowTooltip == appStatesToShowTooltip)
                 {
                     GameObject prefab = tooltipType.Prefab;

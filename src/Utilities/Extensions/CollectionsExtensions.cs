@@ -21,6 +21,22 @@ namespace Utilities.Extensions
             return vectors;
         }
 
+        /// <summary>
+        /// The objects standing inside the rect on the ground plane (x, z) that meet the
+        /// condition; a null condition lets every one through.
+        /// </summary>
+        public static IEnumerable<T> GetObjectsIn<T>(this IEnumerable<T> objects, Rect rect, Func<T, bool> condition)
+            where T : MonoBehaviour
+        {
+            foreach (T obj in objects)
+            {
+                if (rect.Contains(obj.transform.position.ToVector2XZ()) && (condition == null || condition(obj)))
+                {
+                    yield return obj;
+                }
+            }
+        }
+
         public static T GetLast<T>(this IList<T> list)
         {
             if (list == null)
@@ -45,7 +61,7 @@ namespace Utilities.Extensions
         /// A null path gives PositiveInfinity, so it compares longer than any real path. A path of
         /// 0 or 1 points gives 0. For example, (0,0,0),(3,4,0),(3,4,2) gives 5 + 2 = 7.
         /// </summary>
-        public static float GetLength(this IList<Vector3> vectorPath)
+        public static float GetLength(this List<Vector3> vectorPath)
         {
             if (vectorPath == null)
                 return float.PositiveInfinity;

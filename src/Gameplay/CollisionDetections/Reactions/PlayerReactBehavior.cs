@@ -1,3 +1,4 @@
+using Core;
 namespace Gameplay.CollisionDetections.Reactions
 {
     using Core;
@@ -41,7 +42,7 @@ namespace Gameplay.CollisionDetections.Reactions
             Group.ReactToGroupSpotted(group);
         }
 
-        protected override void OnObjectDetected(ExtendedMonoBehavior obj)
+        protected override void OnObjectDetected(global::Core.ExtendedMonoBehavior obj)
         {
             if (obj is Vehicle vehicle)
             {
@@ -49,7 +50,7 @@ namespace Gameplay.CollisionDetections.Reactions
             }
         }
 
-        protected override void OnObjectUndetected(ExtendedMonoBehavior obj)
+        protected override void OnObjectUndetected(global::Core.ExtendedMonoBehavior obj)
         {
         
         }
@@ -81,7 +82,7 @@ namespace Gameplay.CollisionDetections.Reactions
         
             // The spotted signal fires only while the immigrants are not speaking and their
             // transmission has not played, so a repeated collision does not restart it.
-            if (immigrants.ImmigrantsState == ImmigrantsState.NotSpeaking && !immigrants.ImmigrantsTransmissionPlayed)
+            if (immigrants.ImmigrantsState == ImmigrantsState.None && !immigrants.ImmigrantsTransmissionPlayed)
             {
                 _signalBus.Fire(new ImmigrantsSpottedSignal(immigrants));
             }

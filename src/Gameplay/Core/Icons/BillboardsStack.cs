@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Gameplay.Core.ShortCuts;
 using Gameplay.GameResources;
 using JetBrains.Annotations;
-using MapOperator.Runtime;
 using MapOperator.Runtime.Utils.Extensions;
 using Sirenix.OdinInspector;
 using UI.MapIcons;

@@ -6,8 +6,6 @@ using Gameplay.Core;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.GameResources;
 using Gameplay.ObjectsSearching;
-using Gameplay.Rebuilding.Construction;
-using Gameplay.Rebuilding.Controllers;
 using Gameplay.Units.Cursors;
 using Gameplay.Units.Enemy;
 using Gameplay.Units.Player.Workers.WorkSystem;
@@ -21,6 +19,7 @@ using Utilities;
 using Utilities.Extensions;
 using Zenject;
 using Random = Unity.Mathematics.Random;
+using Gameplay.Rebuilding.StateMachine;
 
 namespace Gameplay.Rebuilding.Farmlands
 {
@@ -29,7 +28,7 @@ namespace Gameplay.Rebuilding.Farmlands
     /// work, and stores produce that workers can take.
     /// </summary>
     [RequireComponent(typeof(FarmlandAppearance))]
-    public class Farmland : ValidatableStructure, ISingleLinePlaceableCursorUser, IStorage
+    public class Farmland : ValidatableStructure, ISingleLinePlaceableCursorUser, IStorage, ISearchableObject
     {
         [SerializeField] private FarmlandAppearance farmlandAppearance;
 

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Core;
-using GameData;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.Core.EnterableSystem.EnterExitStrategies;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding.StateMachine.Signals;
 using Gameplay.Rebuilding.Towers;
 using Gameplay.Rebuilding.Walls;
-using Gameplay.Rebuilding.World;
-using Gameplay.Rebuilding.World.NavMesh;
-using Gameplay.Rebuilding.Zones;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Enemy;
@@ -19,10 +15,7 @@ using Gameplay.Units.Player;
 using Gameplay.Units.Player.Workers.WorkSystem;
 using Gameplay.Units.Virtual;
 using Gameplay.Units.Workers.WorkSystem.Works;
-using Selrozo;
-using selrozo;
 using JetBrains.Annotations;
-using MapOperator.Runtime.Structures;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Geometry;
 using UnityEngine;
@@ -30,6 +23,7 @@ using Utilities;
 using Utilities.Extensions;
 using Zenject;
 using Random = UnityEngine.Random;
+using Gameplay.Rebuilding.StateMachine;
 
 namespace Gameplay.Rebuilding.Gates
 {
@@ -61,6 +55,10 @@ namespace Gameplay.Rebuilding.Gates
         protected override Vector3 Extents => BoxCollider.size * 0.5f;
         public override Rect Size => _collider.bounds.ToRect();
         public Segment3 Segment { get; private set; }
+
+        public IWall FirstNeighbour { get; set; }
+
+        public IWall SecondNeighbour { get; set; }
         public bool IsFightInside { get; set; }
         public float FightTime { get; set; }
         public ResourcesContainer ResContainer => ResourcesContainer;

@@ -1,9 +1,10 @@
 using Gameplay.Buildings;
-using Gameplay.Data.Building;
 using Gameplay.Notifications;
 using Gameplay.Units;
 using ScriptableObjectScripts.Radio;
 using Zenject;
+using Data.Building;
+using MapEssentials.Temp;
 
 namespace Gameplay.Rebuilding.StateMachine
 {
@@ -89,7 +90,7 @@ namespace Gameplay.Rebuilding.StateMachine
             if (building != null)
             {
                 var abandonDraft = GetAbandonBuildingDraft(building);
-                int capacity = abandonDraft.GetCapacity(building.Volume);
+                int capacity = abandonDraft.GetCapacity(building.Volume, 1f);
                 building.StructureResourceContainer.SetCapacity(capacity);
             }
         }

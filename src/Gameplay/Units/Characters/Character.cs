@@ -32,14 +32,13 @@ using Gameplay.Units.Modifiers;
 using Gameplay.Units.Movements;
 using Gameplay.Units.Player;
 using Gameplay.Units.States;
+using IdleState = Gameplay.Units.Characters.States.IdleState;
 using Gameplay.Units.Virtual;
 using Gameplay.Units.Views;
 using Gameplay.Units.Workers;
 using JetBrains.Annotations;
 using MapOperator.Runtime.Utils.Extensions;
 using Navigation.Paths;
-using Navigation.Paths.Core;
-using Navigation.Paths.Nodes;
 using ScriptableObjectScripts.Radio;
 using ScritableObjectData.Face;
 using Serialization.Data.Citizens;
@@ -316,7 +315,7 @@ namespace Gameplay.Units.Characters
         /// Leaving the old group turns path finding back on; joining a group turns it off, since
         /// the group moves its members. indexToAssign -1 is passed through to AddCharacter.
         /// </summary>
-        public void AssignGroup(Group group, bool silent, int indexToAssign = -1)
+        public void AssignGroup(Group group, bool silent = false, int indexToAssign = -1)
         {
             if (Group != null)
             {
@@ -697,7 +696,7 @@ namespace Gameplay.Units.Characters
         /// </summary>
         private bool IsCharacterWorker()
         {
-            return Type == CharacterType.Workers && _group == null &&
+            return Type == CharacterType.Human && _group == null &&
                    (GameInput.CursorsManager.IsCursorDefault() || (GameInput.CursorsManager.CurrentCursor as SquadCursor) != null);
         }
 
@@ -783,12 +782,12 @@ namespace Gameplay.Units.Characters
             return Vector3.Magnitude(Position - position) <= Stats.NightViewRange;
         }
 
-        public bool IsWorker => Type == CharacterType.Workers && !IsInGroup;
+        public bool IsWorker => Type == CharacterType.Human && !IsInGroup;
 
         /// <summary>
         /// Only a Workers-type character in a player-fraction group counts as a soldier.
         /// </summary>
-        public bool IsSoldier => Type == CharacterType.Workers && IsInGroup && Group.Fraction == Fraction.Player;
+        public bool IsSoldier => Type == CharacterType.Human && IsInGroup && Group.Fraction == Fraction.Player;
 
         public bool IsChild => _characterInfo.Age < _charactersConfig.adultAge;
 
@@ -1325,7 +1324,7 @@ namespace Gameplay.Units.Characters
                     return TargetType.None;
                 }
 
-                if (!building.DoseFightOccuredInsideIn())
+                if (!building.DoseFightOccuredInsideIn(1))
                 {
                     return TargetType.HumanInAbandoned;
                 }
@@ -1414,7 +1413,7 @@ namespace Gameplay.Units.Characters
             }
         }
 
-        public OpponentsContainer OpponentsContainer { get; } = new OpponentsContainer();
+        public TargetableComponent OpponentsContainer { get; } = new TargetableComponent();
         /// <summary>
         /// A character counts as a threat to a hostile group within its fight range, or at any
         /// distance when that group is not hiding.

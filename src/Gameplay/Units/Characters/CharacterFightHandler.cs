@@ -1,8 +1,6 @@
 using System;
-using Gameplay.Units.CharacterPartsModules;
 using Gameplay.Units.Combat;
 using Gameplay.Units.Interfaces;
-using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using Utilities.Extensions;

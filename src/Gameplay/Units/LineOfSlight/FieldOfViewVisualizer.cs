@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Mesh;
-using TileMapSystemCamera.Extensions;
+using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.Rendering;
+using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.Units.LineOfSlight
 {

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using Gameplay.Units.Movements.Paths;
 using JetBrains.Annotations;
-using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using Pathfinding;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Utilities.Extensions;
-using Utilities.TypeExtensions;
 
 namespace Gameplay.Units.Movements
 {

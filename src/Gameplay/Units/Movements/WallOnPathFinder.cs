@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using Controllers.Time;
 using Gameplay.Rebuilding.Walls;
 using Gameplay.Units.Orders;
-using Interface.Map;
 using MapEssentials;
 using Pathfinding;
 using Utilities;
 using Utilities.Extensions;
-using Utilities.MyVox;
-using MapOperator.Runtime.CoreSystems.Utils;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 

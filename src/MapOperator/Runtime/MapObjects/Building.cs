@@ -8,11 +8,10 @@ namespace MapOperator.Runtime.MapObjects
     /// A generated building: its data, box on the ground plane, parts and decorations, and the
     /// points of interest inside it.
     /// </summary>
-    public class Building : MapObject
+    public class Building : CollidingMapObject
     {
         public BuildingData Data { get; }
         public float Height => Data.Height;
-        public Rect AABB { get; }
         public List<Building> BuildingsParts { get; } = new List<Building>();
         public List<SimpleMapObject> Entrances { get; } = new List<SimpleMapObject>();
         public List<RoofElement> RoofElements { get; } = new List<RoofElement>();
@@ -27,11 +26,6 @@ namespace MapOperator.Runtime.MapObjects
         }
 
         public override long ID => Data.Id;
-
-        /// <summary>
-        /// Footprint area times height, in cubic meters.
-        /// </summary>
-        public float GetVolume() => Data.Surface * Data.Height;
 
         public override void Destroy()
         {

@@ -4,6 +4,7 @@ using Gameplay.Units.Player;
 using Gameplay.Units.Virtual;
 using Newtonsoft.Json;
 using UnityEngine;
+using static Gameplay.GameResources.Resource;
 
 namespace Serialization.Data.Citizens
 {
@@ -22,7 +23,7 @@ namespace Serialization.Data.Citizens
         public Vector3 Position { get; private set; }
 
         [JsonProperty]
-        public SerializedData ResourceInHand { get; private set; }
+        public Resource.SerializedData ResourceInHand { get; private set; }
 
         /// <summary>
         /// Parameterless constructor for deserialization; _character stays null on this path.

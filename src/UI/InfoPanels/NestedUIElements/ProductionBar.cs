@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
+using UITools;
 
 namespace UI.InfoPanels.NestedUIElements
 {
@@ -117,7 +118,7 @@ namespace UI.InfoPanels.NestedUIElements
                 resourcePanel.DragCaller.SetStatus(true);
                 resourcePanel.TriggerValueVisibility(true);
                 resourcePanel.SetRaycastTarget(false);
-                resourcePanel.SetResourceCrates(new Gameplay.GameResources.ResourceCrate(productionCostPair.Key.ResourceType, productionCostPair.Value), productionCostPair.Value);
+                resourcePanel.SetResourceCrates(new Gameplay.GameResources.ResourceCrate(productionCostPair.Key.ResourceType, productionCostPair.Value), productionCostPair.Value, null);
                 resourcePanel.SetResourceContainer(null);
                 
                 if (SaveHandler.SaveData.ContentStateController.IsContentUnlocked(_productionData.Id))

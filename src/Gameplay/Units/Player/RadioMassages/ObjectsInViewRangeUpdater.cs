@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using App;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.ObjectFinder;
-using Gameplay.Units.Actions;
 using Gameplay.Units.Characters;
-using Gameplay.Units.DebugSystem;
 using Gameplay.Units.IndividualAI.Controls;
-using Gameplay.Units.NavmeshPathFinder;
-using Gameplay.Units.Players;
-using Gameplay.Units.Weapons;
+using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
+using Gameplay.Units.Interfaces;
 
 namespace Gameplay.Units.Player.RadioMassages
 {
@@ -66,7 +62,7 @@ namespace Gameplay.Units.Player.RadioMassages
 
         private void Refresh()
         {
-            _viewRange = _group.GetViewRange();
+            _viewRange = _group.Position.ToVector2XZ().FromPosition(_group.GetViewRange() * 2f);
             var newGroups = _objectFinder.GetObjectsIn(_viewRange);
             
             // A null lookup keeps the previous list and raises no event.

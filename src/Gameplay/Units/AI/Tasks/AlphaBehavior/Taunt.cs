@@ -3,6 +3,7 @@ using Gameplay.Units.Characters;
 using JetBrains.Annotations;
 using UnityEngine;
 using Zenject;
+using Gameplay.Units.Virtual;
 
 namespace Gameplay.Units.AI.Tasks.AlphaBehavior
 {
@@ -29,7 +30,7 @@ namespace Gameplay.Units.AI.Tasks.AlphaBehavior
             
             for (int i = 0; i < Behaviour.Characters.Count; i++)
             {
-                ICharacter character = Behaviour.Characters[i];
+                Character character = Behaviour.Characters[i];
                 character.AnimationController.Taunt(true);
             }
 
@@ -73,7 +74,7 @@ namespace Gameplay.Units.AI.Tasks.AlphaBehavior
             _frame = 0;
             for (int i = 0; i < Behaviour.Characters.Count; i++)
             {
-                ICharacter character = Behaviour.Characters[i];
+                Character character = Behaviour.Characters[i];
                 character.AnimationController.Taunt(false);
             }
         }

@@ -11,7 +11,6 @@ using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using GameInput;
 using JetBrains.Annotations;
-using MapOperator;
 using ScriptableObjectScripts.Radio;
 using UI.InfoPanels;
 using UI.InfoPanels.WorksPanels;
@@ -19,7 +18,6 @@ using UI.MapIcons;
 using UI.StructureIcon;
 using UI.ToolTipUIType;
 using UI.Tooltips;
-using UI.WorldSpaceObjects;
 using UnityEngine;
 
 namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem

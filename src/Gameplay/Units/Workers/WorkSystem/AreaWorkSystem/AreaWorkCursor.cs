@@ -2,17 +2,14 @@ using System.Collections.Generic;
 using Cameras;
 using Controllers;
 using Data.Resorces;
-using Gameplay.Configs;
 using Gameplay.GameResources;
 using Gameplay.ObjectOnMap;
 using Gameplay.Units.Player.Workers.WorkSystem.AreaWorkSystem;
-using Gameplay.Units.Workers.Commands;
 using Gameplay.Units.Workers.WorkSystem.Works;
 using GameInput;
 using GameInput.Interfaces;
 using JetBrains.Annotations;
 using JutsuGamesConfig.Runtime;
-using MapOperator;
 using MapOperator.Runtime.Utils.Extensions;
 using ScriptableObjectScripts.InputTips;
 using UI.ToolTipUIType;
@@ -56,7 +53,7 @@ namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem
             // Restricts the selector to this type's resource; None accepts any object with profit.
             _areaWorkObjectsSelector.ResourceID = AreaWorkType.ResourceID;
             _tooltip = MonoBehaviourSingleton<TooltipManager>.Instance.GetTooltipByType<AreaWorkTooltip>();
-            _tooltip.Show(nameof(AreaWorkTooltip));
+            _tooltip.Show(nameof(AreaWorkTooltip), EToolTipCursorAnchor.None);
             _tooltip.InitTooltip(_resourcesDataContainer.GetResourcesSprite(AreaWorkType.ResourceID));
             _inputTipsController.ShowInputTip(InputTipDataId.AreaWorkCursorTip);
         }
@@ -142,7 +139,7 @@ namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem
             {
                 // Nothing valid was selected, so the cursor stays active and the tooltip is shown
                 // again for another try.
-                _tooltip.Show(nameof(AreaWorkTooltip));
+                _tooltip.Show(nameof(AreaWorkTooltip), EToolTipCursorAnchor.None);
             }
             _areaWorkObjectsSelector.Hide();
         }

@@ -2,11 +2,9 @@ using System;
 using Controllers;
 using Data.Resorces;
 using Gameplay.Buildings;
-using Gameplay.Defense;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding;
 using JetBrains.Annotations;
-using MapOperator.RunTime.Gameplay.Buildings;
 using UnityEngine;
 using Zenject;
 

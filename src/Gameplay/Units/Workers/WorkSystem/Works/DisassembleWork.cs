@@ -5,7 +5,6 @@ using Gameplay.Buildings;
 using Gameplay.Core;
 using Gameplay.Core.EnterableSystem;
 using Gameplay.GameResources;
-using Gameplay.Mission;
 using Gameplay.Rebuilding;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Player.Workers.WorkSystem;
@@ -252,7 +251,7 @@ namespace Gameplay.Units.Workers.WorkSystem.Works
 
             if (_structure.Health.Hp - damage > 0)
             {
-                _structure.Health.SubtractHp(damage);
+                _structure.Health.SubtractHp(damage, SubtractionHpReason.None);
             }
         }
 
@@ -406,7 +405,7 @@ namespace Gameplay.Units.Workers.WorkSystem.Works
                 return false;
             }
 
-            if (_structure is IFightable fightable && fightable.ArePlayerEnemiesInside())
+            if (_structure is IFightable fightable && fightable.ArePlayerEnemiesInside(false))
             {
                 return false;
             }
