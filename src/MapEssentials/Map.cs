@@ -16,8 +16,6 @@ using MapEssentials.Generators;
 using MapEssentials.MapObjects.Modifiers;
 using MapEssentials.Providers;
 using Newtonsoft.Json.Linq;
-using MapOperator;
-using MapOperator.Runtime;
 using MapOperator.Runtime.Configs.Building;
 using MapOperator.Runtime.Configs.Parameters;
 using MapOperator.Runtime.Configs.Tiles;
@@ -25,7 +23,6 @@ using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography;
 using MapOperator.Runtime.Geography.Coordinates;
-using Coordinates = MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.PositionMappers;
 using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.Generators;
@@ -49,7 +46,6 @@ using MapOperator.Runtime.Providers;
 using MapOperator.Runtime.Providers.Poi;
 using MapOperator.Runtime.Serializers;
 using MapOperator.Runtime.Providers.Downloaders;
-using MapOperator.Runtime.Utils;
 using MapOperator.Runtime.Utils.Async;
 using MapOperator.Runtime.Utils.Extensions;
 using MapOperator.Runtime.Utils.Metrics;
@@ -66,7 +62,6 @@ using Cameras;
 using Controllers;
 using Controllers.Time;
 using Controllers.Weather;
-using Coordinates = MapOperator.Runtime.Geography.Coordinates;
 
 namespace MapEssentials
 {
