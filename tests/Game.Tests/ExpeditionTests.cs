@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("Engine")]
     public class ExpeditionTests
     {
         private static ExpeditionConfig HordeConfig()

@@ -38,5 +38,29 @@ namespace Game.Tests
             Assert.True(health.CanBeKilled(0.5f));
             Assert.False(health.CanBeKilled(0.3f));
         }
+
+        [Fact]
+        public void DeathCanBeDeferredAndNearlyFullHealthSnapsToMax()
+        {
+            var health = new Health(200f);
+            int deaths = 0;
+            health.OnDeath += () => deaths++;
+
+            health.SetMaxHp(0f);
+            health.SubtractNormalizedHp(0.02f, SubtractionHpReason.Enemy);
+            health.CheckIfNearMax();
+            Assert.Equal(200f, health.Hp);
+
+            health.SubtractNormalizedHp(0.5f, SubtractionHpReason.Enemy);
+            health.CheckIfNearMax();
+            Assert.Equal(100f, health.Hp);
+
+            health.SubtractHp(150f, SubtractionHpReason.Enemy, false);
+            Assert.True(health.IsDead());
+            Assert.Equal(0, deaths);
+            health.InvokeOnDead();
+            health.InvokeOnDead();
+            Assert.Equal(1, deaths);
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace Game.Tests
     public class SaveLoadTests
     {
         [Fact]
-        public void SavedStancesAndMapObjectsLoadBackAsTheirOwnTypes()
+        public void SavedStancesMapObjectsAndHealthLoadBackAsTheirOwnTypes()
         {
             var squad = new GameObject("squad");
             var loadedSquad = new GameObject("loaded squad");
@@ -32,6 +32,9 @@ namespace Game.Tests
                     saved.Add(new SerializedStance(stance));
                 }
                 saved.Add(new SerializedMapObject(new Vector3(1f, 2f, 3f), new Vector3(0f, 90f, 0f), Vector3.one));
+                var health = new Health(80f);
+                health.SubtractHp(30f);
+                saved.Add(health);
                 GameJson.SaveJson(path, saved);
 
                 var loaded = GameJson.LoadJson<List<object>>(path);
@@ -50,6 +53,9 @@ namespace Game.Tests
                 var mapObject = Assert.IsType<SerializedMapObject>(loaded[2]);
                 Assert.Equal(new Vector3(1f, 2f, 3f), mapObject.Position);
                 Assert.Equal(new Vector3(0f, 90f, 0f), mapObject.Rotation);
+                var loadedHealth = Assert.IsType<Health>(loaded[3]);
+                Assert.Equal(50f, loadedHealth.Hp);
+                Assert.Equal(80f, loadedHealth.MaxHp);
             }
             finally
             {
