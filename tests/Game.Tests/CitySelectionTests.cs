@@ -56,7 +56,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SuggestedCitiesMatchTheCentreOfTheStartingTileOrANearbyOne()
+        public void SuggestedCitiesMatchThePickedGridOrANearbyStartingTile()
         {
             var container = ScriptableObject.CreateInstance<SugestedMapContainer>();
             container.mapsName = new List<SugestedMapContainer.EarthlyPlace>
@@ -65,7 +65,8 @@ namespace Game.Tests
                 new SugestedMapContainer.EarthlyPlace("Lodz", "Poland", 300, 300),
             };
 
-            Assert.True(container.IsSuggested(new GoogleTile(100, 200, 15)));
+            var pickedWarsaw = new TileGrid(new GoogleTile(101, 199, 15), new Vector2Int(3, 3), Vector2Int.one, TileGridAlignment.BottomLeft);
+            Assert.True(container.IsSuggested(pickedWarsaw.StartingTile));
             Assert.False(container.IsSuggested(new GoogleTile(101, 199, 15)));
             Assert.True(container.IsSuggested(new Vector3Int(300, 300, 15)));
             Assert.True(container.TryGetSuggested(new Vector3Int(101, 199, 0), out var place) && place.name == "Warsaw");

@@ -1,0 +1,31 @@
+using MapEssentials.Providers;
+using MapOperator.Runtime.Geography.PositionMappers;
+using MapOperator.Runtime.Geography.Tiles;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MapBoundsTests
+    {
+        [Fact]
+        public void PlayableBoundIsTheInnerGridShrunkAroundItsCentre()
+        {
+            var grid = new TileGrid(new GoogleTile(18000, 10700, 15), new Vector2Int(3, 3), Vector2Int.one, TileGridAlignment.BottomLeft);
+            var mapper = WebMercatorMapper.Create(grid.StartingTile, 1f);
+            float tile = mapper.GetUnityTileSize(grid.StartingTile.GetTsmCoordinate());
+
+            Rect bound = new MapBoundProvider(grid, mapper).GetBound();
+
+            Assert.Equal(new GoogleTile(17999, 10701, 15).Coords, grid.StartingTile.Coords);
+            Assert.InRange(tile, 700f, 1250f);
+            Assert.Equal(2.5f * tile, bound.center.x, 1);
+            Assert.Equal(2.5f * tile, bound.center.y, 1);
+            Assert.Equal(2.85f * tile, bound.width, 1);
+            Assert.Equal(2.85f * tile, bound.height, 1);
+            Assert.True(grid.IsBorder(grid.GetTile(new GoogleTile(18002, 10701, 15))));
+            Assert.False(grid.IsBorder(grid.GetTile(new GoogleTile(18002, 10698, 15))));
+            Assert.Null(grid.GetTile(new GoogleTile(18005, 10700, 15)));
+        }
+    }
+}
