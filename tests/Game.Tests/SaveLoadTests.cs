@@ -14,7 +14,7 @@ namespace Game.Tests
     public class SaveLoadTests
     {
         [Fact]
-        public void SavedStancesMapObjectsAndHealthLoadBackAsTheirOwnTypes()
+        public void SavedStancesMapObjectsHealthAndClockLoadBackAsTheirOwnTypes()
         {
             var squad = new GameObject("squad");
             var loadedSquad = new GameObject("loaded squad");
@@ -35,6 +35,7 @@ namespace Game.Tests
                 var health = new Health(80f);
                 health.SubtractHp(30f);
                 saved.Add(health);
+                saved.Add(new TimeData(3600f, 172, 6, 2024, 20, 2f));
                 GameJson.SaveJson(path, saved);
 
                 var loaded = GameJson.LoadJson<List<object>>(path);
@@ -56,6 +57,8 @@ namespace Game.Tests
                 var loadedHealth = Assert.IsType<Health>(loaded[3]);
                 Assert.Equal(50f, loadedHealth.Hp);
                 Assert.Equal(80f, loadedHealth.MaxHp);
+                var clock = Assert.IsType<TimeData>(loaded[4]);
+                Assert.Equal((172, 20, 2f), (clock.DayOfYearInGame, clock.Day, clock.TimeSpeed));
             }
             finally
             {
