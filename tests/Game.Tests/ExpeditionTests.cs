@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Expedition;
 using Expedition.Pathfinding;
+using MapOperator.Runtime.TileSelector;
+using MapOperator.Runtime.TileSelector.Grid;
 using UnityEngine;
 using Xunit;
 
@@ -62,6 +64,35 @@ namespace Game.Tests
             grid.SetGridObject(new Vector3(95f, 65f), "lost");
             Assert.Equal("camp", grid.GetGridObject(0, 1));
             Assert.Null(grid.GetGridObject(-1, 1));
+        }
+
+        [Fact]
+        public void ExpeditionMapIsPlacedOnEveryZoomLayerAtHalvingOffsets()
+        {
+            var host = new GameObject("expedition map");
+            try
+            {
+                var layers = host.AddComponent<TileLayers>();
+                layers.Init(14, 16);
+                var tiles = new TilesManager(14, 16);
+                for (int zoom = 14; zoom <= 16; zoom++)
+                {
+                    tiles.AddGrid(new MapOperator.Runtime.TileSelector.Grid.TileGrid(256f, 256f, Vector2.zero, 100, 200, zoom), zoom);
+                }
+                var movement = new ExpeditionTilerMovement(layers, tiles);
+
+                movement.SetPosition(new Vector2(100f, 100f));
+                movement.SetPosition(new Vector2(-512f, 256f));
+
+                Assert.Equal(new Vector2(-512f, 256f), tiles.GetMoveOffset(16));
+                Assert.Equal(new Vector2(-128f, 64f), tiles.GetMoveOffset(14));
+                Assert.Equal(new Vector2(-256f, 128f), layers.GetMoveLayer(15).anchoredPosition);
+                Assert.Equal(new Vector2Int(102, 201), tiles.GetTiles(16).GetCenterScreenTileCoordinate());
+            }
+            finally
+            {
+                Object.DestroyImmediate(host);
+            }
         }
     }
 }
