@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using MapOperator.Runtime.Configs;
@@ -19,43 +17,14 @@ namespace Game.Tests
 
         private static async Task<(IPLookUpDownloader.LookUp result, int events)> LookUpFrom(int status)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
-            using var server = new HttpListener();
-            server.Prefixes.Add($"http://localhost:{port}/");
-            server.Start();
-            Task serving = Task.Run(async () =>
-            {
-                while (true)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = await server.GetContextAsync();
-                    }
-                    catch (System.Exception) when (!server.IsListening)
-                    {
-                        return;
-                    }
-                    context.Response.StatusCode = context.Request.Url.AbsolutePath == "/ip-query" ? status : 404;
-                    byte[] body = Encoding.UTF8.GetBytes(Answer);
-                    await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            });
-
+            using var server = new LocalServer(path => (path == "/ip-query" ? status : 404, Encoding.UTF8.GetBytes(Answer)));
             var config = ScriptableObject.CreateInstance<ServersConfig>();
-            config.GenerateServers[0].Url = $"http://localhost:{port}";
+            config.GenerateServers[0].Url = server.Url;
             var downloader = new IPLookUpDownloader(new RequestsDispatcher(config));
             int events = 0;
             downloader.OnLookUpFound += _ => events++;
             using var token = new UnityCancellationTokenSource();
             var result = await downloader.GetLookUpAsync(token);
-            server.Stop();
-            await serving;
             Object.DestroyImmediate(config);
             return (result, events);
         }

@@ -1,7 +1,4 @@
-using System.Collections.Concurrent;
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using MapOperator.Runtime.Configs;
 using MapOperator.Runtime.Geography.Coordinates;
@@ -38,36 +35,13 @@ namespace Game.Tests
         [Fact]
         public async Task TilesDownloadBaseZoomFirstThenNearestAtTheCurrentZoomThenTheDeepest()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var requests = new ConcurrentQueue<string>();
-            using var server = new HttpListener();
-            server.Prefixes.Add($"http://localhost:{port}/");
-            server.Start();
-            Task serving = Task.Run(async () =>
+            using var server = new LocalServer(path =>
             {
-                while (true)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = await server.GetContextAsync();
-                    }
-                    catch (System.Exception) when (!server.IsListening)
-                    {
-                        return;
-                    }
-                    requests.Enqueue(context.Request.Url.AbsolutePath);
-                    await Task.Delay(20);
-                    await context.Response.OutputStream.WriteAsync(Png, 0, Png.Length);
-                    context.Response.Close();
-                }
+                System.Threading.Thread.Sleep(20);
+                return (200, Png);
             });
-
             var config = ScriptableObject.CreateInstance<ServersConfig>();
-            config.GenerateServers[0].Url = $"http://localhost:{port}";
+            config.GenerateServers[0].Url = server.Url;
             var tiles = new TilesManager(10, 14);
             for (int zoom = 10; zoom <= 14; zoom++)
             {
@@ -98,14 +72,12 @@ namespace Game.Tests
                 {
                     "/tiles/default/12/2250/1250.png", "/tiles/default/10/562/312.png", "/tiles/default/14/9001/5000.png",
                     "/tiles/default/14/9010/5000.png", "/tiles/default/13/4500/2500.png"
-                }, requests);
+                }, server.Requests);
                 Assert.Equal(256, near.Texture.width);
             }
             finally
             {
                 TilesGraphicManager.MaxDownloadTiles = previousMax;
-                server.Stop();
-                await serving;
                 Object.DestroyImmediate(near.gameObject);
                 Object.DestroyImmediate(config);
             }
