@@ -11,13 +11,6 @@ namespace Game.Tests
     [Collection("Engine")]
     public class CitySelectionTests
     {
-        private static DownloadedCitiesController StartController(GameObject host)
-        {
-            var controller = host.AddComponent<DownloadedCitiesController>();
-            PlayerLoopRunner.RunFrame(0.02f);
-            return controller;
-        }
-
         [Fact]
         public void DownloadedCitiesAreKeptOncePerTileAndSurviveARestart()
         {
@@ -25,7 +18,8 @@ namespace Game.Tests
             var second = new GameObject("cities again");
             try
             {
-                var controller = StartController(first);
+                var controller = first.AddComponent<DownloadedCitiesController>();
+                PlayerLoopRunner.RunFrame(0.02f);
                 controller.SaveNewCity(new GoogleGeoTileCoordinate(100, 200, 15), "Gdansk", "Poland");
                 controller.SaveNewCity(new GoogleGeoTileCoordinate(100, 200, 15), "Sopot", "Poland");
                 controller.SaveNewCity(new GoogleGeoTileCoordinate(5, 6, 15), DownloadedCitiesController.UndefinedPlaceSaveKey, "Chile");

@@ -77,7 +77,7 @@ namespace Game.Tests
                 var tiles = new TilesManager(14, 16);
                 for (int zoom = 14; zoom <= 16; zoom++)
                 {
-                    tiles.AddGrid(new MapOperator.Runtime.TileSelector.Grid.TileGrid(256f, 256f, Vector2.zero, 100, 200, zoom), zoom);
+                    tiles.AddGrid(new TileGrid(256f, 256f, Vector2.zero, 100, 200, zoom), zoom);
                 }
                 var movement = new ExpeditionTilerMovement(layers, tiles);
 
