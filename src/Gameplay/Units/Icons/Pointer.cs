@@ -276,18 +276,16 @@ namespace Gameplay.Units.Icons
             if (group.StateMachine.InState<InactiveState>()
                 || group.StateMachine.InState<ExchangeInactiveState>())
             {
-                // Inactive groups are grey. Only groups with an infected affiliation get their own
-                // colour; otherwise the current colour stays.
+                // Inactive groups are grey; every other group takes its own colour.
                 SetColor(Color.gray);
             }
-            else if (group.AffiliationProvider.Get(Fraction.Infected) != Fraction.Undefined)
+            else
             {
                 SetColor(group.GetColor(false));
             }
 
-            // Member indicators and the vehicle progress bar appear only for groups with an
-            // Undefined fraction.
-            if (group.Fraction == Fraction.Undefined)
+            // Member indicators and the vehicle progress bar appear only for player groups.
+            if (group.Fraction == Fraction.Player)
             {
                 EnableMembersIndicators();
             }
@@ -299,7 +297,7 @@ namespace Gameplay.Units.Icons
             HideStatuses();
 
             if (group.VehicleHandler.HaveVehicle()
-                && group.Fraction == Fraction.Undefined)
+                && group.Fraction == Fraction.Player)
             {
                 ShowProgressBar();
             }
