@@ -28,6 +28,8 @@ namespace Unity.Collections
 
         public void Add(T value) => _items.Add(value);
 
+        public void Add(ref T value) => _items.Add(value);
+
         public void RemoveAt(int index) => _items.RemoveAt(index);
 
         public bool Contains(T value) => _items.Contains(value);

@@ -61,9 +61,10 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>Saves the player preferences and raises quitting; the host stops its loop on it.</summary>
+        /// <summary>Sends OnApplicationQuit to the live behaviours, saves the player preferences and raises quitting; the host stops its loop on it.</summary>
         public static void Quit()
         {
+            PlayerLoopRunner.SendApplicationQuit();
             PlayerPrefs.Save();
             quitting?.Invoke();
         }
