@@ -67,6 +67,8 @@ using Gameplay.Units.Workers.WorkSystem;
 using Gameplay.Units.Workers.WorkSystem.AreaWorkSystem;
 using Gameplay.Units.Workers.WorkSystem.Signals;
 using Gameplay.Units.Workers.WorkSystem.Works;
+using DeconstructWork = Gameplay.Units.Player.Workers.WorkSystem.Works.DeconstructWork;
+using DeconstructWorkController = Gameplay.Units.Player.Workers.WorkSystem.Works.DeconstructWorkController;
 using Gameplay.Vehicles;
 using GameCustomization;
 using GameInput;
