@@ -9,8 +9,8 @@ namespace Gameplay.Units.AI.Tasks
         public override TaskStatus OnUpdate()
         {
             // Failing here is the only way to steer the tree away: it happens only when the group
-            // converts into a spawn point and its immigrants are free.
-            if (Behaviour.ConvertIntoSpawnPoint && Behaviour.ImmigrantsState == Buildings.Immigrant.ImmigrantState.Free)
+            // converts into a spawn point and its immigrants have no state yet.
+            if (Behaviour.ConvertIntoSpawnPoint && Behaviour.ImmigrantsState == Immigrants.ImmigrantsState.None)
             {
                 return TaskStatus.Failure;
             }
