@@ -49,7 +49,7 @@ namespace Host
                 "Gameplay.ServerConnection", "Earth.EarthManager", "TilesGridController", "CitiesManager",
                 "MapSelector.DownloadedCitiesController", "GameCustomization.GameCustomizeController"));
             // The game: the dialogue panel, map icons, map issue reports, achievements and, installed last as it
-            // injects during its install, a session's systems from GameInstaller.
+            // injects during its install, the game's systems from GameInstaller.
             SceneManager.RegisterScene("Game", () => Build(
                 "TransmissionSystem.UI.TransmissionCanvas+TransmissionSystem.UI.TransmissionCanvasAnimator+TransmissionSystem.TransmissionPanelInstaller",
                 "UI.MapIcons.MapIconsInstaller", "MapIssueReporterInstaller", "AchievementsInstaller", "Installers.GameInstaller"));
