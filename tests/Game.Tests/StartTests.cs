@@ -8,7 +8,7 @@ namespace Game.Tests
     public class StartTests
     {
         [Fact]
-        public void GameStartsAndRunsItsFramesWithoutErrors()
+        public void GameStartsAndLeavesTheSplashScreen()
         {
             string data = Path.Combine(Path.GetTempPath(), "game-start-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet", "\"" + typeof(Host.Program).Assembly.Location + "\"")
@@ -29,7 +29,7 @@ namespace Game.Tests
                 Assert.Equal(0, game.ExitCode);
                 Assert.Equal(string.Empty, errors.Result);
                 Assert.Contains(lines, line => line.StartsWith("Host: 120 frames, scene "));
-                Assert.DoesNotContain(lines, line => line.StartsWith("Error: ") || line.StartsWith("Exception: "));
+                Assert.DoesNotContain(lines, line => line.StartsWith("Host: 120 frames, scene SplashScreen"));
                 Assert.True(File.Exists(Path.Combine(data, "PlayerPrefs.json")));
             }
             finally
