@@ -75,11 +75,10 @@ namespace Expedition
             float result = 0;
             // Ranges include min and exclude max, so a count equal to one range's max falls into
             // the next range.
-            var probabilityConfig = probabilityToSpawnHordeInTile.Find(p => buildings >= p.minBuildingsCount && buildings < p.maxBuildingsCount);
-            // Entries are compared with null, so they are expected to be a class; when none
-            // matches, only counts above the highest max get that range's probability, and all
-            // others give 0.
-            if (probabilityConfig.Equals(null))
+            var index = probabilityToSpawnHordeInTile.FindIndex(p => buildings >= p.minBuildingsCount && buildings < p.maxBuildingsCount);
+            // When no range matches, only counts above the highest max get that range's
+            // probability, and all others give 0.
+            if (index < 0)
             {
                 // First throws if the probability list is empty.
                 var lastConfig =probabilityToSpawnHordeInTile.OrderByDescending(p => p.maxBuildingsCount).First();
@@ -87,7 +86,7 @@ namespace Expedition
             }
             else
             {
-                result = probabilityConfig.probability;
+                result = probabilityToSpawnHordeInTile[index].probability;
             }
 
             return result;

@@ -51,6 +51,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TilesAboveTheHighestRangeTakeItsProbability()
+        {
+            var config = HordeConfig();
+
+            Assert.Equal(1f, config.GetSpawnHordeProbability(80));
+            Object.DestroyImmediate(config);
+        }
+
+        [Fact]
         public void GridMapsWorldPositionsToCellsAndIgnoresOutsideOnes()
         {
             var grid = new Grid<string>(3, 2, 10f, new Vector3(100f, 50f), (x, y) => x + "," + y);
