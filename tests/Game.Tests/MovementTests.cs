@@ -44,6 +44,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EveryLongSegmentIsSplitIntoSteps()
+        {
+            var path = new PathHandler();
+            path.SetPath(new[] { Vector3.zero, new Vector3(1.5f, 0f, 0f), new Vector3(1.5f, 0f, 2f) });
+            path.AddPoints(1f);
+
+            Assert.Equal(new[] { Vector3.zero, new Vector3(1f, 0f, 0f), new Vector3(1.5f, 0f, 0f), new Vector3(1.5f, 0f, 1f), new Vector3(1.5f, 0f, 2f) }, path.Path);
+        }
+
+        [Fact]
         public void UnitsFindNeighboursWithinTheirOwnRadiusUpToTheLimit()
         {
             var positions = new NativeArray<float3>(4, Allocator.TempJob);

@@ -70,8 +70,10 @@ namespace Gameplay.Units.Movements
                 _vectorPath.Insert(p1Index + 1, newPos);
                 p1 = newPos;
                 p1Index++;
-                if (Vector3.Distance(p1, p2) < distance && _vectorPath.Count > p1Index + 1)
+                if (Vector3.Distance(p1, p2) < distance && _vectorPath.Count > p1Index + 2)
                 {
+                    p1 = p2;
+                    p1Index++;
                     p2 = _vectorPath[p1Index + 1];
                 }
             }
