@@ -54,6 +54,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReplacingTheLastPointUpdatesThePathLength()
+        {
+            var path = new PathHandler();
+            path.SetPath(new[] { Vector3.zero, new Vector3(3f, 0f, 0f), new Vector3(3f, 0f, 4f) });
+            path.ReplaceOrAddLastPoint(new Vector3(3f, 0f, 10f));
+
+            Assert.Equal(13f, path.PathLength, 3);
+        }
+
+        [Fact]
         public void UnitsFindNeighboursWithinTheirOwnRadiusUpToTheLimit()
         {
             var positions = new NativeArray<float3>(4, Allocator.TempJob);

@@ -40,6 +40,10 @@ namespace Gameplay.Units.Movements
         {
             if (_vectorPath.Count > 0)
             {
+                if (_vectorPath.Count > 1)
+                {
+                    _pathLength += (point - _vectorPath[^2]).magnitude - (_vectorPath[^1] - _vectorPath[^2]).magnitude;
+                }
                 _vectorPath[^1] = point;
             }
             else
