@@ -26,7 +26,7 @@ public class ContentStateController
             if (_contentStatesList.Exists(x => x.Id == initState.Id))
                 continue;
             
-            _contentStatesList.Add(initState);
+            _contentStatesList.Add(new ContentState(initState));
         }
     }
 

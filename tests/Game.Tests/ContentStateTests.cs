@@ -43,5 +43,17 @@ namespace Game.Tests
                 File.Delete(path + GameJson.DefaultExtension);
             }
         }
+
+        [Fact]
+        public void UnlockingContentAddedToALoadedSaveLeavesTheInitialStatesLocked()
+        {
+            var initial = new List<ContentState> { new ContentState("radio_army") };
+            var loaded = new ContentStateController(new List<ContentState>());
+            loaded.ValidateMissingContent(initial);
+
+            loaded.UnlockContentById("radio_army");
+            Assert.True(loaded.IsContentUnlocked("radio_army"));
+            Assert.False(initial[0].Unlocked);
+        }
     }
 }
