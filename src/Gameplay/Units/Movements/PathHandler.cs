@@ -40,6 +40,10 @@ namespace Gameplay.Units.Movements
         {
             if (_vectorPath.Count > 0)
             {
+                if (_vectorPath.Count > 1)
+                {
+                    _pathLength += (point - _vectorPath[^2]).magnitude - (_vectorPath[^1] - _vectorPath[^2]).magnitude;
+                }
                 _vectorPath[^1] = point;
             }
             else
@@ -70,8 +74,10 @@ namespace Gameplay.Units.Movements
                 _vectorPath.Insert(p1Index + 1, newPos);
                 p1 = newPos;
                 p1Index++;
-                if (Vector3.Distance(p1, p2) < distance && _vectorPath.Count > p1Index + 1)
+                if (Vector3.Distance(p1, p2) < distance && _vectorPath.Count > p1Index + 2)
                 {
+                    p1 = p2;
+                    p1Index++;
                     p2 = _vectorPath[p1Index + 1];
                 }
             }
