@@ -116,7 +116,8 @@ namespace Host
                         }
                     }
                 }
-                if (go != null)
+                // An object that carries an installer is bound by that installer, not by a ZenjectBinding.
+                if (go != null && !components.Any(c => c is MonoInstaller))
                 {
                     go.AddComponent<ZenjectBinding>().Components = components.ToArray();
                 }
