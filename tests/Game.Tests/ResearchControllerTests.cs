@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Controllers.Radio;
+using Core;
+using Data.Resorces;
+using Gameplay.Research;
+using Radio;
+using ScriptableObjectScripts.Radio;
+using Serialization;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    [Collection("Engine")]
+    public class ResearchControllerTests
+    {
+        private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        private static T Asset<T>(params (string Field, object Value)[] values) where T : ScriptableObject
+        {
+            var asset = ScriptableObject.CreateInstance<T>();
+            foreach ((string field, object value) in values)
+            {
+                typeof(T).GetField(field, Fields).SetValue(asset, value);
+            }
+            return asset;
+        }
+
+        [Fact]
+        public void PaidTechnologyCompletesAndUnlocksItsChildren()
+        {
+            var services = new GameObject("services");
+            try
+            {
+                ResearchData vaccine = Asset<ResearchData>(("research", ResearchID.tech_vaccine), ("initialState", ResearchStates.locked));
+                ResearchData radio = Asset<ResearchData>(
+                    ("research", ResearchID.tech_radio_base), ("initialState", ResearchStates.locked),
+                    ("totalResearchTime", 10f), ("neededScientificMaterials", 40),
+                    ("childrenResearches", new List<ResearchData> { vaccine }));
+                ResearchTypeData comms = Asset<ResearchTypeData>(
+                    ("researchType", ResearchTypeID.tech_comms), ("researchGroup", ResearchGroup.technology),
+                    ("rootResearchData", radio), ("startUnlocked", true));
+
+                var messages = new List<RadioMessage>();
+                foreach (string id in new[] { "rvoice_resources_out", "rvoice_building_attacked", "rvoice_research_complete" })
+                {
+                    messages.Add(Asset<RadioMessage>(("id", id)));
+                }
+                RadioMessages radioMessages = Asset<RadioMessages>(("listRadioMessages", messages));
+                typeof(RadioMessages).GetMethod("OnEnable", Fields).Invoke(radioMessages, null);
+
+                var container = new DiContainer();
+                SignalBusInstaller.Install(container);
+                container.DeclareSignal<OnSaveSignal>();
+                container.BindInstance(Asset<ResearchDataContainer>(("researchDatas", new[] { radio, vaccine })));
+                container.BindInstance(Asset<ResearchTypeDataContainer>(("researchTypes", new[] { comms })));
+                container.BindInstance(Asset<ResourcesDataContainer>(("resources", new ResourceData[0])));
+                container.BindInstance(radioMessages);
+                container.BindInstance(new RadioController(radioMessages, null, null, null, null, services.AddComponent<CoroutineRunner>()));
+                container.BindInstance(container.InstantiateComponent<WorkersRadio>(services));
+                var research = container.Instantiate<ResearchController>();
+                var completed = new List<ResearchID>();
+                research.OnResearchCompleted += done => completed.Add(done.GetID());
+
+                research.AddScientificMaterials(100f);
+                research.GetResearch(ResearchID.tech_radio_base).HandleResearchButtonClick();
+                Assert.Equal(ResearchStates.locked, research.GetResearch(ResearchID.tech_vaccine).ResearchState);
+                research.AddTechnologyResearchProgress(10f);
+
+                Assert.Equal(60f, research.GatheredScientificMaterials);
+                Assert.Equal(new[] { ResearchID.tech_radio_base }, completed);
+                Assert.True(research.IsResearchCompleted(ResearchID.tech_radio_base));
+                Assert.Equal(ResearchStates.unlocked, research.GetResearch(ResearchID.tech_vaccine).ResearchState);
+                Assert.Null(research.CurrentTechnology);
+            }
+            finally
+            {
+                Object.DestroyImmediate(services);
+            }
+        }
+    }
+}
