@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using Controllers.Radio;
 using Core;
@@ -10,6 +11,7 @@ using Serialization;
 using UnityEngine;
 using Xunit;
 using Zenject;
+using GameJson = Utilities.JsonSerializer;
 
 namespace Game.Tests
 {
@@ -28,39 +30,48 @@ namespace Game.Tests
             return asset;
         }
 
+        /// <summary>
+        /// A technology tree whose root, tech_radio_base (10 s, 40 materials), leads to tech_vaccine.
+        /// </summary>
+        private static ResearchController StartController(GameObject services, out SignalBus signals)
+        {
+            ResearchData vaccine = Asset<ResearchData>(("research", ResearchID.tech_vaccine), ("initialState", ResearchStates.locked));
+            ResearchData radio = Asset<ResearchData>(
+                ("research", ResearchID.tech_radio_base), ("initialState", ResearchStates.locked),
+                ("totalResearchTime", 10f), ("neededScientificMaterials", 40),
+                ("childrenResearches", new List<ResearchData> { vaccine }));
+            ResearchTypeData comms = Asset<ResearchTypeData>(
+                ("researchType", ResearchTypeID.tech_comms), ("researchGroup", ResearchGroup.technology),
+                ("rootResearchData", radio), ("startUnlocked", true));
+
+            var messages = new List<RadioMessage>();
+            foreach (string id in new[] { "rvoice_resources_out", "rvoice_building_attacked", "rvoice_research_complete" })
+            {
+                messages.Add(Asset<RadioMessage>(("id", id)));
+            }
+            RadioMessages radioMessages = Asset<RadioMessages>(("listRadioMessages", messages));
+            typeof(RadioMessages).GetMethod("OnEnable", Fields).Invoke(radioMessages, null);
+
+            var container = new DiContainer();
+            SignalBusInstaller.Install(container);
+            container.DeclareSignal<OnSaveSignal>();
+            container.BindInstance(Asset<ResearchDataContainer>(("researchDatas", new[] { radio, vaccine })));
+            container.BindInstance(Asset<ResearchTypeDataContainer>(("researchTypes", new[] { comms })));
+            container.BindInstance(Asset<ResourcesDataContainer>(("resources", new ResourceData[0])));
+            container.BindInstance(radioMessages);
+            container.BindInstance(new RadioController(radioMessages, null, null, null, null, services.AddComponent<CoroutineRunner>()));
+            container.BindInstance(container.InstantiateComponent<WorkersRadio>(services));
+            signals = container.Resolve<SignalBus>();
+            return container.Instantiate<ResearchController>();
+        }
+
         [Fact]
         public void PaidTechnologyCompletesAndUnlocksItsChildren()
         {
             var services = new GameObject("services");
             try
             {
-                ResearchData vaccine = Asset<ResearchData>(("research", ResearchID.tech_vaccine), ("initialState", ResearchStates.locked));
-                ResearchData radio = Asset<ResearchData>(
-                    ("research", ResearchID.tech_radio_base), ("initialState", ResearchStates.locked),
-                    ("totalResearchTime", 10f), ("neededScientificMaterials", 40),
-                    ("childrenResearches", new List<ResearchData> { vaccine }));
-                ResearchTypeData comms = Asset<ResearchTypeData>(
-                    ("researchType", ResearchTypeID.tech_comms), ("researchGroup", ResearchGroup.technology),
-                    ("rootResearchData", radio), ("startUnlocked", true));
-
-                var messages = new List<RadioMessage>();
-                foreach (string id in new[] { "rvoice_resources_out", "rvoice_building_attacked", "rvoice_research_complete" })
-                {
-                    messages.Add(Asset<RadioMessage>(("id", id)));
-                }
-                RadioMessages radioMessages = Asset<RadioMessages>(("listRadioMessages", messages));
-                typeof(RadioMessages).GetMethod("OnEnable", Fields).Invoke(radioMessages, null);
-
-                var container = new DiContainer();
-                SignalBusInstaller.Install(container);
-                container.DeclareSignal<OnSaveSignal>();
-                container.BindInstance(Asset<ResearchDataContainer>(("researchDatas", new[] { radio, vaccine })));
-                container.BindInstance(Asset<ResearchTypeDataContainer>(("researchTypes", new[] { comms })));
-                container.BindInstance(Asset<ResourcesDataContainer>(("resources", new ResourceData[0])));
-                container.BindInstance(radioMessages);
-                container.BindInstance(new RadioController(radioMessages, null, null, null, null, services.AddComponent<CoroutineRunner>()));
-                container.BindInstance(container.InstantiateComponent<WorkersRadio>(services));
-                var research = container.Instantiate<ResearchController>();
+                ResearchController research = StartController(services, out _);
                 var completed = new List<ResearchID>();
                 research.OnResearchCompleted += done => completed.Add(done.GetID());
 
@@ -78,6 +89,41 @@ namespace Game.Tests
             finally
             {
                 Object.DestroyImmediate(services);
+            }
+        }
+
+        [Fact]
+        public void SavedResearchInProgressLoadsBackIntoANewGame()
+        {
+            var services = new GameObject("services");
+            string path = Path.Combine(Application.persistentDataPath, "research save");
+            PropertyInfo saveData = typeof(SaveHandler).GetProperty(nameof(SaveHandler.SaveData));
+            try
+            {
+                ResearchController played = StartController(services, out SignalBus signals);
+                played.AddScientificMaterials(100f);
+                played.GetResearch(ResearchID.tech_radio_base).HandleResearchButtonClick();
+                played.AddTechnologyResearchProgress(4f);
+                var save = new SaveData();
+                signals.Fire(new OnSaveSignal(save));
+                GameJson.SaveJson(path, save);
+
+                saveData.SetValue(null, GameJson.LoadJson<SaveData>(path));
+                ResearchController loaded = StartController(services, out _);
+                loaded.Load();
+
+                Assert.Equal(60f, loaded.GatheredScientificMaterials);
+                Assert.Equal(ResearchID.tech_radio_base, loaded.CurrentTechnology.GetID());
+                Assert.Equal(ResearchStates.being_researched, loaded.CurrentTechnology.ResearchState);
+                Assert.Equal(4f, loaded.CurrentTechnology.CurrentResearchTime);
+                Assert.True(loaded.CurrentTechnology.WasPayed);
+                Assert.Equal(ResearchStates.locked, loaded.GetResearch(ResearchID.tech_vaccine).ResearchState);
+            }
+            finally
+            {
+                saveData.SetValue(null, null);
+                Object.DestroyImmediate(services);
+                File.Delete(path + GameJson.DefaultExtension);
             }
         }
     }
