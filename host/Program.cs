@@ -61,8 +61,8 @@ namespace Host
                 // Closing the player at the frame cap quits as the game would: preferences saved, quitting raised.
                 Application.Quit();
             }
-            object started = Scenes.Find("ZenjectExtensions.Installers.GameInitializer")?.GetProperty("IsGameStarted")?.GetValue(null);
-            Console.WriteLine("Host: " + frame + " frames, scene " + SceneManager.GetActiveScene().name + ", game started: " + (started ?? false));
+            bool started = ZenjectExtensions.Installers.GameInitializer.IsGameStarted;
+            Console.WriteLine("Host: " + frame + " frames, scene " + SceneManager.GetActiveScene().name + ", game started: " + started);
             return 0;
         }
 

@@ -21,38 +21,43 @@ namespace Host
         // The project context held the installers of what every scene uses (configs with the objects that
         // SortedMonoInstaller binds, coroutines, popups, settings, audio mixing, languages, the store, bug
         // reports), the objects kept across scenes and the plain services of menu and game.
-        private static readonly string[] ProjectInstallers =
+        private static readonly Type[] ProjectInstallers =
         {
-            "SortedMonoInstaller", "CoroutineRunnerInstaller", "DecisionPopupInstaller", "SettingsApplierInstaller",
-            "VCAInstaller", "LEManagerInstaller", "StoresInstaller", "Utilities.BugDetector.BugReporterInstaller",
+            typeof(SortedMonoInstaller), typeof(CoroutineRunnerInstaller), typeof(DecisionPopupInstaller),
+            typeof(SettingsApplierInstaller), typeof(VCAInstaller), typeof(LEManagerInstaller), typeof(StoresInstaller),
+            typeof(Utilities.BugDetector.BugReporterInstaller),
         };
-        private static readonly string[] ProjectObjects =
+        private static readonly Type[] ProjectObjects =
         {
-            "Controllers.VideoController", "UI.LoadingScreenCanvas", "SubtitlesController", "MenuMusicComponent",
-            "AnalyticsHandler", "MapTiler.TilesStatsManager",
+            typeof(Controllers.VideoController), typeof(UI.LoadingScreenCanvas), typeof(SubtitlesController),
+            typeof(MenuMusicComponent), typeof(AnalyticsHandler), typeof(MapTiler.TilesStatsManager),
         };
-        private static readonly string[] ProjectServices =
+        private static readonly Type[] ProjectServices =
         {
-            "GameCustomization.GameCustomize", "GameInput.KeyboardControllersManager", "IslandAreaChecker", "SaveValidator",
+            typeof(GameCustomization.GameCustomize), typeof(GameInput.KeyboardControllersManager), typeof(IslandAreaChecker),
+            typeof(SaveValidator),
         };
 
-        /// <summary>The scenes in build order; an object is its components joined by '+'.</summary>
+        /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
         {
             // The intro: its player, the follow check and the consent prompt are wired to the initializer.
-            SceneManager.RegisterScene("SplashScreen", () => Build("SplashScreenInitializer"));
+            SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) }));
             // The publisher-follow prompt.
-            SceneManager.RegisterScene("PublisherFollow", () => Build("FollowPublisherChecker"));
+            SceneManager.RegisterScene("PublisherFollow", () => Build(new[] { typeof(FollowPublisherChecker) }));
             // The menu: its canvas and console commands, the earth, the city picker with its tile grid,
             // downloaded cities and new-game settings, and the map server status.
-            SceneManager.RegisterScene("Main", () => Build("UI.EscMenu.MenuCanvas", "Commands.MenuConsoleCommandsHandler",
-                "Gameplay.ServerConnection", "Earth.EarthManager", "TilesGridController", "CitiesManager",
-                "MapSelector.DownloadedCitiesController", "GameCustomization.GameCustomizeController"));
+            SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas) },
+                new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
+                new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController) }, new[] { typeof(CitiesManager) },
+                new[] { typeof(MapSelector.DownloadedCitiesController) }, new[] { typeof(GameCustomization.GameCustomizeController) }));
             // The game: the dialogue panel, map icons, map issue reports, achievements and, installed last as it
             // injects during its install, the game's systems from GameInstaller.
             SceneManager.RegisterScene("Game", () => Build(
-                "TransmissionSystem.UI.TransmissionCanvas+TransmissionSystem.UI.TransmissionCanvasAnimator+TransmissionSystem.TransmissionPanelInstaller",
-                "UI.MapIcons.MapIconsInstaller", "MapIssueReporterInstaller", "AchievementsInstaller", "Installers.GameInstaller"));
+                new[] { typeof(TransmissionSystem.UI.TransmissionCanvas), typeof(TransmissionSystem.UI.TransmissionCanvasAnimator),
+                    typeof(TransmissionSystem.TransmissionPanelInstaller) },
+                new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(MapIssueReporterInstaller) },
+                new[] { typeof(AchievementsInstaller) }, new[] { typeof(Installers.GameInstaller) }));
         }
 
         /// <summary>Registers every config at its defaults and runs the project context.</summary>
@@ -68,34 +73,34 @@ namespace Host
             ProjectContext context = ProjectContext.Instance;
             GameObject go = context.gameObject;
             go.SetActive(false);
-            foreach (Type type in Find(ProjectInstallers))
+            foreach (Type type in ProjectInstallers)
             {
                 var installer = (MonoInstaller)go.AddComponent(type);
                 fill.Fill(installer, go.transform, true);
                 context.Installers.Add(installer);
             }
-            go.AddComponent<ServiceInstaller>().Services = Find(ProjectServices).ToArray();
+            go.AddComponent<ServiceInstaller>().Services = ProjectServices;
             context.Installers.Add(go.GetComponent<ServiceInstaller>());
             var sorted = go.GetComponent<SortedMonoInstaller>();
             typeof(SortedMonoInstaller).GetField("monoBehaviourPrefabs", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(sorted, Find(ProjectObjects).Select(t => (MonoBehaviour)fill.Make(t, true)).ToArray());
+                .SetValue(sorted, ProjectObjects.Select(t => (MonoBehaviour)fill.Make(t, true)).ToArray());
             sorted.AddZenjectBinding(go.transform);
             Guard(context.Run);
             go.SetActive(true);
         }
 
-        private static void Build(params string[] objects)
+        private static void Build(params Type[][] objects)
         {
             var fill = new Placeholders();
             var roots = new List<GameObject>();
             var context = new GameObject("SceneContext").AddComponent<SceneContext>();
             // Objects wake once injected, before the installers' own post-resolve steps.
             context.PostResolve += () => roots.ForEach(root => root.SetActive(true));
-            foreach (string spec in objects)
+            foreach (Type[] types in objects)
             {
                 var components = new List<Component>();
                 GameObject go = null;
-                foreach (Type type in Find(spec.Split('+')))
+                foreach (Type type in types)
                 {
                     if (go == null)
                     {
@@ -124,28 +129,6 @@ namespace Host
             }
             Guard(context.Run);
             roots.ForEach(root => root.SetActive(true));
-        }
-
-        /// <summary>The game's types of these names; a missing one is logged and left out.</summary>
-        public static IEnumerable<Type> Find(IEnumerable<string> names)
-        {
-            foreach (string name in names)
-            {
-                Type type = Find(name);
-                if (type == null)
-                {
-                    Debug.LogWarning("Host: " + name + " is not in the build");
-                }
-                else
-                {
-                    yield return type;
-                }
-            }
-        }
-
-        public static Type Find(string name)
-        {
-            return GameTypes.FirstOrDefault(t => t.FullName == name);
         }
 
         public static void Guard(Action action)
