@@ -11,9 +11,10 @@ namespace Host
     /// <summary>
     /// Does the serializer's part for objects that no scene or prefab file describes: a serialized field
     /// left null gets the game's config of its type, else a blank placeholder (a new ScriptableObject, a
-    /// new GameObject carrying the component), and strings, lists and serializable classes are never null.
-    /// Scene references become children of their owner; prefabs and assets live under an inactive root
-    /// kept across scenes. One placeholder a game type and scene, so references that point at each other end.
+    /// new GameObject carrying the component, each with its type's data where there is some), and strings,
+    /// lists and serializable classes are never null. Scene references become children of their owner;
+    /// prefabs and assets live under an inactive root kept across scenes. One placeholder a game type and
+    /// scene, so references that point at each other end.
     /// </summary>
     public class Placeholders
     {
@@ -114,6 +115,7 @@ namespace Host
             {
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
+                Load(made);
             }
             else
             {
