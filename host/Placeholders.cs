@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using JutsuGamesConfig.Runtime;
 using UnityEngine;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Host
@@ -116,6 +117,11 @@ namespace Host
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
                 Load(made);
+                if (made is Selectable control)
+                {
+                    // A control is drawn by an image beside it, as the editor makes one.
+                    control.image = go.AddComponent<Image>();
+                }
             }
             else
             {
