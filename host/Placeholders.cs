@@ -56,6 +56,12 @@ namespace Host
             }
         }
 
+        /// <summary>Makes an object the scene holds the one that references to its type in that scene get.</summary>
+        public void Own(Component component)
+        {
+            _scene[component.GetType()] = component;
+        }
+
         /// <summary>The config of type, or a filled placeholder of it, as an asset or a scene object.</summary>
         public object Make(Type type, bool asset = true)
         {

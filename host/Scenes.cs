@@ -45,12 +45,13 @@ namespace Host
             SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) }));
             // The publisher-follow prompt.
             SceneManager.RegisterScene("PublisherFollow", () => Build(new[] { typeof(FollowPublisherChecker) }));
-            // The menu: its canvas and console commands, the earth, the city picker with its tile grid,
-            // downloaded cities and new-game settings, and the map server status.
+            // The menu: its canvas and console commands, the earth, the city picker with its tile grid and
+            // playable-tile overlay, downloaded cities and new-game settings, and the map server status.
             SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas) },
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
-                new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController) }, new[] { typeof(CitiesManager) },
-                new[] { typeof(MapSelector.DownloadedCitiesController) }, new[] { typeof(GameCustomization.GameCustomizeController) }));
+                new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
+                new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
+                new[] { typeof(GameCustomization.GameCustomizeController) }));
             // The game: the dialogue panel, map icons, map issue reports, achievements and, installed last as it
             // injects during its install, the game's systems from GameInstaller.
             SceneManager.RegisterScene("Game", () => Build(
@@ -93,6 +94,7 @@ namespace Host
         {
             var fill = new Placeholders();
             var roots = new List<GameObject>();
+            var made = new List<Component>();
             var context = new GameObject("SceneContext").AddComponent<SceneContext>();
             // Objects wake once injected, before the installers' own post-resolve steps.
             context.PostResolve += () => roots.ForEach(root => root.SetActive(true));
@@ -109,7 +111,8 @@ namespace Host
                         roots.Add(go);
                     }
                     Component component = go.AddComponent(type);
-                    fill.Fill(component, go.transform, component is MonoInstaller);
+                    fill.Own(component);
+                    made.Add(component);
                     components.Add(component);
                     if (component is MonoInstaller installer)
                     {
@@ -127,6 +130,8 @@ namespace Host
                     go.AddComponent<ZenjectBinding>().Components = components.ToArray();
                 }
             }
+            // Filled once all are there, so a reference to one of the scene's objects finds it.
+            made.ForEach(component => fill.Fill(component, component.transform, component is MonoInstaller));
             Guard(context.Run);
             roots.ForEach(root => root.SetActive(true));
         }
