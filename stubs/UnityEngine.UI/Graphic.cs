@@ -19,7 +19,15 @@ namespace UnityEngine.UI
             set { _color = value; }
         }
 
-        public virtual Material material { get; set; }
+        private static Material _defaultMaterial;
+        private Material _material;
+
+        /// <summary>The material set on it, else the default UI material all graphics share.</summary>
+        public virtual Material material
+        {
+            get { return _material != null ? _material : _defaultMaterial ?? (_defaultMaterial = new Material((Shader)null)); }
+            set { _material = value; }
+        }
 
         public virtual bool raycastTarget { get; set; } = true;
 
