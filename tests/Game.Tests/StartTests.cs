@@ -8,7 +8,7 @@ namespace Game.Tests
     public class StartTests
     {
         [Fact]
-        public void GameStartsAndLeavesTheSplashScreen()
+        public void GameStartsAndReachesTheMenu()
         {
             string data = Path.Combine(Path.GetTempPath(), "game-start-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet", "\"" + typeof(Host.Program).Assembly.Location + "\"")
@@ -28,8 +28,7 @@ namespace Game.Tests
 
                 Assert.Equal(0, game.ExitCode);
                 Assert.Equal(string.Empty, errors.Result);
-                Assert.Contains(lines, line => line.StartsWith("Host: 120 frames, scene "));
-                Assert.DoesNotContain(lines, line => line.StartsWith("Host: 120 frames, scene SplashScreen"));
+                Assert.Contains(lines, line => line.StartsWith("Host: 120 frames, scene Main"));
                 Assert.True(File.Exists(Path.Combine(data, "PlayerPrefs.json")));
             }
             finally
