@@ -1,0 +1,265 @@
+// Stand-in for the game's map servers: answers each map request with the plainest valid reply computed from the request (no map data is held).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+
+namespace MapServer
+{
+    /// <summary>
+    /// Listens on a base URL and answers: data tiles with one building, the statistics of that
+    /// building, blank graphic tiles, flat elevation tiles, no search or city results, a biome with
+    /// the seasons of the hemisphere, a year of dry calm weather with a temperature that follows
+    /// the latitude and the season, a look-up of no known place, and the status check.
+    /// </summary>
+    public static class MapServer
+    {
+        private const int TileSize = 256;
+        private const int Levels = 3;
+        private const double HalfWorld = Math.PI * 6378137;
+
+        private static readonly byte[] GraphicTile = Png(0xE0, 0xE0, 0xE0);
+        // Terrain-RGB of height 0: -10000 + (R * 65536 + G * 256 + B) * 0.1.
+        private static readonly byte[] ElevationTile = Png(0x01, 0x86, 0xA0);
+
+        private static HttpListener _listener;
+        private static string _basePath = "/";
+
+        public static void Start(string baseUrl)
+        {
+            Stop();
+            var uri = new Uri(baseUrl);
+            _basePath = uri.AbsolutePath.TrimEnd('/') + "/";
+            _listener = new HttpListener();
+            _listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
+            _listener.Start();
+            var listener = _listener;
+            Task.Run(() => Listen(listener));
+        }
+
+        public static void Stop()
+        {
+            _listener?.Close();
+            _listener = null;
+        }
+
+        private static async Task Listen(HttpListener listener)
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await listener.GetContextAsync();
+                }
+                catch (Exception) when (!listener.IsListening)
+                {
+                    return;
+                }
+
+                _ = Task.Run(() => Answer(context));
+            }
+        }
+
+        private static void Answer(HttpListenerContext context)
+        {
+            string path = context.Request.Url.AbsolutePath;
+            path = path.StartsWith(_basePath) ? path.Substring(_basePath.Length) : path.TrimStart('/');
+            string[] parts = path.Split('/');
+            double lat = Number(context.Request.QueryString["lat"]);
+            object json = null;
+            byte[] png = null;
+            switch (parts[0])
+            {
+                case "data":
+                    json = DataTile((int)Number(parts[1]), (int)Number(parts[2]), (int)Number(parts[3]));
+                    break;
+                case "stats":
+                    // Levels of three metres.
+                    double side = BuildingSide((int)Number(parts[1]), (int)Number(parts[3]));
+                    json = new
+                    {
+                        buildings = new { count = 1, totalArea = side * side, totalVolume = side * side * Levels * 3 },
+                        landusages = new object[0], amenities = new object[0], roads = new object[0], places = new object[0], connections = 0
+                    };
+                    break;
+                case "tiles":
+                    png = GraphicTile;
+                    break;
+                case "elevation":
+                    png = ElevationTile;
+                    break;
+                case "search":
+                case "reverse":
+                    json = new { features = new object[0] };
+                    break;
+                case "cities":
+                    json = new object[0];
+                    break;
+                case "biome":
+                    json = Biome(lat);
+                    break;
+                case "weather":
+                    json = new { Days = Enumerable.Range(0, 365).Select(day => Day(lat, day)) };
+                    break;
+                case "ip-query":
+                    json = new
+                    {
+                        country = "", city = "", longitude = 0.0, latitude = 0.0, radius = 10, postalCode = "",
+                        countryTranslations = new Dictionary<string, string>(), cityTranslations = new Dictionary<string, string>()
+                    };
+                    break;
+                default:
+                    // The status check and any other path: the server is up.
+                    json = new { status = "ok" };
+                    break;
+            }
+
+            byte[] body = png ?? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(json));
+            var response = context.Response;
+            response.ContentType = png != null ? "image/png" : "application/json";
+            response.ContentLength64 = body.Length;
+            response.OutputStream.Write(body, 0, body.Length);
+            response.Close();
+        }
+
+        /// <summary>
+        /// A tile with one plain building at its centre, a square of a fortieth of the tile side,
+        /// so every tile has a building that can become the headquarters.
+        /// </summary>
+        private static object DataTile(int z, int x, int y)
+        {
+            double tile = 2 * HalfWorld / (1 << z);
+            double centerX = (x + 0.5) * tile - HalfWorld;
+            double centerY = HalfWorld - (y + 0.5) * tile;
+            double half = tile / 80;
+            var ring = new[] { (-1, -1), (1, -1), (1, 1), (-1, 1), (-1, -1) }
+                .Select(corner => new { X = centerX + corner.Item1 * half, Y = centerY + corner.Item2 * half });
+            var building = new
+            {
+                id = ((long)z << 48) | ((long)x << 24) | (long)y,
+                tags = new Dictionary<string, string> { { "building", "yes" }, { "building:levels", Levels.ToString() } },
+                geometry = new[] { new { polygon = new { points = ring }, holes = new object[0] } }
+            };
+            return new
+            {
+                tile = new { Tx = x, Ty = y, Zoom = z },
+                points = new object[0], ways = new object[0], areas = new object[0], buildings = new[] { building }, roads = new object[0]
+            };
+        }
+
+        /// <summary>The side of a tile's building in metres on the ground.</summary>
+        private static double BuildingSide(int z, int y)
+        {
+            double tile = 2 * HalfWorld / (1 << z);
+            double lat = Math.Atan(Math.Sinh(Math.PI * (1 - 2 * (y + 0.5) / (1 << z))));
+            return tile / 40 * Math.Cos(lat);
+        }
+
+        private static object Biome(double lat)
+        {
+            // Months from January: winter, spring, summer and autumn of the northern hemisphere,
+            // shifted by half a year in the southern one.
+            string[] seasons = { "Winter", "Winter", "Spring", "Spring", "Spring", "Summer", "Summer", "Summer", "Autumn", "Autumn", "Autumn", "Winter" };
+            string[] months = { "january", "february", "march", "april", "may", "june", "july", "august", "september", "october", "november", "december" };
+            var monthlySeasons = new Dictionary<string, string>();
+            for (int i = 0; i < 12; i++)
+            {
+                monthlySeasons[months[i]] = seasons[lat < 0 ? (i + 6) % 12 : i];
+            }
+
+            return new
+            {
+                name = "default", region = lat < 0 ? "south" : "north", namesFile = "", grassDensityModifier = 1f,
+                facesDistribution = new { europeanFacesFraction = 0f, asianFacesFraction = 0f, africanFacesFraction = 0f },
+                monthlySeasons,
+                animalsDistribution = new { moose = 0f, bear = 0f, boar = 0f, birds = 0f, deer = 0f },
+                detachedBuildingFacadeDistribution = new object[0], resourcesInBuildings = new object[0]
+            };
+        }
+
+        private static object Day(double lat, int day)
+        {
+            // Mean 27 °C at the equator falling 0.36 °C a degree of latitude, with a yearly swing of
+            // 0.2 °C a degree, coldest in mid-January in the north and mid-July in the south.
+            double swing = 0.2 * Math.Abs(lat) * Math.Cos(2 * Math.PI * (day - 15) / 365) * (lat < 0 ? 1 : -1);
+            float temperature = (float)(27 - 0.36 * Math.Abs(lat) + swing);
+            return new
+            {
+                Clouds = new float[24], Precipitation = new float[24], Temperature = Enumerable.Repeat(temperature, 24),
+                WindDir = new float[24], WindSpeed = new float[24]
+            };
+        }
+
+        private static double Number(string text)
+        {
+            return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double value) ? value : 0;
+        }
+
+        /// <summary>A tile-sized PNG of one opaque colour.</summary>
+        private static byte[] Png(byte r, byte g, byte b)
+        {
+            var pixels = new MemoryStream();
+            using (var zlib = new ZLibStream(pixels, CompressionLevel.Optimal, true))
+            {
+                var row = new byte[1 + TileSize * 3];
+                for (int x = 0; x < TileSize; x++)
+                {
+                    row[1 + x * 3] = r;
+                    row[2 + x * 3] = g;
+                    row[3 + x * 3] = b;
+                }
+
+                for (int y = 0; y < TileSize; y++)
+                {
+                    zlib.Write(row, 0, row.Length);
+                }
+            }
+
+            var header = new byte[13];
+            BigEndian(header, 0, TileSize);
+            BigEndian(header, 4, TileSize);
+            header[8] = 8;
+            header[9] = 2;
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+            Chunk(png, "IHDR", header);
+            Chunk(png, "IDAT", pixels.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        private static void Chunk(Stream png, string type, byte[] data)
+        {
+            var chunk = new byte[12 + data.Length];
+            BigEndian(chunk, 0, data.Length);
+            Encoding.ASCII.GetBytes(type, 0, 4, chunk, 4);
+            Buffer.BlockCopy(data, 0, chunk, 8, data.Length);
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < 8 + data.Length; i++)
+            {
+                crc ^= chunk[i];
+                for (int k = 0; k < 8; k++)
+                {
+                    crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
+                }
+            }
+
+            BigEndian(chunk, 8 + data.Length, (int)~crc);
+            png.Write(chunk, 0, chunk.Length);
+        }
+
+        private static void BigEndian(byte[] buffer, int offset, int value)
+        {
+            buffer[offset] = (byte)(value >> 24);
+            buffer[offset + 1] = (byte)(value >> 16);
+            buffer[offset + 2] = (byte)(value >> 8);
+            buffer[offset + 3] = (byte)value;
+        }
+    }
+}
