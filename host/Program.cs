@@ -29,6 +29,7 @@ namespace Host
 
             Scenes.Register();
             Scenes.RunProjectContext();
+            Scenes.Guard(() => MapServer.MapServer.Start(JutsuGamesConfig.Runtime.Configs.GetConfig<MapOperator.Runtime.Configs.ServersConfig>().GenerateServers[0].Url));
             SceneManager.LoadScene(0);
             foreach (MethodInfo method in LoadMethods())
             {
