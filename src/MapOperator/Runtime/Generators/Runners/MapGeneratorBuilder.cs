@@ -19,7 +19,8 @@ namespace MapOperator.Runtime.Generators.Runners
     /// Collects the services and generators of a map generation. Build creates each generator
     /// through its constructor, fills its [GeneratorInject] fields from the bindings and runs every
     /// generator after the generators it receives. Generators that are asked for but not bound are
-    /// created too; components that are not bound are looked up in the scene.
+    /// created too; components that are not bound are looked up among the active objects of the
+    /// scene.
     /// </summary>
     public class MapGeneratorBuilder
     {
@@ -228,7 +229,7 @@ namespace MapOperator.Runtime.Generators.Runners
 
             if (typeof(Component).IsAssignableFrom(type))
             {
-                var component = Object.FindObjectOfType(type, true);
+                var component = Object.FindObjectOfType(type);
                 if (component != null)
                 {
                     _instances[type] = component;
