@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using MapOperator.Runtime.Generators.Interfaces;
+using MapOperator.Runtime.Generators.Navigation;
 
 namespace MapOperator.Runtime.Generators.Runners
 {
     /// <summary>
     /// Orders the generators so each runs after its dependencies; generators that must precede
-    /// navigation go first and late generators last, otherwise the binding order is kept.
+    /// navigation go first (the navigation generator waits for all of them) and late generators
+    /// last, otherwise the binding order is kept.
     /// </summary>
     public class GeneratorChainsFactory
     {
@@ -28,6 +30,7 @@ namespace MapOperator.Runtime.Generators.Runners
             {
                 var ready = remaining
                     .Where(part => part.Dependencies.All(d => done.Contains(d) || !_parts.Any(p => p.Generator == d)))
+                    .Where(part => !(part.Generator is NavigationGenerator) || remaining.All(p => !p.Generator.BeforeNavigation))
                     .OrderBy(Priority).ThenBy(part => part.Order).FirstOrDefault();
                 // A dependency cycle is broken by taking the earliest bound generator.
                 ready ??= remaining.OrderBy(part => part.Order).First();
