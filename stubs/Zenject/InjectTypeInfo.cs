@@ -43,7 +43,9 @@ namespace Zenject
                     var attr = p.GetCustomAttribute<InjectAttribute>(true);
                     if (attr != null)
                     {
-                        Members.Add((p, p.PropertyType, attr));
+                        // A get-only property is set through its backing field, as Zenject does.
+                        MemberInfo member = p.CanWrite ? p : (MemberInfo)t.GetField("<" + p.Name + ">k__BackingField", Flags) ?? p;
+                        Members.Add((member, p.PropertyType, attr));
                     }
                 }
             }
