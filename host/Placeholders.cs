@@ -80,7 +80,8 @@ namespace Host
             }
             if (typeof(GameObject) == type)
             {
-                return NewObject(name, owner, asset);
+                return Scenes.PrefabComponents.TryGetValue(name, out Type carried)
+                    ? ((Component)Make(carried, name, owner, asset, depth))?.gameObject : NewObject(name, owner, asset);
             }
             if (!typeof(Object).IsAssignableFrom(type))
             {

@@ -38,6 +38,14 @@ namespace Host
             typeof(SaveValidator),
         };
 
+        /// <summary>Prefabs that serialized fields hold as plain GameObjects, by field name, with the component each carries.</summary>
+        public static readonly Dictionary<string, Type> PrefabComponents = new Dictionary<string, Type>
+        {
+            ["colorSwitcherPrefab"] = typeof(ColorSwitcher), ["lightControllerPrefab"] = typeof(LightController),
+            ["mapViewModesPrefab"] = typeof(Controllers.MapViewModesController), ["poiControllerPrefab"] = typeof(Gameplay.ObjectOnMap.POI.PoiController),
+            ["fogOfWarControllerPrefab"] = typeof(Controllers.FogOfWarController), ["canvasManagerPrefab"] = typeof(UI.GameplayUiManager),
+        };
+
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
         {
@@ -53,11 +61,30 @@ namespace Host
                 new[] { typeof(MapSelector.DownloadedCitiesController) }, new[] { typeof(GameCustomization.GameCustomizeController) }));
             // The game: the dialogue panel, map icons, map issue reports, achievements and, installed last as it
             // injects during its install, the game's systems from GameInstaller.
-            SceneManager.RegisterScene("Game", () => Build(
-                new[] { typeof(TransmissionSystem.UI.TransmissionCanvas), typeof(TransmissionSystem.UI.TransmissionCanvasAnimator),
-                    typeof(TransmissionSystem.TransmissionPanelInstaller) },
-                new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(MapIssueReporterInstaller) },
-                new[] { typeof(AchievementsInstaller) }, new[] { typeof(Installers.GameInstaller) }));
+            SceneManager.RegisterScene("Game", () =>
+            {
+                MainCamera();
+                Build(new[] { typeof(TransmissionSystem.UI.TransmissionCanvas), typeof(TransmissionSystem.UI.TransmissionCanvasAnimator),
+                        typeof(TransmissionSystem.TransmissionPanelInstaller) },
+                    new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(MapIssueReporterInstaller) },
+                    new[] { typeof(AchievementsInstaller) }, new[] { typeof(Installers.GameInstaller) });
+            });
+        }
+
+        /// <summary>
+        /// The game's main camera with its fog, live while the scene installs (the engine's camera and the fog
+        /// need no injection to wake) and set up as the game camera before anything looks for it.
+        /// </summary>
+        private static void MainCamera()
+        {
+            var go = new GameObject("Main Camera") { tag = "MainCamera" };
+            go.SetActive(false);
+            go.AddComponent<Camera>();
+            go.AddComponent<VolumetricFogAndMist.VolumetricFog>();
+            var camera = go.AddComponent<Cameras.GameCamera>();
+            new Placeholders().Fill(camera, go.transform, false);
+            go.SetActive(true);
+            camera.Initialize();
         }
 
         /// <summary>Registers every config at its defaults and runs the project context.</summary>
