@@ -35,7 +35,7 @@ namespace Host
         private static readonly Type[] ProjectServices =
         {
             typeof(GameCustomization.GameCustomize), typeof(GameInput.KeyboardControllersManager), typeof(IslandAreaChecker),
-            typeof(SaveValidator),
+            typeof(SaveValidator), typeof(MapOperator.Runtime.Data.BiomesController),
         };
 
         /// <summary>Prefabs that serialized fields hold as plain GameObjects, by field name, with the component each carries.</summary>
