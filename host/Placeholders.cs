@@ -11,7 +11,7 @@ namespace Host
     /// <summary>
     /// Does the serializer's part for objects that no scene or prefab file describes: a serialized field
     /// left null gets the game's config of its type, else a blank placeholder (a new ScriptableObject, a
-    /// new GameObject carrying the component), and strings, lists and serializable classes are never null.
+    /// new GameObject carrying the component), and strings, lists, dictionaries and serializable classes are never null.
     /// Scene references become children of their owner; prefabs and assets live under an inactive root
     /// kept across scenes. One placeholder a game type and scene, so references that point at each other end.
     /// </summary>
@@ -85,7 +85,8 @@ namespace Host
             }
             if (!typeof(Object).IsAssignableFrom(type))
             {
-                bool list = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+                // Lists, and the dictionaries Odin serializes, start empty.
+                bool list = type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Dictionary<,>));
                 bool plain = list || (type.IsClass && type.IsSerializable && (type.Assembly == Game || type.Assembly == typeof(Object).Assembly));
                 if (!plain || type.GetConstructor(Type.EmptyTypes) == null)
                 {
