@@ -59,15 +59,17 @@ namespace Host
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController) }, new[] { typeof(CitiesManager) },
                 new[] { typeof(MapSelector.DownloadedCitiesController) }, new[] { typeof(GameCustomization.GameCustomizeController) }));
-            // The game: the dialogue panel, map icons, map issue reports, achievements and, installed last as it
-            // injects during its install, the game's systems from GameInstaller.
+            // The game: its main camera, the dialogue panel, map icons, map issue reports, achievements, billboard
+            // stacks, the unit pointers' installer asset and, installed last as it injects during its install, the
+            // game's systems from GameInstaller.
             SceneManager.RegisterScene("Game", () =>
             {
                 MainCamera();
                 Build(new[] { typeof(TransmissionSystem.UI.TransmissionCanvas), typeof(TransmissionSystem.UI.TransmissionCanvasAnimator),
                         typeof(TransmissionSystem.TransmissionPanelInstaller) },
                     new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(MapIssueReporterInstaller) },
-                    new[] { typeof(AchievementsInstaller) }, new[] { typeof(Installers.GameInstaller) });
+                    new[] { typeof(AchievementsInstaller) }, new[] { typeof(Gameplay.Core.Icons.BillboardsInstaller) },
+                    new[] { typeof(Gameplay.Units.Icons.PointersInstaller) }, new[] { typeof(Installers.GameInstaller) });
             });
         }
 
@@ -129,6 +131,11 @@ namespace Host
                 GameObject go = null;
                 foreach (Type type in types)
                 {
+                    if (typeof(ScriptableObjectInstaller).IsAssignableFrom(type))
+                    {
+                        context.ScriptableObjectInstallers.Add((ScriptableObjectInstaller)fill.Make(type));
+                        continue;
+                    }
                     if (go == null)
                     {
                         go = new GameObject(type.Name);
