@@ -131,6 +131,14 @@ namespace Host
                 known[type] = made;
             }
             Fill(made, (made as Component)?.transform, asset, depth + 1);
+            // The game components it requires came with it and are filled too.
+            foreach (Component required in (made as Component)?.GetComponents<Component>() ?? new Component[0])
+            {
+                if (required != made && required.GetType().Assembly == Game)
+                {
+                    Fill(required, required.transform, asset, depth + 1);
+                }
+            }
             if (made is ScriptableObject)
             {
                 Call(made, "Awake");
