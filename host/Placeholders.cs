@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using JutsuGamesConfig.Runtime;
 using UnityEngine;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Host
@@ -11,9 +12,10 @@ namespace Host
     /// <summary>
     /// Does the serializer's part for objects that no scene or prefab file describes: a serialized field
     /// left null gets the game's config of its type, else a blank placeholder (a new ScriptableObject, a
-    /// new GameObject carrying the component), and strings, lists, dictionaries and serializable classes are never null.
-    /// Scene references become children of their owner; prefabs and assets live under an inactive root
-    /// kept across scenes. One placeholder a game type and scene, so references that point at each other end.
+    /// new GameObject carrying the component, each with its type's data where there is some), and strings,
+    /// lists, dictionaries and serializable classes are never null. Scene references become children of their
+    /// owner; prefabs and assets live under an inactive root kept across scenes. One placeholder a game type
+    /// and scene, so references that point at each other end.
     /// </summary>
     public class Placeholders
     {
@@ -52,6 +54,12 @@ namespace Host
                     }
                 }
             }
+        }
+
+        /// <summary>Makes an object the scene holds the one that references to its type in that scene get.</summary>
+        public void Own(Component component)
+        {
+            _scene[component.GetType()] = component;
         }
 
         /// <summary>The config of type, or a filled placeholder of it, as an asset or a scene object.</summary>
@@ -116,6 +124,12 @@ namespace Host
             {
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
+                Load(made);
+                if (made is Selectable control)
+                {
+                    // A control is drawn by an image beside it, as the editor makes one.
+                    control.image = go.AddComponent<Image>();
+                }
             }
             else
             {
