@@ -88,8 +88,8 @@ namespace Host
             }
             if (typeof(GameObject) == type)
             {
-                return Scenes.PrefabComponents.TryGetValue(name, out Type carried)
-                    ? ((Component)Make(carried, name, owner, asset, depth))?.gameObject : NewObject(name, owner, asset);
+                return Scenes.PrefabComponents.TryGetValue(name, out Type[] carried)
+                    ? ((Component)Make(carried[0], name, owner, asset, depth))?.gameObject : NewObject(name, owner, asset);
             }
             if (!typeof(Object).IsAssignableFrom(type))
             {
@@ -124,6 +124,13 @@ namespace Host
             {
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
+                foreach (Type beside in Scenes.PrefabComponents.TryGetValue(name, out Type[] carried) ? carried : Type.EmptyTypes)
+                {
+                    if (go.GetComponent(beside) == null)
+                    {
+                        go.AddComponent(beside);
+                    }
+                }
                 Load(made);
                 if (made is Selectable control)
                 {
@@ -145,7 +152,7 @@ namespace Host
                 known[type] = made;
             }
             Fill(made, (made as Component)?.transform, asset, depth + 1);
-            // The game components it requires came with it and are filled too.
+            // The game components beside it, required by it or carried by its prefab, are filled too.
             foreach (Component required in (made as Component)?.GetComponents<Component>() ?? new Component[0])
             {
                 if (required != made && required.GetType().Assembly == Game)

@@ -38,12 +38,20 @@ namespace Host
             typeof(SaveValidator), typeof(MapOperator.Runtime.Data.BiomesController),
         };
 
-        /// <summary>Prefabs that serialized fields hold as plain GameObjects, by field name, with the component each carries.</summary>
-        public static readonly Dictionary<string, Type> PrefabComponents = new Dictionary<string, Type>
+        /// <summary>
+        /// What the prefabs that serialized fields name carried, by field name: the first component is the one a
+        /// GameObject field's prefab is found by, the others sit beside it.
+        /// </summary>
+        public static readonly Dictionary<string, Type[]> PrefabComponents = new Dictionary<string, Type[]>
         {
-            ["colorSwitcherPrefab"] = typeof(ColorSwitcher), ["lightControllerPrefab"] = typeof(LightController),
-            ["mapViewModesPrefab"] = typeof(Controllers.MapViewModesController), ["poiControllerPrefab"] = typeof(Gameplay.ObjectOnMap.POI.PoiController),
-            ["fogOfWarControllerPrefab"] = typeof(Controllers.FogOfWarController), ["canvasManagerPrefab"] = typeof(UI.GameplayUiManager),
+            ["colorSwitcherPrefab"] = new[] { typeof(ColorSwitcher) }, ["lightControllerPrefab"] = new[] { typeof(LightController) },
+            ["mapViewModesPrefab"] = new[] { typeof(Controllers.MapViewModesController) },
+            ["poiControllerPrefab"] = new[] { typeof(Gameplay.ObjectOnMap.POI.PoiController) },
+            ["fogOfWarControllerPrefab"] = new[] { typeof(Controllers.FogOfWarController) },
+            ["canvasManagerPrefab"] = new[] { typeof(UI.GameplayUiManager) },
+            ["eventsSystemController"] = new[] { typeof(EventsSystem.EventsSystemController), typeof(EventsSystem.MarkersController) },
+            ["_expedition"] = new[] { typeof(Expedition.ExpeditionView), typeof(Expedition.ExpeditionTilesInteraction),
+                typeof(MapOperator.Runtime.TileSelector.TileLayers), typeof(Canvas), typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster) },
         };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
