@@ -37,6 +37,8 @@ namespace Host
             typeof(GameCustomization.GameCustomize), typeof(GameInput.KeyboardControllersManager), typeof(IslandAreaChecker),
             typeof(SaveValidator), typeof(MapOperator.Runtime.Data.BiomesController),
         };
+        // Assets the contexts bound that no installer of the game binds: the map's building style.
+        private static readonly Type[] ProjectAssets = { typeof(MapEssentials.MapObjects.Modifiers.BuildingStyle) };
 
         /// <summary>
         /// What the prefabs that serialized fields name carried, by field name: the first component is the one a
@@ -116,8 +118,10 @@ namespace Host
                 fill.Fill(installer, go.transform, true);
                 context.Installers.Add(installer);
             }
-            go.AddComponent<ServiceInstaller>().Services = ProjectServices;
-            context.Installers.Add(go.GetComponent<ServiceInstaller>());
+            var services = go.AddComponent<ServiceInstaller>();
+            services.Services = ProjectServices;
+            services.Assets = ProjectAssets.Select(t => (Object)fill.Make(t)).ToArray();
+            context.Installers.Add(services);
             var sorted = go.GetComponent<SortedMonoInstaller>();
             typeof(SortedMonoInstaller).GetField("monoBehaviourPrefabs", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(sorted, ProjectObjects.Select(t => (MonoBehaviour)fill.Make(t, true)).ToArray());
