@@ -39,6 +39,11 @@ namespace Host
         };
         // Assets the contexts bound that no installer of the game binds: the map's building style.
         private static readonly Type[] ProjectAssets = { typeof(MapEssentials.MapObjects.Modifiers.BuildingStyle) };
+        // What the game loads from its Resources folder, by path.
+        private static readonly Dictionary<string, Type> ResourceAssets = new Dictionary<string, Type>
+        {
+            ["TimesOfDay"] = typeof(TimesOfDayContainer),
+        };
 
         /// <summary>
         /// What the prefabs that serialized fields name carried, by field name: the first component is the one a
@@ -108,6 +113,10 @@ namespace Host
                 object config = fill.Make(type);
                 Placeholders.Load(config);
                 fill.Fill(config, null, true);
+            }
+            foreach (KeyValuePair<string, Type> resource in ResourceAssets)
+            {
+                Resources.Register(resource.Key, (Object)fill.Make(resource.Value));
             }
             ProjectContext context = ProjectContext.Instance;
             GameObject go = context.gameObject;
