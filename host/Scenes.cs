@@ -75,7 +75,7 @@ namespace Host
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
                 new[] { typeof(GameCustomization.GameCustomizeController) }));
-            // The game: its main camera, the dialogue panel, map icons, achievements, billboard stacks, the unit
+            // The game: its main camera, the dialogue panel, map icons, achievements, tooltips, billboard stacks, the unit
             // pointers' installer asset and, installed last as it injects during its install, the game's systems
             // from GameInstaller (which binds the map issue report window and popup from their prefabs itself).
             SceneManager.RegisterScene("Game", () =>
@@ -83,7 +83,7 @@ namespace Host
                 MainCamera();
                 Build(new[] { typeof(TransmissionSystem.UI.TransmissionCanvas), typeof(TransmissionSystem.UI.TransmissionCanvasAnimator),
                         typeof(TransmissionSystem.TransmissionPanelInstaller) },
-                    new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(AchievementsInstaller) }, new[] { typeof(Gameplay.Core.Icons.BillboardsInstaller) },
+                    new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(AchievementsInstaller) }, new[] { typeof(UI.Tooltips.TooltipManager) }, new[] { typeof(Gameplay.Core.Icons.BillboardsInstaller) },
                     new[] { typeof(Gameplay.Units.Icons.PointersInstaller) }, new[] { typeof(Installers.GameInstaller) });
             });
         }
@@ -186,8 +186,24 @@ namespace Host
             }
             // Filled once all are there, so a reference to one of the scene's objects finds it.
             made.ForEach(component => fill.Fill(component, component.transform, component is MonoInstaller));
+            // An object with nothing to inject is live while the scene installs, as scene objects are, so it can be found.
+            roots.Where(root => !root.GetComponents<MonoBehaviour>().Any(c => c is MonoInstaller || Injected(c.GetType())))
+                .ToList().ForEach(root => root.SetActive(true));
             Guard(context.Run);
             roots.ForEach(root => root.SetActive(true));
+        }
+
+        private static bool Injected(Type type)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (; type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                if (type.GetMembers(all).Any(member => member.IsDefined(typeof(InjectAttribute), true)))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public static void Guard(Action action)
