@@ -201,6 +201,8 @@ namespace Host
                 _assetRoot = root.transform;
             }
             var go = new GameObject(name);
+            // A blank object may stand for a piece of UI, and the engine's RectTransform serves as a plain one too.
+            go.AddComponent<RectTransform>();
             // A prefab's own references stay inside it; other assets hang under the asset root.
             go.transform.SetParent(asset && (owner == null || owner.root != _assetRoot) ? _assetRoot : owner, false);
             return go;
