@@ -42,7 +42,8 @@ namespace Host
                     if (value == null)
                     {
                         bool prefab = asset || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-                        value = Make(field.FieldType, field.Name, owner, prefab, depth);
+                        Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
+                        value = Make(field.FieldType, field.Name, owner, prefab, depth, carried);
                     }
                     else if (field.FieldType.IsValueType && !field.FieldType.IsEnum && field.FieldType.Assembly == Game && depth < MaxDepth)
                     {
@@ -68,8 +69,10 @@ namespace Host
             return Make(type, type.Name, null, asset, 0);
         }
 
-        private object Make(Type type, string name, Transform owner, bool asset, int depth)
+        private object Make(Type type, string name, Transform owner, bool asset, int depth, Type[] carried = null)
         {
+            // A field of an abstract type holds the concrete one its prefab carried.
+            type = type.IsAbstract && carried != null ? carried[0] : type;
             if (type == typeof(string))
             {
                 return "";
@@ -78,7 +81,9 @@ namespace Host
             {
                 return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
             }
-            if (depth >= MaxDepth || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
+            // The game's objects and the assets are one placeholder each, filled afresh, so only plain values nest too deep.
+            bool shared = typeof(Object).IsAssignableFrom(type) && (type.Assembly == Game || typeof(ScriptableObject).IsAssignableFrom(type));
+            if ((depth >= MaxDepth && !shared) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
             {
                 return null;
             }
@@ -88,8 +93,7 @@ namespace Host
             }
             if (typeof(GameObject) == type)
             {
-                return Scenes.PrefabComponents.TryGetValue(name, out Type[] carried)
-                    ? ((Component)Make(carried[0], name, owner, asset, depth))?.gameObject : NewObject(name, owner, asset);
+                return carried != null ? ((Component)Make(carried[0], name, owner, asset, depth, carried))?.gameObject : NewObject(name, owner, asset);
             }
             if (!typeof(Object).IsAssignableFrom(type))
             {
@@ -108,7 +112,6 @@ namespace Host
                 return instance;
             }
             // The engine's components hold no game references, so each field gets its own.
-            bool shared = type.Assembly == Game || typeof(ScriptableObject).IsAssignableFrom(type);
             Dictionary<Type, Object> known = asset ? _assets : _scene;
             if (shared && known.TryGetValue(type, out Object made) && made != null)
             {
@@ -124,7 +127,7 @@ namespace Host
             {
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
-                foreach (Type beside in Scenes.PrefabComponents.TryGetValue(name, out Type[] carried) ? carried : Type.EmptyTypes)
+                foreach (Type beside in carried ?? Type.EmptyTypes)
                 {
                     if (go.GetComponent(beside) == null)
                     {
@@ -151,13 +154,14 @@ namespace Host
                 made.name = type.Name;
                 known[type] = made;
             }
-            Fill(made, (made as Component)?.transform, asset, depth + 1);
+            depth = shared ? 0 : depth + 1;
+            Fill(made, (made as Component)?.transform, asset, depth);
             // The game components beside it, required by it or carried by its prefab, are filled too.
             foreach (Component required in (made as Component)?.GetComponents<Component>() ?? new Component[0])
             {
                 if (required != made && required.GetType().Assembly == Game)
                 {
-                    Fill(required, required.transform, asset, depth + 1);
+                    Fill(required, required.transform, asset, depth);
                 }
             }
             if (made is ScriptableObject)

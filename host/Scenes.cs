@@ -46,19 +46,22 @@ namespace Host
         };
 
         /// <summary>
-        /// What the prefabs that serialized fields name carried, by field name: the first component is the one a
-        /// GameObject field's prefab is found by, the others sit beside it.
+        /// What the prefabs that serialized fields name carried, by the field's class and name: the first component
+        /// is the one the field holds (a GameObject field's prefab is found by it), the others sit beside it.
         /// </summary>
         public static readonly Dictionary<string, Type[]> PrefabComponents = new Dictionary<string, Type[]>
         {
-            ["colorSwitcherPrefab"] = new[] { typeof(ColorSwitcher) }, ["lightControllerPrefab"] = new[] { typeof(LightController) },
-            ["mapViewModesPrefab"] = new[] { typeof(Controllers.MapViewModesController) },
-            ["poiControllerPrefab"] = new[] { typeof(Gameplay.ObjectOnMap.POI.PoiController) },
-            ["fogOfWarControllerPrefab"] = new[] { typeof(Controllers.FogOfWarController) },
-            ["canvasManagerPrefab"] = new[] { typeof(UI.GameplayUiManager) },
-            ["eventsSystemController"] = new[] { typeof(EventsSystem.EventsSystemController), typeof(EventsSystem.MarkersController) },
-            ["_expedition"] = new[] { typeof(Expedition.ExpeditionView), typeof(Expedition.ExpeditionTilesInteraction),
+            ["GameInstaller.colorSwitcherPrefab"] = new[] { typeof(ColorSwitcher) },
+            ["GameInstaller.lightControllerPrefab"] = new[] { typeof(LightController) },
+            ["GameInstaller.mapViewModesPrefab"] = new[] { typeof(Controllers.MapViewModesController) },
+            ["GameInstaller.poiControllerPrefab"] = new[] { typeof(Gameplay.ObjectOnMap.POI.PoiController) },
+            ["GameInstaller.fogOfWarControllerPrefab"] = new[] { typeof(Controllers.FogOfWarController) },
+            ["GameInstaller.canvasManagerPrefab"] = new[] { typeof(UI.GameplayUiManager) },
+            ["GameInstaller.eventsSystemController"] = new[] { typeof(EventsSystem.EventsSystemController), typeof(EventsSystem.MarkersController) },
+            ["GameInstaller._expedition"] = new[] { typeof(Expedition.ExpeditionView), typeof(Expedition.ExpeditionTilesInteraction),
                 typeof(MapOperator.Runtime.TileSelector.TileLayers), typeof(Canvas), typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster) },
+            ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
+            ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
         };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
