@@ -60,6 +60,11 @@ namespace Host
             ["GameInstaller.eventsSystemController"] = new[] { typeof(EventsSystem.EventsSystemController), typeof(EventsSystem.MarkersController) },
             ["GameInstaller._expedition"] = new[] { typeof(Expedition.ExpeditionView), typeof(Expedition.ExpeditionTilesInteraction),
                 typeof(MapOperator.Runtime.TileSelector.TileLayers), typeof(Canvas), typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster) },
+            ["AreaWorkMenuView.areaWork"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.AreaWork.AreaWorkButton) },
+            ["BuildingMenuView.showWindowBtnPrefab"] = new[] { typeof(UnityEngine.UI.Button), typeof(BuildingButton) },
+            ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
+            ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
+            ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
         };
