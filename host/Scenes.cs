@@ -65,6 +65,8 @@ namespace Host
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
             ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
             ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
+            ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
+            ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
         };
