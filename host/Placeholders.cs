@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using JutsuGamesConfig.Runtime;
 using UnityEngine;
@@ -43,7 +44,9 @@ namespace Host
                     {
                         bool prefab = asset || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
-                        value = Make(field.FieldType, field.Name, owner, prefab, depth, carried);
+                        // Fields of one class that hold the same type hold different objects (its buttons, its panels).
+                        bool own = t.GetFields(all).Count(f => f.FieldType == field.FieldType) > 1;
+                        value = Make(field.FieldType, field.Name, owner, prefab, depth, carried, own);
                     }
                     else if (field.FieldType.IsValueType && !field.FieldType.IsEnum && field.FieldType.Assembly == Game && depth < MaxDepth)
                     {
@@ -69,7 +72,7 @@ namespace Host
             return Make(type, type.Name, null, asset, 0);
         }
 
-        private object Make(Type type, string name, Transform owner, bool asset, int depth, Type[] carried = null)
+        private object Make(Type type, string name, Transform owner, bool asset, int depth, Type[] carried = null, bool own = false)
         {
             // A field of an abstract type holds the concrete one its prefab carried.
             type = type.IsAbstract && carried != null ? carried[0] : type;
@@ -82,7 +85,7 @@ namespace Host
                 return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
             }
             // The game's objects and the assets are one placeholder each, filled afresh, so only plain values nest too deep.
-            bool shared = typeof(Object).IsAssignableFrom(type) && (type.Assembly == Game || typeof(ScriptableObject).IsAssignableFrom(type));
+            bool shared = !own && typeof(Object).IsAssignableFrom(type) && (type.Assembly == Game || typeof(ScriptableObject).IsAssignableFrom(type));
             if ((depth >= MaxDepth && !shared) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
             {
                 return null;
