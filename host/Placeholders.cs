@@ -181,7 +181,7 @@ namespace Host
             string path = Path.Combine(Application.dataPath, asset.GetType().Name + ".json");
             if (File.Exists(path))
             {
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(path), asset);
+                DataReader.Populate(File.ReadAllText(path), asset);
             }
         }
 

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using JutsuGamesConfig.Runtime;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    /// <summary>
+    /// Reads the game's data into an asset as the editor saved it: the fields Unity serializes, and a reference
+    /// written as the name of a game class, which gets the placeholder of that class (a GameObject field gets
+    /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip".
+    /// </summary>
+    public static class DataReader
+    {
+        private static readonly Type[] GameTypes = typeof(Config).Assembly.GetTypes();
+
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            ContractResolver = new FieldsResolver(),
+            Converters = { new NamedReference() },
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+        };
+
+        public static void Populate(string json, object target)
+        {
+            JsonConvert.PopulateObject(json, target, Settings);
+        }
+
+        private sealed class FieldsResolver : DefaultContractResolver
+        {
+            protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
+            {
+                const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                var properties = new List<JsonProperty>();
+                for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                {
+                    foreach (FieldInfo field in t.GetFields(all))
+                    {
+                        if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && !field.IsNotSerialized
+                            && properties.All(p => p.PropertyName != field.Name))
+                        {
+                            JsonProperty property = CreateProperty(field, memberSerialization);
+                            property.Readable = property.Writable = true;
+                            properties.Add(property);
+                        }
+                    }
+                }
+                return properties;
+            }
+        }
+
+        private sealed class NamedReference : JsonConverter
+        {
+            public override bool CanWrite => false;
+
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.Null)
+                {
+                    return null;
+                }
+                if (reader.TokenType == JsonToken.String)
+                {
+                    object made = new Placeholders().Make(GameTypes.First(t => t.Name == (string)reader.Value));
+                    return objectType == typeof(GameObject) ? ((Component)made).gameObject : made;
+                }
+                object target = existingValue ?? Activator.CreateInstance(objectType, true);
+                serializer.Populate(reader, target);
+                return target;
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                throw new NotSupportedException();
+            }
+        }
+    }
+}
