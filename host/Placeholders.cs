@@ -42,11 +42,12 @@ namespace Host
                     object value = field.GetValue(target);
                     if (value == null)
                     {
-                        bool prefab = asset || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+                        // A field named a prefab holds another asset, not a part of its owner.
+                        bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = t.GetFields(all).Count(f => f.FieldType == field.FieldType) > 1;
-                        value = Make(field.FieldType, field.Name, owner, prefab, depth, carried, own);
+                        value = Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own);
                     }
                     else if (field.FieldType.IsValueType && !field.FieldType.IsEnum && field.FieldType.Assembly == Game && depth < MaxDepth)
                     {
