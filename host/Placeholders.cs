@@ -47,7 +47,10 @@ namespace Host
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = t.GetFields(all).Count(f => f.FieldType == field.FieldType) > 1;
-                        value = Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own);
+                        // A component its owner's object carries is the one a reference to that type means.
+                        value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType) ? null
+                            : owner.GetComponent(field.FieldType);
+                        value = value ?? Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own);
                     }
                     else if (field.FieldType.IsValueType && !field.FieldType.IsEnum && field.FieldType.Assembly == Game && depth < MaxDepth)
                     {
@@ -86,7 +89,8 @@ namespace Host
                 return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
             }
             // The game's objects and the assets are one placeholder each, filled afresh, so only plain values nest too deep.
-            bool shared = !own && typeof(Object).IsAssignableFrom(type) && (type.Assembly == Game || typeof(ScriptableObject).IsAssignableFrom(type));
+            bool shared = !own && typeof(Object).IsAssignableFrom(type)
+                && (type.Assembly == Game || typeof(ScriptableObject).IsAssignableFrom(type));
             if ((depth >= MaxDepth && !shared) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
             {
                 return null;
@@ -97,12 +101,15 @@ namespace Host
             }
             if (typeof(GameObject) == type)
             {
-                return carried != null ? ((Component)Make(carried[0], name, owner, asset, depth, carried))?.gameObject : NewObject(name, owner, asset);
+                return carried != null
+                    ? ((Component)Make(carried[0], name, owner, asset, depth, carried))?.gameObject
+                    : NewObject(name, owner, asset);
             }
             if (!typeof(Object).IsAssignableFrom(type))
             {
                 // Lists, and the dictionaries Odin serializes, start empty.
-                bool list = type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Dictionary<,>));
+                bool list = type.IsGenericType
+                    && (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Dictionary<,>));
                 bool plain = list || (type.IsClass && type.IsSerializable && (type.Assembly == Game || type.Assembly == typeof(Object).Assembly));
                 if (!plain || type.GetConstructor(Type.EmptyTypes) == null)
                 {
