@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using JutsuGamesConfig.Runtime;
 using UnityEngine;
@@ -13,9 +14,9 @@ namespace Host
     /// Does the serializer's part for objects that no scene or prefab file describes: a serialized field
     /// left null gets the game's config of its type, else a blank placeholder (a new ScriptableObject, a
     /// new GameObject carrying the component, each with its type's data where there is some), and strings,
-    /// lists and serializable classes are never null. Scene references become children of their owner;
-    /// prefabs and assets live under an inactive root kept across scenes. One placeholder a game type and
-    /// scene, so references that point at each other end.
+    /// lists, dictionaries and serializable classes are never null. Scene references become children of their
+    /// owner; prefabs and assets live under an inactive root kept across scenes. One placeholder a game type
+    /// and scene, so references that point at each other end.
     /// </summary>
     public class Placeholders
     {
@@ -41,8 +42,15 @@ namespace Host
                     object value = field.GetValue(target);
                     if (value == null)
                     {
-                        bool prefab = asset || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-                        value = Make(field.FieldType, field.Name, owner, prefab, depth);
+                        // A field named a prefab holds another asset, not a part of its owner.
+                        bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+                        Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
+                        // Fields of one class that hold the same type hold different objects (its buttons, its panels).
+                        bool own = t.GetFields(all).Count(f => f.FieldType == field.FieldType) > 1;
+                        // A component its owner's object carries is the one a reference to that type means.
+                        value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType) ? null
+                            : owner.GetComponent(field.FieldType);
+                        value = value ?? Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own);
                     }
                     else if (field.FieldType.IsValueType && !field.FieldType.IsEnum && field.FieldType.Assembly == Game && depth < MaxDepth)
                     {
@@ -68,8 +76,10 @@ namespace Host
             return Make(type, type.Name, null, asset, 0);
         }
 
-        private object Make(Type type, string name, Transform owner, bool asset, int depth)
+        private object Make(Type type, string name, Transform owner, bool asset, int depth, Type[] carried = null, bool own = false)
         {
+            // A field of an abstract type holds the concrete one its prefab carried.
+            type = type.IsAbstract && carried != null ? carried[0] : type;
             if (type == typeof(string))
             {
                 return "";
@@ -78,7 +88,10 @@ namespace Host
             {
                 return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
             }
-            if (depth >= MaxDepth || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
+            // The game's objects and the assets are one placeholder each, filled afresh, so only plain values nest too deep.
+            bool shared = !own && typeof(Object).IsAssignableFrom(type)
+                && (type.Assembly == Game || typeof(ScriptableObject).IsAssignableFrom(type));
+            if ((depth >= MaxDepth && !shared) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
             {
                 return null;
             }
@@ -88,11 +101,15 @@ namespace Host
             }
             if (typeof(GameObject) == type)
             {
-                return NewObject(name, owner, asset);
+                return carried != null
+                    ? ((Component)Make(carried[0], name, owner, asset, depth, carried))?.gameObject
+                    : NewObject(name, owner, asset);
             }
             if (!typeof(Object).IsAssignableFrom(type))
             {
-                bool list = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+                // Lists, and the dictionaries Odin serializes, start empty.
+                bool list = type.IsGenericType
+                    && (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Dictionary<,>));
                 bool plain = list || (type.IsClass && type.IsSerializable && (type.Assembly == Game || type.Assembly == typeof(Object).Assembly));
                 if (!plain || type.GetConstructor(Type.EmptyTypes) == null)
                 {
@@ -106,7 +123,6 @@ namespace Host
                 return instance;
             }
             // The engine's components hold no game references, so each field gets its own.
-            bool shared = type.Assembly == Game || typeof(ScriptableObject).IsAssignableFrom(type);
             Dictionary<Type, Object> known = asset ? _assets : _scene;
             if (shared && known.TryGetValue(type, out Object made) && made != null)
             {
@@ -122,6 +138,13 @@ namespace Host
             {
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
+                foreach (Type beside in carried ?? Type.EmptyTypes)
+                {
+                    if (go.GetComponent(beside) == null)
+                    {
+                        go.AddComponent(beside);
+                    }
+                }
                 Load(made);
                 if (made is Selectable control)
                 {
@@ -142,7 +165,16 @@ namespace Host
                 made.name = type.Name;
                 known[type] = made;
             }
-            Fill(made, (made as Component)?.transform, asset, depth + 1);
+            depth = shared ? 0 : depth + 1;
+            Fill(made, (made as Component)?.transform, asset, depth);
+            // The game components beside it, required by it or carried by its prefab, are filled too.
+            foreach (Component required in (made as Component)?.GetComponents<Component>() ?? new Component[0])
+            {
+                if (required != made && required.GetType().Assembly == Game)
+                {
+                    Fill(required, required.transform, asset, depth);
+                }
+            }
             if (made is ScriptableObject)
             {
                 Call(made, "Awake");
@@ -157,7 +189,7 @@ namespace Host
             string path = Path.Combine(Application.dataPath, asset.GetType().Name + ".json");
             if (File.Exists(path))
             {
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(path), asset);
+                DataReader.Populate(File.ReadAllText(path), asset);
             }
         }
 
@@ -184,6 +216,8 @@ namespace Host
                 _assetRoot = root.transform;
             }
             var go = new GameObject(name);
+            // A blank object may stand for a piece of UI, and the engine's RectTransform serves as a plain one too.
+            go.AddComponent<RectTransform>();
             // A prefab's own references stay inside it; other assets hang under the asset root.
             go.transform.SetParent(asset && (owner == null || owner.root != _assetRoot) ? _assetRoot : owner, false);
             return go;

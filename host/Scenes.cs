@@ -35,7 +35,40 @@ namespace Host
         private static readonly Type[] ProjectServices =
         {
             typeof(GameCustomization.GameCustomize), typeof(GameInput.KeyboardControllersManager), typeof(IslandAreaChecker),
-            typeof(SaveValidator),
+            typeof(SaveValidator), typeof(MapOperator.Runtime.Data.BiomesController),
+        };
+        // Assets the contexts bound that no installer of the game binds: the map's building style.
+        private static readonly Type[] ProjectAssets = { typeof(MapEssentials.MapObjects.Modifiers.BuildingStyle) };
+        // What the game loads from its Resources folder, by path.
+        private static readonly Dictionary<string, Type> ResourceAssets = new Dictionary<string, Type>
+        {
+            ["TimesOfDay"] = typeof(TimesOfDayContainer),
+        };
+
+        /// <summary>
+        /// What the prefabs that serialized fields name carried, by the field's class and name: the first component
+        /// is the one the field holds (a GameObject field's prefab is found by it), the others sit beside it.
+        /// </summary>
+        public static readonly Dictionary<string, Type[]> PrefabComponents = new Dictionary<string, Type[]>
+        {
+            ["GameInstaller.colorSwitcherPrefab"] = new[] { typeof(ColorSwitcher) },
+            ["GameInstaller.lightControllerPrefab"] = new[] { typeof(LightController) },
+            ["GameInstaller.mapViewModesPrefab"] = new[] { typeof(Controllers.MapViewModesController) },
+            ["GameInstaller.poiControllerPrefab"] = new[] { typeof(Gameplay.ObjectOnMap.POI.PoiController) },
+            ["GameInstaller.fogOfWarControllerPrefab"] = new[] { typeof(Controllers.FogOfWarController) },
+            ["GameInstaller.canvasManagerPrefab"] = new[] { typeof(UI.GameplayUiManager) },
+            ["GameInstaller.eventsSystemController"] = new[] { typeof(EventsSystem.EventsSystemController), typeof(EventsSystem.MarkersController) },
+            ["GameInstaller._expedition"] = new[] { typeof(Expedition.ExpeditionView), typeof(Expedition.ExpeditionTilesInteraction),
+                typeof(MapOperator.Runtime.TileSelector.TileLayers), typeof(Canvas), typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster) },
+            ["AreaWorkMenuView.areaWork"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.AreaWork.AreaWorkButton) },
+            ["BuildingMenuView.showWindowBtnPrefab"] = new[] { typeof(UnityEngine.UI.Button), typeof(BuildingButton) },
+            ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
+            ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
+            ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
+            ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
+            ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
+            ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
+            ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
         };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
@@ -52,13 +85,34 @@ namespace Host
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
                 new[] { typeof(GameCustomization.GameCustomizeController) }));
-            // The game: the dialogue panel, map icons, map issue reports, achievements and, installed last as it
-            // injects during its install, the game's systems from GameInstaller.
-            SceneManager.RegisterScene("Game", () => Build(
-                new[] { typeof(TransmissionSystem.UI.TransmissionCanvas), typeof(TransmissionSystem.UI.TransmissionCanvasAnimator),
-                    typeof(TransmissionSystem.TransmissionPanelInstaller) },
-                new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(MapIssueReporterInstaller) },
-                new[] { typeof(AchievementsInstaller) }, new[] { typeof(Installers.GameInstaller) }));
+            // The game: its main camera, the dialogue panel, map icons, achievements, tooltips, billboard stacks, the
+            // unit pointers' installer asset and, installed last as it injects during its install, the game's systems
+            // from GameInstaller (which binds the map issue report window and popup from their prefabs itself).
+            SceneManager.RegisterScene("Game", () =>
+            {
+                MainCamera();
+                Build(new[] { typeof(TransmissionSystem.UI.TransmissionCanvas), typeof(TransmissionSystem.UI.TransmissionCanvasAnimator),
+                        typeof(TransmissionSystem.TransmissionPanelInstaller) },
+                    new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(AchievementsInstaller) },
+                    new[] { typeof(UI.Tooltips.TooltipManager) }, new[] { typeof(Gameplay.Core.Icons.BillboardsInstaller) },
+                    new[] { typeof(Gameplay.Units.Icons.PointersInstaller) }, new[] { typeof(Installers.GameInstaller) });
+            });
+        }
+
+        /// <summary>
+        /// The game's main camera with its fog, live while the scene installs (the engine's camera and the fog
+        /// need no injection to wake) and set up as the game camera before anything looks for it.
+        /// </summary>
+        private static void MainCamera()
+        {
+            var go = new GameObject("Main Camera") { tag = "MainCamera" };
+            go.SetActive(false);
+            go.AddComponent<Camera>();
+            go.AddComponent<VolumetricFogAndMist.VolumetricFog>();
+            var camera = go.AddComponent<Cameras.GameCamera>();
+            new Placeholders().Fill(camera, go.transform, false);
+            go.SetActive(true);
+            camera.Initialize();
         }
 
         /// <summary>Registers every config at its defaults and runs the project context.</summary>
@@ -71,6 +125,10 @@ namespace Host
                 Placeholders.Load(config);
                 fill.Fill(config, null, true);
             }
+            foreach (KeyValuePair<string, Type> resource in ResourceAssets)
+            {
+                Resources.Register(resource.Key, (Object)fill.Make(resource.Value));
+            }
             ProjectContext context = ProjectContext.Instance;
             GameObject go = context.gameObject;
             go.SetActive(false);
@@ -80,8 +138,10 @@ namespace Host
                 fill.Fill(installer, go.transform, true);
                 context.Installers.Add(installer);
             }
-            go.AddComponent<ServiceInstaller>().Services = ProjectServices;
-            context.Installers.Add(go.GetComponent<ServiceInstaller>());
+            var services = go.AddComponent<ServiceInstaller>();
+            services.Services = ProjectServices;
+            services.Assets = ProjectAssets.Select(t => (Object)fill.Make(t)).ToArray();
+            context.Installers.Add(services);
             var sorted = go.GetComponent<SortedMonoInstaller>();
             typeof(SortedMonoInstaller).GetField("monoBehaviourPrefabs", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(sorted, ProjectObjects.Select(t => (MonoBehaviour)fill.Make(t, true)).ToArray());
@@ -104,6 +164,11 @@ namespace Host
                 GameObject go = null;
                 foreach (Type type in types)
                 {
+                    if (typeof(ScriptableObjectInstaller).IsAssignableFrom(type))
+                    {
+                        context.ScriptableObjectInstallers.Add((ScriptableObjectInstaller)fill.Make(type));
+                        continue;
+                    }
                     if (go == null)
                     {
                         go = new GameObject(type.Name);
@@ -132,8 +197,24 @@ namespace Host
             }
             // Filled once all are there, so a reference to one of the scene's objects finds it.
             made.ForEach(component => fill.Fill(component, component.transform, component is MonoInstaller));
+            // An object with nothing to inject is live while the scene installs, as scene objects are, so it can be found.
+            roots.Where(root => !root.GetComponents<MonoBehaviour>().Any(c => c is MonoInstaller || Injected(c.GetType())))
+                .ToList().ForEach(root => root.SetActive(true));
             Guard(context.Run);
             roots.ForEach(root => root.SetActive(true));
+        }
+
+        private static bool Injected(Type type)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (; type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                if (type.GetMembers(all).Any(member => member.IsDefined(typeof(InjectAttribute), true)))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public static void Guard(Action action)
