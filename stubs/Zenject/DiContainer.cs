@@ -434,6 +434,11 @@ namespace Zenject
             {
                 action();
             }
+            // The kernel is the first root: its managers take every tickable, initializable and disposable object.
+            foreach (var type in new[] { typeof(ITickable), typeof(IInitializable), typeof(IDisposable) })
+            {
+                ResolveAll(type, null, true);
+            }
             foreach (var info in _ordered.ToArray())
             {
                 if (info.NonLazy)

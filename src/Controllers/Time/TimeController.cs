@@ -119,7 +119,7 @@ namespace Controllers.Time
             Year = timeData.Year;
 
             var day = timeData.Day;
-            Day = day;
+            SetDayValue(day);
 
             LogPrinter.PrintLog($"Initial day: {day}", TimeControllerLogPrefix);
 
