@@ -59,7 +59,7 @@ namespace Host
             ["GameInstaller.canvasManagerPrefab"] = new[] { typeof(UI.GameplayUiManager) },
             ["GameInstaller.eventsSystemController"] = new[] { typeof(EventsSystem.EventsSystemController), typeof(EventsSystem.MarkersController) },
             ["GameInstaller._expedition"] = new[] { typeof(Expedition.ExpeditionView), typeof(Expedition.ExpeditionTilesInteraction),
-                typeof(MapOperator.Runtime.TileSelector.TileLayers), typeof(Canvas), typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster) },
+                typeof(Expedition.ExpeditionPoiIconsManager), typeof(MapOperator.Runtime.TileSelector.TileLayers), typeof(Canvas), typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster) },
             ["AreaWorkMenuView.areaWork"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.AreaWork.AreaWorkButton) },
             ["BuildingMenuView.showWindowBtnPrefab"] = new[] { typeof(UnityEngine.UI.Button), typeof(BuildingButton) },
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
