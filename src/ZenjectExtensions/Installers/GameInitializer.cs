@@ -18,6 +18,9 @@ namespace ZenjectExtensions.Installers
         public GameInitializer(Map map)
         {
             _map = map;
+            // Made with the scene kernel, before the game's other objects, so the held map objects are
+            // placed before anything else hears that the map is generated.
+            _map.OnGenerated += OnMapGenerated;
         }
 
         public static event Action OnGameStart;
@@ -33,7 +36,6 @@ namespace ZenjectExtensions.Installers
         public void Initialize()
         {
             IsGameStarted = false;
-            _map.OnGenerated += OnMapGenerated;
         }
 
         public void Dispose()
