@@ -65,6 +65,7 @@ namespace Host
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
             ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
             ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
+            ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
             ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
