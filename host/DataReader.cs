@@ -68,8 +68,10 @@ namespace Host
                 }
                 if (reader.TokenType == JsonToken.String)
                 {
-                    object made = new Placeholders().Make(GameTypes.First(t => t.Name == (string)reader.Value));
-                    return objectType == typeof(GameObject) ? ((Component)made).gameObject : made;
+                    // "GameObject" names a blank prefab.
+                    string name = (string)reader.Value;
+                    object made = new Placeholders().Make(name == nameof(GameObject) ? typeof(GameObject) : GameTypes.First(t => t.Name == name));
+                    return objectType == typeof(GameObject) ? made as GameObject ?? ((Component)made).gameObject : made;
                 }
                 object target = existingValue ?? Activator.CreateInstance(objectType, true);
                 serializer.Populate(reader, target);

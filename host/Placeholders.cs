@@ -52,8 +52,10 @@ namespace Host
                             : owner.GetComponent(field.FieldType);
                         value = value ?? Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own);
                     }
-                    else if (field.FieldType.IsValueType && !field.FieldType.IsEnum && field.FieldType.Assembly == Game && depth < MaxDepth)
+                    else if ((field.FieldType.IsValueType || field.FieldType.IsSerializable) && !field.FieldType.IsEnum
+                        && !typeof(Object).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == Game && depth < MaxDepth)
                     {
+                        // A struct or serializable class, written in the data or not, has its missing fields filled too.
                         Fill(value, owner, asset, depth + 1);
                     }
                     if (value != null)
