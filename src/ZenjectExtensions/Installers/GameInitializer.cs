@@ -19,8 +19,8 @@ namespace ZenjectExtensions.Installers
         {
             _map = map;
             // Made with the scene kernel, before the game's other objects, so the held map objects are
-            // placed before anything else hears that the map is generated.
-            _map.OnGenerated += OnMapGenerated;
+            // placed before anything else hears that the map is generated; the game starts once all have.
+            _map.OnGenerated += RunHeldActions;
         }
 
         public static event Action OnGameStart;
@@ -36,10 +36,12 @@ namespace ZenjectExtensions.Installers
         public void Initialize()
         {
             IsGameStarted = false;
+            _map.OnGenerated += OnMapGenerated;
         }
 
         public void Dispose()
         {
+            _map.OnGenerated -= RunHeldActions;
             _map.OnGenerated -= OnMapGenerated;
             _heldActions.Clear();
             IsGameStarted = false;
@@ -68,7 +70,7 @@ namespace ZenjectExtensions.Installers
             IsGameStarted = false;
         }
 
-        private void OnMapGenerated(Map map)
+        private void RunHeldActions(Map map)
         {
             for (int i = 0; i < _heldActions.Count; i++)
             {
@@ -83,6 +85,11 @@ namespace ZenjectExtensions.Installers
             }
 
             _heldActions.Clear();
+        }
+
+        private void OnMapGenerated(Map map)
+        {
+            RunHeldActions(map);
             IsGameStarted = true;
             OnGameStart?.Invoke();
         }
