@@ -65,6 +65,8 @@ namespace Host
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
             ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
             ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
+            ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
+            ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
             ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
             ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
