@@ -7,20 +7,18 @@ using Zenject;
 namespace ZenjectExtensions.Installers
 {
     /// <summary>
-    /// Starts the game once the map of the game scene is generated: runs the actions held back until
-    /// then, marks the game started and raises OnGameStart.
+    /// Runs the game's init actions once the game scene is initialized (holding back those asked for
+    /// before), and starts the game once the map is generated: marks it started and raises OnGameStart.
     /// </summary>
     public class GameInitializer : IInitializable, IDisposable
     {
         private readonly Map _map;
         private readonly List<Action> _heldActions = new List<Action>();
+        private bool _initialized;
 
         public GameInitializer(Map map)
         {
             _map = map;
-            // Made with the scene kernel, before the game's other objects, so the held map objects are
-            // placed before anything else hears that the map is generated; the game starts once all have.
-            _map.OnGenerated += RunHeldActions;
         }
 
         public static event Action OnGameStart;
@@ -36,23 +34,36 @@ namespace ZenjectExtensions.Installers
         public void Initialize()
         {
             IsGameStarted = false;
+            _initialized = true;
+            for (int i = 0; i < _heldActions.Count; i++)
+            {
+                try
+                {
+                    _heldActions[i]();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+
+            _heldActions.Clear();
             _map.OnGenerated += OnMapGenerated;
         }
 
         public void Dispose()
         {
-            _map.OnGenerated -= RunHeldActions;
             _map.OnGenerated -= OnMapGenerated;
             _heldActions.Clear();
             IsGameStarted = false;
         }
 
         /// <summary>
-        /// Runs the action now when the game has started, otherwise when it starts.
+        /// Runs the action now when the scene is initialized, otherwise when it is.
         /// </summary>
         public void TryInvokeGameInitAction(Action action)
         {
-            if (IsGameStarted)
+            if (_initialized)
             {
                 action();
             }
@@ -70,26 +81,8 @@ namespace ZenjectExtensions.Installers
             IsGameStarted = false;
         }
 
-        private void RunHeldActions(Map map)
-        {
-            for (int i = 0; i < _heldActions.Count; i++)
-            {
-                try
-                {
-                    _heldActions[i]();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
-
-            _heldActions.Clear();
-        }
-
         private void OnMapGenerated(Map map)
         {
-            RunHeldActions(map);
             IsGameStarted = true;
             OnGameStart?.Invoke();
         }

@@ -75,7 +75,6 @@ namespace MapOperator.Runtime.Generators.Buildings
                 gameObject.transform.position = building.Data.UnitySpacePosition.GameObjectPosition;
                 building.GameObject = gameObject;
                 _buildings.Add(building);
-                _holder.Add(building);
                 _byId[building.ID] = building;
                 Progress = (float)i / osmBuildings.Count;
                 if (i % 200 == 199)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using MapOperator.Runtime.Generators.Interfaces;
 using MapOperator.Runtime.Utils.Attributes;
 using MapOperator.Runtime.Utils.Extensions;
@@ -11,13 +12,22 @@ namespace MapOperator.Runtime.Generators.Buildings
 {
     /// <summary>
     /// Gives every building's game object a mesh: its footprint extruded to its height with a flat
-    /// roof, in the building's local space.
+    /// roof, in the building's local space. A drawn building joins the map objects the modifiers see.
     /// </summary>
     public class MeshesDrawersGenerator : MeshObjectsGenerator
     {
         [GeneratorInject] private BuildingsGenerator _buildingsGenerator;
 
         protected override string Category => "BuildingMeshes";
+
+        protected override async Task GenerateAsync(CancellationToken token)
+        {
+            await base.GenerateAsync(token);
+            foreach (var building in _buildingsGenerator.Buildings)
+            {
+                Holder.Add(building);
+            }
+        }
 
         protected override void BuildDrafts(List<MeshDraft> drafts, CancellationToken token)
         {

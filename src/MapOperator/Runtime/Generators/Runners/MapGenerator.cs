@@ -8,8 +8,8 @@ namespace MapOperator.Runtime.Generators.Runners
 {
     /// <summary>
     /// Runs the bound generators one after another in dependency order and reports the overall
-    /// progress (0..1) with the generator that is running. The modifiers then see every object
-    /// the generators made.
+    /// progress (0..1) with the generator that is running. The modifiers see the objects each
+    /// generator made as soon as it is done, so later generators find them modified.
     /// </summary>
     public class MapGenerator : IDisposable
     {
@@ -47,9 +47,10 @@ namespace MapOperator.Runtime.Generators.Runners
                 {
                     generator.OnProgressUpdated -= onProgress;
                 }
+
+                _holder?.ApplyModifiers();
             }
 
-            _holder?.ApplyModifiers();
             Report(null, 1f);
         }
 
