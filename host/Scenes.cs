@@ -66,6 +66,7 @@ namespace Host
             ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
             ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
             ["CharacterDraft.Prefab"] = new[] { typeof(Gameplay.Units.Characters.Character), typeof(Gameplay.Units.Movements.Movement) },
+            ["Character._animationController"] = new[] { typeof(UnityAnimationCharacterController) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
             ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
