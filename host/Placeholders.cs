@@ -113,11 +113,13 @@ namespace Host
                 bool list = type.IsGenericType
                     && (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Dictionary<,>));
                 bool plain = list || (type.IsClass && type.IsSerializable && (type.Assembly == Game || type.Assembly == typeof(Object).Assembly));
-                if (!plain || type.GetConstructor(Type.EmptyTypes) == null)
+                if (!plain)
                 {
                     return null;
                 }
-                object instance = Activator.CreateInstance(type);
+                // A class with no parameterless constructor is made as the serializer makes it, without running one.
+                object instance = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 if (!list)
                 {
                     Fill(instance, owner, asset, depth + 1);
