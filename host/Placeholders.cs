@@ -155,6 +155,11 @@ namespace Host
                     // A control is drawn by an image beside it, as the editor makes one.
                     control.image = go.AddComponent<Image>();
                 }
+                if (made is Renderer renderer)
+                {
+                    // A renderer draws with a blank material, as missing art.
+                    renderer.sharedMaterial = new Material((Shader)null);
+                }
             }
             else
             {
