@@ -50,6 +50,12 @@ namespace Host
                         // A component its owner's object carries is the one a reference to that type means.
                         value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType) ? null
                             : owner.GetComponent(field.FieldType);
+                        // A part's reference to a game component that an object above it carries is that one (a unit's
+                        // movement and its unit).
+                        for (Transform up = owner?.parent; value == null && !own && !other && field.FieldType.Assembly == Game && up != null; up = up.parent)
+                        {
+                            value = up.GetComponent(field.FieldType);
+                        }
                         value = value ?? Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own);
                     }
                     else if ((field.FieldType.IsValueType || field.FieldType.IsSerializable) && !field.FieldType.IsEnum
