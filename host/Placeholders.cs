@@ -56,7 +56,8 @@ namespace Host
                         {
                             value = up.GetComponent(field.FieldType);
                         }
-                        value = value ?? Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own);
+                        value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
+                            : Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own));
                     }
                     else if ((field.FieldType.IsValueType || field.FieldType.IsSerializable) && !field.FieldType.IsEnum
                         && !typeof(Object).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == Game && depth < MaxDepth)
