@@ -135,7 +135,9 @@ namespace Host
             }
             // The engine's components hold no game references, so each field gets its own.
             Dictionary<Type, Object> known = asset ? _assets : _scene;
-            if (shared && known.TryGetValue(type, out Object made) && made != null)
+            // A part of a prefab is that prefab's own: a component another prefab holds is not shared with it.
+            if (shared && known.TryGetValue(type, out Object made) && made != null
+                && (owner == null || !(made is Component part) || Top(part.transform) == Top(owner)))
             {
                 return made;
             }
@@ -220,6 +222,16 @@ namespace Host
                     return;
                 }
             }
+        }
+
+        /// <summary>The prefab or scene object the transform is part of.</summary>
+        private static Transform Top(Transform transform)
+        {
+            while (transform.parent != null && transform.parent != _assetRoot)
+            {
+                transform = transform.parent;
+            }
+            return transform;
         }
 
         private static GameObject NewObject(string name, Transform owner, bool asset)
