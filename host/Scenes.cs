@@ -69,6 +69,7 @@ namespace Host
             ["Character._animationController"] = new[] { typeof(UnityAnimationCharacterController) },
             ["Pointer._animator"] = new[] { typeof(Gameplay.Units.Icons.Animations.EmptyPointerAnimator) },
             ["GroupsConfig.Prefab"] = new[] { typeof(Gameplay.Units.Group), typeof(Gameplay.Units.Movements.GroupMovement) },
+            ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
             ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
