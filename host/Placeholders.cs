@@ -25,6 +25,7 @@ namespace Host
         private static readonly Dictionary<Type, Object> _assets = new Dictionary<Type, Object>();
         private static Transform _assetRoot;
         private readonly Dictionary<Type, Object> _scene = new Dictionary<Type, Object>();
+        private readonly HashSet<Type> _held = new HashSet<Type>();
 
         /// <summary>Fills target's serialized fields; asset makes its references prefabs and assets.</summary>
         public void Fill(object target, Transform owner, bool asset, int depth = 0)
@@ -77,6 +78,7 @@ namespace Host
         public void Own(Component component)
         {
             _scene[component.GetType()] = component;
+            _held.Add(component.GetType());
         }
 
         /// <summary>The config of type, or a filled placeholder of it, as an asset or a scene object.</summary>
@@ -89,6 +91,11 @@ namespace Host
         {
             // A field of an abstract type holds the concrete one its prefab carried.
             type = type.IsAbstract && carried != null ? carried[0] : type;
+            // A reference to an object the scene holds, from the scene or an installer, is that object.
+            if (_held.Contains(type))
+            {
+                return _scene[type];
+            }
             if (type == typeof(string))
             {
                 return "";

@@ -96,14 +96,15 @@ namespace Host
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
                 new[] { typeof(GameCustomization.GameCustomizeController) }));
-            // The game: its main camera, the pathfinder with its navmesh, the dialogue panel, map icons, achievements,
-            // tooltips, billboard stacks, the unit pointers' installer asset and, installed last as it injects during its
-            // install, the game's systems from GameInstaller (which binds the map issue report window and popup from their
-            // prefabs itself).
+            // The game: its main camera, the pathfinder with its navmesh, the units' movement simulator, the dialogue panel,
+            // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset and, installed last as it
+            // injects during its install, the game's systems from GameInstaller (which binds the map issue report window and
+            // popup from their prefabs itself).
             SceneManager.RegisterScene("Game", () =>
             {
                 MainCamera();
                 Build(new[] { typeof(AstarPath), typeof(Navigation.SafeAstarPath), typeof(Navigation.GraphsUpdatesQueue) },
+                    new[] { typeof(Gameplay.Units.Movements.AgentSimulator) },
                     new[] { typeof(TransmissionSystem.UI.TransmissionCanvas), typeof(TransmissionSystem.UI.TransmissionCanvasAnimator),
                         typeof(TransmissionSystem.TransmissionPanelInstaller) },
                     new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(AchievementsInstaller) },
