@@ -13,7 +13,7 @@ namespace MapOperator.Runtime.Generators.Terrains
 {
     /// <summary>
     /// The ground under the whole map (with its border) as one grid mesh of CellSize cells,
-    /// raised to the elevation of each vertex.
+    /// raised to the elevation of each vertex, with the engine's terrain over it.
     /// </summary>
     public class TerrainGenerator : Generator
     {
@@ -58,6 +58,10 @@ namespace MapOperator.Runtime.Generators.Terrains
             Terrain.transform.SetParent(_holder.GetParent("Terrain"), false);
             Terrain.AddComponent<MeshFilter>().mesh = draft.ToMesh(true, true);
             Terrain.AddComponent<MeshRenderer>();
+            // The engine's terrain over the same ground, which the game samples for heights and grass.
+            var terrainData = new TerrainData();
+            terrainData.size = new Vector3(bound.width, terrainData.size.y, bound.height);
+            Terrain.AddComponent<UnityEngine.Terrain>().terrainData = terrainData;
             return Task.CompletedTask;
         }
     }
