@@ -63,6 +63,8 @@ namespace Host
                 Application.Quit();
             }
             bool started = ZenjectExtensions.Installers.GameInitializer.IsGameStarted;
+            // The player then closes, destroying what is left.
+            Scenes.Guard(PlayerLoopRunner.DestroyAll);
             Console.WriteLine("Host: " + frame + " frames, scene " + SceneManager.GetActiveScene().name + ", game started: " + started);
             return 0;
         }

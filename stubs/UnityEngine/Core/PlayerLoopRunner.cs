@@ -118,6 +118,18 @@ namespace UnityEngine
             Time.LevelLoadTime = Time.time;
         }
 
+        /// <summary>The player's exit: every object left, those kept across scenes too, is destroyed.</summary>
+        public static void DestroyAll()
+        {
+            foreach (Transform root in Transform.Roots.ToArray())
+            {
+                if (!root.IsDestroyed)
+                {
+                    root.gameObject.DestroyNow();
+                }
+            }
+        }
+
         internal static void SendApplicationQuit()
         {
             foreach (MonoBehaviour b in _behaviours.ToArray())
