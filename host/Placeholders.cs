@@ -53,7 +53,8 @@ namespace Host
                             : owner.GetComponent(field.FieldType);
                         // A part's reference to a game component that an object above it carries is that one (a unit's
                         // movement and its unit).
-                        for (Transform up = owner?.parent; value == null && !own && !other && field.FieldType.Assembly == Game && up != null; up = up.parent)
+                        bool above = !own && !other && field.FieldType.Assembly == Game;
+                        for (Transform up = owner?.parent; value == null && above && up != null; up = up.parent)
                         {
                             value = up.GetComponent(field.FieldType);
                         }
