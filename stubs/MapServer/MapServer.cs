@@ -189,11 +189,8 @@ namespace MapServer
             // 0.2 °C a degree, coldest in mid-January in the north and mid-July in the south.
             double swing = 0.2 * Math.Abs(lat) * Math.Cos(2 * Math.PI * (day - 15) / 365) * (lat < 0 ? 1 : -1);
             float temperature = (float)(27 - 0.36 * Math.Abs(lat) + swing);
-            return new
-            {
-                Clouds = new float[24], Precipitation = new float[24], Temperature = Enumerable.Repeat(temperature, 24),
-                WindDir = new float[24], WindSpeed = new float[24]
-            };
+            // A dry calm day sends its hourly temperatures only: no clouds, rain or wind are given.
+            return new { Temperature = Enumerable.Repeat(temperature, 24) };
         }
 
         private static double Number(string text)
