@@ -59,7 +59,7 @@ namespace Game.Tests
                 new SugestedMapContainer.EarthlyPlace("Lodz", "Poland", 300, 300),
             };
 
-            var pickedWarsaw = new TileGrid(new GoogleTile(101, 199, 15), new Vector2Int(3, 3), Vector2Int.one, TileGridAlignment.BottomLeft);
+            var pickedWarsaw = new TileGrid(new GoogleTile(100, 200, 15), new Vector2Int(3, 3), Vector2Int.one, TileGridAlignment.BottomLeft);
             Assert.True(container.IsSuggested(pickedWarsaw.StartingTile));
             Assert.False(container.IsSuggested(new GoogleTile(101, 199, 15)));
             Assert.True(container.IsSuggested(new Vector3Int(300, 300, 15)));

@@ -22,10 +22,10 @@ namespace Game.Tests
 
             Rect bound = new MapBoundProvider(grid, mapper).GetBound();
 
-            Assert.Equal(new GoogleTile(17999, 10701, 15).Coords, grid.StartingTile.Coords);
+            Assert.Equal(new GoogleTile(18000, 10700, 15).Coords, grid.StartingTile.Coords);
             Assert.InRange(tile, 700f, 1250f);
-            Assert.Equal(2.5f * tile, bound.center.x, 1);
-            Assert.Equal(2.5f * tile, bound.center.y, 1);
+            Assert.Equal(1.5f * tile, bound.center.x, 1);
+            Assert.Equal(1.5f * tile, bound.center.y, 1);
             Assert.Equal(2.85f * tile, bound.width, 1);
             Assert.Equal(2.85f * tile, bound.height, 1);
             Assert.True(grid.IsBorder(grid.GetTile(new GoogleTile(18002, 10701, 15))));
@@ -52,7 +52,7 @@ namespace Game.Tests
             Renderer[] grades = generator.GetResult();
             Transform rock = grades[1].transform;
             Assert.Equal("rock", rock.name);
-            Assert.Equal(2.5f * tile, rock.position.x, 1);
+            Assert.Equal(1.5f * tile, rock.position.x, 1);
             Assert.Equal(-5f, rock.position.y);
             Assert.Equal(0.5f * tile, rock.localScale.z, 1);
             Assert.True(generator.IsDone);

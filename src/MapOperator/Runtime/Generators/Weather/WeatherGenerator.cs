@@ -28,7 +28,7 @@ namespace MapOperator.Runtime.Generators.Weather
 
         protected override async Task GenerateAsync(CancellationToken token)
         {
-            var center = _tileGrid.StartingTile.OffsetTile(_tileGrid.WidthWithBorder / 2, -_tileGrid.HeightWithBorder / 2);
+            var center = _tileGrid.StartingTile.OffsetTile(_tileGrid.Width / 2, -_tileGrid.Height / 2);
             var position = MercatorGrid.MetersToLatLon(MercatorGrid.TmsToCenterMeters(center.GetTsmCoordinate()));
             var url = new URLParameters.Builder(RequestSpecification.GetRequest("weather"))
                 .Add("lat", position.Latitude.Lat).Add("lon", position.Longitude.Lon).Build();

@@ -6,8 +6,9 @@ using UnityEngine;
 namespace MapOperator.Runtime.Geography.Tiles
 {
     /// <summary>
-    /// A rectangle of tiles with an optional border ring. Tiles[x, y] runs from the south-west
-    /// tile of the bordered grid (StartingTile) east and north.
+    /// A rectangle of tiles with an optional border ring around it. StartingTile is the south-west
+    /// tile of the rectangle itself (the given tile for BottomLeft), the world origin; Tiles[x, y]
+    /// runs from the south-west tile of the border east and north.
     /// </summary>
     public class TileGrid : IEnumerable<UnityTile>
     {
@@ -30,28 +31,28 @@ namespace MapOperator.Runtime.Geography.Tiles
             Alignment = alignment;
 
             // Google rows grow south, so the south-west tile has the largest Ty.
-            int southRow = alignment == TileGridAlignment.TopLeft ? zeroTile.Ty + Height - 1 + border.y : zeroTile.Ty + border.y;
-            StartingTile = new GoogleTile(zeroTile.Tx - border.x, southRow, zeroTile.Zoom);
+            int southRow = alignment == TileGridAlignment.TopLeft ? zeroTile.Ty + Height - 1 : zeroTile.Ty;
+            StartingTile = new GoogleTile(zeroTile.Tx, southRow, zeroTile.Zoom);
 
             Tiles = new UnityTile[WidthWithBorder, HeightWithBorder];
             for (int x = 0; x < WidthWithBorder; x++)
             {
                 for (int y = 0; y < HeightWithBorder; y++)
                 {
-                    Tiles[x, y] = new UnityTile(x, y, StartingTile.OffsetTile(x, -y));
+                    Tiles[x, y] = new UnityTile(x - border.x, y - border.y, StartingTile.OffsetTile(x - border.x, border.y - y));
                 }
             }
         }
 
         public bool IsBorder(UnityTile tile)
         {
-            return tile.Tx < Border.x || tile.Ty < Border.y || tile.Tx >= Border.x + Width || tile.Ty >= Border.y + Height;
+            return tile.Tx < 0 || tile.Ty < 0 || tile.Tx >= Width || tile.Ty >= Height;
         }
 
         public UnityTile GetTile(GoogleTile googleTile)
         {
-            int x = googleTile.Tx - StartingTile.Tx;
-            int y = StartingTile.Ty - googleTile.Ty;
+            int x = googleTile.Tx - StartingTile.Tx + Border.x;
+            int y = StartingTile.Ty - googleTile.Ty + Border.y;
             if (googleTile.Zoom != StartingTile.Zoom || x < 0 || y < 0 || x >= WidthWithBorder || y >= HeightWithBorder)
             {
                 return null;
@@ -69,10 +70,10 @@ namespace MapOperator.Runtime.Geography.Tiles
             Vector3 origin = mapper.ToUnitySpace(StartingTile.GetMinMeters());
             if (withBorder)
             {
-                return new Rect(origin.x, origin.z, WidthWithBorder * size, HeightWithBorder * size);
+                return new Rect(origin.x - Border.x * size, origin.z - Border.y * size, WidthWithBorder * size, HeightWithBorder * size);
             }
 
-            return new Rect(origin.x + Border.x * size, origin.z + Border.y * size, Width * size, Height * size);
+            return new Rect(origin.x, origin.z, Width * size, Height * size);
         }
 
         public IEnumerator<UnityTile> GetEnumerator()

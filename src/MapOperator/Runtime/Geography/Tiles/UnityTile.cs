@@ -4,8 +4,8 @@ using UnityEngine;
 namespace MapOperator.Runtime.Geography.Tiles
 {
     /// <summary>
-    /// A tile of a TileGrid: Tx and Ty are its column and row in the grid counted from the
-    /// south-west corner, which is the world origin.
+    /// A tile of a TileGrid: Tx and Ty are its column and row counted from the grid's starting
+    /// tile, which is the world origin; border tiles have them below zero or past the size.
     /// </summary>
     public class UnityTile
     {
