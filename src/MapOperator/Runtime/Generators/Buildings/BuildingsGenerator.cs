@@ -6,6 +6,7 @@ using MapOperator.Runtime.Data;
 using MapOperator.Runtime.Data.ConvertedData;
 using MapOperator.Runtime.Generators.Interfaces;
 using MapOperator.Runtime.Geography.PositionMappers;
+using MapOperator.Runtime.Geography.Tiles;
 using MapOperator.Runtime.MapObjects;
 using MapOperator.Runtime.Utils.Attributes;
 using MapOperator.Runtime.Utils.Geometry;
@@ -16,7 +17,7 @@ namespace MapOperator.Runtime.Generators.Buildings
     /// <summary>
     /// Turns the OSM buildings of the map data into buildings in world space, each with a game
     /// object under "MapObjects/Buildings", added to the map objects. Footprints are simplified by the config tolerance and
-    /// ones smaller than the minimum surface are skipped.
+    /// ones smaller than the minimum surface are skipped, and so are ones centred on the grid's border.
     /// </summary>
     public class BuildingsGenerator : Generator
     {
@@ -24,6 +25,7 @@ namespace MapOperator.Runtime.Generators.Buildings
         [GeneratorInject(false)] private IPositionMapper _positionMapper;
         [GeneratorInject(false)] private BuildingsConfig _config;
         [GeneratorInject(false)] private MapObjectsHolder _holder;
+        [GeneratorInject(false)] private TileGrid _tileGrid;
 
         private readonly List<Building> _buildings = new List<Building>();
         private readonly Dictionary<long, Building> _byId = new Dictionary<long, Building>();
@@ -64,7 +66,7 @@ namespace MapOperator.Runtime.Generators.Buildings
                 }
 
                 var polygon = new Polygon(outline);
-                if (polygon.Nodes.Count < 3 || polygon.Area < minSurface)
+                if (polygon.Nodes.Count < 3 || polygon.Area < minSurface || (_tileGrid != null && !_tileGrid.GetGridBound(_positionMapper).Contains(polygon.GetCenter())))
                 {
                     continue;
                 }
