@@ -53,6 +53,7 @@ namespace Host
         {
             ["GameInstaller.colorSwitcherPrefab"] = new[] { typeof(ColorSwitcher) },
             ["GameInstaller.lightControllerPrefab"] = new[] { typeof(LightController) },
+            ["LightController.godRay"] = new[] { typeof(ParticleSystem) },
             ["GameInstaller.mapViewModesPrefab"] = new[] { typeof(Controllers.MapViewModesController) },
             ["GameInstaller.poiControllerPrefab"] = new[] { typeof(Gameplay.ObjectOnMap.POI.PoiController) },
             ["GameInstaller.fogOfWarControllerPrefab"] = new[] { typeof(Controllers.FogOfWarController) },
