@@ -86,7 +86,7 @@ namespace Host
         };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
-        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon" };
+        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
