@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using JutsuGamesConfig.Runtime;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Serialization;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -21,7 +18,7 @@ namespace Host
 
         private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
-            ContractResolver = new FieldsResolver(),
+            ContractResolver = new JsonUtility.FieldsResolver(),
             Converters = { new NamedReference() },
             ObjectCreationHandling = ObjectCreationHandling.Replace,
         };
@@ -29,29 +26,6 @@ namespace Host
         public static void Populate(string json, object target)
         {
             JsonConvert.PopulateObject(json, target, Settings);
-        }
-
-        private sealed class FieldsResolver : DefaultContractResolver
-        {
-            protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
-            {
-                const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-                var properties = new List<JsonProperty>();
-                for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-                {
-                    foreach (FieldInfo field in t.GetFields(all))
-                    {
-                        if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && !field.IsNotSerialized
-                            && properties.All(p => p.PropertyName != field.Name))
-                        {
-                            JsonProperty property = CreateProperty(field, memberSerialization);
-                            property.Readable = property.Writable = true;
-                            properties.Add(property);
-                        }
-                    }
-                }
-                return properties;
-            }
         }
 
         private sealed class NamedReference : JsonConverter

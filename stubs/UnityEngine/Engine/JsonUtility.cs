@@ -46,7 +46,7 @@ namespace UnityEngine
         }
 
         /// <summary>Serializes the fields Unity saves: public or [SerializeField], not static, readonly or [NonSerialized].</summary>
-        private sealed class FieldsResolver : DefaultContractResolver
+        internal sealed class FieldsResolver : DefaultContractResolver
         {
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
             {
