@@ -226,15 +226,8 @@ namespace Host
 
         private static bool Injected(Type type)
         {
-            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (; type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                if (type.GetMembers(all).Any(member => member.IsDefined(typeof(InjectAttribute), true)))
-                {
-                    return true;
-                }
-            }
-            return false;
+            InjectTypeInfo info = InjectTypeInfo.Get(type);
+            return info.Members.Count > 0 || info.Methods.Count > 0;
         }
 
         public static void Guard(Action action)
