@@ -34,7 +34,8 @@ namespace Host
             asset |= target is ScriptableObject;
             for (Type t = target.GetType(); t != null && t.Assembly == Game; t = t.BaseType)
             {
-                foreach (FieldInfo field in t.GetFields(all))
+                FieldInfo[] fields = t.GetFields(all);
+                foreach (FieldInfo field in fields)
                 {
                     if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly)
                     {
@@ -47,7 +48,7 @@ namespace Host
                         bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
-                        bool own = t.GetFields(all).Count(f => f.FieldType == field.FieldType) > 1;
+                        bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
                         // A component its owner's object carries is the one a reference to that type means.
                         value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType) ? null
                             : owner.GetComponent(field.FieldType);
