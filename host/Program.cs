@@ -29,12 +29,7 @@ namespace Host
 
             Scenes.Register();
             Scenes.RunProjectContext();
-            Scenes.Guard(() => MapServer.MapServer.Start(JutsuGamesConfig.Runtime.Configs.GetConfig<MapOperator.Runtime.Configs.ServersConfig>().GenerateServers[0].Url));
-            SceneManager.LoadScene(0);
-            foreach (MethodInfo method in LoadMethods())
-            {
-                Scenes.Guard(() => method.Invoke(null, null));
-            }
+            Open();
 
             var clock = Stopwatch.StartNew();
             double last = 0;
@@ -67,6 +62,23 @@ namespace Host
             Scenes.Guard(PlayerLoopRunner.DestroyAll);
             Console.WriteLine("Host: " + frame + " frames, scene " + SceneManager.GetActiveScene().name + ", game started: " + started);
             return 0;
+        }
+
+        /// <summary>
+        /// Starts the map server stand-in at the ServersConfig address, then loads the first scene and calls the game's
+        /// load-time methods inside the frame loop's context, as the engine does.
+        /// </summary>
+        public static void Open()
+        {
+            Scenes.Guard(() => MapServer.MapServer.Start(JutsuGamesConfig.Runtime.Configs.GetConfig<MapOperator.Runtime.Configs.ServersConfig>().GenerateServers[0].Url));
+            PlayerLoopRunner.RunInLoop(() =>
+            {
+                SceneManager.LoadScene(0);
+                foreach (MethodInfo method in LoadMethods())
+                {
+                    Scenes.Guard(() => method.Invoke(null, null));
+                }
+            });
         }
 
         /// <summary>The game's [RuntimeInitializeOnLoadMethod] methods, run after the first scene loads.</summary>

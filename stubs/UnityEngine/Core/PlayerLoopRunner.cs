@@ -45,11 +45,17 @@ namespace UnityEngine
 
         public static void RunFrame(float deltaTime)
         {
+            RunInLoop(() => Frame(deltaTime));
+        }
+
+        /// <summary>Runs an action inside the frame loop's synchronization context, where the engine calls the game.</summary>
+        public static void RunInLoop(System.Action action)
+        {
             SynchronizationContext previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(_context);
             try
             {
-                Frame(deltaTime);
+                action();
             }
             finally
             {

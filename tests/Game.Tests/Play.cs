@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading.Tasks;
+using JutsuGamesConfig.Runtime;
+using MapOperator.Runtime.Configs;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Plays a job as the player would, in a game of its own: the test starts this assembly as a process that starts
+    /// the game as host/ does (its map server on a free port, its saves in a temporary folder) and steps the job once
+    /// a frame inside the frame loop. A job is a static iterator of a test class; each step it yields is a condition
+    /// it waits for. The job fails on an exception, and when it still waits at the frame cap.
+    /// </summary>
+    public static class Play
+    {
+        public const string Tile = "LoadTile_9404_12519";
+        private const float FrameTime = 0.05f;
+
+        /// <summary>Runs the job in a game started with the arguments; returns what the game printed.</summary>
+        public static string[] Run(Func<IEnumerable<Func<bool>>> job, string arguments = Tile, int frames = 20000)
+        {
+            MethodInfo method = job.Method;
+            string data = Path.Combine(Path.GetTempPath(), "game-play-" + Guid.NewGuid().ToString("N"));
+            var start = new ProcessStartInfo("dotnet",
+                $"\"{typeof(Play).Assembly.Location}\" {method.DeclaringType.FullName}.{method.Name} {frames} {arguments}")
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = data;
+            try
+            {
+                using Process game = Process.Start(start);
+                Task<string> errors = game.StandardError.ReadToEndAsync();
+                string output = game.StandardOutput.ReadToEnd();
+                game.WaitForExit();
+                string[] lines = output.Split('\n');
+                Assert.True(game.ExitCode == 0, string.Join("\n", lines.TakeLast(60)) + errors.Result);
+                return lines;
+            }
+            finally
+            {
+                if (Directory.Exists(data))
+                {
+                    Directory.Delete(data, true);
+                }
+            }
+        }
+
+        /// <summary>A step that waits the given number of frames.</summary>
+        public static Func<bool> Frames(int count)
+        {
+            int left = count;
+            return () => --left < 0;
+        }
+
+        /// <summary>The game on the tile has started.</summary>
+        public static bool Started()
+        {
+            return ZenjectExtensions.Installers.GameInitializer.IsGameStarted;
+        }
+
+        /// <summary>The job's process: job name, frame cap, then the game's own arguments.</summary>
+        public static int Main(string[] args)
+        {
+            int split = args[0].LastIndexOf('.');
+            MethodInfo method = typeof(Play).Assembly.GetType(args[0].Substring(0, split))
+                .GetMethod(args[0].Substring(split + 1), BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            int cap = int.Parse(args[1]);
+            bool quit = false;
+            Application.quitting += () => quit = true;
+
+            Host.Scenes.Register();
+            Host.Scenes.RunProjectContext();
+            // Each game's map server listens on a port of its own, so games run side by side.
+            var servers = Configs.GetConfig<ServersConfig>();
+            string url = "http://localhost:" + FreePort();
+            servers.GenerateServers.Concat(servers.StorageServers).ToList().ForEach(server => server.Url = url);
+            Host.Program.Open();
+
+            IEnumerator<Func<bool>> steps = ((IEnumerable<Func<bool>>)method.Invoke(null, null)).GetEnumerator();
+            bool done = false;
+            int frame = 0;
+            try
+            {
+                for (; !done && !quit && frame < cap; frame++)
+                {
+                    PlayerLoopRunner.RunInLoop(() =>
+                    {
+                        while (!done && (steps.Current == null || steps.Current()))
+                        {
+                            done = !steps.MoveNext();
+                        }
+                    });
+                    PlayerLoopRunner.RunFrame(FrameTime);
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Job failed at frame " + frame + ": " + e);
+                return 1;
+            }
+            if (!done)
+            {
+                Console.WriteLine("Job still waiting at frame " + frame + (quit ? ", the game quit" : ""));
+                return 2;
+            }
+            Application.Quit();
+            Host.Scenes.Guard(PlayerLoopRunner.DestroyAll);
+            return 0;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
