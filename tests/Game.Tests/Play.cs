@@ -24,6 +24,7 @@ namespace Game.Tests
     {
         public const string Tile = "LoadTile_9404_12519";
         private const float FrameTime = 0.05f;
+        private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         /// <summary>Runs the job in a game started with the arguments; returns what the game printed.</summary>
         public static string[] Run(Func<IEnumerable<Func<bool>>> job, string arguments = Tile, int frames = 20000)
@@ -67,6 +68,46 @@ namespace Game.Tests
         public static bool Started()
         {
             return ZenjectExtensions.Installers.GameInitializer.IsGameStarted;
+        }
+
+        /// <summary>A field or property of the object, its own or inherited, public or not.</summary>
+        public static object Get(object target, string member)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(member, Members);
+                if (field != null)
+                {
+                    return field.GetValue(target);
+                }
+                PropertyInfo property = type.GetProperty(member, Members);
+                if (property != null)
+                {
+                    return property.GetValue(target);
+                }
+            }
+            throw new MissingMemberException(target.GetType().Name, member);
+        }
+
+        /// <summary>Calls the object's method of that name and number of arguments, public or not, as its button or key would.</summary>
+        public static object Call(object target, string method, params object[] args)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                MethodInfo found = type.GetMethods(Members).FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
+                if (found != null)
+                {
+                    try
+                    {
+                        return found.Invoke(target, args);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                    }
+                }
+            }
+            throw new MissingMethodException(target.GetType().Name, method);
         }
 
         /// <summary>The job's process: job name, frame cap, then the game's own arguments.</summary>
