@@ -44,6 +44,11 @@ namespace Host
         {
             ["TimesOfDay"] = typeof(TimesOfDayContainer),
         };
+        // What the game loads through Addressables, by key: the transmission log's background sound.
+        private static readonly Dictionary<string, Type> AddressableAssets = new Dictionary<string, Type>
+        {
+            ["transmission_background"] = typeof(AudioClip),
+        };
 
         /// <summary>
         /// What the prefabs that serialized fields name carried, by the field's class and name: the first component
@@ -81,6 +86,7 @@ namespace Host
             ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
             ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
+            ["TransmissionGlitchAnimation.glitchEffect"] = new[] { typeof(GlitchEffect), typeof(UnityEngine.Video.VideoPlayer), typeof(UnityEngine.UI.RawImage) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
         };
@@ -148,6 +154,10 @@ namespace Host
             foreach (KeyValuePair<string, Type> resource in ResourceAssets)
             {
                 Resources.Register(resource.Key, (Object)fill.Make(resource.Value));
+            }
+            foreach (KeyValuePair<string, Type> asset in AddressableAssets)
+            {
+                UnityEngine.AddressableAssets.Addressables.RegisterAsset(asset.Key, fill.Make(asset.Value));
             }
             ProjectContext context = ProjectContext.Instance;
             GameObject go = context.gameObject;
