@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using Commands;
+using DialogueSystem.Runtime.Core;
+using DialogueSystem.Runtime.Core.UI;
+using EventsSystem;
+using Gameplay.Units.Player.Workers;
+using TransmissionSystem;
+using UI.Clock;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class EventDecisionTests
+    {
+        [Fact]
+        public void SecondDayCallOffersADecisionAndTheAcceptedMissionCompletes() => Play.Run(AcceptSurvivors);
+
+        [Fact]
+        public void DeclinedCallEndsWithItsLinesInTheLog() => Play.Run(DeclineSurvivors);
+
+        private static IEnumerable<Func<bool>> AcceptSurvivors()
+        {
+            DialoguePanel panel = null;
+            foreach (Func<bool> step in WaitForTheCall(p => panel = p))
+            {
+                yield return step;
+            }
+            var events = Object.FindObjectOfType<EventsSystemController>();
+            int workers = WorkersController.WorkersCount;
+
+            panel.Options[0].Click();
+            Assert.Contains(events.ActiveMissions, mission => mission.Id == "mission_survivors");
+            yield return () => events.IsMissionComplete("mission_survivors");
+            Assert.True(WorkersController.WorkersCount >= workers + 2);
+        }
+
+        private static IEnumerable<Func<bool>> DeclineSurvivors()
+        {
+            DialoguePanel panel = null;
+            foreach (Func<bool> step in WaitForTheCall(p => panel = p))
+            {
+                yield return step;
+            }
+            var transmissions = Object.FindObjectOfType<TransmissionManager>();
+
+            panel.Options[1].Click();
+            yield return () => transmissions.ActiveDialogueId == null;
+            Assert.DoesNotContain(Object.FindObjectOfType<EventsSystemController>().ActiveMissions, mission => mission.Id == "mission_survivors");
+            string lines = SaveHandler.SaveData.TransmissionLog.GetAsText();
+            Assert.Contains("Two of us are hiding near your base", lines);
+            Assert.Contains("We have no room for you", lines);
+        }
+
+        /// <summary>The player turns the events on from the console and speeds time up until the survivors call on day two.</summary>
+        private static IEnumerable<Func<bool>> WaitForTheCall(Action<DialoguePanel> answers)
+        {
+            yield return Play.Started;
+            GameConsoleCommandHandler.Instance.SetEventsSystemState(true);
+            var transmissions = Object.FindObjectOfType<TransmissionManager>();
+            ((TimeSpeedSetter)Play.Get(transmissions, "_timeSpeedSetter")).SetFastSpeed();
+            var panel = ((DialogueManager)Play.Get(transmissions, "_dialogueManager")).DialoguePanel;
+            yield return () => panel.AnswersVisible;
+            Assert.Equal("call_survivors", transmissions.ActiveDialogueId);
+            Assert.Equal(2, panel.Options.Count);
+            answers(panel);
+        }
+    }
+}
