@@ -10,7 +10,8 @@ namespace Host
     /// <summary>
     /// Reads the game's data into an asset as the editor saved it: the fields Unity serializes, and a reference
     /// written as the name of a game class, which gets the placeholder of that class (a GameObject field gets
-    /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip".
+    /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip", or as type and name where a type has several
+    /// assets, e.g. "GroupDraft/player".
     /// </summary>
     public static class DataReader
     {
@@ -42,9 +43,10 @@ namespace Host
                 }
                 if (reader.TokenType == JsonToken.String)
                 {
-                    // "GameObject" names a blank prefab.
-                    string name = (string)reader.Value;
-                    object made = new Placeholders().Make(name == nameof(GameObject) ? typeof(GameObject) : GameTypes.First(t => t.Name == name));
+                    // "GameObject" names a blank prefab; "GroupDraft/player" one of several assets of a type, by its name.
+                    string[] name = ((string)reader.Value).Split('/');
+                    Type type = name[0] == nameof(GameObject) ? typeof(GameObject) : GameTypes.First(t => t.Name == name[0]);
+                    object made = name.Length > 1 ? new Placeholders().Make(type, name[1]) : new Placeholders().Make(type);
                     return objectType == typeof(GameObject) ? made as GameObject ?? ((Component)made).gameObject : made;
                 }
                 object target = existingValue ?? Activator.CreateInstance(objectType, true);

@@ -23,6 +23,7 @@ namespace Host
         private const int MaxDepth = 8;
         private static readonly Assembly Game = typeof(Config).Assembly;
         private static readonly Dictionary<Type, Object> _assets = new Dictionary<Type, Object>();
+        private static readonly Dictionary<string, Object> _named = new Dictionary<string, Object>();
         private static Transform _assetRoot;
         private readonly Dictionary<Type, Object> _scene = new Dictionary<Type, Object>();
         private readonly HashSet<Type> _held = new HashSet<Type>();
@@ -87,6 +88,26 @@ namespace Host
         public object Make(Type type, bool asset = true)
         {
             return Make(type, type.Name, null, asset, 0);
+        }
+
+        /// <summary>
+        /// One of several assets of a type, by its own name, which the game looks it up by: "GroupDraft/player" has its
+        /// data in GroupDraft/player.json.
+        /// </summary>
+        public object Make(Type type, string name)
+        {
+            string path = type.Name + "/" + name;
+            if (!_named.TryGetValue(path, out Object made))
+            {
+                made = (Object)Activator.CreateInstance(type, true);
+                made.name = name;
+                _named[path] = made;
+                Load(made, path);
+                Fill(made, null, true);
+                Call(made, "Awake");
+                Call(made, "OnEnable");
+            }
+            return made;
         }
 
         private object Make(Type type, string name, Transform owner, bool asset, int depth, Type[] carried = null, bool own = false)
@@ -210,10 +231,10 @@ namespace Host
             return made;
         }
 
-        /// <summary>Overwrites an asset with the game's data for its type, a JSON file in the data folder, where there is one.</summary>
-        public static void Load(object asset)
+        /// <summary>Overwrites an asset with the game's data for its type (or the named one), a JSON file in the data folder, where there is one.</summary>
+        public static void Load(object asset, string name = null)
         {
-            string path = Path.Combine(Application.dataPath, asset.GetType().Name + ".json");
+            string path = Path.Combine(Application.dataPath, (name ?? asset.GetType().Name) + ".json");
             if (File.Exists(path))
             {
                 DataReader.Populate(File.ReadAllText(path), asset);
