@@ -6,7 +6,6 @@ using Utilities.Extensions;
 using Language;
 using TMPro;
 using UnityEngine;
-using Utilities.Extensions;
 
 /// <summary>
 /// Lists the citizens living in a building and shows occupancy as "living / capacity".

@@ -198,7 +198,7 @@ public class PlaceableObjectDraft : SerializedScriptableObject
     /// truncates toward zero. Example: capacity 40, volume 250, partial 0.5 gives (int)(40 * 250 *
     /// 0.5 * 0.01) = 50.
     /// </summary>
-    public int GetCapacity(float volume, float partialData = 100f) =>
+    public int GetCapacity(float volume, float partialData) =>
         (int) (resourcesCapacity * volume * partialData * 0.01f);
 
     /// <summary>

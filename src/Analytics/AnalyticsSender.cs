@@ -731,7 +731,7 @@ namespace Analytics
         }
 
         /// <summary>
-        /// Silent deaths are neither reported nor logged. Only Heroes groups send SQUAD_DIES, but
+        /// Silent deaths are neither reported nor logged. Only Player groups send SQUAD_DIES, but
         /// every non-silent death is logged.
         /// </summary>
         private void OnGroupDied(GroupDiedSignal signal)

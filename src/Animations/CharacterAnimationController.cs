@@ -17,7 +17,7 @@ namespace Animations
         public abstract void Death();
         public abstract void SetOnGround(bool value);
         public abstract void SetInWater(bool value);
-        public abstract void Climb(bool value = true);
+        public abstract void Climb(bool value);
         public abstract void Climbed();
         public abstract void HitByVehicle();
         public abstract void HaveBox(bool value);

@@ -317,7 +317,7 @@ namespace Audio
             AudioClip audioClip = null;
             // Addressables are checked first. The fallback is "<fileName>.wav" under
             // StreamingAssets/Audio.
-            if (fileName.AddressableExists<AudioClip>())
+            if (AddressableExtension.AddressableExists<AudioClip>(fileName))
             {
                 var asyncLoad = Addressables.LoadAssetAsync<AudioClip>(fileName);
                 while (!asyncLoad.IsDone)

@@ -260,7 +260,7 @@ namespace Commands
             {
                 // The save runs asynchronously without being awaited. Errors are routed through
                 // WrapErrors so they are not lost.
-                SaveHandler.SaveGame(_map).WrapErrors();
+                _ = SaveHandler.SaveGame(_map).WrapErrors();
             }
             else
             {

@@ -20,7 +20,7 @@ namespace Controllers
             _bulletTracerPool = bulletTracerPool;
         }
 
-        public void ShowTrace(Vector3 startPoint, Vector3 finishPoint, bool isDefaultWeapon = false)
+        public void ShowTrace(Vector3 startPoint, Vector3 finishPoint, bool isDefaultWeapon)
         {
             var bulletTracer = _bulletTracerPool.Spawn();
             if (isDefaultWeapon) bulletTracer.SetBowTrail();

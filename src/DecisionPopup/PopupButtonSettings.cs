@@ -11,7 +11,7 @@ namespace DecisionPopup
         /// <summary>
         /// The label is translated once here; a later language change does not update BtnText.
         /// </summary>
-        public PopupButtonSettings(string translationId, Action actionOnClick = null)
+        public PopupButtonSettings(string translationId, Action actionOnClick)
         {
             TextKeyId = translationId;
             BtnText = TranslationHelper.GetTranslation(translationId);

@@ -173,8 +173,7 @@ namespace EventsSystem
 			{
 				foreach (Group squad in building.GroupsInside)
 				{
-					if (squad is ISearchableObject searchableSquad)
-						result.Add(searchableSquad);
+					result.Add(squad);
 				}
 			}
 		}

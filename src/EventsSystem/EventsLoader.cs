@@ -52,7 +52,7 @@ namespace EventsSystem
                 var eventDraft = GetEventById(eventName);
                 if (eventDraft)
                 {
-                    // An event with several OnGameStarted triggers is added once per matching
+                    // An event with several GameStarted triggers is added once per matching
                     // trigger, so the list can hold duplicates.
                     foreach (var triggerEvent in eventDraft.triggers)
                     {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The game's log: messages with an optional prefix, filtered by LoggingLevel. Heavy messages are
+/// The game's log: messages with an optional prefix (the file type), filtered by LoggingLevel. Heavy messages are
 /// printed only at the Heavy level; Editor messages only when EditorLogs is on, EditorOrDevBuild
 /// messages when EditorLogs or DevBuildLogs is on.
 /// </summary>
@@ -13,64 +13,64 @@ public static class LogPrinter
 
     public static bool DevBuildLogs;
 
-    public static void PrintLog(object message, string prefix = null, Object context = null, bool heavy = false)
+    public static void PrintLog(object text, string fileType = null, Object obj = null, bool heavy = false)
     {
-        Print(LoggingLevel.Normal, true, message, prefix, context, heavy);
+        Print(LoggingLevel.Normal, true, text, fileType, obj, heavy);
     }
 
-    public static void PrintLogWarning(object message, string prefix = null, Object context = null, bool heavy = false)
+    public static void PrintLogWarning(object text, string fileType = null, Object obj = null, bool heavy = false)
     {
-        Print(LoggingLevel.Warnings, true, message, prefix, context, heavy);
+        Print(LoggingLevel.Warnings, true, text, fileType, obj, heavy);
     }
 
-    public static void PrintLogError(this object message, string prefix = null, Object context = null, bool heavy = false)
+    public static void PrintLogError(this object text, string fileType = null, Object obj = null, bool heavy = false)
     {
-        Print(LoggingLevel.Errors, true, message, prefix, context, heavy);
+        Print(LoggingLevel.Errors, true, text, fileType, obj, heavy);
     }
 
-    public static void PrintLogEditor(object message, string prefix = null, Object context = null, bool heavy = false)
+    public static void PrintLogEditor(object text, string fileType = null, Object obj = null, bool heavy = false)
     {
-        Print(LoggingLevel.Normal, EditorLogs, message, prefix, context, heavy);
+        Print(LoggingLevel.Normal, EditorLogs, text, fileType, obj, heavy);
     }
 
-    public static void PrintLogWarningEditor(object message, string prefix = null, Object context = null, bool heavy = false)
+    public static void PrintLogWarningEditor(object text, string fileType = null, Object obj = null, bool heavy = false)
     {
-        Print(LoggingLevel.Warnings, EditorLogs, message, prefix, context, heavy);
+        Print(LoggingLevel.Warnings, EditorLogs, text, fileType, obj, heavy);
     }
 
-    public static void PrintLogErrorEditor(object message, string prefix = null, Object context = null, bool heavy = false)
+    public static void PrintLogErrorEditor(object text, string fileType = null, Object obj = null, bool heavy = false)
     {
-        Print(LoggingLevel.Errors, EditorLogs, message, prefix, context, heavy);
+        Print(LoggingLevel.Errors, EditorLogs, text, fileType, obj, heavy);
     }
 
-    public static void PrintLogEditorOrDevBuild(this object message, string prefix = null, Object context = null, bool heavy = false)
+    public static void PrintLogEditorOrDevBuild(this object text, string fileType = null, Object obj = null, bool heavy = false)
     {
-        Print(LoggingLevel.Normal, EditorLogs || DevBuildLogs, message, prefix, context, heavy);
+        Print(LoggingLevel.Normal, EditorLogs || DevBuildLogs, text, fileType, obj, heavy);
     }
 
-    public static void PrintLogErrorEditorOrDevBuild(object message, string prefix = null, Object context = null, bool heavy = false)
+    public static void PrintLogErrorEditorOrDevBuild(object text, string fileType = null, Object obj = null, bool heavy = false)
     {
-        Print(LoggingLevel.Errors, EditorLogs || DevBuildLogs, message, prefix, context, heavy);
+        Print(LoggingLevel.Errors, EditorLogs || DevBuildLogs, text, fileType, obj, heavy);
     }
 
-    private static void Print(LoggingLevel level, bool enabled, object message, string prefix, Object context, bool heavy)
+    private static void Print(LoggingLevel level, bool enabled, object text, string fileType, Object obj, bool heavy)
     {
         if (!enabled || LoggingLevel < level || (heavy && LoggingLevel < LoggingLevel.Heavy))
         {
             return;
         }
 
-        string text = prefix + message;
+        string line = fileType + text;
         switch (level)
         {
             case LoggingLevel.Errors:
-                Debug.LogError(text, context);
+                Debug.LogError(line, obj);
                 break;
             case LoggingLevel.Warnings:
-                Debug.LogWarning(text, context);
+                Debug.LogWarning(line, obj);
                 break;
             default:
-                Debug.Log(text, context);
+                Debug.Log(line, obj);
                 break;
         }
     }

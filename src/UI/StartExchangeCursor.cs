@@ -110,7 +110,7 @@ namespace UI
         private Gameplay.Units.Group GetSquadUnderCursor()
         {
             var underCursor = this.GetClickableTypeUnderPoint<ClickableMonoBehaviour>();
-            // Only squads of Fraction.US count. Other fractions give null, so clicking them does
+            // Only squads of Fraction.Player count. Other fractions give null, so clicking them does
             // nothing.
             if (underCursor != null && underCursor.TryGetComponent(out Gameplay.Units.Group squad) &&
                 squad.Fraction == Gameplay.Units.Fraction.Player)

@@ -33,7 +33,7 @@ namespace Game.Tests
                 }
                 saved.Add(new SerializedMapObject(new Vector3(1f, 2f, 3f), new Vector3(0f, 90f, 0f), Vector3.one));
                 var health = new Health(80f);
-                health.SubtractHp(30f);
+                health.SubtractHp(30f, SubtractionHpReason.None);
                 saved.Add(health);
                 saved.Add(new TimeData(3600f, 172, 6, 2024, 20, 2f));
                 GameJson.SaveJson(path, saved);

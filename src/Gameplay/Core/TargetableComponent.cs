@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Gameplay.Units;
+using Gameplay.Units.Interfaces;
 
 namespace Gameplay.Core
 {
@@ -9,11 +9,11 @@ namespace Gameplay.Core
     /// </summary>
     public class TargetableComponent
     {
-        public IReadOnlyCollection<Group> TargetedBy => _targetedBy;
+        public IReadOnlyCollection<IGroup> TargetedBy => _targetedBy;
         
-        private readonly HashSet<Group> _targetedBy = new HashSet<Group>();
+        private readonly HashSet<IGroup> _targetedBy = new HashSet<IGroup>();
         
-        public void AddTargetedBy(Group attacker)
+        public void AddTargetedBy(IGroup attacker)
         {
             if (IsTargetedBy(attacker))
                 return;
@@ -25,9 +25,7 @@ namespace Gameplay.Core
             _targetedBy.Add(attacker);
         }
 
-        private void RemoveTargetedBy(Gameplay.Units.Interfaces.IGroup attacker) => RemoveTargetedBy((Group)attacker);
-
-        private void RemoveTargetedBy(Group attacker)
+        private void RemoveTargetedBy(IGroup attacker)
         {
             if (IsTargetedBy(attacker) == false)
                 return;
@@ -37,7 +35,7 @@ namespace Gameplay.Core
             _targetedBy.Remove(attacker);
         }
 
-        public bool IsTargetedBy(Group group)
+        public bool IsTargetedBy(IGroup group)
         {
             return _targetedBy.Contains(group);
         }

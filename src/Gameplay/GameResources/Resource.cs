@@ -16,7 +16,6 @@ using System;
 using Gameplay.InGameResources;
 using MapOperator.Runtime.Utils.Extensions;
 using Zenject;
-using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.GameResources
 {

@@ -369,7 +369,7 @@ namespace Gameplay.Production
         /// Unlike the setter, this sets the current recipe directly without clearing workers' needs
         /// or raising the change event.
         /// </summary>
-        public void SetProductionData(string productionId, bool isNext = false)
+        public void SetProductionData(string productionId, bool isNext)
         {
             for (int i = 0; i < Data.productions.Count; i++)
             {

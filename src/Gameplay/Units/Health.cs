@@ -64,7 +64,7 @@ namespace Gameplay.Units
 			SubtractHp(Hp * 2f, SubtractionHpReason.None, true);
 		}
 
-		public void SubtractHp(float amount, SubtractionHpReason subtractionReason = SubtractionHpReason.None, bool shouldInvokeOnDeath = true)
+		public void SubtractHp(float amount, SubtractionHpReason subtractionReason, bool shouldInvokeOnDeath = true)
 		{
 			// The raw subtraction is clamped afterwards, but the event still reports the full
 			// unclamped amount, e.g. 30 damage on 10 Hp reports -30.

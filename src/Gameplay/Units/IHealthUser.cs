@@ -8,7 +8,7 @@ namespace Gameplay.Units
         /// <summary>
         /// possibleSoldierTarget defaults to false.
         /// </summary>
-        void SubtractHp(float amount, SubtractionHpReason deathReason = SubtractionHpReason.None, bool possibleSoldierTarget = false);
+        void SubtractHp(float amount, SubtractionHpReason deathReason, bool possibleSoldierTarget = false);
 
         bool IsDead();
     }

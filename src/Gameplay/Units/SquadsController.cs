@@ -258,7 +258,7 @@ namespace Gameplay.Units
             _signalBus.Fire<SquadStateChangedSignal>();
         }
 
-        public void OnSquadClicked(Group squad, ICursor cursor, bool b = false)
+        public void OnSquadClicked(Group squad, ICursor cursor, bool b)
         {
             if(squad.SelectionHandler.Selected)
             {

@@ -13,7 +13,6 @@ using MapOperator.Runtime.Providers;
 using MapOperator.Runtime.Providers.Settings;
 using MapOperator.Runtime.ResultHandlers;
 using UnityEngine;
-using MapOperator.Runtime.Providers.Downloaders;
 
 namespace MapEssentials.Generators
 {
@@ -32,14 +31,8 @@ namespace MapEssentials.Generators
         private float _tilesDone;
         
         private ServerUserData _serverUserData;
-        private readonly MapOperator.Runtime.Providers.Downloaders.IRequestsDispatcher _requestsDispatcher;
 
         public ServerUserData ServerUserData => _serverUserData;
-
-        public IEnumerable<MapOperator.Runtime.Providers.Downloaders.IRequestsDispatcher> GetDispatchers()
-        {
-            yield return _requestsDispatcher;
-        }
 
         public ExpeditionTilesGenerator(TileGrid tileGrid, 
             MapOperator.Runtime.Providers.Downloaders.DataRequestsDispatcher requestsDispatcher,
@@ -49,7 +42,6 @@ namespace MapEssentials.Generators
             _stats = new ConcurrentDictionary<GoogleGeoTileCoordinate, TileStats>();
             _tiles = new List<Provider<TileStats>>();
             _statsManager = statsManager;
-            _requestsDispatcher = requestsDispatcher;
             CreateProvidersCollection(tileGrid, requestsDispatcher, tileStatsGeneratorConfig);
             // The stats manager is disposed right after its entries are copied in the constructor,
             // so it is not used after this point.

@@ -33,7 +33,7 @@ namespace MapEssentials.TileCulling
 
         private void OnDrawGizmosSelected()
         {
-            Utilities.Extensions.GizmosE.DrawRect(AABB);
+            AABB.DrawRect();
             Gizmos.DrawWireSphere(transform.position, _rect.width * SizeToRadius);
         }
 

@@ -66,7 +66,7 @@ namespace UI.Clock
 
             if (IsSpeedChangingLocked)
             {
-                // The speed lock still lets Normal and None through, so the game can still be
+                // The speed lock still lets Normal and Pause through, so the game can still be
                 // paused or slowed down.
                 if (timeSpeedType is TimeSpeedType.Medium or TimeSpeedType.Fast)
                     return;

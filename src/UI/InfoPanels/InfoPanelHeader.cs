@@ -206,7 +206,7 @@ namespace UI.InfoPanels
             }
         }
         
-        public void ShowModule(Gameplay.Units.Workers.AreaWork areaWork)
+        public void ShowModule(AreaWork areaWork)
         {
             _notificationSource = areaWork;
             if (_notificator != null)
@@ -345,7 +345,7 @@ namespace UI.InfoPanels
         }
 
         /// <summary>
-        /// Returns the warning panel only for Scavenging; InFight and Idle clear the squad warning,
+        /// Returns the warning panel only for Scavenging; Attack and Idle clear the squad warning,
         /// and statuses missing from the config leave it untouched.
         /// </summary>
         public WarningPanel UpdateWarningIcon(PlayerGroupStatusHandler playerGroupStatusHandler)

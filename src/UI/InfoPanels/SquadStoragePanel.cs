@@ -15,7 +15,7 @@ namespace UI.InfoPanels
             var panelIndex = 0;
             foreach (ResourceID resource in resourcesContainer.Resources.Keys)
             {
-                // Zero or negative amounts, res_none and the basic melee weapon never get a slot.
+                // Zero or negative amounts, None and the basic melee weapon never get a slot.
                 if (resourcesContainer.Resources[resource] <= 0 || resource == ResourceID.None || resource == ResourceID.eq_basic_melee_weapon) continue;
 
                 for (int i = 0; i < resourcesContainer.Resources[resource]; i++)

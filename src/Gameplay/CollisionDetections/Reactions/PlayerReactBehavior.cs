@@ -1,4 +1,3 @@
-using Core;
 namespace Gameplay.CollisionDetections.Reactions
 {
     using Core;

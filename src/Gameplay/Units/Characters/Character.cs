@@ -315,7 +315,7 @@ namespace Gameplay.Units.Characters
         /// Leaving the old group turns path finding back on; joining a group turns it off, since
         /// the group moves its members. indexToAssign -1 is passed through to AddCharacter.
         /// </summary>
-        public void AssignGroup(Group group, bool silent = false, int indexToAssign = -1)
+        public void AssignGroup(Group group, bool silent, int indexToAssign = -1)
         {
             if (Group != null)
             {
@@ -785,7 +785,7 @@ namespace Gameplay.Units.Characters
         public bool IsWorker => Type == CharacterType.Human && !IsInGroup;
 
         /// <summary>
-        /// Only a Workers-type character in a player-fraction group counts as a soldier.
+        /// Only a Human-type character in a player-fraction group counts as a soldier.
         /// </summary>
         public bool IsSoldier => Type == CharacterType.Human && IsInGroup && Group.Fraction == Fraction.Player;
 

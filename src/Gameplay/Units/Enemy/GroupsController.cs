@@ -47,13 +47,14 @@ namespace Gameplay.Units.Enemy
             _signalBus = signalBus;
             _textureRandomizerController = textureRandomizerController;
             
-            // Groups register through the signal.
+            // Groups register through the signal; neutral ones are never tracked.
             _signalBus.Subscribe<GroupCreateSignal>(TryAddGroup);
         }
 
         private void TryAddGroup(GroupCreateSignal signal)
         {
             Group group = signal.Group;
+            if (group.Fraction == Fraction.Neutral) { return; }
             AddGroup(group);
         }
 

@@ -73,7 +73,7 @@ namespace Gameplay.Units.Enemy
                 CurrentOpponentsNumberModifer = _group.TargetSelector.GetOpponentsModifer(_target);
                 // Registers the group with the new target; nothing here unregisters it from the
                 // old target.
-                _target.OpponentsContainer.AddTargetedBy((Group)_group);
+                _target.OpponentsContainer.AddTargetedBy(_group);
             }
             else
             {

@@ -3,7 +3,6 @@ using MapOperator.Runtime.Utils.Mesh;
 using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.Rendering;
-using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.Units.LineOfSlight
 {

@@ -40,7 +40,7 @@ namespace Gameplay.Units.Orders
         private readonly bool _moveAsCloseAsYouCan;
         private bool _error;
 
-        public MoveToZoneOrder(float distance, bool moveAsCloseAsYouCan = false)
+        public MoveToZoneOrder(float distance, bool moveAsCloseAsYouCan)
         {
             _distance = distance;
             _moveAsCloseAsYouCan = moveAsCloseAsYouCan;

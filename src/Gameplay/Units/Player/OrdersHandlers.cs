@@ -126,8 +126,8 @@ namespace Gameplay.Units.Player
             }
             
             _ordersQueue.AddFirstOrder(new ReplenishOrder());
-            LogPrinter.PrintLog("Replenish procedure started, concerns group with id: " + _group.Id,
-                "Player Action - ");
+            LogPrinter.PrintLog(text: "Replenish procedure started, concerns group with id: " + _group.Id,
+                obj: null, fileType: "Player Action - ");
         }
 
         public void Block()

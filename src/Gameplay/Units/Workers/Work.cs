@@ -108,7 +108,7 @@ namespace Gameplay.Units.Workers
         public virtual bool CanExecute()
         {
             // Work is halted while player enemies occupy the enterable.
-            if (Enterable is IFightable fightable && fightable.ArePlayerEnemiesInside(false))
+            if (Enterable is IFightable fightable && fightable.ArePlayerEnemiesInside())
             {
                 return false;
             }

@@ -10,7 +10,7 @@ namespace MapOperator.Runtime.Utils.Async
         /// <summary>
         /// Logs the exception of a task that nobody awaits; cancellations are ignored.
         /// </summary>
-        public static async void WrapErrors(this Task task)
+        public static async Task WrapErrors(this Task task)
         {
             try
             {

@@ -14,7 +14,6 @@ using Utilities.Extensions;
 using MapOperator.Runtime.Utils.Extensions;
 using Unity.Mathematics;
 using Random = Unity.Mathematics.Random;
-using MapOperator.Runtime.Utils.Extensions;
 
 // ReSharper disable once CheckNamespace
 namespace Gameplay.Units.AI.Tasks.AttackBehavior

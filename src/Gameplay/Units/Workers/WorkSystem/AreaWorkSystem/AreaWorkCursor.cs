@@ -53,7 +53,7 @@ namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem
             // Restricts the selector to this type's resource; None accepts any object with profit.
             _areaWorkObjectsSelector.ResourceID = AreaWorkType.ResourceID;
             _tooltip = MonoBehaviourSingleton<TooltipManager>.Instance.GetTooltipByType<AreaWorkTooltip>();
-            _tooltip.Show(nameof(AreaWorkTooltip), EToolTipCursorAnchor.None);
+            _tooltip.Show(nameof(AreaWorkTooltip));
             _tooltip.InitTooltip(_resourcesDataContainer.GetResourcesSprite(AreaWorkType.ResourceID));
             _inputTipsController.ShowInputTip(InputTipDataId.AreaWorkCursorTip);
         }
@@ -139,7 +139,7 @@ namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem
             {
                 // Nothing valid was selected, so the cursor stays active and the tooltip is shown
                 // again for another try.
-                _tooltip.Show(nameof(AreaWorkTooltip), EToolTipCursorAnchor.None);
+                _tooltip.Show(nameof(AreaWorkTooltip));
             }
             _areaWorkObjectsSelector.Hide();
         }

@@ -405,7 +405,7 @@ namespace Gameplay.Units.Workers.WorkSystem.Works
                 return false;
             }
 
-            if (_structure is IFightable fightable && fightable.ArePlayerEnemiesInside(false))
+            if (_structure is IFightable fightable && fightable.ArePlayerEnemiesInside())
             {
                 return false;
             }

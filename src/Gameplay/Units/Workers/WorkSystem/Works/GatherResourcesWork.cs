@@ -13,7 +13,6 @@ using MapOperator.Runtime.Utils.Extensions;
 using UnityEngine;
 using Utilities.Extensions;
 using Zenject;
-using MapOperator.Runtime.Utils.Extensions;
 
 namespace Gameplay.Units.Workers.WorkSystem.Works
 {

@@ -2,7 +2,7 @@ using UnityEngine.AddressableAssets;
 
 namespace AddressableExtensions
 {
-    public static class AddressableExistsExtensions
+    public static class AddressableExtension
     {
         /// <summary>
         /// True when an addressable asset of the type is known under the key (address or label).
