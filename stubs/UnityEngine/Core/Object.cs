@@ -72,11 +72,10 @@ namespace UnityEngine
 
         public static bool operator ==(Object x, Object y)
         {
-            bool xAlive = IsAlive(x);
-            bool yAlive = IsAlive(y);
-            if (!xAlive || !yAlive)
+            // A destroyed object equals null; two objects are equal only when they are the same one, destroyed or not.
+            if (ReferenceEquals(x, null) || ReferenceEquals(y, null))
             {
-                return xAlive == yAlive;
+                return !IsAlive(x) && !IsAlive(y);
             }
             return ReferenceEquals(x, y);
         }
