@@ -231,7 +231,7 @@ namespace Gameplay.Research
         /// Unlike the technology version this raises no OnResearchUpdated event, so listeners are
         /// not told of law progress.
         /// </summary>
-        private void AddLawResearchProgress(float progress)
+        public void AddLawResearchProgress(float progress)
         {
             CurrentLaw?.AddResearchProgress(progress);
         }

@@ -173,6 +173,8 @@ namespace Gameplay.Research
 
         private void ProduceResource(Character worker)
         {
+            _researchController.AddLawResearchProgress(worker.WorkModule.DeltaTimeExecute);
+
             // Scientificmaterial logic
             if (CurrentResearchData == null)
             {
