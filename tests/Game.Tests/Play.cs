@@ -38,6 +38,7 @@ namespace Game.Tests
                 RedirectStandardError = true,
             };
             start.Environment["UNITY_PERSISTENT_DATA_PATH"] = data;
+            start.Environment["USERPROFILE"] = data;
             try
             {
                 using Process game = Process.Start(start);

@@ -1,10 +1,13 @@
-// Stand-in for Unity's Debug: writes log messages to the console and hands them to Application's log listeners; drawing calls do nothing.
+// Stand-in for Unity's Debug: writes log messages to the console and the player log and hands them to Application's log listeners; drawing calls do nothing.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
     public static class Debug
     {
+        private static StreamWriter _playerLog;
+
         public static bool isDebugBuild => true;
 
         public static void Log(object message) => Write(LogType.Log, message);
@@ -63,11 +66,28 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>The player log, opened on the first message; the last run's log is kept as Player-prev.log.</summary>
+        private static StreamWriter PlayerLog()
+        {
+            if (_playerLog == null)
+            {
+                string path = Application.consoleLogPath;
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                if (File.Exists(path))
+                {
+                    File.Move(path, Path.Combine(Path.GetDirectoryName(path), "Player-prev.log"), true);
+                }
+                _playerLog = new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite)) { AutoFlush = true };
+            }
+            return _playerLog;
+        }
+
         private static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
             string prefix = type == LogType.Log ? string.Empty : type + ": ";
             Console.WriteLine(prefix + text);
+            PlayerLog().WriteLine(prefix + text);
             string stackTrace = string.Empty;
             if (message is Exception e)
             {

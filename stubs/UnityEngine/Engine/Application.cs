@@ -37,6 +37,10 @@ namespace UnityEngine
         /// <summary>UNITY_STREAMING_ASSETS_PATH, or StreamingAssets in the data folder.</summary>
         public static string streamingAssetsPath => FromEnvironment("UNITY_STREAMING_ASSETS_PATH", () => Path.Combine(dataPath, "StreamingAssets"));
 
+        /// <summary>The player log, where the Windows player writes it: Player.log under the user's AppData/LocalLow/company/product.</summary>
+        public static string consoleLogPath => Environment.ExpandEnvironmentVariables(
+            "%USERPROFILE%/AppData/LocalLow/" + companyName + "/" + productName + "/Player.log");
+
         public static string temporaryCachePath => Path.Combine(Path.GetTempPath(), companyName, productName);
 
         public static RuntimePlatform platform
@@ -61,12 +65,12 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>Sends OnApplicationQuit to the live behaviours, saves the player preferences and raises quitting; the host stops its loop on it.</summary>
+        /// <summary>Sends OnApplicationQuit to the live behaviours, raises quitting (the host stops its loop on it) and saves the player preferences.</summary>
         public static void Quit()
         {
             PlayerLoopRunner.SendApplicationQuit();
-            PlayerPrefs.Save();
             quitting?.Invoke();
+            PlayerPrefs.Save();
         }
 
         /// <summary>Hands a log message to the logMessageReceived listeners.</summary>
