@@ -274,6 +274,7 @@ namespace Installers
             InitAudio();
             InitFoW();
             InitLightAndMainColors();
+            InitMapViewModes();
             InitInput();
             InitConsoleCommands();
             BindScriptableObjectsForInitialization();
