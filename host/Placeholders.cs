@@ -59,8 +59,10 @@ namespace Host
                         {
                             value = up.GetComponent(field.FieldType);
                         }
+                        // An installer's reference to a live object of its scene or context is built beside it.
+                        bool live = Scenes.LiveReferences.Contains(t.Name + "." + field.Name);
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
-                            : Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own));
+                            : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
                     }
                     else if ((field.FieldType.IsValueType || field.FieldType.IsSerializable) && !field.FieldType.IsEnum
                         && !typeof(Object).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == Game && depth < MaxDepth)
@@ -148,6 +150,8 @@ namespace Host
             if (shared && known.TryGetValue(type, out Object made) && made != null
                 && (owner == null || !(made is Component part) || Top(part.transform) == Top(owner)))
             {
+                // One referred to first from elsewhere still carries what its prefab carried.
+                Carry((made as Component)?.gameObject, carried);
                 return made;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -160,13 +164,7 @@ namespace Host
             {
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
-                foreach (Type beside in carried ?? Type.EmptyTypes)
-                {
-                    if (go.GetComponent(beside) == null)
-                    {
-                        go.AddComponent(beside);
-                    }
-                }
+                Carry(go, carried);
                 Load(made);
                 if (made is Selectable control)
                 {
@@ -181,7 +179,9 @@ namespace Host
             }
             else
             {
-                made = type.GetConstructor(Type.EmptyTypes) == null ? null : (Object)Activator.CreateInstance(type);
+                // A material is blank, as missing art.
+                made = type == typeof(Material) ? new Material((Shader)null)
+                    : type.GetConstructor(Type.EmptyTypes) == null ? null : (Object)Activator.CreateInstance(type);
             }
             if (made == null)
             {
@@ -217,6 +217,17 @@ namespace Host
             if (File.Exists(path))
             {
                 DataReader.Populate(File.ReadAllText(path), asset);
+            }
+        }
+
+        private static void Carry(GameObject go, Type[] carried)
+        {
+            foreach (Type beside in go == null ? Type.EmptyTypes : carried ?? Type.EmptyTypes)
+            {
+                if (go.GetComponent(beside) == null)
+                {
+                    go.AddComponent(beside);
+                }
             }
         }
 

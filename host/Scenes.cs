@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using JutsuGamesConfig.Runtime;
@@ -31,18 +32,22 @@ namespace Host
         {
             typeof(Controllers.VideoController), typeof(UI.LoadingScreenCanvas), typeof(SubtitlesController),
             typeof(MenuMusicComponent), typeof(AnalyticsHandler), typeof(MapTiler.TilesStatsManager),
+            typeof(Analytics.UIAnalyticsSender), typeof(Opencoding.CommandHandlerSystem.DebugConsoleController),
+            typeof(GlobalConsoleCommandHandler),
         };
         private static readonly Type[] ProjectServices =
         {
             typeof(GameCustomization.GameCustomize), typeof(GameInput.KeyboardControllersManager), typeof(IslandAreaChecker),
-            typeof(SaveValidator), typeof(MapOperator.Runtime.Data.BiomesController),
+            typeof(SaveValidator), typeof(MapOperator.Runtime.Data.BiomesController), typeof(GameCustomization.Emblem.EmblemMaterial),
         };
         // Assets the contexts bound that no installer of the game binds: the map's building style.
         private static readonly Type[] ProjectAssets = { typeof(MapEssentials.MapObjects.Modifiers.BuildingStyle) };
-        // What the game loads from its Resources folder, by path.
+        // What the game loads from its Resources folder, by path (a text asset's text is the data folder's file of that name).
         private static readonly Dictionary<string, Type> ResourceAssets = new Dictionary<string, Type>
         {
             ["TimesOfDay"] = typeof(TimesOfDayContainer),
+            ["MinPlayableVersion"] = typeof(TextAsset),
+            ["TransmissionImportList"] = typeof(StringListScriptableObject),
         };
 
         /// <summary>
@@ -83,10 +88,25 @@ namespace Host
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
+            ["BugReporterInstaller._bugReportWindow"] = new[] { typeof(BugReportWindow), typeof(Canvas) },
+            ["SettingsWindow.languageController"] = new[] { typeof(LanguageSelectionView) },
+            ["SaveUIConfig.loadPanelElement"] = new[] { typeof(LoadPanelElement), typeof(UnityEngine.UI.Toggle) },
+            ["SaveUIConfig.savePanelElement"] = new[] { typeof(SavePanelElement), typeof(UnityEngine.UI.Toggle) },
+            ["PathLinesInstaller.prefab"] = new[] { typeof(Navigation.Paths.PathLine), typeof(LineRenderer) },
+            ["TimePanelView.clockPrefab"] = new[] { typeof(ClockUI) },
+            ["TransmissionGlitchAnimation.glitchEffect"] = new[] { typeof(GlitchEffect), typeof(UnityEngine.Video.VideoPlayer),
+                typeof(UnityEngine.UI.RawImage) },
         };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
         public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character" };
+
+        /// <summary>Installers' fields, by class and name, that hold a live object of their scene or context, not an asset.</summary>
+        public static readonly HashSet<string> LiveReferences = new HashSet<string>
+        {
+            "BugReporterInstaller._bugReportWindow", "BugReporterInstaller._bugDetector", "GameInstaller.escapeMenuCanvas",
+            "AchievementsInstaller.achievementsManager",
+        };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
@@ -96,14 +116,22 @@ namespace Host
             // The publisher-follow prompt.
             SceneManager.RegisterScene("PublisherFollow", () => Build(new[] { typeof(FollowPublisherChecker) }));
             // The menu: its canvas and console commands, the earth, the city picker with its tile grid and
-            // playable-tile overlay, downloaded cities and new-game settings, and the map server status.
+            // playable-tile overlay, downloaded cities and new-game settings, and the map server status; the city
+            // search screen with its downloaded and suggested cities, the new-game customisation controls, and the
+            // credits window with the keyboard controller that the scene's installer bound for it.
             SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas) },
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
-                new[] { typeof(GameCustomization.GameCustomizeController) }));
+                new[] { typeof(GameCustomization.GameCustomizeController) }, new[] { typeof(FreeGamePanel) },
+                new[] { typeof(UITools.CityFinderView) }, new[] { typeof(MapSelector.DownloadedCitiesPanel) },
+                new[] { typeof(SuggestedPanelController) }, new[] { typeof(GameCustomization.DifficultyLevel) },
+                new[] { typeof(GameCustomization.NamesSettings) }, new[] { typeof(GameCustomization.StartMonthSettings) },
+                new[] { typeof(GameCustomization.StoryEvents) }, new[] { typeof(GameCustomization.TutorialEvents) },
+                new[] { typeof(UI.CreditsWindow) }, new[] { typeof(GameInput.CreditsKeyboardController) }));
             // The game: its main camera, the pathfinder with its navmesh, the units' movement simulator, the dialogue panel,
-            // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset and, installed last as it
+            // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset, the expedition
+            // pathfinder, the path lines' installer asset and, installed last as it
             // injects during its install, the game's systems from GameInstaller (which binds the map issue report window and
             // popup from their prefabs itself).
             SceneManager.RegisterScene("Game", () =>
@@ -115,7 +143,9 @@ namespace Host
                         typeof(TransmissionSystem.TransmissionPanelInstaller) },
                     new[] { typeof(UI.MapIcons.MapIconsInstaller) }, new[] { typeof(AchievementsInstaller) },
                     new[] { typeof(UI.Tooltips.TooltipManager) }, new[] { typeof(Gameplay.Core.Icons.BillboardsInstaller) },
-                    new[] { typeof(Gameplay.Units.Icons.PointersInstaller) }, new[] { typeof(Installers.GameInstaller) });
+                    new[] { typeof(Gameplay.Units.Icons.PointersInstaller) },
+                    new[] { typeof(Expedition.ExpeditionPathFinder), typeof(Expedition.Pathfinding.ExpeditionTilePathfinding) },
+                    new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(Installers.GameInstaller) });
             });
         }
 
@@ -147,7 +177,8 @@ namespace Host
             }
             foreach (KeyValuePair<string, Type> resource in ResourceAssets)
             {
-                Resources.Register(resource.Key, (Object)fill.Make(resource.Value));
+                Resources.Register(resource.Key, resource.Value == typeof(TextAsset)
+                    ? new TextAsset(File.ReadAllText(Path.Combine(Application.dataPath, resource.Key + ".txt"))) : (Object)fill.Make(resource.Value));
             }
             ProjectContext context = ProjectContext.Instance;
             GameObject go = context.gameObject;
@@ -175,6 +206,7 @@ namespace Host
             var fill = new Placeholders();
             var roots = new List<GameObject>();
             var made = new List<Component>();
+            var services = new List<Type>();
             var context = new GameObject("SceneContext").AddComponent<SceneContext>();
             // Objects wake once injected, before the installers' own post-resolve steps.
             context.PostResolve += () => roots.ForEach(root => root.SetActive(true));
@@ -187,6 +219,11 @@ namespace Host
                     if (typeof(ScriptableObjectInstaller).IsAssignableFrom(type))
                     {
                         context.ScriptableObjectInstallers.Add((ScriptableObjectInstaller)fill.Make(type));
+                        continue;
+                    }
+                    if (!typeof(Component).IsAssignableFrom(type))
+                    {
+                        services.Add(type);
                         continue;
                     }
                     if (go == null)
@@ -215,6 +252,10 @@ namespace Host
                     go.AddComponent<ZenjectBinding>().Components = components.ToArray();
                 }
             }
+            // A plain service the scene context's installer bound, one instance with its interfaces.
+            var installed = context.gameObject.AddComponent<ServiceInstaller>();
+            installed.Services = services.ToArray();
+            context.Installers.Add(installed);
             // Filled once all are there, so a reference to one of the scene's objects finds it.
             made.ForEach(component => fill.Fill(component, component.transform, component is MonoInstaller));
             // An object with nothing to inject is live while the scene installs, as scene objects are, so it can be found.
