@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
@@ -12,7 +13,8 @@ namespace Host
     /// <summary>
     /// The start: does the Unity player's part for the game's own classes. It runs the project context,
     /// loads the first scene, calls the game's load-time methods and drives the frame loop until the game
-    /// quits. The command line reaches the game as it is (LoadTile_x_y[_zoom] goes straight to a game);
+    /// quits. The command line reaches the game as it is (LoadTile_x_y[_zoom] goes straight to a game), and each
+    /// line on standard input reaches the debug console as a typed command;
     /// HOST_FRAMES caps the number of frames and HOST_DT fixes the frame time in seconds, else frames
     /// follow real time.
     /// </summary>
@@ -22,6 +24,9 @@ namespace Host
 
         public static int Main(string[] args)
         {
+            // The player's user folder, which Windows always names and the game finds its log under.
+            Environment.SetEnvironmentVariable("USERPROFILE",
+                Environment.GetEnvironmentVariable("USERPROFILE") ?? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile));
             int frameCap = (int)Setting("HOST_FRAMES");
             float fixedTime = Setting("HOST_DT");
             bool quit = false;
@@ -30,6 +35,15 @@ namespace Host
             Scenes.Register();
             Scenes.RunProjectContext();
             Open();
+            // With no keyboard, each line typed on standard input goes to the debug console as a typed command line.
+            var typed = new ConcurrentQueue<string>();
+            new Thread(() =>
+            {
+                for (string line; (line = Console.ReadLine()) != null;)
+                {
+                    typed.Enqueue(line);
+                }
+            }) { IsBackground = true }.Start();
 
             var clock = Stopwatch.StartNew();
             double last = 0;
@@ -47,6 +61,10 @@ namespace Host
                     double now = clock.Elapsed.TotalSeconds;
                     deltaTime = (float)(now - last);
                     last = now;
+                }
+                while (typed.TryDequeue(out string line))
+                {
+                    PlayerLoopRunner.RunInLoop(() => Opencoding.CommandHandlerSystem.CommandHandlers.ExecuteCommand(line));
                 }
                 PlayerLoopRunner.RunFrame(deltaTime);
                 frame++;
