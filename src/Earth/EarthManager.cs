@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Earth
 {
@@ -7,7 +8,7 @@ namespace Earth
     /// The menu's globe: the place it shows, whether it idles (turns slowly with no place), the zoom
     /// the player set and the point clicked on it, reported as latitude and longitude.
     /// </summary>
-    public class EarthManager : MonoBehaviour
+    public class EarthManager : MonoBehaviour, IPointerClickHandler
     {
         public const float DefaultZoom = 1f;
         public const float MinZoom = 0.5f;
@@ -84,6 +85,17 @@ namespace Earth
         {
             ClickedLatLon = new Vector2(latitude, longitude);
             OnClickLatLon?.Invoke(latitude, longitude);
+        }
+
+        /// <summary>
+        /// The pointer clicked the globe: the point it hit on the surface, north up the globe's y axis and the prime
+        /// meridian facing its z axis.
+        /// </summary>
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            Vector3 point = transform.InverseTransformPoint(eventData.pointerPressRaycast.worldPosition);
+            float latitude = Mathf.Atan2(point.y, new Vector2(point.x, point.z).magnitude) * Mathf.Rad2Deg;
+            Click(latitude, Mathf.Atan2(point.x, point.z) * Mathf.Rad2Deg);
         }
 
         public void ResetClicker()

@@ -4,5 +4,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
+        public Vector3 worldPosition { get; set; }
     }
 }
