@@ -47,8 +47,9 @@ namespace Host
                         // A field named a prefab holds another asset, not a part of its owner.
                         bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
-                        // Fields of one class that hold the same type hold different objects (its buttons, its panels).
-                        bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
+                        // Fields of one class that hold the same type hold different objects (its buttons, its panels), and a
+                        // transform field names a part of the object (a parent for content, an anchor), not the object itself.
+                        bool own = fields.Count(f => f.FieldType == field.FieldType) > 1 || typeof(Transform).IsAssignableFrom(field.FieldType);
                         // A component its owner's object carries is the one a reference to that type means.
                         value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType) ? null
                             : owner.GetComponent(field.FieldType);
