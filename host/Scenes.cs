@@ -42,7 +42,7 @@ namespace Host
         };
         // Assets the contexts bound that no installer of the game binds: the map's building style.
         private static readonly Type[] ProjectAssets = { typeof(MapEssentials.MapObjects.Modifiers.BuildingStyle) };
-        // What the game loads from its Resources folder, by path (a text asset's text is the data folder's file of that name).
+        // What the game loads from its Resources folder, by path (a text asset's text is the file of that path in Data/Resources).
         private static readonly Dictionary<string, Type> ResourceAssets = new Dictionary<string, Type>
         {
             ["TimesOfDay"] = typeof(TimesOfDayContainer),
@@ -86,6 +86,7 @@ namespace Host
             ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
             ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
+            ["TransmissionGlitchAnimation.glitchEffect"] = new[] { typeof(GlitchEffect), typeof(UnityEngine.Video.VideoPlayer), typeof(UnityEngine.UI.RawImage) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
             ["BugReporterInstaller._bugReportWindow"] = new[] { typeof(BugReportWindow), typeof(Canvas) },
@@ -94,8 +95,6 @@ namespace Host
             ["SaveUIConfig.savePanelElement"] = new[] { typeof(SavePanelElement), typeof(UnityEngine.UI.Toggle) },
             ["PathLinesInstaller.prefab"] = new[] { typeof(Navigation.Paths.PathLine), typeof(LineRenderer) },
             ["TimePanelView.clockPrefab"] = new[] { typeof(ClockUI) },
-            ["TransmissionGlitchAnimation.glitchEffect"] = new[] { typeof(GlitchEffect), typeof(UnityEngine.Video.VideoPlayer),
-                typeof(UnityEngine.UI.RawImage) },
         };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
@@ -178,7 +177,8 @@ namespace Host
             foreach (KeyValuePair<string, Type> resource in ResourceAssets)
             {
                 Resources.Register(resource.Key, resource.Value == typeof(TextAsset)
-                    ? new TextAsset(File.ReadAllText(Path.Combine(Application.dataPath, resource.Key + ".txt"))) : (Object)fill.Make(resource.Value));
+                    ? new TextAsset(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", resource.Key + ".txt")))
+                    : (Object)fill.Make(resource.Value));
             }
             ProjectContext context = ProjectContext.Instance;
             GameObject go = context.gameObject;
@@ -208,8 +208,13 @@ namespace Host
             var made = new List<Component>();
             var services = new List<Type>();
             var context = new GameObject("SceneContext").AddComponent<SceneContext>();
-            // Objects wake once injected, before the installers' own post-resolve steps.
-            context.PostResolve += () => roots.ForEach(root => root.SetActive(true));
+            // Objects wake once injected, before the installers' own post-resolve steps, and are left as they set
+            // themselves then; if the install fails, they wake after it.
+            context.PostResolve += () =>
+            {
+                roots.ForEach(root => root.SetActive(true));
+                roots.Clear();
+            };
             foreach (Type[] types in objects)
             {
                 var components = new List<Component>();
