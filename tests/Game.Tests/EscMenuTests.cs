@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Controllers;
+using Controllers.Time;
+using DecisionPopup;
+using GameOpsReporter;
+using JutsuGamesConfig.Runtime;
+using Settings;
+using TMPro;
+using UI;
+using UI.EscapeWindow;
+using UI.EscMenu;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class EscMenuTests
+    {
+        [Fact]
+        public void EscMenuChangesSettingsSavesContinuesAndExitsToTheMenuWhoseLoadWindowLoadsTheSave() => Play.Run(UseEscMenu);
+
+        [Fact]
+        public void BugReportFromTheEscMenuReachesTheReportServer() => Play.Run(SendBugReport);
+
+        private static EscMenuCanvas OpenEscMenu()
+        {
+            var esc = Object.FindObjectOfType<EscMenuCanvas>();
+            ((EscMenuSwitcher)Play.Get(esc, "_escMenuSwitcher")).SwitchToEscMenu();
+            return esc;
+        }
+
+        private static IEnumerable<Func<bool>> UseEscMenu()
+        {
+            yield return Play.Started;
+            EscMenuCanvas esc = OpenEscMenu();
+            Assert.True(esc.IsOpen);
+            Assert.True(TimeController.IsPaused);
+
+            // Settings: a changed value is reported to the UI analytics and can be applied; Reset brings the defaults back.
+            Play.Call(esc, "ShowSettings");
+            yield return Play.Frames(1);
+            var settings = (SettingsWindow)Play.Get(esc, "_settingsWindow");
+            var units = (TMP_Dropdown)Play.Get(settings, "unitsDropdown");
+            units.value = (int)MeasurementUnits.Imperial;
+            Assert.True(((Button)Play.Get(settings, "applyButton")).interactable);
+            ((Button)Play.Get(settings, "resetButton")).onClick.Invoke();
+            Assert.Equal((int)MeasurementUnits.Metric, units.value);
+            settings.CloseWindow();
+
+            // Save into the new-file slot.
+            Play.Call(esc, "SaveGame");
+            yield return Play.Frames(1);
+            var save = (SaveWindow)Play.Get(esc, "_saveWindow");
+            var slot = ((ToggleGroup)Play.Get(save, "toggleGroup")).GetComponentInChildren<SavePanelElement>();
+            slot.Toggle.isOn = true;
+            ((Button)Play.Get(slot, "saveBtn")).onClick.Invoke();
+            yield return () => !string.IsNullOrEmpty(slot.DirPath);
+            string saved = new System.IO.DirectoryInfo(slot.DirPath).Name;
+            save.CloseWindow();
+
+            // Continue closes the menu and the game runs on; Exit to menu, confirmed, goes to the menu.
+            Play.Call(esc, "Continue");
+            Assert.False(esc.IsOpen);
+            Assert.False(TimeController.IsPaused);
+            esc = OpenEscMenu();
+            Play.Call(esc, "ShowExitToMenuPopup");
+            yield return Play.Frames(1);
+            var window = (DecisionPopupWindow)Play.Get(Object.FindObjectOfType<DecisionPopupController>(), "decisionPopupWindow");
+            ((Transform)Play.Get(window, "buttonsContainer")).GetChild(0).GetComponent<DecisionButton>().button.onClick.Invoke();
+            yield return () => SceneManager.GetActiveScene().name == "Main" && Object.FindObjectOfType<MenuCanvas>() != null;
+
+            // The menu's Load window loads the selected save into a game.
+            var menu = Object.FindObjectOfType<MenuCanvas>();
+            Play.Call(menu, "LoadGame");
+            yield return Play.Frames(1);
+            var load = (LoadWindow)Play.Get(menu, "_loadWindow");
+            LoadSaveElement element = ((ToggleGroup)Play.Get(load, "toggleGroup")).GetComponentsInChildren<LoadSaveElement>()
+                .First(e => !e.IsEmptySlot());
+            element.Toggle.isOn = true;
+            ((Button)Play.Get(load, "loadButton")).onClick.Invoke();
+            yield return () => SaveHandler.MarkedToLoadSave;
+            Assert.Equal(saved, SaveHandler.LastMapPlayed);
+        }
+
+        private static IEnumerable<Func<bool>> SendBugReport()
+        {
+            yield return Play.Started;
+            // The report server listens on this machine, where the config points the game.
+            using var server = new LocalServer(path => (200, new byte[0]));
+            Configs.GetConfig<GameOpsReporterConfig>().serverUrl = server.Url + "/report";
+            Play.Call(OpenEscMenu(), "ShowBugReporter");
+            var window = Object.FindObjectOfType<BugReportWindow>();
+            yield return () => window.GetComponent<Canvas>().enabled;
+            ((TMP_InputField)Play.Get(window, "titleInputField")).text = "Squad stuck";
+            ((Button)Play.Get(window, "sendBtn")).onClick.Invoke();
+            yield return () => !window.GetComponent<Canvas>().enabled;
+            Assert.Equal(new[] { "/report" }, server.Requests);
+            Assert.Equal(string.Empty, ((TextMeshProUGUI)Play.Get(window, "resultErrorTxt")).text);
+        }
+    }
+}

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Earth;
+using GameCustomization;
+using GameInput;
+using MapOperator.Runtime.Data.Dto;
+using MapOperator.Runtime.Geography.Coordinates;
+using MapOperator.Runtime.TileSelector.CityFinder;
+using TMPro;
+using UI;
+using UI.EscMenu;
+using UITools;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class MenuWindowsTests
+    {
+        [Fact]
+        public void NewGameSearchesACityAndListsWhatTheServerFound() => Play.Run(SearchCity, "");
+
+        [Fact]
+        public void CustomisedValuesReachTheStartedGame() => Play.Run(CustomiseThenStart, "");
+
+        [Fact]
+        public void CreditsOpenWithTheirKeysAndCloseWithTheBackButton() => Play.Run(OpenAndCloseCredits, "");
+
+        [Fact]
+        public void ClickingTheGlobeOpensTheTileGridThere() => Play.Run(ClickGlobe, "");
+
+        private static bool InMenu()
+        {
+            MenuCanvas menu = Object.FindObjectOfType<MenuCanvas>();
+            return menu != null && menu.isActiveAndEnabled;
+        }
+
+        private static IEnumerable<Func<bool>> SearchCity()
+        {
+            yield return InMenu;
+            Play.Call(Object.FindObjectOfType<MenuCanvas>(), "ShowCitySearch");
+            Assert.True(FreeGamePanel.Activated);
+            var view = Object.FindObjectOfType<CityFinderView>();
+            CitySuggestion[] found = null;
+            ((CityFinder)Play.Get(view, "_cityFinder")).OnCitySuggestionsFound += suggestions => found = suggestions;
+            var input = (TMP_InputField)Play.Get(view, "inputField");
+            input.text = "gdansk";
+            input.onEndEdit.Invoke(input.text);
+            ((Button)Play.Get(view, "searchButton")).onClick.Invoke();
+            yield return () => found != null;
+            yield return Play.Frames(1);
+            var results = (Transform)Play.Get(view, "CitySugestionButtonParent");
+            Assert.Equal(found.Count(suggestion => suggestion.context != null), results.childCount);
+        }
+
+        private static IEnumerable<Func<bool>> CustomiseThenStart()
+        {
+            yield return InMenu;
+            yield return Play.Frames(2);
+            var difficulty = Object.FindObjectOfType<DifficultyLevel>();
+            ((Slider)Play.Get(difficulty, "peopleSlider")).value = 2;
+            ((Slider)Play.Get(difficulty, "hordesNumberSlider")).value = 0;
+            ((TMP_InputField)Play.Get(Object.FindObjectOfType<NamesSettings>(), "zoneInputField")).text = "Harbour Zone";
+
+            // The grid's start button loads the selected tile.
+            var grid = Object.FindObjectOfType<TilesGridController>();
+            grid.Init(new GoogleGeoTileCoordinate(9404, 12519, 15), 15, false, true);
+            yield return () => grid.tileSelector.CurrentTileCoord.x == 9404;
+            grid.LoadTile();
+            yield return Play.Started;
+            var customize = ProjectContext.Instance.Container.Resolve<GameCustomize>();
+            Assert.Equal(2f, customize.PeopleCountMultiplier);
+            Assert.Equal(0.5f, customize.HordeSizeMultiplier);
+            Assert.Equal("Harbour Zone", customize.ZoneName);
+        }
+
+        private static IEnumerable<Func<bool>> OpenAndCloseCredits()
+        {
+            yield return InMenu;
+            var menu = Object.FindObjectOfType<MenuCanvas>();
+            var credits = (CreditsWindow)Play.Get(menu, "_creditsWindow");
+            var keyboards = ProjectContext.Instance.Container.Resolve<KeyboardControllersManager>();
+            Play.Call(menu, "ShowCredits");
+            yield return Play.Frames(1);
+            Assert.True(credits.gameObject.activeSelf);
+            Assert.IsType<CreditsKeyboardController>(Play.Get(keyboards, "_activeKeyboardController"));
+            ((Button)Play.Get(credits, "backButton")).onClick.Invoke();
+            Assert.False(credits.gameObject.activeSelf);
+            Assert.IsType<EmptyKeyboardController>(Play.Get(keyboards, "_activeKeyboardController"));
+        }
+
+        private static IEnumerable<Func<bool>> ClickGlobe()
+        {
+            yield return InMenu;
+            yield return Play.Frames(2);
+            var earth = Object.FindObjectOfType<EarthManager>();
+            var grid = Object.FindObjectOfType<TilesGridController>();
+            // The point of the globe's surface at 39.05 N, 76.68 W, inside tile 9404/12519.
+            float latitude = 39.05f * Mathf.Deg2Rad, longitude = -76.68f * Mathf.Deg2Rad;
+            var surface = new Vector3(Mathf.Cos(latitude) * Mathf.Sin(longitude), Mathf.Sin(latitude), Mathf.Cos(latitude) * Mathf.Cos(longitude));
+            var hit = new RaycastResult { gameObject = earth.gameObject, worldPosition = earth.transform.TransformPoint(surface) };
+            earth.OnPointerClick(new PointerEventData(EventSystem.current) { pointerPressRaycast = hit });
+            Assert.Equal(39.05f, earth.ClickedLatLon.Value.x, 3);
+            yield return () => grid.TilerViewReady;
+            Assert.True(grid.IsActive);
+            Assert.NotNull(grid.tileSelector);
+        }
+    }
+}
