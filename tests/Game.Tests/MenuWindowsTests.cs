@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Earth;
 using GameCustomization;
@@ -10,6 +11,7 @@ using MapOperator.Runtime.TileSelector.CityFinder;
 using TMPro;
 using UI;
 using UI.EscMenu;
+using UI.EscapeWindow;
 using UITools;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -33,6 +35,9 @@ namespace Game.Tests
 
         [Fact]
         public void ClickingTheGlobeOpensTheTileGridThere() => Play.Run(ClickGlobe, "");
+
+        [Fact]
+        public void PickedLanguageChangesTheTextsAndIsKept() => Play.Run(PickLanguage, "");
 
         private static bool InMenu()
         {
@@ -92,6 +97,31 @@ namespace Game.Tests
             ((Button)Play.Get(credits, "backButton")).onClick.Invoke();
             Assert.False(credits.gameObject.activeSelf);
             Assert.IsType<EmptyKeyboardController>(Play.Get(keyboards, "_activeKeyboardController"));
+        }
+
+        private static IEnumerable<Func<bool>> PickLanguage()
+        {
+            yield return InMenu;
+            // Two languages with the settings' own label, in a localisation folder of this game's own.
+            string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
+            string folder = Path.Combine(assets, "Localization");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "_LanguageList.txt"), "en,English\npl,Polski");
+            File.WriteAllText(Path.Combine(folder, "en.csv"), "Code.settings.language,Language\n");
+            File.WriteAllText(Path.Combine(folder, "pl.csv"), "Code.settings.language,Język\n");
+            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", assets);
+
+            var menu = Object.FindObjectOfType<MenuCanvas>();
+            Play.Call(menu, "ShowSettings");
+            yield return Play.Frames(1);
+            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
+            var picker = ((GameObject)Play.Get(settings, "languageController")).GetComponent<LanguageSelectionView>();
+            var dropdown = (TMP_Dropdown)Play.Get(picker, "dropdown");
+            Assert.Equal(new[] { "English", "Polski" }, dropdown.options.Select(option => option.text));
+            dropdown.value = 1;
+            Assert.Equal("Język", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
+            ((Button)Play.Get(picker, "applyButton")).onClick.Invoke();
+            Assert.Equal("pl", PlayerPrefs.GetString(Language.LEManager.LanguagePrefsKey));
         }
 
         private static IEnumerable<Func<bool>> ClickGlobe()
