@@ -12,8 +12,8 @@ using Newtonsoft.Json;
 namespace MapServer
 {
     /// <summary>
-    /// Listens on a base URL and answers: data tiles with one building, the statistics of that
-    /// building, blank graphic tiles, flat elevation tiles, no search or city results, a biome with
+    /// Listens on a base URL and answers: data tiles with a building, a street, a park and rubble,
+    /// their statistics, blank graphic tiles, flat elevation tiles, no search or city results, a biome with
     /// the seasons of the hemisphere, a year of dry calm weather with a temperature that follows
     /// the latitude and the season, a look-up of no known place, and the status check.
     /// </summary>
@@ -85,7 +85,8 @@ namespace MapServer
                     json = new
                     {
                         buildings = new { count = 1, totalArea = side * side, totalVolume = side * side * Levels * 3 },
-                        landusages = new object[0], amenities = new object[0], roads = new object[0], places = new object[0], connections = 0
+                        landusages = new[] { new { type = "park", area = 1f / 16 } }, amenities = new object[0],
+                        roads = new[] { new { type = "residential", count = 1 } }, places = new object[0], connections = 0
                     };
                     break;
                 case "tiles":
@@ -130,27 +131,50 @@ namespace MapServer
 
         /// <summary>
         /// A tile with one plain building at its centre, a square of a fortieth of the tile side,
-        /// so every tile has a building that can become the headquarters.
+        /// so every tile has a building that can become the headquarters; a street across it a
+        /// quarter side south of the centre, running on into the tiles beside it; a park in its
+        /// north-east quarter; and three heaps of rubble by the street, in the form the game's
+        /// debris generator reads.
         /// </summary>
         private static object DataTile(int z, int x, int y)
         {
             double tile = 2 * HalfWorld / (1 << z);
             double centerX = (x + 0.5) * tile - HalfWorld;
             double centerY = HalfWorld - (y + 0.5) * tile;
-            double half = tile / 80;
-            var ring = new[] { (-1, -1), (1, -1), (1, 1), (-1, 1), (-1, -1) }
-                .Select(corner => new { X = centerX + corner.Item1 * half, Y = centerY + corner.Item2 * half });
+            long id = ((long)z << 48) | ((long)x << 24) | (long)y;
+            // A point at an offset from the centre, in tile sides.
+            Func<double, double, object> at = (dx, dy) => new { X = centerX + dx * tile, Y = centerY + dy * tile };
+            Func<double, double, double, object[]> square = (dx, dy, half) => new[] { (-1, -1), (1, -1), (1, 1), (-1, 1), (-1, -1) }
+                .Select(corner => at(dx + corner.Item1 * half, dy + corner.Item2 * half)).ToArray();
             var building = new
             {
-                id = ((long)z << 48) | ((long)x << 24) | (long)y,
+                id,
                 tags = new Dictionary<string, string> { { "building", "yes" }, { "building:levels", Levels.ToString() } },
-                geometry = new[] { new { polygon = new { points = ring }, holes = new object[0] } }
+                geometry = Geometry(square(0, 0, 1.0 / 80))
             };
+            var road = new
+            {
+                id = id | 1L << 53,
+                tags = new Dictionary<string, string> { { "highway", "residential" } },
+                geometry = Geometry(new[] { at(-0.5, -0.25), at(0.5, -0.25) })
+            };
+            var park = new { id = id | 2L << 53, tags = new Dictionary<string, string> { { "leisure", "park" } }, geometry = Geometry(square(0.25, 0.25, 0.125)) };
+            var rubble = Enumerable.Range(0, 3).Select(i => new
+            {
+                id = id | (3L + i) << 53,
+                tags = new Dictionary<string, string> { { "debris", "yes" }, { "rotation", (i * 120).ToString() }, { "scale", "1" } },
+                point = at(-0.25 + i * 0.1, -0.2)
+            });
             return new
             {
                 tile = new { Tx = x, Ty = y, Zoom = z },
-                points = new object[0], ways = new object[0], areas = new object[0], buildings = new[] { building }, roads = new object[0]
+                points = rubble, ways = new object[0], areas = new[] { park }, buildings = new[] { building }, roads = new[] { road }
             };
+        }
+
+        private static object Geometry(object[] points)
+        {
+            return new[] { new { polygon = new { points }, holes = new object[0] } };
         }
 
         /// <summary>The side of a tile's building in metres on the ground.</summary>
