@@ -1,4 +1,4 @@
-// Stand-in for the game's map servers: answers each map request with the plainest valid reply computed from the request (no map data is held).
+// Stand-in for the game's map servers: answers each map request with the plainest valid reply computed from the request, and searches from a small gazetteer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,12 +8,14 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace MapServer
 {
     /// <summary>
     /// Listens on a base URL and answers: data tiles with a building, a street, a park and rubble,
-    /// their statistics, blank graphic tiles, flat elevation tiles, no search or city results, a biome with
+    /// their statistics, blank graphic tiles, flat elevation tiles, searches from a small gazetteer,
+    /// no reverse look-up or city results, a biome with
     /// the seasons of the hemisphere, a year of dry calm weather with a temperature that follows
     /// the latitude and the season, a look-up of no known place, and the status check.
     /// </summary>
@@ -26,6 +28,10 @@ namespace MapServer
         private static readonly byte[] GraphicTile = Png(0xE0, 0xE0, 0xE0);
         // Terrain-RGB of height 0: -10000 + (R * 65536 + G * 256 + B) * 0.1.
         private static readonly byte[] ElevationTile = Png(0x01, 0x86, 0xA0);
+
+        // The places a search finds, in the form the game's city search reads.
+        private static readonly JArray Gazetteer = JArray.Parse(
+            new StreamReader(typeof(MapServer).Assembly.GetManifestResourceStream("MapServer.Gazetteer.json")).ReadToEnd());
 
         private static HttpListener _listener;
         private static string _basePath = "/";
@@ -96,6 +102,9 @@ namespace MapServer
                     png = ElevationTile;
                     break;
                 case "search":
+                    string query = context.Request.QueryString["q"] ?? "";
+                    json = new { features = Gazetteer.Where(place => ((string)place["text"]).StartsWith(query, StringComparison.OrdinalIgnoreCase)) };
+                    break;
                 case "reverse":
                     json = new { features = new object[0] };
                     break;
