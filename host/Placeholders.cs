@@ -23,6 +23,7 @@ namespace Host
         private const int MaxDepth = 8;
         private static readonly Assembly Game = typeof(Config).Assembly;
         private static readonly Dictionary<Type, Object> _assets = new Dictionary<Type, Object>();
+        private static readonly Dictionary<string, Object> _named = new Dictionary<string, Object>();
         private static Transform _assetRoot;
         private readonly Dictionary<Type, Object> _scene = new Dictionary<Type, Object>();
         private readonly HashSet<Type> _held = new HashSet<Type>();
@@ -47,11 +48,12 @@ namespace Host
                         // A field named a prefab holds another asset, not a part of its owner.
                         bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
-                        // Fields of one class that hold the same type hold different objects (its buttons, its panels), and a
-                        // transform field names a part of the object (a parent for content, an anchor), not the object itself.
-                        bool own = fields.Count(f => f.FieldType == field.FieldType) > 1 || typeof(Transform).IsAssignableFrom(field.FieldType);
-                        // A component its owner's object carries is the one a reference to that type means.
-                        value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType) ? null
+                        // Fields of one class that hold the same type hold different objects (its buttons, its panels).
+                        bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
+                        // A component its owner's object carries is the one a reference to that type means; a plain
+                        // Transform field names another object (a container, a point), as a script has its own transform.
+                        value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType)
+                            || field.FieldType == typeof(Transform) ? null
                             : owner.GetComponent(field.FieldType);
                         // A part's reference to a game component that an object above it carries is that one (a unit's
                         // movement and its unit).
@@ -90,6 +92,26 @@ namespace Host
         public object Make(Type type, bool asset = true)
         {
             return Make(type, type.Name, null, asset, 0);
+        }
+
+        /// <summary>
+        /// One of several assets of a type, by its own name, which the game looks it up by: "GroupDraft/player" has its
+        /// data in GroupDraft/player.json.
+        /// </summary>
+        public object Make(Type type, string name)
+        {
+            string path = type.Name + "/" + name;
+            if (!_named.TryGetValue(path, out Object made))
+            {
+                made = (Object)Activator.CreateInstance(type, true);
+                made.name = name;
+                _named[path] = made;
+                Load(made, path);
+                Fill(made, null, true);
+                Call(made, "Awake");
+                Call(made, "OnEnable");
+            }
+            return made;
         }
 
         private object Make(Type type, string name, Transform owner, bool asset, int depth, Type[] carried = null, bool own = false)
@@ -211,10 +233,10 @@ namespace Host
             return made;
         }
 
-        /// <summary>Overwrites an asset with the game's data for its type, a JSON file in the data folder, where there is one.</summary>
-        public static void Load(object asset)
+        /// <summary>Overwrites an asset with the game's data for its type (or the named one), a JSON file in the data folder, where there is one.</summary>
+        public static void Load(object asset, string name = null)
         {
-            string path = Path.Combine(Application.dataPath, asset.GetType().Name + ".json");
+            string path = Path.Combine(Application.dataPath, (name ?? asset.GetType().Name) + ".json");
             if (File.Exists(path))
             {
                 DataReader.Populate(File.ReadAllText(path), asset);
