@@ -60,6 +60,7 @@ namespace Game.Tests
             yield return () => found != null;
             yield return Play.Frames(1);
             var results = (Transform)Play.Get(view, "CitySugestionButtonParent");
+            Assert.NotEmpty(found);
             Assert.Equal(found.Count(suggestion => suggestion.context != null), results.childCount);
         }
 
