@@ -90,6 +90,7 @@ namespace Host
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
             ["BugReporterInstaller._bugReportWindow"] = new[] { typeof(BugReportWindow), typeof(Canvas) },
+            ["GameInstaller.mapIssueSelectionPopup"] = new[] { typeof(MapIssuePopupController), typeof(Canvas) },
             ["SettingsWindow.languageController"] = new[] { typeof(LanguageSelectionView) },
             ["SaveUIConfig.loadPanelElement"] = new[] { typeof(LoadPanelElement), typeof(UnityEngine.UI.Toggle) },
             ["SaveUIConfig.savePanelElement"] = new[] { typeof(SavePanelElement), typeof(UnityEngine.UI.Toggle) },
