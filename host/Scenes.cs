@@ -128,6 +128,7 @@ namespace Host
                 new[] { typeof(SuggestedPanelController) }, new[] { typeof(GameCustomization.DifficultyLevel) },
                 new[] { typeof(GameCustomization.NamesSettings) }, new[] { typeof(GameCustomization.StartMonthSettings) },
                 new[] { typeof(GameCustomization.StoryEvents) }, new[] { typeof(GameCustomization.TutorialEvents) },
+                new[] { typeof(GameCustomization.Emblem.Emblem) },
                 new[] { typeof(UI.CreditsWindow) }, new[] { typeof(GameInput.CreditsKeyboardController) }));
             // The game: its main camera, the pathfinder with its navmesh, the units' movement simulator, the dialogue panel,
             // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset, the expedition
