@@ -38,6 +38,7 @@ namespace Game.Tests
             start.Environment["HOST_FRAMES"] = frames.ToString();
             start.Environment["HOST_DT"] = "0.05";
             start.Environment["UNITY_PERSISTENT_DATA_PATH"] = data;
+            start.Environment["USERPROFILE"] = data;
             try
             {
                 using var game = Process.Start(start);
