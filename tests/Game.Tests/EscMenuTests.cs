@@ -85,6 +85,7 @@ namespace Game.Tests
             ((Button)Play.Get(load, "loadButton")).onClick.Invoke();
             yield return () => SaveHandler.MarkedToLoadSave;
             Assert.Equal(saved, SaveHandler.LastMapPlayed);
+            yield return Play.Started;
         }
 
         private static IEnumerable<Func<bool>> SendBugReport()
