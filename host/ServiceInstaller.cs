@@ -5,8 +5,8 @@ using Object = UnityEngine.Object;
 namespace Host
 {
     /// <summary>
-    /// Binds, one instance each with their interfaces, the plain services that the project context
-    /// held and that no installer of the game binds, and the assets it held, each by its type.
+    /// Binds, one instance each with their interfaces, the plain services that the project context or a
+    /// scene's context held and that no installer of the game binds, and the assets it held, each by its type.
     /// </summary>
     public class ServiceInstaller : MonoInstaller
     {
