@@ -10,7 +10,8 @@ namespace Host
     /// <summary>
     /// Reads the game's data into an asset as the editor saved it: the fields Unity serializes, and a reference
     /// written as the name of a game class, which gets the placeholder of that class (a GameObject field gets
-    /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip".
+    /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip"; a field of an abstract type names the
+    /// class it holds with "$type", as Odin saved it.
     /// </summary>
     public static class DataReader
     {
@@ -21,6 +22,7 @@ namespace Host
             ContractResolver = new JsonUtility.FieldsResolver(),
             Converters = { new NamedReference() },
             ObjectCreationHandling = ObjectCreationHandling.Replace,
+            TypeNameHandling = TypeNameHandling.Auto,
         };
 
         public static void Populate(string json, object target)
