@@ -21,6 +21,8 @@ namespace Game.Tests
             // A click on the globe at Longyearbyen, where the buildings are few and small, then on its tile.
             Play.Call(grid, "EarthManager_OnClickLatLon", 78.22f, 15.65f);
             yield return () => grid.TilerViewReady;
+            // The tiler clears its selection a frame after it opens.
+            yield return Play.Frames(2);
             ((MapTiler.TileSelector)Play.Get(grid, "tileSelector")).Select(new Vector3Int(17808, 4537, 15));
             grid.ValidateCurrentTile();
             var popup = Object.FindObjectOfType<DecisionPopupController>();
