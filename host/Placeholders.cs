@@ -69,6 +69,11 @@ namespace Host
                         // A struct or serializable class, written in the data or not, has its missing fields filled too.
                         Fill(value, owner, asset, depth + 1);
                     }
+                    if (value is Component)
+                    {
+                        // A prefab part's own data, by its owner's class and field: SettingsWindow.targetFramerateDropdown.json.
+                        Load(value, t.Name + "." + field.Name);
+                    }
                     if (value != null)
                     {
                         field.SetValue(target, value);

@@ -21,7 +21,7 @@ namespace TMPro
                 this.text = text;
             }
 
-            public string text { get; set; }
+            public string text;
         }
 
         [Serializable]
@@ -29,7 +29,7 @@ namespace TMPro
         {
         }
 
-        private List<OptionData> _options = new List<OptionData>();
+        [SerializeField] private List<OptionData> _options = new List<OptionData>();
         private int _value;
 
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
