@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using Cameras;
+using TileMapSystemCamera.Input;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CameraKeysTests
+    {
+        /// <summary>The camera keys the player holds, as the camera's input reads them.</summary>
+        private sealed class Keys : ITmsCameraInput
+        {
+            public Vector2 Move;
+            public float Zoom;
+
+            public Vector2 GetMousePosition() => new Vector2(Screen.width / 2f, Screen.height / 2f);
+            public Vector2 GetMovementDirection() => Move;
+            public float GetZoomDelta() => Zoom;
+            public float GetRotationDelta() => 0f;
+            public bool DoubleClicked() => false;
+            public bool IsHoldingPrimaryInput() => false;
+            public bool IsHoldingMiddleButton() => false;
+            public bool Clicked() => false;
+        }
+
+        [Fact]
+        public void CameraKeysMoveAndZoomTheCamera() => Play.Run(MoveAndZoom);
+
+        private static IEnumerable<Func<bool>> MoveAndZoom()
+        {
+            yield return Play.Started;
+            GameCamera camera = GameCamera.Active;
+            yield return () => !camera.IsMovingToCustomPosition;
+            var keys = new Keys { Move = Vector2.right };
+            camera.Input = keys;
+            Vector3 start = camera.transform.position;
+            yield return Play.Frames(10);
+            keys.Move = Vector2.zero;
+            Assert.True(camera.transform.position.x > start.x + 10f, start + " to " + camera.transform.position);
+
+            // The zoom key pressed once takes the camera, which starts as low as it goes, up by a tenth of its height range.
+            keys.Zoom = 0.1f;
+            yield return Play.Frames(1);
+            keys.Zoom = 0f;
+            yield return Play.Frames(40);
+            Assert.True(camera.transform.position.y > start.y + 50f, start + " to " + camera.transform.position);
+        }
+    }
+}
