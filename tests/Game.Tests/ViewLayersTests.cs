@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using Controllers;
+using Gameplay.MapLayers;
+using ScriptableObjectScripts.UI;
+using UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class ViewLayersTests
+    {
+        [Fact]
+        public void ViewLayerKeysHideAndShowTheUiAndLabels() => Play.Run(ToggleLayers);
+
+        private static IEnumerable<Func<bool>> ToggleLayers()
+        {
+            yield return Play.Started;
+            BuildingMenuCanvas buildingMenu = Object.FindObjectOfType<BuildingMenuCanvas>();
+            yield return () => buildingMenu.gameObject.activeSelf;
+            // What the ToggleUI and ToggleLabels keys call.
+            var keyboards = (Dictionary<Type, GameInput.KeyboardControllerBase>)Play.Get(
+                Zenject.ProjectContext.Instance.Container.Resolve<GameInput.KeyboardControllersManager>(), "_keyboards");
+            var layers = (ViewLayerSwitch)Play.Get(keyboards[typeof(GameKeysController)], "_scavengeViewLayerSwitch");
+            layers.SwitchLayerView(ViewLayerGroupId.UIGroup);
+            Assert.False(buildingMenu.gameObject.activeSelf);
+            Assert.False(ViewLayersController.ViewLayersData.IsSpecificLayerActive(SpecificViewLayerType.SquadsIconLayer));
+            layers.SwitchLayerView(ViewLayerGroupId.UIGroup);
+            Assert.True(buildingMenu.gameObject.activeSelf);
+
+            layers.SwitchLayerView(ViewLayerGroupId.LabelsGroup);
+            Assert.True(ViewLayersController.ViewLayersData.IsSpecificLayerActive(SpecificViewLayerType.LabelsLayer));
+        }
+    }
+}
