@@ -32,7 +32,7 @@ namespace Game.Tests
                 continueButton.button.onClick.Invoke();
                 return popup.CurrentContainerLabel != null;
             };
-            Assert.Contains("tooFewBuildings", popup.CurrentContainerLabel);
+            Assert.Contains("too few buildings", popup.CurrentContainerLabel);
             Assert.Equal(0f, ((CanvasGroup)Play.Get(Object.FindObjectOfType<GameCustomizeController>(), "group")).alpha);
         }
     }
