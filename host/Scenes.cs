@@ -149,6 +149,13 @@ namespace Host
             {
                 Resources.Register(resource.Key, (Object)fill.Make(resource.Value));
             }
+            // The text files of its Resources folder (the events system's JSON), by their path without the extension.
+            string resources = System.IO.Path.Combine(Application.dataPath, "Resources");
+            foreach (string file in System.IO.Directory.GetFiles(resources, "*", System.IO.SearchOption.AllDirectories))
+            {
+                Resources.Register(System.IO.Path.ChangeExtension(System.IO.Path.GetRelativePath(resources, file), null),
+                    new TextAsset(System.IO.File.ReadAllText(file)));
+            }
             ProjectContext context = ProjectContext.Instance;
             GameObject go = context.gameObject;
             go.SetActive(false);

@@ -9,10 +9,14 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
 
-        /// <summary>Stand-in only: makes an asset loadable at a Resources path (no extension, '/' separated).</summary>
+        /// <summary>Stand-in only: makes an asset loadable at a Resources path (no extension, '/' separated), named as its file is.</summary>
         public static void Register(string path, Object asset)
         {
             _assets[Normalize(path)] = asset;
+            if (asset != null)
+            {
+                asset.name = Normalize(path).Split('/').Last();
+            }
         }
 
         public static T Load<T>(string path) where T : Object
