@@ -79,6 +79,7 @@ namespace Host
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
             ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
+            ["SuggestedPanelController.labelPrefab"] = new[] { typeof(SuggestedLabel), typeof(UITools.EventTriggerComponent) },
             ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
