@@ -68,9 +68,12 @@ namespace Game.Tests
         {
             yield return InMenu;
             yield return Play.Frames(2);
+            // The highest people and resources, the fewest hordes, October.
             var difficulty = Object.FindObjectOfType<DifficultyLevel>();
-            ((Slider)Play.Get(difficulty, "peopleSlider")).value = 2;
+            ((Slider)Play.Get(difficulty, "peopleSlider")).value = 4;
+            ((Slider)Play.Get(difficulty, "resourcesSlider")).value = 4;
             ((Slider)Play.Get(difficulty, "hordesNumberSlider")).value = 0;
+            ((TMP_Dropdown)Play.Get(Object.FindObjectOfType<StartMonthSettings>(), "dropdown")).value = 1;
             ((TMP_InputField)Play.Get(Object.FindObjectOfType<NamesSettings>(), "zoneInputField")).text = "Harbour Zone";
 
             // The grid's start button loads the selected tile.
@@ -80,9 +83,12 @@ namespace Game.Tests
             grid.LoadTile();
             yield return Play.Started;
             var customize = ProjectContext.Instance.Container.Resolve<GameCustomize>();
-            Assert.Equal(2f, customize.PeopleCountMultiplier);
-            Assert.Equal(0.5f, customize.HordeSizeMultiplier);
+            Assert.Equal((2f, 2f, 0.5f, DifficultyLevelCalculator.DifficultyLevel.VeryEasy), (customize.PeopleCountMultiplier,
+                customize.ResourcesFoundQuantityMultiplier, customize.HordeSizeMultiplier, customize.DifficultyLevel));
             Assert.Equal("Harbour Zone", customize.ZoneName);
+            // Twice the 50 adults and 4 children of a default game.
+            Assert.Equal(108, Controllers.CharacterLogic.CitizensController.CitizensCount);
+            Assert.Equal(10, ((Controllers.Time.TimeController)Play.Get(Object.FindObjectOfType<GameManager>(), "timer")).Month);
         }
 
         private static IEnumerable<Func<bool>> OpenAndCloseCredits()
