@@ -41,10 +41,14 @@ namespace Game.Tests
             Assert.True(esc.IsOpen);
             Assert.True(TimeController.IsPaused);
 
-            // Settings: a changed value is reported to the UI analytics and can be applied; Reset brings the defaults back.
+            // Settings: a chosen frame rate is applied and saved; Reset brings the defaults back.
             Play.Call(esc, "ShowSettings");
             yield return Play.Frames(1);
             var settings = (SettingsWindow)Play.Get(esc, "_settingsWindow");
+            ((TMP_Dropdown)Play.Get(settings, "targetFramerateDropdown")).value = 0;
+            ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
+            Assert.Equal(30, Application.targetFrameRate);
+            Assert.Contains("\"FrameRateTarget\": 30", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
             var units = (TMP_Dropdown)Play.Get(settings, "unitsDropdown");
             units.value = (int)MeasurementUnits.Imperial;
             Assert.True(((Button)Play.Get(settings, "applyButton")).interactable);

@@ -109,6 +109,17 @@ namespace Game.Tests
         private static IEnumerable<Func<bool>> PickLanguage()
         {
             yield return InMenu;
+            var menu = Object.FindObjectOfType<MenuCanvas>();
+            Play.Call(menu, "ShowSettings");
+            yield return Play.Frames(1);
+            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
+            var picker = ((GameObject)Play.Get(settings, "languageController")).GetComponent<LanguageSelectionView>();
+            var dropdown = (TMP_Dropdown)Play.Get(picker, "dropdown");
+            // The shipped language is listed and its labels show text.
+            Assert.Equal(new[] { "English" }, dropdown.options.Select(option => option.text));
+            Assert.Equal("Sound", ((TextMeshProUGUI)Play.Get(settings, "soundLabel")).text);
+            settings.CloseWindow();
+
             // Two languages with the settings' own label, in a localisation folder of this game's own.
             string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
             string folder = Path.Combine(assets, "Localization");
@@ -118,12 +129,8 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(folder, "pl.csv"), "Code.settings.language,Język\n");
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", assets);
 
-            var menu = Object.FindObjectOfType<MenuCanvas>();
             Play.Call(menu, "ShowSettings");
             yield return Play.Frames(1);
-            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
-            var picker = ((GameObject)Play.Get(settings, "languageController")).GetComponent<LanguageSelectionView>();
-            var dropdown = (TMP_Dropdown)Play.Get(picker, "dropdown");
             Assert.Equal(new[] { "English", "Polski" }, dropdown.options.Select(option => option.text));
             dropdown.value = 1;
             Assert.Equal("Język", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
