@@ -50,8 +50,10 @@ namespace Host
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
-                        // A component its owner's object carries is the one a reference to that type means.
-                        value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType) ? null
+                        // A component its owner's object carries is the one a reference to that type means; a plain
+                        // Transform field names another object (a container, a point), as a script has its own transform.
+                        value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType)
+                            || field.FieldType == typeof(Transform) ? null
                             : owner.GetComponent(field.FieldType);
                         // A part's reference to a game component that an object above it carries is that one (a unit's
                         // movement and its unit).
@@ -60,14 +62,21 @@ namespace Host
                         {
                             value = up.GetComponent(field.FieldType);
                         }
+                        // An installer's reference to a live object of its scene or context is built beside it.
+                        bool live = Scenes.LiveReferences.Contains(t.Name + "." + field.Name);
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
-                            : Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own));
+                            : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
                     }
                     else if ((field.FieldType.IsValueType || field.FieldType.IsSerializable) && !field.FieldType.IsEnum
                         && !typeof(Object).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == Game && depth < MaxDepth)
                     {
                         // A struct or serializable class, written in the data or not, has its missing fields filled too.
                         Fill(value, owner, asset, depth + 1);
+                    }
+                    if (value is Component)
+                    {
+                        // A prefab part's own data, by its owner's class and field: SettingsWindow.targetFramerateDropdown.json.
+                        Load(value, t.Name + "." + field.Name);
                     }
                     if (value != null)
                     {
@@ -169,6 +178,8 @@ namespace Host
             if (shared && known.TryGetValue(type, out Object made) && made != null
                 && (owner == null || !(made is Component part) || Top(part.transform) == Top(owner)))
             {
+                // One referred to first from elsewhere still carries what its prefab carried.
+                Carry((made as Component)?.gameObject, carried);
                 return made;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -181,13 +192,7 @@ namespace Host
             {
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
-                foreach (Type beside in carried ?? Type.EmptyTypes)
-                {
-                    if (go.GetComponent(beside) == null)
-                    {
-                        go.AddComponent(beside);
-                    }
-                }
+                Carry(go, carried);
                 Load(made);
                 if (made is Selectable control)
                 {
@@ -202,7 +207,9 @@ namespace Host
             }
             else
             {
-                made = type.GetConstructor(Type.EmptyTypes) == null ? null : (Object)Activator.CreateInstance(type);
+                // A material is blank, as missing art.
+                made = type == typeof(Material) ? new Material((Shader)null)
+                    : type.GetConstructor(Type.EmptyTypes) == null ? null : (Object)Activator.CreateInstance(type);
             }
             if (made == null)
             {
@@ -238,6 +245,17 @@ namespace Host
             if (File.Exists(path))
             {
                 DataReader.Populate(File.ReadAllText(path), asset);
+            }
+        }
+
+        private static void Carry(GameObject go, Type[] carried)
+        {
+            foreach (Type beside in go == null ? Type.EmptyTypes : carried ?? Type.EmptyTypes)
+            {
+                if (go.GetComponent(beside) == null)
+                {
+                    go.AddComponent(beside);
+                }
             }
         }
 
