@@ -46,7 +46,8 @@ namespace Host
                     if (value == null)
                     {
                         // A field named a prefab holds another asset, not a part of its owner.
-                        bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+                        bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
+                            || Scenes.PrefabReferences.Contains(t.Name + "." + field.Name);
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;

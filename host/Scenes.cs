@@ -49,12 +49,18 @@ namespace Host
             ["TransmissionImportList"] = typeof(StringListScriptableObject),
         };
 
+        // A main menu button swaps its sprites as the pointer enters, leaves and presses it.
+        private static readonly Type[] MenuButton = { typeof(UI.EscMenu.MenuButton), typeof(UI.MenuButtonSpriteChanger) };
+
         /// <summary>
         /// What the prefabs that serialized fields name carried, by the field's class and name: the first component
         /// is the one the field holds (a GameObject field's prefab is found by it), the others sit beside it.
         /// </summary>
         public static readonly Dictionary<string, Type[]> PrefabComponents = new Dictionary<string, Type[]>
         {
+            ["MenuCanvas.continueGameBtn"] = MenuButton, ["MenuCanvas.newGameBtn"] = MenuButton, ["MenuCanvas.bugReportBtn"] = MenuButton,
+            ["MenuCanvas.loadGameBtn"] = MenuButton, ["MenuCanvas.settingsBtn"] = MenuButton, ["MenuCanvas.extrasBtn"] = MenuButton,
+            ["MenuCanvas.exitBtn"] = MenuButton, ["MenuCanvas.creditsBtn"] = MenuButton,
             ["GameInstaller.colorSwitcherPrefab"] = new[] { typeof(ColorSwitcher) },
             ["GameInstaller.lightControllerPrefab"] = new[] { typeof(LightController) },
             ["LightController.godRay"] = new[] { typeof(ParticleSystem) },
@@ -96,7 +102,16 @@ namespace Host
             ["SaveUIConfig.savePanelElement"] = new[] { typeof(SavePanelElement), typeof(UnityEngine.UI.Toggle) },
             ["PathLinesInstaller.prefab"] = new[] { typeof(Navigation.Paths.PathLine), typeof(LineRenderer) },
             ["TimePanelView.clockPrefab"] = new[] { typeof(ClockUI) },
+            ["TilesGridController.tileSelectorPref"] = new[] { typeof(MapTiler.TileSelector), typeof(MapTiler.TileSelectorAudioPlayer) },
+            ["TilesGridController.tileHQMarker"] = new[] { typeof(RectTransform), typeof(MapTiler.HQMarker) },
+            ["MoreSettingsButton.moreSettingsPanel"] = new[] { typeof(GameCustomization.MoreSettings) },
+            ["SteamButtonAnimation.followButtonContainer"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["AdaptConfig.emblemPrefab"] = new[] { typeof(GameEmblem), typeof(MeshRenderer) },
+            ["UIEmblem.graphic"] = new[] { typeof(UnityEngine.UI.Image) },
         };
+
+        /// <summary>Fields, by class and name, that hold a prefab though their name doesn't say so.</summary>
+        public static readonly HashSet<string> PrefabReferences = new HashSet<string> { "TilesGridController.tileSelectorPref", "TilesGridController.tileHQMarker" };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
         public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character" };
@@ -111,25 +126,36 @@ namespace Host
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
         {
-            // The intro: its player, the follow check and the consent prompt are wired to the initializer.
-            SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) }));
+            // The intro: its player, the follow check and the consent prompt are wired to the initializer; and the Steam
+            // service's object, kept across scenes.
+            SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) },
+                new[] { typeof(SteamManagerInitializer), typeof(Utilities.DoNotDestroyOnLoadComponent) }));
             // The publisher-follow prompt.
             SceneManager.RegisterScene("PublisherFollow", () => Build(new[] { typeof(FollowPublisherChecker) }));
             // The menu: its canvas and console commands, the earth, the city picker with its tile grid and
             // playable-tile overlay, downloaded cities and new-game settings, and the map server status; the city
             // search screen with its downloaded and suggested cities, the new-game customisation controls, and the
-            // credits window with the keyboard controller that the scene's installer bound for it.
-            SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas) },
+            // credits window with the keyboard controller that the scene's installer bound for it; the menu's panel handler,
+            // the search field's controller and tip, the offer to start from the player's location, the chosen tile's report,
+            // more settings, the level's background and emblems, the loading switch, the roadmap, the version title and demo
+            // element that hide themselves, and the follow, Discord, link and store buttons.
+            SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
                 new[] { typeof(GameCustomization.GameCustomizeController) }, new[] { typeof(FreeGamePanel) },
-                new[] { typeof(UITools.CityFinderView) }, new[] { typeof(MapSelector.DownloadedCitiesPanel) },
-                new[] { typeof(SuggestedPanelController) }, new[] { typeof(GameCustomization.DifficultyLevel) },
+                new[] { typeof(UITools.CityFinderView), typeof(Menu.CityFinder.CityFinderController) }, new[] { typeof(MapSelector.DownloadedCitiesPanel) },
+                new[] { typeof(SuggestedPanelController) }, new[] { typeof(GameCustomization.DifficultyLevel), typeof(GameCustomization.LevelBackground) },
                 new[] { typeof(GameCustomization.NamesSettings) }, new[] { typeof(GameCustomization.StartMonthSettings) },
                 new[] { typeof(GameCustomization.StoryEvents) }, new[] { typeof(GameCustomization.TutorialEvents) },
                 new[] { typeof(GameCustomization.Emblem.Emblem) },
-                new[] { typeof(UI.CreditsWindow) }, new[] { typeof(GameInput.CreditsKeyboardController) }));
+                new[] { typeof(UI.CreditsWindow) }, new[] { typeof(GameInput.CreditsKeyboardController) },
+                new[] { typeof(Menu.CityFinder.CityFinderTip) }, new[] { typeof(UI.PlayFromCurrentLocation) }, new[] { typeof(TileSelectConfirmSender) },
+                new[] { typeof(GameCustomization.MoreSettings) }, new[] { typeof(GameCustomization.MoreSettingsButton) },
+                new[] { typeof(GameCustomization.LevelEmblem) }, new[] { typeof(UIEmblem) }, new[] { typeof(LoadingHandlerComponent) },
+                new[] { typeof(Roadmap.RoadmapController) }, new[] { typeof(MenuTitleVersion) }, new[] { typeof(UI.PrologOrDemoUIElement) },
+                new[] { typeof(SteamButtonAnimation) }, new[] { typeof(UI.MainMenu.DemoButtonsBlur) }, new[] { typeof(UI.MainMenu.JoinDiscordButton) },
+                new[] { typeof(UI.MainMenu.OpenLinkButton) }, new[] { typeof(UI.MainMenu.SteamOpenLinkButton) }));
             // The game: its main camera, the pathfinder with its navmesh, the units' movement simulator, the dialogue panel,
             // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset, the expedition
             // pathfinder, the path lines' installer asset and, installed last as it

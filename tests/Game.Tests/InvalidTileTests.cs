@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DecisionPopup;
 using GameCustomization;
+using UI;
 using UITools;
 using UnityEngine;
 using Xunit;
@@ -27,10 +28,11 @@ namespace Game.Tests
             grid.ValidateCurrentTile();
             var popup = Object.FindObjectOfType<DecisionPopupController>();
             var continueButton = (TilerContinueGameButton)Play.Get(grid, "continueButton");
+            // The first start's offer to start from the player's location may show first.
             yield return () =>
             {
                 continueButton.button.onClick.Invoke();
-                return popup.CurrentContainerLabel != null;
+                return popup.CurrentContainerLabel != null && popup.CurrentContainerLabel != PlayFromCurrentLocation.LocationPermissionTranslationKey;
             };
             Assert.Contains("too few buildings", popup.CurrentContainerLabel);
             Assert.Equal(0f, ((CanvasGroup)Play.Get(Object.FindObjectOfType<GameCustomizeController>(), "group")).alpha);

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MapOperator.Runtime.Data.Dto;
+using MapOperator.Runtime.TileSelector.CityFinder;
+using MapTiler;
+using Menu.CityFinder;
+using TMPro;
+using UI.EscMenu;
+using UITools;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class CitySearchScreenTests
+    {
+        [Fact]
+        public void TipHidesOnClickAndAPickedCityIsMarkedThenReportedWhenConfirmed() => Play.Run(PickMarkAndConfirm, "");
+
+        private static IEnumerable<Func<bool>> PickMarkAndConfirm()
+        {
+            yield return () => Object.FindObjectOfType<MenuCanvas>() != null;
+            yield return Play.Frames(2);
+            Play.Call(Object.FindObjectOfType<MenuCanvas>(), "ShowCitySearch");
+            var finder = Object.FindObjectOfType<CityFinderController>();
+            Assert.Equal("Choose your city", ((TextMeshProUGUI)Play.Get(finder, "placeholderLabel")).text);
+            var tip = Object.FindObjectOfType<CityFinderTip>();
+            ((EventTriggerComponent)Play.Get(tip, "inputFieldTrigger")).OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.False(tip.gameObject.activeSelf);
+
+            var view = Object.FindObjectOfType<CityFinderView>();
+            CitySuggestion[] found = null;
+            ((CityFinder)Play.Get(view, "_cityFinder")).OnCitySuggestionsFound += suggestions => found = suggestions;
+            var input = (TMP_InputField)Play.Get(view, "inputField");
+            input.text = "gdansk";
+            input.onEndEdit.Invoke(input.text);
+            ((Button)Play.Get(view, "searchButton")).onClick.Invoke();
+            yield return () => found != null;
+            view.OnSuggestionSelected(found[0]);
+            var grid = Object.FindObjectOfType<TilesGridController>();
+            yield return () => grid.Zoom >= 15 && grid.tileSelector.CurrentTileCoord.x != 0;
+
+            // The place is marked on its tile; with the playable-tiles overlay on, the mark's icon leaves the tile's layer.
+            ((Toggle)Play.Get(Object.FindObjectOfType<TilerPlayableTilesController>(), "toggle")).isOn = true;
+            yield return Play.Frames(1);
+            HQMarker marker = Object.FindObjectOfType<HQMarker>();
+            Assert.Equal("TileLayers", ((Transform)Play.Get(marker, "icon")).parent.name);
+
+            // Confirming the tile reports it with the buildings of the nine tiles around it, one each.
+            var sender = Object.FindObjectOfType<TileSelectConfirmSender>();
+            var parameters = (Dictionary<string, object>)Play.Get(sender, "_tileParameters");
+            yield return () => grid.startButton.interactable;
+            ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button.onClick.Invoke();
+            yield return () => (int)parameters["buildingsNO"] > 0;
+            Assert.Equal((grid.tileSelector.CurrentTileCoord.x, 9), ((int)parameters["tile15_x"], (int)parameters["buildingsNO"]));
+        }
+    }
+}
