@@ -260,7 +260,8 @@ namespace UnityEngine
             c.Stack.Push(routine);
             _coroutines.Add(c);
             Step(c);
-            return c;
+            // As in Unity, a routine that ends before its first yield gives no Coroutine.
+            return c.Done ? null : c;
         }
 
         internal static void StopCoroutine(Coroutine c)
