@@ -192,6 +192,8 @@ namespace Host
                     if (go == null)
                     {
                         go = new GameObject(type.Name);
+                        // As on a placeholder, the RectTransform serves a UI object and a plain one alike.
+                        go.AddComponent<RectTransform>();
                         go.SetActive(false);
                         roots.Add(go);
                     }
