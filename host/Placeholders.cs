@@ -37,7 +37,9 @@ namespace Host
                 FieldInfo[] fields = t.GetFields(all);
                 foreach (FieldInfo field in fields)
                 {
-                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly)
+                    // A reference the inspector doesn't show was never set by a scene or prefab: the game sets it itself.
+                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly
+                        || (field.IsDefined(typeof(HideInInspector)) && typeof(Object).IsAssignableFrom(field.FieldType)))
                     {
                         continue;
                     }
