@@ -181,6 +181,11 @@ namespace Host
                     renderer.sharedMaterial = new Material((Shader)null);
                 }
             }
+            else if (type == typeof(Material))
+            {
+                // A material is missing art: a blank one.
+                made = new Material((Shader)null);
+            }
             else
             {
                 made = type.GetConstructor(Type.EmptyTypes) == null ? null : (Object)Activator.CreateInstance(type);

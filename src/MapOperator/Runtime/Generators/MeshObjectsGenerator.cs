@@ -41,7 +41,8 @@ namespace MapOperator.Runtime.Generators
                 }
 
                 gameObject.AddComponent<MeshFilter>().mesh = _drafts[i].ToMesh();
-                gameObject.AddComponent<MeshRenderer>();
+                // No map art ships, so the mesh is drawn with a blank material.
+                gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
                 Progress = (float)i / _drafts.Count;
             }
         }
