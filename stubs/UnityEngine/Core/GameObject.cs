@@ -403,7 +403,11 @@ namespace UnityEngine
         {
             foreach (Transform child in TransformComponent.Children.ToArray())
             {
-                child.gameObject.DestroyTree();
+                // A child that another's OnDestroy destroyed meanwhile is gone already.
+                if (!child.IsDestroyed)
+                {
+                    child.gameObject.DestroyTree();
+                }
             }
             foreach (Component c in Components.ToArray())
             {
