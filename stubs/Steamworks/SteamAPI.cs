@@ -1,11 +1,11 @@
-// Stand-in for Steamworks.NET's SteamAPI: there is no Steam client, so it never initializes.
+// Stand-in for Steamworks.NET's SteamAPI: the service starts offline, with one local user signed in.
 namespace Steamworks
 {
     public static class SteamAPI
     {
         public static bool Init()
         {
-            return false;
+            return true;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamApps: Steam is not available, so no app is installed and there is no beta branch.
+// Stand-in for Steamworks.NET's SteamApps: the local user owns no app, so none is installed and there is no beta branch.
 namespace Steamworks
 {
     public static class SteamApps

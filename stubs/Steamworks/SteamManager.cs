@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamManager component: tries to start Steam on Awake; with no Steam client it stays uninitialized.
+// Stand-in for Steamworks.NET's SteamManager component: starts the Steam service on Awake.
 using Steamworks;
 using UnityEngine;
 

@@ -1,11 +1,11 @@
-// Stand-in for Steamworks.NET's SteamUser: no one is signed in, so the id is the empty one.
+// Stand-in for Steamworks.NET's SteamUser: the one local user is signed in.
 namespace Steamworks
 {
     public static class SteamUser
     {
         public static CSteamID GetSteamID()
         {
-            return new CSteamID(0);
+            return new CSteamID(1);
         }
     }
 }
