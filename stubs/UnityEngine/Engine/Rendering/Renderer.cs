@@ -12,8 +12,27 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
 
-        /// <summary>No geometry is known, so the bounds are a point at the object's position.</summary>
-        public Bounds bounds => new Bounds(transform != null ? transform.position : Vector3.zero, Vector3.zero);
+        /// <summary>Like Unity, the world box around the mesh's bounds placed by the transform; a point at the position without a mesh.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                Mesh mesh = this is SkinnedMeshRenderer skinned ? skinned.sharedMesh : GetComponent<MeshFilter>()?.sharedMesh;
+                if (mesh == null)
+                {
+                    return new Bounds(transform.position, Vector3.zero);
+                }
+                Matrix4x4 toWorld = transform.localToWorldMatrix;
+                Bounds local = mesh.bounds;
+                Bounds world = new Bounds(toWorld.MultiplyPoint3x4(local.center), Vector3.zero);
+                for (int corner = 0; corner < 8; corner++)
+                {
+                    Vector3 sign = new Vector3((corner & 1) == 0 ? -1f : 1f, (corner & 2) == 0 ? -1f : 1f, (corner & 4) == 0 ? -1f : 1f);
+                    world.Encapsulate(toWorld.MultiplyPoint3x4(local.center + Vector3.Scale(local.extents, sign)));
+                }
+                return world;
+            }
+        }
 
         public Material sharedMaterial
         {
