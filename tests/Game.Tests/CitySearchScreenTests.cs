@@ -23,6 +23,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> PickMarkAndConfirm()
         {
+            Play.NeverOfferLocation();
             yield return () => Object.FindObjectOfType<MenuCanvas>() != null;
             yield return Play.Frames(2);
             Play.Call(Object.FindObjectOfType<MenuCanvas>(), "ShowCitySearch");

@@ -22,6 +22,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> SearchThenStart()
         {
+            Play.NeverOfferLocation();
             yield return () => Object.FindObjectOfType<CitiesManager>() != null;
             var cities = Object.FindObjectOfType<CitiesManager>();
             var found = new List<CitySuggestion>();

@@ -17,6 +17,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> CancelThenExit()
         {
+            Play.NeverOfferLocation();
             yield return () => Object.FindObjectOfType<MenuCanvas>() != null;
             var menu = Object.FindObjectOfType<MenuCanvas>();
             Play.Call(menu, "ShowExitPopup");

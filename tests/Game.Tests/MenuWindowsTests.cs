@@ -47,6 +47,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> SearchCity()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
             Play.Call(Object.FindObjectOfType<MenuCanvas>(), "ShowCitySearch");
             Assert.True(FreeGamePanel.Activated);
@@ -66,6 +67,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> CustomiseThenStart()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
             yield return Play.Frames(2);
             // The highest people and resources, the fewest hordes, October.
@@ -93,6 +95,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> OpenAndCloseCredits()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
             var menu = Object.FindObjectOfType<MenuCanvas>();
             var credits = (CreditsWindow)Play.Get(menu, "_creditsWindow");
@@ -108,6 +111,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> PickLanguage()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
             var menu = Object.FindObjectOfType<MenuCanvas>();
             Play.Call(menu, "ShowSettings");
@@ -140,6 +144,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> ClickGlobe()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
             yield return Play.Frames(2);
             var earth = Object.FindObjectOfType<EarthManager>();

@@ -19,6 +19,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> OpenMoreSettingsAndEaseTheGame()
         {
+            Play.NeverOfferLocation();
             yield return () => Object.FindObjectOfType<MenuCanvas>() != null;
             yield return Play.Frames(2);
             var button = Object.FindObjectOfType<MoreSettingsButton>();

@@ -15,6 +15,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> StartWithoutTutorialAndStory()
         {
+            Play.NeverOfferLocation();
             MenuConsoleCommandsHandler console = null;
             yield return () => (console = Object.FindObjectOfType<MenuConsoleCommandsHandler>()) != null;
             // The typed console lines SetNoTutorialMode true, SetNoStoryMode true and LoadTile 9404 12519 15.

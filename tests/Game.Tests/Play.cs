@@ -65,6 +65,15 @@ namespace Game.Tests
             return () => --left < 0;
         }
 
+        /// <summary>
+        /// A menu job's first step: the player once chose never to be offered a start from their location, so the offer,
+        /// which comes when the location look-up answers, doesn't cover the menu in the middle of the job.
+        /// </summary>
+        public static void NeverOfferLocation()
+        {
+            PlayerPrefs.SetInt(UI.PlayFromCurrentLocation.BlockLocationPermissionKey, 1);
+        }
+
         /// <summary>The game on the tile has started.</summary>
         public static bool Started()
         {
