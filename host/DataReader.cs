@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using JutsuGamesConfig.Runtime;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -10,7 +13,8 @@ namespace Host
     /// <summary>
     /// Reads the game's data into an asset as the editor saved it: the fields Unity serializes, and a reference
     /// written as the name of a game class, which gets the placeholder of that class (a GameObject field gets
-    /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip".
+    /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip", or as type and name where a type has several
+    /// assets, e.g. "GroupDraft/player".
     /// </summary>
     public static class DataReader
     {
@@ -19,7 +23,7 @@ namespace Host
         private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             ContractResolver = new JsonUtility.FieldsResolver(),
-            Converters = { new NamedReference() },
+            Converters = { new NamedReference(), new ReferenceKeys() },
             ObjectCreationHandling = ObjectCreationHandling.Replace,
         };
 
@@ -42,14 +46,40 @@ namespace Host
                 }
                 if (reader.TokenType == JsonToken.String)
                 {
-                    // "GameObject" names a blank prefab.
-                    string name = (string)reader.Value;
-                    object made = new Placeholders().Make(name == nameof(GameObject) ? typeof(GameObject) : GameTypes.First(t => t.Name == name));
+                    // "GameObject" names a blank prefab; "GroupDraft/player" one of several assets of a type, by its name.
+                    string[] name = ((string)reader.Value).Split('/');
+                    Type type = name[0] == nameof(GameObject) ? typeof(GameObject) : GameTypes.First(t => t.Name == name[0]);
+                    object made = name.Length > 1 ? new Placeholders().Make(type, name[1]) : new Placeholders().Make(type);
                     return objectType == typeof(GameObject) ? made as GameObject ?? ((Component)made).gameObject : made;
                 }
                 object target = existingValue ?? Activator.CreateInstance(objectType, true);
                 serializer.Populate(reader, target);
                 return target;
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        /// <summary>A dictionary keyed by assets, each key written as a reference: "ConstructionCosts": { "ResourceData/res_wood": 5 }.</summary>
+        private sealed class ReferenceKeys : JsonConverter
+        {
+            public override bool CanWrite => false;
+
+            public override bool CanConvert(Type objectType) => objectType.IsGenericType
+                && objectType.GetGenericTypeDefinition() == typeof(Dictionary<,>) && typeof(Object).IsAssignableFrom(objectType.GetGenericArguments()[0]);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                var dictionary = (IDictionary)Activator.CreateInstance(objectType);
+                Type[] types = objectType.GetGenericArguments();
+                foreach (JProperty entry in JObject.Load(reader).Properties())
+                {
+                    dictionary[serializer.Deserialize(new JValue(entry.Name).CreateReader(), types[0])] = entry.Value.ToObject(types[1], serializer);
+                }
+                return dictionary;
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

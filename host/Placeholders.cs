@@ -23,6 +23,7 @@ namespace Host
         private const int MaxDepth = 8;
         private static readonly Assembly Game = typeof(Config).Assembly;
         private static readonly Dictionary<Type, Object> _assets = new Dictionary<Type, Object>();
+        private static readonly Dictionary<string, Object> _named = new Dictionary<string, Object>();
         private static Transform _assetRoot;
         private readonly Dictionary<Type, Object> _scene = new Dictionary<Type, Object>();
         private readonly HashSet<Type> _held = new HashSet<Type>();
@@ -49,8 +50,9 @@ namespace Host
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
-                        // A component its owner's object carries is the one a reference to that type means.
-                        value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType) ? null
+                        // A component its owner's object carries is the one a reference to that type means, unless
+                        // the field names a part of its own.
+                        value = own || other || carried != null || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType) ? null
                             : owner.GetComponent(field.FieldType);
                         // A part's reference to a game component that an object above it carries is that one (a unit's
                         // movement and its unit).
@@ -61,6 +63,10 @@ namespace Host
                         }
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
                             : Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own));
+                        if (Scenes.HiddenParts.Contains(t.Name + "." + field.Name))
+                        {
+                            (value as Component)?.gameObject.SetActive(false);
+                        }
                     }
                     else if ((field.FieldType.IsValueType || field.FieldType.IsSerializable) && !field.FieldType.IsEnum
                         && !typeof(Object).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == Game && depth < MaxDepth)
@@ -89,10 +95,30 @@ namespace Host
             return Make(type, type.Name, null, asset, 0);
         }
 
+        /// <summary>
+        /// One of several assets of a type, by its own name, which the game looks it up by: "GroupDraft/player" has its
+        /// data in GroupDraft/player.json.
+        /// </summary>
+        public object Make(Type type, string name)
+        {
+            string path = type.Name + "/" + name;
+            if (!_named.TryGetValue(path, out Object made))
+            {
+                made = (Object)Activator.CreateInstance(type, true);
+                made.name = name;
+                _named[path] = made;
+                Load(made, path);
+                Fill(made, null, true);
+                Call(made, "Awake");
+                Call(made, "OnEnable");
+            }
+            return made;
+        }
+
         private object Make(Type type, string name, Transform owner, bool asset, int depth, Type[] carried = null, bool own = false)
         {
-            // A field of an abstract type holds the concrete one its prefab carried.
-            type = type.IsAbstract && carried != null ? carried[0] : type;
+            // A field holds the concrete component its prefab carried, of the field's type or derived from it.
+            type = carried != null && type.IsAssignableFrom(carried[0]) ? carried[0] : type;
             // A reference to an object the scene holds, from the scene or an installer, is that object.
             if (_held.Contains(type))
             {
@@ -210,10 +236,10 @@ namespace Host
             return made;
         }
 
-        /// <summary>Overwrites an asset with the game's data for its type, a JSON file in the data folder, where there is one.</summary>
-        public static void Load(object asset)
+        /// <summary>Overwrites an asset with the game's data for its type (or the named one), a JSON file in the data folder, where there is one.</summary>
+        public static void Load(object asset, string name = null)
         {
-            string path = Path.Combine(Application.dataPath, asset.GetType().Name + ".json");
+            string path = Path.Combine(Application.dataPath, (name ?? asset.GetType().Name) + ".json");
             if (File.Exists(path))
             {
                 DataReader.Populate(File.ReadAllText(path), asset);

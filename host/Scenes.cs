@@ -67,6 +67,7 @@ namespace Host
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
             ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
             ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
+            ["BuildingMenuView.expandActionBtnPrefab"] = new[] { typeof(UI.ExpandingButtonWithIcon) },
             ["CharacterDraft.Prefab"] = new[] { typeof(Gameplay.Units.Characters.Character), typeof(Gameplay.Units.Movements.Movement) },
             ["Character._animationController"] = new[] { typeof(UnityAnimationCharacterController) },
             ["PointersInstaller.HumanPointer"] = new[] { typeof(Gameplay.Units.Icons.HumanPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
@@ -82,11 +83,20 @@ namespace Host
             ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
+            ["ResourcePanelGroupController.groupParent"] = new[] { typeof(RectTransform), typeof(UnityEngine.UI.VerticalLayoutGroup) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
+            ["InfoPanelHeader.nextPanelBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["InfoPanelHeader.previousPanelBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["InfoPanelHeader.helpBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["SquadPanelInfo.leaveVehicleTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["SquadPanelInfo.leaveTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
         };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
         public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character" };
+
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier.</summary>
+        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()

@@ -73,6 +73,17 @@ namespace UnityEngine
 
                 return properties;
             }
+
+            /// <summary>A class with no parameterless constructor is made without running one, as Unity's serializer makes it.</summary>
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (objectType.IsClass && !objectType.IsAbstract && objectType.GetConstructor(Type.EmptyTypes) == null)
+                {
+                    contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                }
+                return contract;
+            }
         }
     }
 }
