@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Controllers;
+using Controllers.Time;
+using Gameplay.GameResources;
+using TMPro;
+using UI;
+using UI.Clock;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class StockroomTests
+    {
+        [Fact]
+        public void AddedResourcesShowInTheStockroomAndFoodIsEatenAtTheConsumingHour() => Play.Run(StockAndEat);
+
+        private static IEnumerable<Func<bool>> StockAndEat()
+        {
+            yield return Play.Started;
+            ResourcesContainer stock = BuildingsController.MainHeadquarter.ResourcesContainer;
+            Assert.Equal(60f, stock.GetResourceQuantity(ResourceID.res_food_rations));
+
+            GameCommands.Handler().AddResourcesToHq(ResourceID.res_cans, 10);
+            Assert.Equal("10", Shown(ResourceID.res_cans));
+            Assert.Equal("40", Shown(ResourceID.res_wood));
+
+            ((TimeSpeedSetter)Play.Get(Object.FindObjectOfType<TimePanelCanvas>(), "_timeSpeedSetter")).SetFastSpeed();
+            int day = TimeController.Day;
+            yield return () => TimeController.Hour > 23f;
+            Assert.Equal(70f, Food(stock));
+            yield return () => TimeController.Day > day;
+            Assert.True(Food(stock) < 70f);
+        }
+
+        private static float Food(ResourcesContainer stock) =>
+            stock.GetResourceQuantity(ResourceID.res_food_rations) + stock.GetResourceQuantity(ResourceID.res_cans);
+
+        private static string Shown(ResourceID resource)
+        {
+            ResourceUi row = Object.FindObjectsOfType<ResourceUi>(true).First(ui => ui.ResourceType == resource);
+            return ((TextMeshProUGUI)Play.Get(row, "amountText")).text;
+        }
+    }
+}
