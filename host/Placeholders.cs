@@ -47,7 +47,11 @@ namespace Host
                     {
                         // A field named a prefab holds another asset, not a part of its owner.
                         bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-                        Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
+                        // What the prefab carried is named by the class of the object that holds the field, or the field's class.
+                        if (!Scenes.PrefabComponents.TryGetValue(target.GetType().Name + "." + field.Name, out Type[] carried))
+                        {
+                            Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out carried);
+                        }
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
                         // A component its owner's object carries is the one a reference to that type means; a plain
@@ -130,6 +134,13 @@ namespace Host
             {
                 return "";
             }
+            if (type.IsArray && carried != null)
+            {
+                // An array its prefab filled holds one part carrying what it lists.
+                Array parts = Array.CreateInstance(type.GetElementType(), 1);
+                parts.SetValue(Make(type.GetElementType(), name, owner, asset, depth, carried, true), 0);
+                return parts;
+            }
             if (type.IsArray)
             {
                 return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
@@ -195,15 +206,17 @@ namespace Host
                         go.AddComponent(beside);
                     }
                 }
+                // A context prefab runs the installers it carries.
+                go.GetComponent<Zenject.Context>()?.Installers.AddRange(go.GetComponents<Zenject.MonoInstaller>());
                 Load(made);
                 if (made is Selectable control)
                 {
                     // A control is drawn by an image beside it, as the editor makes one.
                     control.image = go.AddComponent<Image>();
                 }
-                if (made is Renderer renderer)
+                foreach (Renderer renderer in go.GetComponents<Renderer>())
                 {
-                    // A renderer draws with a blank material, as missing art.
+                    // A renderer, its own or one its object requires, draws with a blank material, as missing art.
                     renderer.sharedMaterial = new Material((Shader)null);
                 }
             }

@@ -90,6 +90,14 @@ namespace Host
             ["InfoPanelHeader.helpBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
             ["SquadPanelInfo.leaveVehicleTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
             ["SquadPanelInfo.leaveTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["Wall._collider"] = new[] { typeof(BoxCollider) },
+            ["Wall.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Walls.WallAppearance) },
+            ["Gate._collider"] = new[] { typeof(BoxCollider) },
+            ["Gate.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Gates.GateAppearances) },
+            ["GateAppearances._constructionRenderers"] = new[] { typeof(MeshRenderer) },
+            ["Tower._collider"] = new[] { typeof(BoxCollider) },
+            ["GameInstaller._farmlandPrefab"] = new[] { typeof(Gameplay.Rebuilding.Farmlands.Farmland), typeof(Zenject.GameObjectContext),
+                typeof(Gameplay.Rebuilding.Farmlands.FarmlandInstaller), typeof(Gameplay.Rebuilding.Farmlands.FarmlandAppearance) },
         };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
