@@ -67,8 +67,10 @@ namespace Host
                         {
                             value = up.GetComponent(field.FieldType);
                         }
+                        // An installer's reference to a live object of its scene or context is built beside it.
+                        bool live = Scenes.LiveReferences.Contains(t.Name + "." + field.Name);
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
-                            : Make(field.FieldType, field.Name, other ? null : owner, asset || other, depth, carried, own));
+                            : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
                         if (Scenes.HiddenParts.Contains(t.Name + "." + field.Name))
                         {
                             (value as Component)?.gameObject.SetActive(false);
@@ -79,6 +81,11 @@ namespace Host
                     {
                         // A struct or serializable class, written in the data or not, has its missing fields filled too.
                         Fill(value, owner, asset, depth + 1);
+                    }
+                    if (value is Component)
+                    {
+                        // A prefab part's own data, by its owner's class and field: SettingsWindow.targetFramerateDropdown.json.
+                        Load(value, t.Name + "." + field.Name);
                     }
                     if (value != null)
                     {
@@ -187,6 +194,8 @@ namespace Host
             if (shared && known.TryGetValue(type, out Object made) && made != null
                 && (owner == null || !(made is Component part) || Top(part.transform) == Top(owner)))
             {
+                // One referred to first from elsewhere still carries what its prefab carried.
+                Carry((made as Component)?.gameObject, carried);
                 return made;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -199,13 +208,7 @@ namespace Host
             {
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
-                foreach (Type beside in carried ?? Type.EmptyTypes)
-                {
-                    if (go.GetComponent(beside) == null)
-                    {
-                        go.AddComponent(beside);
-                    }
-                }
+                Carry(go, carried);
                 // A context prefab runs the installers it carries.
                 go.GetComponent<Zenject.Context>()?.Installers.AddRange(go.GetComponents<Zenject.MonoInstaller>());
                 Load(made);
@@ -222,7 +225,9 @@ namespace Host
             }
             else
             {
-                made = type.GetConstructor(Type.EmptyTypes) == null ? null : (Object)Activator.CreateInstance(type);
+                // A material is blank, as missing art.
+                made = type == typeof(Material) ? new Material((Shader)null)
+                    : type.GetConstructor(Type.EmptyTypes) == null ? null : (Object)Activator.CreateInstance(type);
             }
             if (made == null)
             {
@@ -258,6 +263,17 @@ namespace Host
             if (File.Exists(path))
             {
                 DataReader.Populate(File.ReadAllText(path), asset);
+            }
+        }
+
+        private static void Carry(GameObject go, Type[] carried)
+        {
+            foreach (Type beside in go == null ? Type.EmptyTypes : carried ?? Type.EmptyTypes)
+            {
+                if (go.GetComponent(beside) == null)
+                {
+                    go.AddComponent(beside);
+                }
             }
         }
 
