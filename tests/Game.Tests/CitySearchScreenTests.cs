@@ -54,8 +54,15 @@ namespace Game.Tests
             // Confirming the tile reports it with the buildings of the nine tiles around it, one each.
             var sender = Object.FindObjectOfType<TileSelectConfirmSender>();
             var parameters = (Dictionary<string, object>)Play.Get(sender, "_tileParameters");
-            yield return () => grid.startButton.interactable;
-            ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button.onClick.Invoke();
+            // The continue button answers once the tile's check is done.
+            bool confirmed = false;
+            grid.TileMarkConfirmed += result => confirmed = true;
+            Button continueButton = ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button;
+            yield return () =>
+            {
+                continueButton.onClick.Invoke();
+                return confirmed;
+            };
             yield return () => (int)parameters["buildingsNO"] > 0;
             Assert.Equal((grid.tileSelector.CurrentTileCoord.x, 9), ((int)parameters["tile15_x"], (int)parameters["buildingsNO"]));
         }

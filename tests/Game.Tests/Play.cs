@@ -140,6 +140,7 @@ namespace Game.Tests
 
             IEnumerator<Func<bool>> steps = ((IEnumerable<Func<bool>>)method.Invoke(null, null)).GetEnumerator();
             bool done = false;
+            int step = 0;
             int frame = 0;
             try
             {
@@ -150,6 +151,7 @@ namespace Game.Tests
                         while (!done && (steps.Current == null || steps.Current()))
                         {
                             done = !steps.MoveNext();
+                            step++;
                         }
                     });
                     PlayerLoopRunner.RunFrame(FrameTime);
@@ -162,7 +164,7 @@ namespace Game.Tests
             }
             if (!done)
             {
-                Console.WriteLine("Job still waiting at frame " + frame + (quit ? ", the game quit" : ""));
+                Console.WriteLine("Job still waiting at frame " + frame + " on its step " + step + (quit ? ", the game quit" : ""));
                 return 2;
             }
             Application.Quit();
