@@ -65,6 +65,15 @@ namespace Game.Tests
             return () => --left < 0;
         }
 
+        /// <summary>
+        /// A menu job's first step: the player once chose never to be offered a start from their location, so the offer,
+        /// which comes when the location look-up answers, doesn't cover the menu in the middle of the job.
+        /// </summary>
+        public static void NeverOfferLocation()
+        {
+            PlayerPrefs.SetInt(UI.PlayFromCurrentLocation.BlockLocationPermissionKey, 1);
+        }
+
         /// <summary>The game on the tile has started.</summary>
         public static bool Started()
         {
@@ -131,6 +140,7 @@ namespace Game.Tests
 
             IEnumerator<Func<bool>> steps = ((IEnumerable<Func<bool>>)method.Invoke(null, null)).GetEnumerator();
             bool done = false;
+            int step = 0;
             int frame = 0;
             try
             {
@@ -141,6 +151,7 @@ namespace Game.Tests
                         while (!done && (steps.Current == null || steps.Current()))
                         {
                             done = !steps.MoveNext();
+                            step++;
                         }
                     });
                     PlayerLoopRunner.RunFrame(FrameTime);
@@ -153,7 +164,7 @@ namespace Game.Tests
             }
             if (!done)
             {
-                Console.WriteLine("Job still waiting at frame " + frame + (quit ? ", the game quit" : ""));
+                Console.WriteLine("Job still waiting at frame " + frame + " on its step " + step + (quit ? ", the game quit" : ""));
                 return 2;
             }
             Application.Quit();
