@@ -121,6 +121,10 @@ namespace Host
             ["Gate.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Gates.GateAppearances) },
             ["GateAppearances._constructionRenderers"] = new[] { typeof(MeshRenderer) },
             ["Tower._collider"] = new[] { typeof(BoxCollider) },
+            ["InfoPanelFooter.buttonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.deconstructionButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.repairButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.deadaptationButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
             ["GameInstaller._farmlandPrefab"] = new[] { typeof(Gameplay.Rebuilding.Farmlands.Farmland), typeof(Zenject.GameObjectContext),
                 typeof(Gameplay.Rebuilding.Farmlands.FarmlandInstaller), typeof(Gameplay.Rebuilding.Farmlands.FarmlandAppearance) },
         };
