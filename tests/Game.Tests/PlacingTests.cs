@@ -42,6 +42,8 @@ namespace Game.Tests
 
             var placed = new Structure[] { Placed<Wall>(), Placed<Gate>(), Placed<Tower>(), Placed<Farmland>() };
             Assert.All(placed, s => Assert.Equal(StructureStateType.Constructing, s.StateMachine.CurrentState.StateType));
+            ((UI.Clock.TimeSpeedSetter)Play.Get(Object.FindObjectOfType<TimePanelCanvas>(), "_timeSpeedSetter")).SetFastSpeed();
+            yield return () => placed.All(s => s.IsDone);
         }
 
         private static GameCursor Pick(string section, string id)
