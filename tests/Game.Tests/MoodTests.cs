@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Gameplay.Mood;
+using Opencoding.CommandHandlerSystem;
 using Xunit;
 
 namespace Game.Tests
@@ -13,11 +14,12 @@ namespace Game.Tests
         private static IEnumerable<Func<bool>> NewCitizen()
         {
             yield return Play.Started;
-            Assert.False(GameCommands.Handler().IsContentUnlocked("mood"));
-            GameCommands.Handler().UnlockContent("mood");
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("UnlockContent mood"));
             float before = MoodController.CurrentMood;
 
-            GameCommands.Handler().AddMoodModifier("NewCitizen");
+            Assert.True(CommandHandlers.ExecuteCommand("AddMoodModifier NewCitizen"));
 
             Assert.Equal(before + 5f, MoodController.CurrentMood);
         }

@@ -5,6 +5,7 @@ using Data.Building;
 using Gameplay.Buildings;
 using Gameplay.GameResources;
 using Gameplay.Rebuilding.StateMachine;
+using Opencoding.CommandHandlerSystem;
 using Xunit;
 
 namespace Game.Tests
@@ -22,7 +23,9 @@ namespace Game.Tests
             Assert.Equal("bld_hq", hq.Draft.Id);
             Assert.Equal(StructureStateType.Completed, hq.StateMachine.CurrentState.StateType);
 
-            GameCommands.Handler().RemoveResourcesFromHq(ResourceID.res_wood, 100);
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("RemoveResourcesFromHq res_wood 100"));
             Assert.Equal(40f, hq.ResourcesContainer.GetResourceQuantity(ResourceID.res_wood));
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using Controllers;
 using Controllers.Time;
 using Gameplay.GameResources;
+using Opencoding.CommandHandlerSystem;
 using TMPro;
 using UI;
 using UI.Clock;
@@ -23,7 +24,9 @@ namespace Game.Tests
             ResourcesContainer stock = BuildingsController.MainHeadquarter.ResourcesContainer;
             Assert.Equal(60f, stock.GetResourceQuantity(ResourceID.res_food_rations));
 
-            GameCommands.Handler().AddResourcesToHq(ResourceID.res_cans, 10);
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("AddResourcesToHq res_cans 10"));
             Assert.Equal("10", Shown(ResourceID.res_cans));
             Assert.Equal("40", Shown(ResourceID.res_wood));
 
