@@ -73,10 +73,13 @@ namespace Host
                         // A struct or serializable class, written in the data or not, has its missing fields filled too.
                         Fill(value, owner, asset, depth + 1);
                     }
-                    if (value is Component)
+                    foreach (object part in value as Array ?? new[] { value })
                     {
                         // A prefab part's own data, by its owner's class and field: SettingsWindow.targetFramerateDropdown.json.
-                        Load(value, t.Name + "." + field.Name);
+                        if (part is Component)
+                        {
+                            Load(part, t.Name + "." + field.Name);
+                        }
                     }
                     if (value != null)
                     {
@@ -134,7 +137,13 @@ namespace Host
             }
             if (type.IsArray)
             {
-                return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
+                // An array of the parts its prefab carried holds one.
+                Array array = type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), carried != null ? 1 : 0) : null;
+                if (carried != null)
+                {
+                    array?.SetValue(Make(type.GetElementType(), name, owner, asset, depth, carried), 0);
+                }
+                return array;
             }
             // The game's objects and the assets are one placeholder each, filled afresh, so only plain values nest too deep.
             bool shared = !own && typeof(Object).IsAssignableFrom(type)

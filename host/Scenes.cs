@@ -96,6 +96,7 @@ namespace Host
             ["SaveUIConfig.savePanelElement"] = new[] { typeof(SavePanelElement), typeof(UnityEngine.UI.Toggle) },
             ["PathLinesInstaller.prefab"] = new[] { typeof(Navigation.Paths.PathLine), typeof(LineRenderer) },
             ["TimePanelView.clockPrefab"] = new[] { typeof(ClockUI) },
+            ["ClockUI.tooltipTriggerUI"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UITools.EventTriggerComponent) },
         };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>

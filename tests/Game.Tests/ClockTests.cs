@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Controllers.Time;
+using TMPro;
 using UI.Clock;
+using UI.Tooltips;
 using UITools;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -12,7 +14,7 @@ namespace Game.Tests
     public class ClockTests
     {
         [Fact]
-        public void ClockButtonsPauseAndSpeedTheGame() => Play.Run(PauseThenSpeedUp);
+        public void ClockButtonsPauseAndSpeedTheGameAndItsTooltipShowsTheDate() => Play.Run(PauseThenSpeedUp);
 
         private static void Click(object button)
         {
@@ -22,12 +24,28 @@ namespace Game.Tests
         private static IEnumerable<Func<bool>> PauseThenSpeedUp()
         {
             yield return Play.Started;
-            var panel = (TimeSpeedPanel)Play.Get(Object.FindObjectOfType<ClockUI>(), "timeSpeedPanel");
+            var clock = Object.FindObjectOfType<ClockUI>();
+            var panel = (TimeSpeedPanel)Play.Get(clock, "timeSpeedPanel");
+            var paused = (SpeedPanelPausedHandler)Play.Get(panel, "pausedBottom");
             Click(Play.Get(panel, "pauseBtn"));
             Assert.True(TimeController.IsPaused);
+            Assert.True(paused.isActiveAndEnabled);
             Click(Play.Get(panel, "fastSpeedBtn"));
             Assert.False(TimeController.IsPaused);
             Assert.True(TimeSpeedContainer.IsCurrentSpeedFast());
+            Assert.False(paused.gameObject.activeSelf);
+
+            // The pointer over the clock shows the date with the day's sunrise and sunset, and leaving it hides them.
+            var trigger = ((TooltipTriggerUI[])Play.Get(clock, "tooltipTriggerUI"))[0];
+            var pointer = (EventTriggerComponent)Play.Get(trigger, "eventTriggerComponent");
+            pointer.OnPointerEnter(new PointerEventData(EventSystem.current));
+            var tooltip = TooltipManager.Instance.GetTooltipByType<SimpleDescTooltipWithIdAsText>();
+            yield return () => tooltip.gameObject.activeSelf;
+            string date = ((TextMeshProUGUI)Play.Get(tooltip, "desc")).text;
+            Assert.StartsWith("Date: ", date);
+            Assert.Contains("Sunrise: ", date);
+            pointer.OnPointerExit(new PointerEventData(EventSystem.current));
+            Assert.False(tooltip.gameObject.activeSelf);
         }
     }
 }

@@ -19,6 +19,9 @@ namespace Game.Tests
         {
             yield return Play.Started;
             yield return () => CursorsManager.CurrentCursor is StartAdaptHqCursor;
+            // While the player picks, the HQ tooltip asks for a building.
+            var tooltip = UI.Tooltips.TooltipManager.Instance.GetTooltipByType<UI.ToolTipUIType.AdaptHqTooltip>();
+            Assert.True(tooltip.gameObject.activeSelf);
             Building building = Object.FindObjectsOfType<Building>().Single(b => b.FirstHqPossibility == FirstHqPossibility.CouldBe);
             // The pointer over the building, then a click on it.
             typeof(StartAdaptHqCursor).GetField("_activeBuildingUnderCursor", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
@@ -28,6 +31,7 @@ namespace Game.Tests
             Object.FindObjectsOfType<DecisionButton>().Single(b => b.Settings.TextKeyId == "Code.popup_confirm").button.onClick.Invoke();
             yield return () => building.IsHq;
             Assert.IsType<DefaultGameCursor>(CursorsManager.CurrentCursor);
+            Assert.False(tooltip.gameObject.activeSelf);
         }
     }
 }

@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Controllers;
 using Gameplay.MapLayers;
 using ScriptableObjectScripts.UI;
+using TMPro;
 using UI;
+using UI.Tooltips;
+using UI.ViewLayers;
+using UITools;
+using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -12,7 +18,7 @@ namespace Game.Tests
     public class ViewLayersTests
     {
         [Fact]
-        public void ViewLayerKeysHideAndShowTheUiAndLabels() => Play.Run(ToggleLayers);
+        public void ViewLayerKeysHideAndShowTheUiAndLabelsAndTheLayerButtonsNameThem() => Play.Run(ToggleLayers);
 
         private static IEnumerable<Func<bool>> ToggleLayers()
         {
@@ -31,6 +37,14 @@ namespace Game.Tests
 
             layers.SwitchLayerView(ViewLayerGroupId.LabelsGroup);
             Assert.True(ViewLayersController.ViewLayersData.IsSpecificLayerActive(SpecificViewLayerType.LabelsLayer));
+
+            // The pointer over the labels button names its layer.
+            ViewLayerGroupButton button = Object.FindObjectsOfType<ViewLayerGroupButton>().First(b => b.ViewLayerGroupId == ViewLayerGroupId.LabelsGroup);
+            var pointer = (EventTriggerComponent)Play.Get(Play.Get(button, "tooltip"), "eventTriggerComponent");
+            pointer.OnPointerEnter(new PointerEventData(EventSystem.current));
+            var tooltip = TooltipManager.Instance.GetTooltipByType<SimpleTooltip>();
+            yield return () => tooltip.gameObject.activeSelf;
+            Assert.Equal("Labels", ((TextMeshProUGUI)Play.Get(tooltip, "desc")).text);
         }
     }
 }
