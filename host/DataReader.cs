@@ -44,9 +44,11 @@ namespace Host
                 }
                 if (reader.TokenType == JsonToken.String)
                 {
-                    // "GameObject" names a blank prefab; "GroupDraft/player" one of several assets of a type, by its name.
+                    // "GameObject" names a blank prefab; "GroupDraft/player" one of several assets of a type, by its name; of
+                    // two classes of one name, the one the field holds.
                     string[] name = ((string)reader.Value).Split('/');
-                    Type type = name[0] == nameof(GameObject) ? typeof(GameObject) : GameTypes.First(t => t.Name == name[0]);
+                    Type type = name[0] == nameof(GameObject) ? typeof(GameObject)
+                        : GameTypes.Where(t => t.Name == name[0]).OrderBy(t => objectType.IsAssignableFrom(t) ? 0 : 1).First();
                     object made = name.Length > 1 ? new Placeholders().Make(type, name[1]) : new Placeholders().Make(type);
                     return objectType == typeof(GameObject) ? made as GameObject ?? ((Component)made).gameObject : made;
                 }

@@ -51,8 +51,9 @@ namespace Host
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
                         // A component its owner's object carries is the one a reference to that type means; a plain
-                        // Transform field names another object (a container, a point), as a script has its own transform.
-                        value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType)
+                        // Transform field names another object (a container, a point), as a script has its own transform,
+                        // and so does a field that names a part of its own.
+                        value = own || other || carried != null || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType)
                             || field.FieldType == typeof(Transform) ? null
                             : owner.GetComponent(field.FieldType);
                         // A part's reference to a game component that an object above it carries is that one (a unit's
