@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using JutsuGamesConfig.Runtime;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -20,7 +23,7 @@ namespace Host
         private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             ContractResolver = new JsonUtility.FieldsResolver(),
-            Converters = { new NamedReference() },
+            Converters = { new NamedReference(), new ReferenceKeys() },
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             TypeNameHandling = TypeNameHandling.Auto,
         };
@@ -55,6 +58,31 @@ namespace Host
                 object target = existingValue ?? Activator.CreateInstance(objectType, true);
                 serializer.Populate(reader, target);
                 return target;
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        /// <summary>A dictionary keyed by assets, each key written as a reference: "ConstructionCosts": { "ResourceData/res_wood": 5 }.</summary>
+        private sealed class ReferenceKeys : JsonConverter
+        {
+            public override bool CanWrite => false;
+
+            public override bool CanConvert(Type objectType) => objectType.IsGenericType
+                && objectType.GetGenericTypeDefinition() == typeof(Dictionary<,>) && typeof(Object).IsAssignableFrom(objectType.GetGenericArguments()[0]);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                var dictionary = (IDictionary)Activator.CreateInstance(objectType);
+                Type[] types = objectType.GetGenericArguments();
+                foreach (JProperty entry in JObject.Load(reader).Properties())
+                {
+                    dictionary[serializer.Deserialize(new JValue(entry.Name).CreateReader(), types[0])] = entry.Value.ToObject(types[1], serializer);
+                }
+                return dictionary;
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
