@@ -152,8 +152,10 @@ namespace Host
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
         {
-            // The intro: its player, the follow check and the consent prompt are wired to the initializer.
-            SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) }));
+            // The intro: its player, the follow check and the consent prompt are wired to the initializer; and the Steam
+            // service's object, kept across scenes.
+            SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) },
+                new[] { typeof(SteamManagerInitializer), typeof(Utilities.DoNotDestroyOnLoadComponent) }));
             // The publisher-follow prompt.
             SceneManager.RegisterScene("PublisherFollow", () => Build(new[] { typeof(FollowPublisherChecker) }));
             // The menu: its canvas and console commands, the earth, the city picker with its tile grid and
