@@ -75,6 +75,7 @@ namespace Host
             ["PointersInstaller.SwarmPointer"] = new[] { typeof(Gameplay.Units.Icons.InfectedPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
             ["Pointer._animator"] = new[] { typeof(Gameplay.Units.Icons.Animations.EmptyPointerAnimator) },
             ["GroupsConfig.Prefab"] = new[] { typeof(Gameplay.Units.Group), typeof(Gameplay.Units.Movements.GroupMovement) },
+            ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement) },
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
@@ -86,7 +87,8 @@ namespace Host
         };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
-        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character" };
+        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character", "GroupAudioChatter.group",
+            "Movement._character" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
