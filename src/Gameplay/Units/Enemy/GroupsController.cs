@@ -47,14 +47,14 @@ namespace Gameplay.Units.Enemy
             _signalBus = signalBus;
             _textureRandomizerController = textureRandomizerController;
             
-            // Groups register through the signal; neutral ones are never tracked.
+            // Groups register through the signal; the player's squads are the squads controller's.
             _signalBus.Subscribe<GroupCreateSignal>(TryAddGroup);
         }
 
         private void TryAddGroup(GroupCreateSignal signal)
         {
             Group group = signal.Group;
-            if (group.Fraction == Fraction.Neutral) { return; }
+            if (group.Fraction == Fraction.Player) { return; }
             AddGroup(group);
         }
 
