@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Commands;
+using Gameplay.Units;
+using Gameplay.Units.Enemy;
+using UnityEngine;
+using Xunit;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class SquadSaveTests
+    {
+        [Fact]
+        public void SavedSquadAndHordeLoadBackIntoTheGame() => Play.Run(SaveAndLoad);
+
+        private static DiContainer Container => Object.FindObjectOfType<SceneContext>().Container;
+
+        private static IEnumerable<Func<bool>> SaveAndLoad()
+        {
+            yield return Play.Started;
+            Group squad = Container.Resolve<SquadsController>().Squads.Single();
+            string[] members = squad.Characters.Select(c => c.CharacterInfo.Name).ToArray();
+            Vector3 away = squad.Position + new Vector3(200, 0, 0);
+            Container.Resolve<GroupBuilder>().SpawnGroupAt(away, Container.Resolve<GroupsConfig>().GetDraftByName("inf_human"), 3);
+            // The typed SaveGame line, then the saved game's load element.
+            Container.Resolve<GameConsoleCommandHandler>().SaveGame();
+            yield return () => SaveHandler.GetSaveFolders().Any();
+            yield return Play.Frames(60);
+            string save = SaveHandler.GetLastPlayedMapDirectory();
+            Container.Resolve<SaveValidator>().Run(save, SaveHandler.LoadSaveInfoByDirPath(save));
+            yield return () => !ZenjectExtensions.Installers.GameInitializer.IsGameStarted;
+            yield return Play.Started;
+
+            Assert.Single(Container.Resolve<SquadsController>().Squads, s => s.Characters.Select(c => c.CharacterInfo.Name).SequenceEqual(members));
+            Group horde = Container.Resolve<GroupsController>().Groups.Single();
+            Assert.Equal("inf_human", horde.Draft.name);
+            Assert.Equal(3, horde.Characters.Count);
+        }
+    }
+}
