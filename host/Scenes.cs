@@ -42,11 +42,10 @@ namespace Host
         };
         // Assets the contexts bound that no installer of the game binds: the map's building style.
         private static readonly Type[] ProjectAssets = { typeof(MapEssentials.MapObjects.Modifiers.BuildingStyle) };
-        // What the game loads from its Resources folder, by path (a text asset's text is the file of that path in Data/Resources).
+        // What the game loads from its Resources folder, by path.
         private static readonly Dictionary<string, Type> ResourceAssets = new Dictionary<string, Type>
         {
             ["TimesOfDay"] = typeof(TimesOfDayContainer),
-            ["MinPlayableVersion"] = typeof(TextAsset),
             ["TransmissionImportList"] = typeof(StringListScriptableObject),
         };
 
@@ -85,6 +84,7 @@ namespace Host
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
             ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
+            ["SuggestedPanelController.labelPrefab"] = new[] { typeof(SuggestedLabel), typeof(UITools.EventTriggerComponent) },
             ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionGlitchAnimation.glitchEffect"] = new[] { typeof(GlitchEffect), typeof(UnityEngine.Video.VideoPlayer), typeof(UnityEngine.UI.RawImage) },
@@ -180,9 +180,14 @@ namespace Host
             }
             foreach (KeyValuePair<string, Type> resource in ResourceAssets)
             {
-                Resources.Register(resource.Key, resource.Value == typeof(TextAsset)
-                    ? new TextAsset(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", resource.Key + ".txt")))
-                    : (Object)fill.Make(resource.Value));
+                Resources.Register(resource.Key, (Object)fill.Make(resource.Value));
+            }
+            // The text files of its Resources folder (the events system's JSON, the minimum playable version), by their
+            // path without the extension.
+            string resources = Path.Combine(Application.dataPath, "Resources");
+            foreach (string file in Directory.GetFiles(resources, "*", SearchOption.AllDirectories))
+            {
+                Resources.Register(Path.ChangeExtension(Path.GetRelativePath(resources, file), null), new TextAsset(File.ReadAllText(file)));
             }
             ProjectContext context = ProjectContext.Instance;
             GameObject go = context.gameObject;
