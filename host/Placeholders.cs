@@ -38,7 +38,9 @@ namespace Host
                 FieldInfo[] fields = t.GetFields(all);
                 foreach (FieldInfo field in fields)
                 {
-                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly)
+                    // A reference the inspector doesn't show was never set by a scene or prefab: the game sets it itself.
+                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly
+                        || (field.IsDefined(typeof(HideInInspector)) && typeof(Object).IsAssignableFrom(field.FieldType)))
                     {
                         continue;
                     }
@@ -46,7 +48,8 @@ namespace Host
                     if (value == null)
                     {
                         // A field named a prefab holds another asset, not a part of its owner.
-                        bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+                        bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
+                            || Scenes.PrefabReferences.Contains(t.Name + "." + field.Name);
                         Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
@@ -204,6 +207,11 @@ namespace Host
                     // A renderer draws with a blank material, as missing art.
                     renderer.sharedMaterial = new Material((Shader)null);
                 }
+            }
+            else if (type == typeof(Material))
+            {
+                // A material is missing art: a blank one.
+                made = new Material((Shader)null);
             }
             else
             {
