@@ -71,7 +71,9 @@ namespace Host
             ["GameInstaller.eventsSystemController"] = new[] { typeof(EventsSystem.EventsSystemController), typeof(EventsSystem.MarkersController) },
             ["GameInstaller._expedition"] = new[] { typeof(Expedition.ExpeditionView), typeof(Expedition.ExpeditionTilesInteraction),
                 typeof(Expedition.ExpeditionPoiIconsManager), typeof(MapOperator.Runtime.TileSelector.TileLayers), typeof(Canvas),
-                typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster) },
+                typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster), typeof(Expedition.Markers.ExpeditionFog),
+                typeof(Expedition.Markers.ExpeditionMarkerController), typeof(Expedition.Markers.MarkersManager) },
+            ["ExpeditionMarkerController.canvas"] = new[] { typeof(RectTransform) },
             ["AreaWorkMenuView.areaWork"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.AreaWork.AreaWorkButton) },
             ["BuildingMenuView.showWindowBtnPrefab"] = new[] { typeof(UnityEngine.UI.Button), typeof(BuildingButton) },
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
@@ -89,7 +91,8 @@ namespace Host
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
-            ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
+            ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup),
+                typeof(PoiIconExpeditonViewChanger) },
             ["SuggestedPanelController.labelPrefab"] = new[] { typeof(SuggestedLabel), typeof(UITools.EventTriggerComponent) },
             ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
@@ -109,6 +112,7 @@ namespace Host
             ["SteamButtonAnimation.followButtonContainer"] = new[] { typeof(UnityEngine.UI.Image) },
             ["AdaptConfig.emblemPrefab"] = new[] { typeof(GameEmblem), typeof(MeshRenderer) },
             ["UIEmblem.graphic"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["ClockUI.tooltipTriggerUI"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UITools.EventTriggerComponent) },
         };
 
         /// <summary>Fields, by class and name, that hold a prefab though their name doesn't say so.</summary>
