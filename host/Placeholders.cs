@@ -50,7 +50,11 @@ namespace Host
                         // A field named a prefab holds another asset, not a part of its owner.
                         bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
                             || Scenes.PrefabReferences.Contains(t.Name + "." + field.Name);
-                        Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out Type[] carried);
+                        // What the prefab carried is named by the class of the object that holds the field, or the field's class.
+                        if (!Scenes.PrefabComponents.TryGetValue(target.GetType().Name + "." + field.Name, out Type[] carried))
+                        {
+                            Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out carried);
+                        }
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
                         // A component its owner's object carries is the one a reference to that type means; a plain
@@ -70,6 +74,10 @@ namespace Host
                         bool live = Scenes.LiveReferences.Contains(t.Name + "." + field.Name);
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
                             : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
+                        if (Scenes.HiddenParts.Contains(t.Name + "." + field.Name))
+                        {
+                            (value as Component)?.gameObject.SetActive(false);
+                        }
                     }
                     else if ((field.FieldType.IsValueType || field.FieldType.IsSerializable) && !field.FieldType.IsEnum
                         && !typeof(Object).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == Game && depth < MaxDepth)
@@ -128,8 +136,8 @@ namespace Host
 
         private object Make(Type type, string name, Transform owner, bool asset, int depth, Type[] carried = null, bool own = false)
         {
-            // A field of an abstract type holds the concrete one its prefab carried.
-            type = type.IsAbstract && carried != null ? carried[0] : type;
+            // A field holds the concrete component its prefab carried, of the field's type or derived from it.
+            type = carried != null && type.IsAssignableFrom(carried[0]) ? carried[0] : type;
             // A reference to an object the scene holds, from the scene or an installer, is that object.
             if (_held.Contains(type))
             {
@@ -138,6 +146,13 @@ namespace Host
             if (type == typeof(string))
             {
                 return "";
+            }
+            if (type.IsArray && carried != null)
+            {
+                // An array its prefab filled holds one part carrying what it lists.
+                Array parts = Array.CreateInstance(type.GetElementType(), 1);
+                parts.SetValue(Make(type.GetElementType(), name, owner, asset, depth, carried, true), 0);
+                return parts;
             }
             if (type.IsArray)
             {
@@ -206,15 +221,17 @@ namespace Host
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
                 Carry(go, carried);
+                // A context prefab runs the installers it carries.
+                go.GetComponent<Zenject.Context>()?.Installers.AddRange(go.GetComponents<Zenject.MonoInstaller>());
                 Load(made);
                 if (made is Selectable control)
                 {
                     // A control is drawn by an image beside it, as the editor makes one.
                     control.image = go.AddComponent<Image>();
                 }
-                if (made is Renderer renderer)
+                foreach (Renderer renderer in go.GetComponents<Renderer>())
                 {
-                    // A renderer draws with a blank material, as missing art.
+                    // A renderer, its own or one its object requires, draws with a blank material, as missing art.
                     renderer.sharedMaterial = new Material((Shader)null);
                 }
             }

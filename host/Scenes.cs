@@ -79,6 +79,7 @@ namespace Host
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
             ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
             ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
+            ["BuildingMenuView.expandActionBtnPrefab"] = new[] { typeof(UI.ExpandingButtonWithIcon) },
             ["CharacterDraft.Prefab"] = new[] { typeof(Gameplay.Units.Characters.Character), typeof(Gameplay.Units.Movements.Movement) },
             ["Character._animationController"] = new[] { typeof(UnityAnimationCharacterController) },
             ["PointersInstaller.HumanPointer"] = new[] { typeof(Gameplay.Units.Icons.HumanPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
@@ -98,6 +99,7 @@ namespace Host
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionGlitchAnimation.glitchEffect"] = new[] { typeof(GlitchEffect), typeof(UnityEngine.Video.VideoPlayer), typeof(UnityEngine.UI.RawImage) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
+            ["ResourcePanelGroupController.groupParent"] = new[] { typeof(RectTransform), typeof(UnityEngine.UI.VerticalLayoutGroup) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
             ["BugReporterInstaller._bugReportWindow"] = new[] { typeof(BugReportWindow), typeof(Canvas) },
             ["GameInstaller.mapIssueSelectionPopup"] = new[] { typeof(MapIssuePopupController), typeof(Canvas) },
@@ -113,6 +115,23 @@ namespace Host
             ["AdaptConfig.emblemPrefab"] = new[] { typeof(GameEmblem), typeof(MeshRenderer) },
             ["UIEmblem.graphic"] = new[] { typeof(UnityEngine.UI.Image) },
             ["ClockUI.tooltipTriggerUI"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UITools.EventTriggerComponent) },
+            ["InfoPanelHeader.nextPanelBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["InfoPanelHeader.previousPanelBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["InfoPanelHeader.helpBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["SquadPanelInfo.leaveVehicleTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["SquadPanelInfo.leaveTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["Wall._collider"] = new[] { typeof(BoxCollider) },
+            ["Wall.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Walls.WallAppearance) },
+            ["Gate._collider"] = new[] { typeof(BoxCollider) },
+            ["Gate.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Gates.GateAppearances) },
+            ["GateAppearances._constructionRenderers"] = new[] { typeof(MeshRenderer) },
+            ["Tower._collider"] = new[] { typeof(BoxCollider) },
+            ["InfoPanelFooter.buttonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.deconstructionButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.repairButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.deadaptationButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["GameInstaller._farmlandPrefab"] = new[] { typeof(Gameplay.Rebuilding.Farmlands.Farmland), typeof(Zenject.GameObjectContext),
+                typeof(Gameplay.Rebuilding.Farmlands.FarmlandInstaller), typeof(Gameplay.Rebuilding.Farmlands.FarmlandAppearance) },
         };
 
         /// <summary>Fields, by class and name, that hold a prefab though their name doesn't say so.</summary>
@@ -128,6 +147,9 @@ namespace Host
             "BugReporterInstaller._bugReportWindow", "BugReporterInstaller._bugDetector", "GameInstaller.escapeMenuCanvas",
             "AchievementsInstaller.achievementsManager",
         };
+
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier.</summary>
+        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using Gameplay.Mood;
+using Opencoding.CommandHandlerSystem;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MoodTests
+    {
+        [Fact]
+        public void AMoodModifierChangesTheMood() => Play.Run(NewCitizen);
+
+        private static IEnumerable<Func<bool>> NewCitizen()
+        {
+            yield return Play.Started;
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("UnlockContent mood"));
+            float before = MoodController.CurrentMood;
+
+            Assert.True(CommandHandlers.ExecuteCommand("AddMoodModifier NewCitizen"));
+
+            Assert.Equal(before + 5f, MoodController.CurrentMood);
+        }
+    }
+}
