@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Controllers;
+using Controllers.Time;
+using Gameplay.Buildings;
+using Gameplay.Units;
+using Gameplay.Units.Orders;
+using UnityEngine;
+using Xunit;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class SquadOrderTests
+    {
+        [Fact]
+        public void SelectedSquadMovesIntoABuildingAndArrives() => Play.Run(MoveToBuilding);
+
+        [Fact]
+        public void MoveOffTheMapIsRefused() => Play.Run(MoveOffTheMap);
+
+        private static SquadsController Squads => Object.FindObjectOfType<SceneContext>().Container.Resolve<SquadsController>();
+
+        private static IEnumerable<Func<bool>> MoveToBuilding()
+        {
+            yield return Play.Started;
+            Group squad = Squads.Squads.Single();
+            yield return () => squad.IsInsideEnterable() && TimeController.GameplayTime > 0;
+            // Once the game's clock runs, out of the HQ, then back into it by a click on the building.
+            Squads.OnSquadClicked(squad, null, false);
+            Squads.MoveSelectedTo(squad.Position + new Vector3(60, 0, 60));
+            yield return () => !squad.IsInsideEnterable();
+            Squads.MoveSelected(BuildingsController.MainHeadquarter);
+            yield return () => squad.IsInsideEnterable(BuildingsController.MainHeadquarter);
+        }
+
+        private static IEnumerable<Func<bool>> MoveOffTheMap()
+        {
+            yield return Play.Started;
+            Group squad = Squads.Squads.Single();
+            Squads.OnSquadClicked(squad, null, false);
+            Squads.MoveSelectedTo(new Vector3(-5000, 0, -5000));
+            Assert.Null(squad.OrdersHandlers.CurrentOrder);
+            Assert.Equal(squad, Squads.SelectedSquads.Single());
+        }
+    }
+}
