@@ -88,6 +88,7 @@ namespace Host
             ["PointersInstaller.SwarmPointer"] = new[] { typeof(Gameplay.Units.Icons.InfectedPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
             ["Pointer._animator"] = new[] { typeof(Gameplay.Units.Icons.Animations.EmptyPointerAnimator) },
             ["GroupsConfig.Prefab"] = new[] { typeof(Gameplay.Units.Group), typeof(Gameplay.Units.Movements.GroupMovement) },
+            ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement) },
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
@@ -137,7 +138,8 @@ namespace Host
         public static readonly HashSet<string> PrefabReferences = new HashSet<string> { "TilesGridController.tileSelectorPref", "TilesGridController.tileHQMarker" };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
-        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character" };
+        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character", "GroupAudioChatter.group",
+            "Movement._character" };
 
         /// <summary>Installers' fields, by class and name, that hold a live object of their scene or context, not an asset.</summary>
         public static readonly HashSet<string> LiveReferences = new HashSet<string>
