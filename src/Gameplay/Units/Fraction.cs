@@ -15,7 +15,6 @@ namespace Gameplay.Units
         Army,
         Survivors,
         Immigrants,
-        Bandits_ransom,
-        Neutral
+        Bandits_ransom
     }
 }
