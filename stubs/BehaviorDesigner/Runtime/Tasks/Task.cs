@@ -3,6 +3,9 @@ namespace BehaviorDesigner.Runtime.Tasks
 {
     public abstract class Task
     {
+        /// <summary>What the task answered last, Running while it runs; Inactive before it ran or once aborted.</summary>
+        internal TaskStatus Status { get; private set; }
+
         public virtual void OnAwake()
         {
         }
@@ -28,6 +31,31 @@ namespace BehaviorDesigner.Runtime.Tasks
         public virtual float GetUtility()
         {
             return 0f;
+        }
+
+        /// <summary>One step of the task: it starts if it is not running, updates, and ends once it has finished.</summary>
+        internal TaskStatus Tick()
+        {
+            if (Status != TaskStatus.Running)
+            {
+                OnStart();
+            }
+            Status = OnUpdate();
+            if (Status != TaskStatus.Running)
+            {
+                OnEnd();
+            }
+            return Status;
+        }
+
+        /// <summary>Ends the task where it is, if it runs.</summary>
+        internal virtual void Abort()
+        {
+            if (Status == TaskStatus.Running)
+            {
+                Status = TaskStatus.Inactive;
+                OnEnd();
+            }
         }
     }
 }
