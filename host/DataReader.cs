@@ -15,7 +15,7 @@ namespace Host
     /// Reads the game's data into an asset as the editor saved it: the fields Unity serializes, and a reference
     /// written as the name of a game class, which gets the placeholder of that class (a GameObject field gets
     /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip". A name no game class has names an asset
-    /// with a data file of its own, e.g. a behaviour tree: "HostileBehavior": "HostileBehavior" reads HostileBehavior.json.
+    /// with a data file of its own, e.g. a behaviour tree: "ExternalBehavior/HostileBehavior" is read from that file.
     /// A tree's task names its class under "Task" beside its fields, and a shared variable is written as its name, e.g.
     /// { "Task": "HasOrder", "GroupBehavior": "Group" }.
     /// </summary>
@@ -68,7 +68,7 @@ namespace Host
             private static Object Named(string name, Type type)
             {
                 var asset = (Object)Activator.CreateInstance(type, true);
-                asset.name = name;
+                asset.name = Path.GetFileName(name);
                 Populate(File.ReadAllText(Path.Combine(Application.dataPath, name + ".json")), asset);
                 return asset;
             }

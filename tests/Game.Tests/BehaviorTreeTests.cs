@@ -99,7 +99,7 @@ namespace Game.Tests
         public void EachGroupRunsItsOwnCopyOfTheDataTreeWithItsGroupBound()
         {
             var draft = ScriptableObject.CreateInstance<GroupDraft>();
-            Host.DataReader.Populate("{ \"HostileBehavior\": \"HostileBehavior\" }", draft);
+            Host.DataReader.Populate("{ \"HostileBehavior\": \"ExternalBehavior/HostileBehavior\" }", draft);
             var first = new GameObject("first").AddComponent<BehaviorTree>();
             var second = new GameObject("second").AddComponent<BehaviorTree>();
             try
