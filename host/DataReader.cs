@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
@@ -14,9 +13,9 @@ namespace Host
     /// <summary>
     /// Reads the game's data into an asset as the editor saved it: the fields Unity serializes, and a reference
     /// written as the name of a game class, which gets the placeholder of that class (a GameObject field gets
-    /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip". A name no game class has names an asset
-    /// with a data file of its own, e.g. a behaviour tree: "ExternalBehavior/HostileBehavior" is read from that file.
-    /// A tree's task names its class under "Task" beside its fields, and a shared variable is written as its name, e.g.
+    /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip", or as type and name where a type has several
+    /// assets, e.g. "GroupDraft/player" or a behaviour tree, "ExternalBehavior/HostileBehavior". A tree's task names its
+    /// class under "Task" beside its fields, and a shared variable is written as its name, e.g.
     /// { "Task": "HasOrder", "GroupBehavior": "Group" }.
     /// </summary>
     public static class DataReader
@@ -49,10 +48,11 @@ namespace Host
                 }
                 if (reader.TokenType == JsonToken.String)
                 {
-                    // "GameObject" names a blank prefab.
-                    string name = (string)reader.Value;
-                    Type type = name == nameof(GameObject) ? typeof(GameObject) : GameTypes.FirstOrDefault(t => t.Name == name);
-                    object made = type != null ? new Placeholders().Make(type) : Named(name, objectType);
+                    // "GameObject" names a blank prefab; "GroupDraft/player" one of several assets of a type, by its name,
+                    // which may be the field's own type from outside the game (an ExternalBehavior).
+                    string[] name = ((string)reader.Value).Split('/');
+                    Type type = name[0] == nameof(GameObject) ? typeof(GameObject) : GameTypes.Append(objectType).First(t => t.Name == name[0]);
+                    object made = name.Length > 1 ? new Placeholders().Make(type, name[1]) : new Placeholders().Make(type);
                     return objectType == typeof(GameObject) ? made as GameObject ?? ((Component)made).gameObject : made;
                 }
                 object target = existingValue ?? Activator.CreateInstance(objectType, true);
@@ -63,14 +63,6 @@ namespace Host
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
             {
                 throw new NotSupportedException();
-            }
-
-            private static Object Named(string name, Type type)
-            {
-                var asset = (Object)Activator.CreateInstance(type, true);
-                asset.name = Path.GetFileName(name);
-                Populate(File.ReadAllText(Path.Combine(Application.dataPath, name + ".json")), asset);
-                return asset;
             }
         }
 
