@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Commands;
+using Controllers;
+using GameInput;
+using Gameplay.Buildings;
+using Gameplay.Units;
+using Gameplay.Units.States;
+using UnityEngine;
+using Xunit;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class GroupAiTests
+    {
+        [Fact]
+        public void HordeFromTheSwarmCommandGoesForItsTargetAtNightAndHidesByDay() => Play.Run(HordeGoesForItsTarget);
+
+        private static GameConsoleCommandHandler Console() =>
+            Object.FindObjectOfType<SceneContext>().Container.Resolve<GameConsoleCommandHandler>();
+
+        private static IEnumerable<Func<bool>> HordeGoesForItsTarget()
+        {
+            yield return Play.Started;
+            // The typed lines "SetHour 23" and "SpawnSwarmAtCursor 4 1", then a click beside the headquarters.
+            Console().SetHour(23);
+            Console().SpawnSwarmAtCursor(4, 1);
+            Building hq = BuildingsController.MainHeadquarter;
+            ((Action<Vector3>)Play.Get(CursorsManager.CurrentCursor, "_instantiateAction"))(hq.Position + new Vector3(60, 0, 0));
+            Group horde = null;
+            yield return () => (horde = Object.FindObjectsOfType<Group>().FirstOrDefault(g => g.Fraction == Fraction.Infected && g.Characters.Count > 0)) != null;
+            Assert.True(horde.AIManager.HasActiveAI);
+            Assert.True(horde.OrdersHandlers.HasNoOrder());
+
+            Vector3 entrance = hq.GetClosestEntrance(horde.Position);
+            yield return () => (horde.Position - entrance).magnitude < 1;
+
+            Console().SetHour(10);
+            yield return () => horde.StateMachine.InState<HideState>();
+        }
+    }
+}
