@@ -23,9 +23,9 @@ namespace BehaviorDesigner.Runtime
             {
                 found.Add(match);
             }
-            foreach (Task child in (task as ParentTask)?.Children ?? new List<Task>())
+            if (task is ParentTask parent)
             {
-                Collect(child, found, referenced);
+                parent.Children.ForEach(child => Collect(child, found, referenced));
             }
             if (referenced && task is BehaviorTreeReference reference)
             {
