@@ -44,11 +44,14 @@ namespace Game.Tests
         [Fact]
         public void ABranchRunsUntilItsConditionsChangeAndAHigherOneTakesOver()
         {
+            var orders = ScriptableObject.CreateInstance<ExternalBehavior>();
+            orders.RootTask = new Sequence { abortType = AbortType.LowerPriority, Children = { new When { Name = "order" }, new Act { Name = "order" } } };
             var tree = ScriptableObject.CreateInstance<ExternalBehavior>();
             tree.RootTask = new Selector
             {
                 Children =
                 {
+                    new BehaviorTreeReference { externalBehaviors = new[] { orders } },
                     new Sequence { abortType = AbortType.LowerPriority, Children = { new When { Name = "day" }, new Act { Name = "hide" } } },
                     new Sequence { abortType = AbortType.Self, Children = { new When { Name = "target" }, new Act { Name = "attack" } } },
                 },
@@ -66,6 +69,15 @@ namespace Game.Tests
 
                 Assert.Equal(new[] { "start attack" }, Frame());
                 Assert.Empty(Frame());
+
+                // A referenced tree's branch takes over as one of the selector's own.
+                Met.Add("order");
+                Results["order"] = TaskStatus.Running;
+                Assert.Equal(new[] { "end attack", "start order" }, Frame());
+                Results["order"] = TaskStatus.Success;
+                Met.Remove("order");
+                Assert.Equal(new[] { "end order" }, Frame());
+                Assert.Equal(new[] { "start attack" }, Frame());
 
                 Met.Add("day");
                 Assert.Equal(new[] { "end attack", "start hide" }, Frame());

@@ -5,10 +5,12 @@ namespace BehaviorDesigner.Runtime.Tasks
     {
         public override TaskStatus OnUpdate()
         {
-            // An earlier branch that aborts lower priorities takes over once its conditions answer otherwise.
+            // An earlier branch that aborts lower priorities takes over once its conditions answer otherwise; a tree
+            // reference stands for the root of the tree it runs.
             for (int i = 0; i < Index; i++)
             {
-                if (Children[i] is Composite branch && branch.Aborts(AbortType.LowerPriority)
+                Task child = Children[i] is BehaviorTreeReference reference ? reference.GetExternalBehaviors()[0].RootTask : Children[i];
+                if (child is Composite branch && branch.Aborts(AbortType.LowerPriority)
                     && branch.ConditionsChanged(branch.Children.Count))
                 {
                     Children[Index].Abort();
