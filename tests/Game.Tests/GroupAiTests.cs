@@ -19,6 +19,9 @@ namespace Game.Tests
         [Fact]
         public void HordeFromTheSwarmCommandGoesForItsTargetAtNightAndHidesByDay() => Play.Run(HordeGoesForItsTarget);
 
+        [Fact]
+        public void SquadWithoutATreeCarriesOutThePlayersOrder() => Play.Run(SquadCarriesOutTheOrder);
+
         private static GameConsoleCommandHandler Console() =>
             Object.FindObjectOfType<SceneContext>().Container.Resolve<GameConsoleCommandHandler>();
 
@@ -40,6 +43,21 @@ namespace Game.Tests
 
             Console().SetHour(10);
             yield return () => horde.StateMachine.InState<HideState>();
+        }
+
+        private static IEnumerable<Func<bool>> SquadCarriesOutTheOrder()
+        {
+            yield return Play.Started;
+            Group squad = Object.FindObjectsOfType<Group>().Single(g => g.Fraction == Fraction.Player);
+            Assert.False(squad.AIManager.HasActiveAI);
+            // The squad selected (without its info panel), then a right click on the ground beside the headquarters.
+            var squads = Object.FindObjectOfType<SceneContext>().Container.Resolve<SquadsController>();
+            Play.Call(squads, "AddSquadToSelected", squad);
+            Vector3 target = BuildingsController.MainHeadquarter.Position + new Vector3(40, 0, 0);
+            squads.MoveSelectedTo(target);
+
+            yield return () => squad.OrdersHandlers.HasNoOrder();
+            Assert.True((squad.Position - target).magnitude < 3);
         }
     }
 }
