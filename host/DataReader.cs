@@ -14,9 +14,9 @@ namespace Host
     /// Reads the game's data into an asset as the editor saved it: the fields Unity serializes, and a reference
     /// written as the name of a game class, which gets the placeholder of that class (a GameObject field gets
     /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip", or as type and name where a type has several
-    /// assets, e.g. "GroupDraft/player" or a behaviour tree, "ExternalBehavior/HostileBehavior". A tree's task names its
-    /// class under "Task" beside its fields, and a shared variable is written as its name, e.g.
-    /// { "Task": "HasOrder", "GroupBehavior": "Group" }.
+    /// assets, e.g. "GroupDraft/player" or a behaviour tree, "ExternalBehavior/HostileBehavior"; a field of an abstract type
+    /// names the class it holds with "$type", as Odin saved it. A tree's task names its class under "Task" beside its
+    /// fields, and a shared variable is written as its name, e.g. { "Task": "HasOrder", "GroupBehavior": "Group" }.
     /// </summary>
     public static class DataReader
     {
@@ -27,6 +27,7 @@ namespace Host
             ContractResolver = new JsonUtility.FieldsResolver(),
             Converters = { new NamedReference(), new TreePart() },
             ObjectCreationHandling = ObjectCreationHandling.Replace,
+            TypeNameHandling = TypeNameHandling.Auto,
         };
 
         public static void Populate(string json, object target)

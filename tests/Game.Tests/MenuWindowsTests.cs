@@ -68,9 +68,12 @@ namespace Game.Tests
         {
             yield return InMenu;
             yield return Play.Frames(2);
+            // The highest people and resources, the fewest hordes, October.
             var difficulty = Object.FindObjectOfType<DifficultyLevel>();
-            ((Slider)Play.Get(difficulty, "peopleSlider")).value = 2;
+            ((Slider)Play.Get(difficulty, "peopleSlider")).value = 4;
+            ((Slider)Play.Get(difficulty, "resourcesSlider")).value = 4;
             ((Slider)Play.Get(difficulty, "hordesNumberSlider")).value = 0;
+            ((TMP_Dropdown)Play.Get(Object.FindObjectOfType<StartMonthSettings>(), "dropdown")).value = 1;
             ((TMP_InputField)Play.Get(Object.FindObjectOfType<NamesSettings>(), "zoneInputField")).text = "Harbour Zone";
 
             // The grid's start button loads the selected tile.
@@ -80,9 +83,12 @@ namespace Game.Tests
             grid.LoadTile();
             yield return Play.Started;
             var customize = ProjectContext.Instance.Container.Resolve<GameCustomize>();
-            Assert.Equal(2f, customize.PeopleCountMultiplier);
-            Assert.Equal(0.5f, customize.HordeSizeMultiplier);
+            Assert.Equal((2f, 2f, 0.5f, DifficultyLevelCalculator.DifficultyLevel.VeryEasy), (customize.PeopleCountMultiplier,
+                customize.ResourcesFoundQuantityMultiplier, customize.HordeSizeMultiplier, customize.DifficultyLevel));
             Assert.Equal("Harbour Zone", customize.ZoneName);
+            // Twice the 50 adults and 4 children of a default game.
+            Assert.Equal(108, Controllers.CharacterLogic.CitizensController.CitizensCount);
+            Assert.Equal(10, ((Controllers.Time.TimeController)Play.Get(Object.FindObjectOfType<GameManager>(), "timer")).Month);
         }
 
         private static IEnumerable<Func<bool>> OpenAndCloseCredits()
@@ -103,6 +109,17 @@ namespace Game.Tests
         private static IEnumerable<Func<bool>> PickLanguage()
         {
             yield return InMenu;
+            var menu = Object.FindObjectOfType<MenuCanvas>();
+            Play.Call(menu, "ShowSettings");
+            yield return Play.Frames(1);
+            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
+            var picker = ((GameObject)Play.Get(settings, "languageController")).GetComponent<LanguageSelectionView>();
+            var dropdown = (TMP_Dropdown)Play.Get(picker, "dropdown");
+            // The shipped language is listed and its labels show text.
+            Assert.Equal(new[] { "English" }, dropdown.options.Select(option => option.text));
+            Assert.Equal("Sound", ((TextMeshProUGUI)Play.Get(settings, "soundLabel")).text);
+            settings.CloseWindow();
+
             // Two languages with the settings' own label, in a localisation folder of this game's own.
             string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
             string folder = Path.Combine(assets, "Localization");
@@ -112,12 +129,8 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(folder, "pl.csv"), "Code.settings.language,Język\n");
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", assets);
 
-            var menu = Object.FindObjectOfType<MenuCanvas>();
             Play.Call(menu, "ShowSettings");
             yield return Play.Frames(1);
-            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
-            var picker = ((GameObject)Play.Get(settings, "languageController")).GetComponent<LanguageSelectionView>();
-            var dropdown = (TMP_Dropdown)Play.Get(picker, "dropdown");
             Assert.Equal(new[] { "English", "Polski" }, dropdown.options.Select(option => option.text));
             dropdown.value = 1;
             Assert.Equal("Język", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
