@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Tasks;
 using JutsuGamesConfig.Runtime;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -15,8 +13,7 @@ namespace Host
     /// written as the name of a game class, which gets the placeholder of that class (a GameObject field gets
     /// the object carrying it), e.g. "prefab": "AdaptBuildingPanelTooltip", or as type and name where a type has several
     /// assets, e.g. "GroupDraft/player" or a behaviour tree, "ExternalBehavior/HostileBehavior"; a field of an abstract type
-    /// names the class it holds with "$type", as Odin saved it. A tree's task names its class under "Task" beside its
-    /// fields, and a shared variable is written as its name, e.g. { "Task": "HasOrder", "GroupBehavior": "Group" }.
+    /// names the class it holds with "$type", as Odin saved it, and a tree's shared variable is written as its name.
     /// </summary>
     public static class DataReader
     {
@@ -25,7 +22,7 @@ namespace Host
         private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             ContractResolver = new JsonUtility.FieldsResolver(),
-            Converters = { new NamedReference(), new TreePart() },
+            Converters = { new NamedReference(), new SharedVariableName() },
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             TypeNameHandling = TypeNameHandling.Auto,
         };
@@ -67,28 +64,17 @@ namespace Host
             }
         }
 
-        private sealed class TreePart : JsonConverter
+        private sealed class SharedVariableName : JsonConverter
         {
             public override bool CanWrite => false;
 
-            public override bool CanConvert(Type objectType) =>
-                typeof(Task).IsAssignableFrom(objectType) || typeof(SharedVariable).IsAssignableFrom(objectType);
+            public override bool CanConvert(Type objectType) => typeof(SharedVariable).IsAssignableFrom(objectType);
 
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
-                if (reader.TokenType == JsonToken.String)
-                {
-                    var variable = (SharedVariable)Activator.CreateInstance(objectType);
-                    variable.Name = (string)reader.Value;
-                    return variable;
-                }
-                JObject fields = JObject.Load(reader);
-                string name = (string)fields["Task"];
-                fields.Remove("Task");
-                object task = Activator.CreateInstance(GameTypes.Concat(typeof(Task).Assembly.GetTypes())
-                    .First(t => t.Name == name && objectType.IsAssignableFrom(t)));
-                serializer.Populate(fields.CreateReader(), task);
-                return task;
+                var variable = (SharedVariable)Activator.CreateInstance(objectType);
+                variable.Name = (string)reader.Value;
+                return variable;
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
