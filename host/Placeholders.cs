@@ -38,7 +38,9 @@ namespace Host
                 FieldInfo[] fields = t.GetFields(all);
                 foreach (FieldInfo field in fields)
                 {
-                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly)
+                    // A reference the inspector doesn't show was never set by a scene or prefab: the game sets it itself.
+                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly
+                        || (field.IsDefined(typeof(HideInInspector)) && typeof(Object).IsAssignableFrom(field.FieldType)))
                     {
                         continue;
                     }
@@ -205,6 +207,11 @@ namespace Host
                     // A renderer draws with a blank material, as missing art.
                     renderer.sharedMaterial = new Material((Shader)null);
                 }
+            }
+            else if (type == typeof(Material))
+            {
+                // A material is missing art: a blank one.
+                made = new Material((Shader)null);
             }
             else
             {
