@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using BehaviorDesigner.Runtime;
 using JutsuGamesConfig.Runtime;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -22,7 +25,7 @@ namespace Host
         private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             ContractResolver = new JsonUtility.FieldsResolver(),
-            Converters = { new NamedReference(), new SharedVariableName() },
+            Converters = { new NamedReference(), new ReferenceKeys(), new SharedVariableName() },
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             TypeNameHandling = TypeNameHandling.Auto,
         };
@@ -65,6 +68,32 @@ namespace Host
             }
         }
 
+        /// <summary>A dictionary keyed by assets, each key written as a reference: "ConstructionCosts": { "ResourceData/res_wood": 5 }.</summary>
+        private sealed class ReferenceKeys : JsonConverter
+        {
+            public override bool CanWrite => false;
+
+            public override bool CanConvert(Type objectType) => objectType.IsGenericType
+                && objectType.GetGenericTypeDefinition() == typeof(Dictionary<,>) && typeof(Object).IsAssignableFrom(objectType.GetGenericArguments()[0]);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                var dictionary = (IDictionary)Activator.CreateInstance(objectType);
+                Type[] types = objectType.GetGenericArguments();
+                foreach (JProperty entry in JObject.Load(reader).Properties())
+                {
+                    dictionary[serializer.Deserialize(new JValue(entry.Name).CreateReader(), types[0])] = entry.Value.ToObject(types[1], serializer);
+                }
+                return dictionary;
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        /// <summary>A tree's shared variable, written as the name of the behaviour's variable it is bound to: "GroupBehaviour": "Group".</summary>
         private sealed class SharedVariableName : JsonConverter
         {
             public override bool CanWrite => false;
