@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Commands;
 using Controllers;
+using Commands;
 using GameInput;
 using Gameplay.Buildings;
 using Gameplay.Units;
 using Gameplay.Units.States;
+using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -20,17 +21,20 @@ namespace Game.Tests
         public void HordeFromTheSwarmCommandGoesForItsTargetAtNightAndHidesByDay() => Play.Run(HordeGoesForItsTarget);
 
         [Fact]
-        public void SquadWithoutATreeCarriesOutThePlayersOrder() => Play.Run(SquadCarriesOutTheOrder);
+        public void ImmigrantsHeadForTheHeadquarters() => Play.Run(ImmigrantsHeadForTheHq);
 
-        private static GameConsoleCommandHandler Console() =>
-            Object.FindObjectOfType<SceneContext>().Container.Resolve<GameConsoleCommandHandler>();
+        [Fact]
+        public void SquadWithoutATreeCarriesOutThePlayersOrder() => Play.Run(SquadCarriesOutTheOrder);
 
         private static IEnumerable<Func<bool>> HordeGoesForItsTarget()
         {
             yield return Play.Started;
-            // The typed lines "SetHour 23" and "SpawnSwarmAtCursor 4 1", then a click beside the headquarters.
-            Console().SetHour(23);
-            Console().SpawnSwarmAtCursor(4, 1);
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("SetHour 23"));
+            // The swarm command (one this build's console does not offer) puts a swarm where the player then clicks,
+            // beside the headquarters.
+            Object.FindObjectOfType<SceneContext>().Container.Resolve<GameConsoleCommandHandler>().SpawnSwarmAtCursor(4, 1);
             Building hq = BuildingsController.MainHeadquarter;
             ((Action<Vector3>)Play.Get(CursorsManager.CurrentCursor, "_instantiateAction"))(hq.Position + new Vector3(60, 0, 0));
             Group horde = null;
@@ -41,8 +45,23 @@ namespace Game.Tests
             Vector3 entrance = hq.GetClosestEntrance(horde.Position);
             yield return () => (horde.Position - entrance).magnitude < 1;
 
-            Console().SetHour(10);
+            Assert.True(CommandHandlers.ExecuteCommand("SetHour 10"));
             yield return () => horde.StateMachine.InState<HideState>();
+        }
+
+        private static IEnumerable<Func<bool>> ImmigrantsHeadForTheHq()
+        {
+            yield return Play.Started;
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("SpawnImmigrants 3"));
+            Group immigrants = Object.FindObjectsOfType<Group>().Single(g => g.Fraction == Fraction.Immigrants);
+            Vector3 start = immigrants.Position;
+            Vector3 entrance = BuildingsController.MainHeadquarter.GetClosestEntrance(start);
+
+            yield return () => (immigrants.Position - start).magnitude > 20;
+            Assert.Equal(entrance, immigrants.Movement.Destination);
+            Assert.True((immigrants.Position - entrance).magnitude < (start - entrance).magnitude - 20);
         }
 
         private static IEnumerable<Func<bool>> SquadCarriesOutTheOrder()
@@ -50,7 +69,8 @@ namespace Game.Tests
             yield return Play.Started;
             Group squad = Object.FindObjectsOfType<Group>().Single(g => g.Fraction == Fraction.Player);
             Assert.False(squad.AIManager.HasActiveAI);
-            // The squad selected (without its info panel), then a right click on the ground beside the headquarters.
+            // The squad selected (its info panel, which selecting opens, still fails on its soldier panels), then a right
+            // click on the ground beside the headquarters.
             var squads = Object.FindObjectOfType<SceneContext>().Container.Resolve<SquadsController>();
             Play.Call(squads, "AddSquadToSelected", squad);
             Vector3 target = BuildingsController.MainHeadquarter.Position + new Vector3(40, 0, 0);
