@@ -23,8 +23,6 @@ namespace Game.Tests
         [Fact]
         public void ImmigrantsHeadForTheHeadquarters() => Play.Run(ImmigrantsHeadForTheHq);
 
-        [Fact]
-        public void SquadWithoutATreeCarriesOutThePlayersOrder() => Play.Run(SquadCarriesOutTheOrder);
 
         private static IEnumerable<Func<bool>> HordeGoesForItsTarget()
         {
@@ -62,22 +60,6 @@ namespace Game.Tests
             yield return () => (immigrants.Position - start).magnitude > 20;
             Assert.Equal(entrance, immigrants.Movement.Destination);
             Assert.True((immigrants.Position - entrance).magnitude < (start - entrance).magnitude - 20);
-        }
-
-        private static IEnumerable<Func<bool>> SquadCarriesOutTheOrder()
-        {
-            yield return Play.Started;
-            Group squad = Object.FindObjectsOfType<Group>().Single(g => g.Fraction == Fraction.Player);
-            Assert.False(squad.AIManager.HasActiveAI);
-            // The squad selected (its info panel, which selecting opens, still fails on its soldier panels), then a right
-            // click on the ground beside the headquarters.
-            var squads = Object.FindObjectOfType<SceneContext>().Container.Resolve<SquadsController>();
-            Play.Call(squads, "AddSquadToSelected", squad);
-            Vector3 target = BuildingsController.MainHeadquarter.Position + new Vector3(40, 0, 0);
-            squads.MoveSelectedTo(target);
-
-            yield return () => squad.OrdersHandlers.HasNoOrder();
-            Assert.True((squad.Position - target).magnitude < 3);
         }
     }
 }

@@ -28,7 +28,9 @@ namespace Game.Tests
             yield return Play.Started;
             Group squad = Squads.Squads.Single();
             yield return () => squad.IsInsideEnterable() && TimeController.GameplayTime > 0;
-            // Once the game's clock runs, out of the HQ, then back into it by a click on the building.
+            // A squad has no tree of its own: once the game's clock runs, it carries out the player's orders, out of the HQ,
+            // then back into it by a click on the building.
+            Assert.False(squad.AIManager.HasActiveAI);
             Squads.OnSquadClicked(squad, null, false);
             Squads.MoveSelectedTo(squad.Position + new Vector3(60, 0, 60));
             yield return () => !squad.IsInsideEnterable();
