@@ -13,7 +13,7 @@ using Newtonsoft.Json.Linq;
 namespace MapServer
 {
     /// <summary>
-    /// Listens on a base URL and answers: data tiles with a building, a street, a park and rubble,
+    /// Listens on a base URL and answers: data tiles with five buildings, a street, a park and rubble,
     /// their statistics, blank graphic tiles, flat elevation tiles, searches from a small gazetteer,
     /// no reverse look-up or city results, a biome with
     /// the seasons of the hemisphere, a year of dry calm weather with a temperature that follows
@@ -86,11 +86,11 @@ namespace MapServer
                     json = DataTile((int)Number(parts[1]), (int)Number(parts[2]), (int)Number(parts[3]));
                     break;
                 case "stats":
-                    // Levels of three metres.
+                    // Levels of three metres; the four small buildings have together the area of the large one.
                     double side = BuildingSide((int)Number(parts[1]), (int)Number(parts[3]));
                     json = new
                     {
-                        buildings = new { count = 1, totalArea = side * side, totalVolume = side * side * Levels * 3 },
+                        buildings = new { count = 5, totalArea = 2 * side * side, totalVolume = 2 * side * side * Levels * 3 },
                         landusages = new[] { new { type = "park", area = 1f / 16 } }, amenities = new object[0],
                         roads = new[] { new { type = "residential", count = 1 } }, places = new object[0], connections = 0
                     };
@@ -140,8 +140,9 @@ namespace MapServer
 
         /// <summary>
         /// A tile with one plain building at its centre, a square of a fortieth of the tile side,
-        /// so every tile has a building that can become the headquarters; a street across it a
-        /// quarter side south of the centre, running on into the tiles beside it; a park in its
+        /// so every tile has a building that can become the headquarters, and four of half that
+        /// side around it, a twelfth of the tile side away, within a worker's walk; a street across
+        /// it a quarter side south of the centre, running on into the tiles beside it; a park in its
         /// north-east quarter; and three heaps of rubble by the street, in the form the game's
         /// debris generator reads.
         /// </summary>
@@ -155,12 +156,12 @@ namespace MapServer
             Func<double, double, object> at = (dx, dy) => new { X = centerX + dx * tile, Y = centerY + dy * tile };
             Func<double, double, double, object[]> square = (dx, dy, half) => new[] { (-1, -1), (1, -1), (1, 1), (-1, 1), (-1, -1) }
                 .Select(corner => at(dx + corner.Item1 * half, dy + corner.Item2 * half)).ToArray();
-            var building = new
-            {
-                id,
-                tags = new Dictionary<string, string> { { "building", "yes" }, { "building:levels", Levels.ToString() } },
-                geometry = Geometry(square(0, 0, 1.0 / 80))
-            };
+            var tags = new Dictionary<string, string> { { "building", "yes" }, { "building:levels", Levels.ToString() } };
+            var buildings = new[] { new { id, tags, geometry = Geometry(square(0, 0, 1.0 / 80)) } }
+                .Concat(new[] { (1, 0), (0, 1), (-1, 0), (0, -1) }.Select((d, i) => new
+                {
+                    id = id | (6L + i) << 53, tags, geometry = Geometry(square(d.Item1 / 12.0, d.Item2 / 12.0, 1.0 / 160))
+                }));
             var road = new
             {
                 id = id | 1L << 53,
@@ -177,7 +178,7 @@ namespace MapServer
             return new
             {
                 tile = new { Tx = x, Ty = y, Zoom = z },
-                points = rubble, ways = new object[0], areas = new[] { park }, buildings = new[] { building }, roads = new[] { road }
+                points = rubble, ways = new object[0], areas = new[] { park }, buildings, roads = new[] { road }
             };
         }
 

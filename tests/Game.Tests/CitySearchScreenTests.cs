@@ -51,7 +51,7 @@ namespace Game.Tests
             HQMarker marker = Object.FindObjectOfType<HQMarker>();
             Assert.Equal("TileLayers", ((Transform)Play.Get(marker, "icon")).parent.name);
 
-            // Confirming the tile reports it with the buildings of the nine tiles around it, one each.
+            // Confirming the tile reports it with the buildings of the nine tiles around it, five each.
             var sender = Object.FindObjectOfType<TileSelectConfirmSender>();
             var parameters = (Dictionary<string, object>)Play.Get(sender, "_tileParameters");
             // The continue button answers once the tile's check is done.
@@ -64,7 +64,7 @@ namespace Game.Tests
                 return confirmed;
             };
             yield return () => (int)parameters["buildingsNO"] > 0;
-            Assert.Equal((grid.tileSelector.CurrentTileCoord.x, 9), ((int)parameters["tile15_x"], (int)parameters["buildingsNO"]));
+            Assert.Equal((grid.tileSelector.CurrentTileCoord.x, 45), ((int)parameters["tile15_x"], (int)parameters["buildingsNO"]));
         }
     }
 }

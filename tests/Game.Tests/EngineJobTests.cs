@@ -24,12 +24,16 @@ namespace Game.Tests
         {
             yield return Play.Started;
             DiContainer container = Object.FindObjectOfType<SceneContext>().Container;
-            Building building = Object.FindObjectsOfType<Building>().First(b => b.CanAdapt);
+            Building hq = BuildingsController.MainHeadquarter;
+            Building building = Object.FindObjectsOfType<Building>().Where(b => b.CanAdapt)
+                .OrderBy(b => (b.transform.position - hq.transform.position).magnitude).First();
             container.Resolve<AdaptController>().StartFullAdapt(building, BuildingsDatas.Instance.GetPlaceableObjectDraftById(BuildingsDatas.HeadquarterID));
             IReadOnlyList<Character> workers = container.Resolve<WorkersController>().Workers;
             List<Character> sent = null;
             yield return () => (sent = workers.Where(w => w.Movement.EnterableTarget == (object)building).ToList()).Count > 1;
             yield return () => sent.All(w => !w.IsInsideEnterable());
+            // They walk to the building, and the construction's progress rises.
+            yield return () => building.BuildStructureWork.Progress > 0f;
         }
 
         [Fact]

@@ -22,7 +22,7 @@ namespace Game.Tests
             // While the player picks, the HQ tooltip asks for a building.
             var tooltip = UI.Tooltips.TooltipManager.Instance.GetTooltipByType<UI.ToolTipUIType.AdaptHqTooltip>();
             Assert.True(tooltip.gameObject.activeSelf);
-            Building building = Object.FindObjectsOfType<Building>().Single(b => b.FirstHqPossibility == FirstHqPossibility.CouldBe);
+            Building building = Object.FindObjectsOfType<Building>().First(b => b.FirstHqPossibility == FirstHqPossibility.CouldBe);
             // The pointer over the building, then a click on it.
             typeof(StartAdaptHqCursor).GetField("_activeBuildingUnderCursor", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(CursorsManager.CurrentCursor, building);
