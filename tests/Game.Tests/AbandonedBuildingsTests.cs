@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Controllers;
+using GameInput;
+using Gameplay.Buildings;
+using Gameplay.Rebuilding.StateMachine;
+using UI;
+using UI.Clock;
+using UnityEngine.EventSystems;
+using Xunit;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class AbandonedBuildingsTests
+    {
+        [Fact]
+        public void TwoBuildingsAdaptedAsHousesRaiseTheHousingCapacityAndAThirdIsDeconstructed() => Play.Run(AdaptTwoDeconstructOne);
+
+        private static IEnumerable<Func<bool>> AdaptTwoDeconstructOne()
+        {
+            yield return Play.Started;
+            DiContainer container = Object.FindObjectOfType<SceneContext>().Container;
+            var buildings = container.Resolve<BuildingsController>();
+            Building hq = BuildingsController.MainHeadquarter;
+            List<Building> near = Object.FindObjectsOfType<Building>().Where(b => b.CanAdapt)
+                .OrderBy(b => (b.transform.position - hq.transform.position).magnitude).Take(3).ToList();
+            int capacity = buildings.GetLivingQuartersCapacity();
+
+            // The House from the building menu, then what the adapt cursor's click on each of two buildings calls.
+            Object.FindObjectOfType<BuildingMenuCanvas>().ShowBuildingWindowBtn.onClick.Invoke();
+            Click("Code.buildingMenu.MainSectionButtons_buildings");
+            Click("House");
+            var cursor = (StartAdaptCursor)CursorsManager.CurrentCursor;
+            var house = (PlaceableObjectDraft)Play.Get(cursor, "_placeableObjectDraftTypeToAdapt");
+            container.Resolve<AdaptController>().StartFullAdapt(near[0], house);
+            container.Resolve<AdaptController>().StartFullAdapt(near[1], house);
+            cursor.OnPressedSecondary();
+            Assert.All(near.Take(2), b => Assert.Equal(StructureStateType.Constructing, b.StateMachine.CurrentState.StateType));
+
+            // The third building's panel, and its Deconstruct button.
+            near[2].OnReleasedPrimary(CursorsManager.CurrentCursor);
+            var buttons = (Dictionary<ButtonType, UnityEngine.UI.Button>)Play.Get(Play.Get(InfoPanelController.Instance.CurrentDisplayedPanel, "footer"), "_buttons");
+            buttons[ButtonType.Deconstruct].onClick.Invoke();
+
+            ((TimeSpeedSetter)Play.Get(Object.FindObjectOfType<TimePanelCanvas>(), "_timeSpeedSetter")).SetFastSpeed();
+            yield return () => near[0].IsDone && near[1].IsDone && near[2].StateMachine.CurrentState.StateType == StructureStateType.Rubble;
+            Assert.All(near.Take(2), b => Assert.Equal("House", b.Draft.Id));
+            Assert.Equal(capacity + near.Take(2).Sum(b => house.GetLivingCapacity(b.Volume, 1f)), buildings.GetLivingQuartersCapacity());
+        }
+
+        private static void Click(string id)
+        {
+            Object.FindObjectsOfType<ButtonWithIcon>(true).First(b => b.Id == id).EventTriggerComponent
+                .OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+    }
+}
