@@ -193,6 +193,8 @@ namespace Host
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
                 Carry(go, carried);
+                // A control carries the player of its sounds beside it, as the scenes' controls did.
+                Carry(go, Scenes.ControlSounds.TryGetValue(type, out Type sound) ? new[] { sound } : null);
                 Load(made);
                 if (made is Selectable control)
                 {

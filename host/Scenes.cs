@@ -34,6 +34,7 @@ namespace Host
             typeof(MenuMusicComponent), typeof(AnalyticsHandler), typeof(MapTiler.TilesStatsManager),
             typeof(Analytics.UIAnalyticsSender), typeof(Opencoding.CommandHandlerSystem.DebugConsoleController),
             typeof(GlobalConsoleCommandHandler),
+            typeof(UITools.FontReplacer),
         };
         private static readonly Type[] ProjectServices =
         {
@@ -96,6 +97,19 @@ namespace Host
             ["SaveUIConfig.savePanelElement"] = new[] { typeof(SavePanelElement), typeof(UnityEngine.UI.Toggle) },
             ["PathLinesInstaller.prefab"] = new[] { typeof(Navigation.Paths.PathLine), typeof(LineRenderer) },
             ["TimePanelView.clockPrefab"] = new[] { typeof(ClockUI) },
+            ["GameplayUiManager.topBackgroundUIPrefab"] = new[] { typeof(TopBackgroundCanvas) },
+            ["LoadingScreenCanvas.tipsChanger"] = new[] { typeof(UI.LoadingTipsChanger), typeof(UI.LoadingTipsButtons) },
+            ["TransmissionCanvas.radioButton"] = new[] { typeof(RadioBtnText) },
+        };
+
+        /// <summary>The players of a control's click sounds, by the control they sit beside.</summary>
+        public static readonly Dictionary<Type, Type> ControlSounds = new Dictionary<Type, Type>
+        {
+            [typeof(UI.EscMenu.MenuButton)] = typeof(Audio.StaticAudioMenuButtonPlayer),
+            [typeof(InteractableButton)] = typeof(Audio.StaticAudioInteractableButtonPlayer),
+            [typeof(UnityEngine.UI.Toggle)] = typeof(Audio.StaticAudioTogglePlayer),
+            [typeof(UnityEngine.UI.Slider)] = typeof(Audio.StaticAudioSliderPlayer),
+            [typeof(TMPro.TMP_Dropdown)] = typeof(Audio.StaticAudioDropdownPlayer),
         };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
@@ -119,7 +133,9 @@ namespace Host
             // playable-tile overlay, downloaded cities and new-game settings, and the map server status; the city
             // search screen with its downloaded and suggested cities, the new-game customisation controls, and the
             // credits window with the keyboard controller that the scene's installer bound for it.
+            // The base menu canvas takes in the top background and the back panel, whose button brings the menu back.
             SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas) },
+                new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
@@ -135,6 +151,8 @@ namespace Host
             // pathfinder, the path lines' installer asset and, installed last as it
             // injects during its install, the game's systems from GameInstaller (which binds the map issue report window and
             // popup from their prefabs itself).
+            // Before it, the buttons that centre the camera on the HQ and turn it north, a panel that blocks the camera
+            // while the pointer is over it, the weather fog, and a canvas matched to the screen's aspect.
             SceneManager.RegisterScene("Game", () =>
             {
                 MainCamera();
@@ -146,6 +164,9 @@ namespace Host
                     new[] { typeof(UI.Tooltips.TooltipManager) }, new[] { typeof(Gameplay.Core.Icons.BillboardsInstaller) },
                     new[] { typeof(Gameplay.Units.Icons.PointersInstaller) },
                     new[] { typeof(Expedition.ExpeditionPathFinder), typeof(Expedition.Pathfinding.ExpeditionTilePathfinding) },
+                    new[] { typeof(Cameras.CenterCameraHqUI) }, new[] { typeof(UI.NavigationButton) }, new[] { typeof(CameraMovementBlockerUI) },
+                    new[] { typeof(Controllers.Weather.WeatherFog) },
+                    new[] { typeof(Canvas), typeof(UICanvasScaleMatcher), typeof(UIPositionChangeOnRatioMatch) },
                     new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(Installers.GameInstaller) });
             });
         }
@@ -160,6 +181,7 @@ namespace Host
             go.SetActive(false);
             go.AddComponent<Camera>();
             go.AddComponent<VolumetricFogAndMist.VolumetricFog>();
+            go.AddComponent<EnableCameraDepthInForward>();
             var camera = go.AddComponent<Cameras.GameCamera>();
             new Placeholders().Fill(camera, go.transform, false);
             go.SetActive(true);
@@ -245,6 +267,8 @@ namespace Host
                         roots.Add(go);
                     }
                     Component component = go.AddComponent(type);
+                    // A scene object has its type's data too, where there is some.
+                    Placeholders.Load(component);
                     fill.Own(component);
                     made.Add(component);
                     components.Add(component);
