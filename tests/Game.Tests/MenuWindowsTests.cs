@@ -47,6 +47,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> SearchCity()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
             Play.Call(Object.FindObjectOfType<MenuCanvas>(), "ShowCitySearch");
             Assert.True(FreeGamePanel.Activated);
@@ -66,6 +67,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> CustomiseThenStart()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
             yield return Play.Frames(2);
             // The highest people and resources, the fewest hordes, October.
@@ -93,6 +95,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> OpenAndCloseCredits()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
             var menu = Object.FindObjectOfType<MenuCanvas>();
             var credits = (CreditsWindow)Play.Get(menu, "_creditsWindow");
@@ -108,7 +111,19 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> PickLanguage()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
+            var menu = Object.FindObjectOfType<MenuCanvas>();
+            Play.Call(menu, "ShowSettings");
+            yield return Play.Frames(1);
+            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
+            var picker = ((GameObject)Play.Get(settings, "languageController")).GetComponent<LanguageSelectionView>();
+            var dropdown = (TMP_Dropdown)Play.Get(picker, "dropdown");
+            // The shipped language is listed and its labels show text.
+            Assert.Equal(new[] { "English" }, dropdown.options.Select(option => option.text));
+            Assert.Equal("Sound", ((TextMeshProUGUI)Play.Get(settings, "soundLabel")).text);
+            settings.CloseWindow();
+
             // Two languages with the settings' own label, in a localisation folder of this game's own.
             string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
             string folder = Path.Combine(assets, "Localization");
@@ -118,12 +133,8 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(folder, "pl.csv"), "Code.settings.language,Język\n");
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", assets);
 
-            var menu = Object.FindObjectOfType<MenuCanvas>();
             Play.Call(menu, "ShowSettings");
             yield return Play.Frames(1);
-            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
-            var picker = ((GameObject)Play.Get(settings, "languageController")).GetComponent<LanguageSelectionView>();
-            var dropdown = (TMP_Dropdown)Play.Get(picker, "dropdown");
             Assert.Equal(new[] { "English", "Polski" }, dropdown.options.Select(option => option.text));
             dropdown.value = 1;
             Assert.Equal("Język", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
@@ -133,6 +144,7 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> ClickGlobe()
         {
+            Play.NeverOfferLocation();
             yield return InMenu;
             yield return Play.Frames(2);
             var earth = Object.FindObjectOfType<EarthManager>();
