@@ -124,8 +124,8 @@ namespace Host
 
         private object Make(Type type, string name, Transform owner, bool asset, int depth, Type[] carried = null, bool own = false)
         {
-            // A field of an abstract type holds the concrete one its prefab carried.
-            type = type.IsAbstract && carried != null ? carried[0] : type;
+            // A field holds the concrete component its prefab carried, of the field's type or derived from it.
+            type = carried != null && type.IsAssignableFrom(carried[0]) ? carried[0] : type;
             // A reference to an object the scene holds, from the scene or an installer, is that object.
             if (_held.Contains(type))
             {

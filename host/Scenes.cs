@@ -112,6 +112,8 @@ namespace Host
             ["GameplayUiManager.topBackgroundUIPrefab"] = new[] { typeof(TopBackgroundCanvas) },
             ["LoadingScreenCanvas.tipsChanger"] = new[] { typeof(UI.LoadingTipsChanger), typeof(UI.LoadingTipsButtons) },
             ["TransmissionCanvas.radioButton"] = new[] { typeof(RadioBtnText) },
+            ["WeatherController.rain"] = new[] { typeof(Controllers.Weather.RainController) },
+            ["InfoPanelController.panelsParent"] = new[] { typeof(UI.InfoPanels.InfoPanelsCanvas) },
         };
 
         /// <summary>The players of a control's click sounds, by the control they sit beside.</summary>
