@@ -54,8 +54,9 @@ namespace Host
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
                         // A component its owner's object carries is the one a reference to that type means; a plain
-                        // Transform field names another object (a container, a point), as a script has its own transform.
-                        value = own || other || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType)
+                        // Transform field names another object (a container, a point), as a script has its own transform,
+                        // and so does a field that names a part of its own.
+                        value = own || other || carried != null || owner == null || !typeof(Component).IsAssignableFrom(field.FieldType)
                             || field.FieldType == typeof(Transform) ? null
                             : owner.GetComponent(field.FieldType);
                         // A part's reference to a game component that an object above it carries is that one (a unit's
@@ -76,10 +77,13 @@ namespace Host
                         // A struct or serializable class, written in the data or not, has its missing fields filled too.
                         Fill(value, owner, asset, depth + 1);
                     }
-                    if (value is Component)
+                    foreach (object part in value as Array ?? new[] { value })
                     {
                         // A prefab part's own data, by its owner's class and field: SettingsWindow.targetFramerateDropdown.json.
-                        Load(value, t.Name + "." + field.Name);
+                        if (part is Component)
+                        {
+                            Load(part, t.Name + "." + field.Name);
+                        }
                     }
                     if (value != null)
                     {
@@ -137,7 +141,13 @@ namespace Host
             }
             if (type.IsArray)
             {
-                return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
+                // An array of the parts its prefab carried holds one.
+                Array array = type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), carried != null ? 1 : 0) : null;
+                if (carried != null)
+                {
+                    array?.SetValue(Make(type.GetElementType(), name, owner, asset, depth, carried), 0);
+                }
+                return array;
             }
             // The game's objects and the assets are one placeholder each, filled afresh, so only plain values nest too deep.
             bool shared = !own && typeof(Object).IsAssignableFrom(type)
