@@ -80,6 +80,7 @@ namespace Host
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
             ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
             ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
+            ["BuildingMenuView.expandActionBtnPrefab"] = new[] { typeof(UI.ExpandingButtonWithIcon) },
             ["CharacterDraft.Prefab"] = new[] { typeof(Gameplay.Units.Characters.Character), typeof(Gameplay.Units.Movements.Movement) },
             ["Character._animationController"] = new[] { typeof(UnityAnimationCharacterController) },
             ["PointersInstaller.HumanPointer"] = new[] { typeof(Gameplay.Units.Icons.HumanPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
@@ -88,6 +89,7 @@ namespace Host
             ["PointersInstaller.SwarmPointer"] = new[] { typeof(Gameplay.Units.Icons.InfectedPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
             ["Pointer._animator"] = new[] { typeof(Gameplay.Units.Icons.Animations.EmptyPointerAnimator) },
             ["GroupsConfig.Prefab"] = new[] { typeof(Gameplay.Units.Group), typeof(Gameplay.Units.Movements.GroupMovement) },
+            ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement) },
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
@@ -98,6 +100,7 @@ namespace Host
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionGlitchAnimation.glitchEffect"] = new[] { typeof(GlitchEffect), typeof(UnityEngine.Video.VideoPlayer), typeof(UnityEngine.UI.RawImage) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
+            ["ResourcePanelGroupController.groupParent"] = new[] { typeof(RectTransform), typeof(UnityEngine.UI.VerticalLayoutGroup) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
             ["BugReporterInstaller._bugReportWindow"] = new[] { typeof(BugReportWindow), typeof(Canvas) },
             ["GameInstaller.mapIssueSelectionPopup"] = new[] { typeof(MapIssuePopupController), typeof(Canvas) },
@@ -113,6 +116,23 @@ namespace Host
             ["AdaptConfig.emblemPrefab"] = new[] { typeof(GameEmblem), typeof(MeshRenderer) },
             ["UIEmblem.graphic"] = new[] { typeof(UnityEngine.UI.Image) },
             ["ClockUI.tooltipTriggerUI"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UITools.EventTriggerComponent) },
+            ["InfoPanelHeader.nextPanelBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["InfoPanelHeader.previousPanelBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["InfoPanelHeader.helpBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["SquadPanelInfo.leaveVehicleTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["SquadPanelInfo.leaveTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["Wall._collider"] = new[] { typeof(BoxCollider) },
+            ["Wall.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Walls.WallAppearance) },
+            ["Gate._collider"] = new[] { typeof(BoxCollider) },
+            ["Gate.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Gates.GateAppearances) },
+            ["GateAppearances._constructionRenderers"] = new[] { typeof(MeshRenderer) },
+            ["Tower._collider"] = new[] { typeof(BoxCollider) },
+            ["InfoPanelFooter.buttonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.deconstructionButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.repairButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.deadaptationButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["GameInstaller._farmlandPrefab"] = new[] { typeof(Gameplay.Rebuilding.Farmlands.Farmland), typeof(Zenject.GameObjectContext),
+                typeof(Gameplay.Rebuilding.Farmlands.FarmlandInstaller), typeof(Gameplay.Rebuilding.Farmlands.FarmlandAppearance) },
             ["GameplayUiManager.topBackgroundUIPrefab"] = new[] { typeof(TopBackgroundCanvas) },
             ["LoadingScreenCanvas.tipsChanger"] = new[] { typeof(UI.LoadingTipsChanger), typeof(UI.LoadingTipsButtons) },
             ["TransmissionCanvas.radioButton"] = new[] { typeof(RadioBtnText) },
@@ -134,7 +154,8 @@ namespace Host
         public static readonly HashSet<string> PrefabReferences = new HashSet<string> { "TilesGridController.tileSelectorPref", "TilesGridController.tileHQMarker" };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
-        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character" };
+        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character", "GroupAudioChatter.group",
+            "Movement._character" };
 
         /// <summary>Installers' fields, by class and name, that hold a live object of their scene or context, not an asset.</summary>
         public static readonly HashSet<string> LiveReferences = new HashSet<string>
@@ -143,11 +164,16 @@ namespace Host
             "AchievementsInstaller.achievementsManager",
         };
 
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier.</summary>
+        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel" };
+
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
         {
-            // The intro: its player, the follow check and the consent prompt are wired to the initializer.
-            SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) }));
+            // The intro: its player, the follow check and the consent prompt are wired to the initializer; and the Steam
+            // service's object, kept across scenes.
+            SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) },
+                new[] { typeof(SteamManagerInitializer), typeof(Utilities.DoNotDestroyOnLoadComponent) }));
             // The publisher-follow prompt.
             SceneManager.RegisterScene("PublisherFollow", () => Build(new[] { typeof(FollowPublisherChecker) }));
             // The menu: its canvas and console commands, the earth, the city picker with its tile grid and

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Controllers;
+using Commands;
+using GameInput;
+using Gameplay.Buildings;
+using Gameplay.Units;
+using Gameplay.Units.States;
+using Opencoding.CommandHandlerSystem;
+using UnityEngine;
+using Xunit;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class GroupAiTests
+    {
+        [Fact]
+        public void HordeFromTheSwarmCommandGoesForItsTargetAtNightAndHidesByDay() => Play.Run(HordeGoesForItsTarget);
+
+        [Fact]
+        public void ImmigrantsHeadForTheHeadquarters() => Play.Run(ImmigrantsHeadForTheHq);
+
+        [Fact]
+        public void SquadWithoutATreeCarriesOutThePlayersOrder() => Play.Run(SquadCarriesOutTheOrder);
+
+        private static IEnumerable<Func<bool>> HordeGoesForItsTarget()
+        {
+            yield return Play.Started;
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("SetHour 23"));
+            // The swarm command (one this build's console does not offer) puts a swarm where the player then clicks,
+            // beside the headquarters.
+            Object.FindObjectOfType<SceneContext>().Container.Resolve<GameConsoleCommandHandler>().SpawnSwarmAtCursor(4, 1);
+            Building hq = BuildingsController.MainHeadquarter;
+            ((Action<Vector3>)Play.Get(CursorsManager.CurrentCursor, "_instantiateAction"))(hq.Position + new Vector3(60, 0, 0));
+            Group horde = null;
+            yield return () => (horde = Object.FindObjectsOfType<Group>().FirstOrDefault(g => g.Fraction == Fraction.Infected && g.Characters.Count > 0)) != null;
+            Assert.True(horde.AIManager.HasActiveAI);
+            Assert.True(horde.OrdersHandlers.HasNoOrder());
+
+            Vector3 entrance = hq.GetClosestEntrance(horde.Position);
+            yield return () => (horde.Position - entrance).magnitude < 1;
+
+            Assert.True(CommandHandlers.ExecuteCommand("SetHour 10"));
+            yield return () => horde.StateMachine.InState<HideState>();
+        }
+
+        private static IEnumerable<Func<bool>> ImmigrantsHeadForTheHq()
+        {
+            yield return Play.Started;
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("SpawnImmigrants 3"));
+            Group immigrants = Object.FindObjectsOfType<Group>().Single(g => g.Fraction == Fraction.Immigrants);
+            Vector3 start = immigrants.Position;
+            Vector3 entrance = BuildingsController.MainHeadquarter.GetClosestEntrance(start);
+
+            yield return () => (immigrants.Position - start).magnitude > 20;
+            Assert.Equal(entrance, immigrants.Movement.Destination);
+            Assert.True((immigrants.Position - entrance).magnitude < (start - entrance).magnitude - 20);
+        }
+
+        private static IEnumerable<Func<bool>> SquadCarriesOutTheOrder()
+        {
+            yield return Play.Started;
+            Group squad = Object.FindObjectsOfType<Group>().Single(g => g.Fraction == Fraction.Player);
+            Assert.False(squad.AIManager.HasActiveAI);
+            // The squad selected (its info panel, which selecting opens, still fails on its soldier panels), then a right
+            // click on the ground beside the headquarters.
+            var squads = Object.FindObjectOfType<SceneContext>().Container.Resolve<SquadsController>();
+            Play.Call(squads, "AddSquadToSelected", squad);
+            Vector3 target = BuildingsController.MainHeadquarter.Position + new Vector3(40, 0, 0);
+            squads.MoveSelectedTo(target);
+
+            yield return () => squad.OrdersHandlers.HasNoOrder();
+            Assert.True((squad.Position - target).magnitude < 3);
+        }
+    }
+}
