@@ -164,8 +164,8 @@ namespace Host
             "AchievementsInstaller.achievementsManager",
         };
 
-        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier.</summary>
-        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel" };
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template.</summary>
+        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
