@@ -34,6 +34,7 @@ namespace Host
             typeof(MenuMusicComponent), typeof(AnalyticsHandler), typeof(MapTiler.TilesStatsManager),
             typeof(Analytics.UIAnalyticsSender), typeof(Opencoding.CommandHandlerSystem.DebugConsoleController),
             typeof(GlobalConsoleCommandHandler),
+            typeof(UITools.FontReplacer),
         };
         private static readonly Type[] ProjectServices =
         {
@@ -132,6 +133,21 @@ namespace Host
             ["InfoPanelFooter.deadaptationButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
             ["GameInstaller._farmlandPrefab"] = new[] { typeof(Gameplay.Rebuilding.Farmlands.Farmland), typeof(Zenject.GameObjectContext),
                 typeof(Gameplay.Rebuilding.Farmlands.FarmlandInstaller), typeof(Gameplay.Rebuilding.Farmlands.FarmlandAppearance) },
+            ["GameplayUiManager.topBackgroundUIPrefab"] = new[] { typeof(TopBackgroundCanvas) },
+            ["LoadingScreenCanvas.tipsChanger"] = new[] { typeof(UI.LoadingTipsChanger), typeof(UI.LoadingTipsButtons) },
+            ["TransmissionCanvas.radioButton"] = new[] { typeof(RadioBtnText) },
+            ["WeatherController.rain"] = new[] { typeof(Controllers.Weather.RainController) },
+            ["InfoPanelController.panelsParent"] = new[] { typeof(UI.InfoPanels.InfoPanelsCanvas) },
+        };
+
+        /// <summary>The players of a control's click sounds, by the control they sit beside.</summary>
+        public static readonly Dictionary<Type, Type> ControlSounds = new Dictionary<Type, Type>
+        {
+            [typeof(UI.EscMenu.MenuButton)] = typeof(Audio.StaticAudioMenuButtonPlayer),
+            [typeof(InteractableButton)] = typeof(Audio.StaticAudioInteractableButtonPlayer),
+            [typeof(UnityEngine.UI.Toggle)] = typeof(Audio.StaticAudioTogglePlayer),
+            [typeof(UnityEngine.UI.Slider)] = typeof(Audio.StaticAudioSliderPlayer),
+            [typeof(TMPro.TMP_Dropdown)] = typeof(Audio.StaticAudioDropdownPlayer),
         };
 
         /// <summary>Fields, by class and name, that hold a prefab though their name doesn't say so.</summary>
@@ -148,8 +164,8 @@ namespace Host
             "AchievementsInstaller.achievementsManager",
         };
 
-        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier.</summary>
-        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel" };
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template.</summary>
+        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
@@ -167,7 +183,9 @@ namespace Host
             // the search field's controller and tip, the offer to start from the player's location, the chosen tile's report,
             // more settings, the level's background and emblems, the loading switch, the roadmap, the version title and demo
             // element that hide themselves, and the follow, Discord, link and store buttons.
+            // The base menu canvas takes in the top background and the back panel, whose button brings the menu back.
             SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
+                new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
@@ -189,6 +207,8 @@ namespace Host
             // pathfinder, the path lines' installer asset and, installed last as it
             // injects during its install, the game's systems from GameInstaller (which binds the map issue report window and
             // popup from their prefabs itself).
+            // Before it, the buttons that centre the camera on the HQ and turn it north, a panel that blocks the camera
+            // while the pointer is over it, the weather fog, and a canvas matched to the screen's aspect.
             SceneManager.RegisterScene("Game", () =>
             {
                 MainCamera();
@@ -200,6 +220,9 @@ namespace Host
                     new[] { typeof(UI.Tooltips.TooltipManager) }, new[] { typeof(Gameplay.Core.Icons.BillboardsInstaller) },
                     new[] { typeof(Gameplay.Units.Icons.PointersInstaller) },
                     new[] { typeof(Expedition.ExpeditionPathFinder), typeof(Expedition.Pathfinding.ExpeditionTilePathfinding) },
+                    new[] { typeof(Cameras.CenterCameraHqUI) }, new[] { typeof(UI.NavigationButton) }, new[] { typeof(CameraMovementBlockerUI) },
+                    new[] { typeof(Controllers.Weather.WeatherFog) },
+                    new[] { typeof(Canvas), typeof(UICanvasScaleMatcher), typeof(UIPositionChangeOnRatioMatch) },
                     new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(Installers.GameInstaller) });
             });
         }
@@ -214,6 +237,7 @@ namespace Host
             go.SetActive(false);
             go.AddComponent<Camera>();
             go.AddComponent<VolumetricFogAndMist.VolumetricFog>();
+            go.AddComponent<EnableCameraDepthInForward>();
             var camera = go.AddComponent<Cameras.GameCamera>();
             new Placeholders().Fill(camera, go.transform, false);
             go.SetActive(true);
@@ -301,6 +325,8 @@ namespace Host
                         roots.Add(go);
                     }
                     Component component = go.AddComponent(type);
+                    // A scene object has its type's data too, where there is some.
+                    Placeholders.Load(component);
                     fill.Own(component);
                     made.Add(component);
                     components.Add(component);
