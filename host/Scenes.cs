@@ -34,6 +34,7 @@ namespace Host
             typeof(MenuMusicComponent), typeof(AnalyticsHandler), typeof(MapTiler.TilesStatsManager),
             typeof(Analytics.UIAnalyticsSender), typeof(Opencoding.CommandHandlerSystem.DebugConsoleController),
             typeof(GlobalConsoleCommandHandler),
+            typeof(UITools.FontReplacer),
         };
         private static readonly Type[] ProjectServices =
         {
@@ -76,12 +77,15 @@ namespace Host
             ["GameInstaller.eventsSystemController"] = new[] { typeof(EventsSystem.EventsSystemController), typeof(EventsSystem.MarkersController) },
             ["GameInstaller._expedition"] = new[] { typeof(Expedition.ExpeditionView), typeof(Expedition.ExpeditionTilesInteraction),
                 typeof(Expedition.ExpeditionPoiIconsManager), typeof(MapOperator.Runtime.TileSelector.TileLayers), typeof(Canvas),
-                typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster) },
+                typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster), typeof(Expedition.Markers.ExpeditionFog),
+                typeof(Expedition.Markers.ExpeditionMarkerController), typeof(Expedition.Markers.MarkersManager) },
+            ["ExpeditionMarkerController.canvas"] = new[] { typeof(RectTransform) },
             ["AreaWorkMenuView.areaWork"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.AreaWork.AreaWorkButton) },
             ["BuildingMenuView.showWindowBtnPrefab"] = new[] { typeof(UnityEngine.UI.Button), typeof(BuildingButton) },
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
             ["BuildingMenuView.expandingActionWindowPrefab"] = new[] { typeof(UI.ExpandingBuildingWindow), typeof(CanvasGroup) },
             ["BuildingMenuView.resizedMainHeader"] = new[] { typeof(UnityEngine.UI.Button), typeof(CanvasGroup) },
+            ["BuildingMenuView.expandActionBtnPrefab"] = new[] { typeof(UI.ExpandingButtonWithIcon) },
             ["CharacterDraft.Prefab"] = new[] { typeof(Gameplay.Units.Characters.Character), typeof(Gameplay.Units.Movements.Movement) },
             ["Character._animationController"] = new[] { typeof(UnityAnimationCharacterController) },
             ["PointersInstaller.HumanPointer"] = new[] { typeof(Gameplay.Units.Icons.HumanPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
@@ -90,15 +94,18 @@ namespace Host
             ["PointersInstaller.SwarmPointer"] = new[] { typeof(Gameplay.Units.Icons.InfectedPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
             ["Pointer._animator"] = new[] { typeof(Gameplay.Units.Icons.Animations.EmptyPointerAnimator) },
             ["GroupsConfig.Prefab"] = new[] { typeof(Gameplay.Units.Group), typeof(Gameplay.Units.Movements.GroupMovement) },
+            ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement) },
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
-            ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup) },
+            ["PoiGeneratorConfig.PoiMapIconPrefab"] = new[] { typeof(UI.MapIcons.PoiMapIcon), typeof(UnityEngine.Rendering.SortingGroup),
+                typeof(PoiIconExpeditonViewChanger) },
             ["SuggestedPanelController.labelPrefab"] = new[] { typeof(SuggestedLabel), typeof(UITools.EventTriggerComponent) },
             ["TransmissionCanvas.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionCanvasAnimator.dialogueCloudAnimator"] = new[] { typeof(DialogueCloudPortraitAnimator) },
             ["TransmissionGlitchAnimation.glitchEffect"] = new[] { typeof(GlitchEffect), typeof(UnityEngine.Video.VideoPlayer), typeof(UnityEngine.UI.RawImage) },
             ["ResourcePanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.ResourceDragCaller) },
+            ["ResourcePanelGroupController.groupParent"] = new[] { typeof(RectTransform), typeof(UnityEngine.UI.VerticalLayoutGroup) },
             ["SoldierPanel.dragCaller"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragCaller) },
             ["BugReporterInstaller._bugReportWindow"] = new[] { typeof(BugReportWindow), typeof(Canvas) },
             ["GameInstaller.mapIssueSelectionPopup"] = new[] { typeof(MapIssuePopupController), typeof(Canvas) },
@@ -113,13 +120,47 @@ namespace Host
             ["SteamButtonAnimation.followButtonContainer"] = new[] { typeof(UnityEngine.UI.Image) },
             ["AdaptConfig.emblemPrefab"] = new[] { typeof(GameEmblem), typeof(MeshRenderer) },
             ["UIEmblem.graphic"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["ClockUI.tooltipTriggerUI"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UITools.EventTriggerComponent) },
+            ["InfoPanelHeader.nextPanelBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["InfoPanelHeader.previousPanelBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["InfoPanelHeader.helpBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
+            ["SquadPanelInfo.leaveVehicleTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["SquadPanelInfo.leaveTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["Wall._collider"] = new[] { typeof(BoxCollider) },
+            ["Wall.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Walls.WallAppearance) },
+            ["Gate._collider"] = new[] { typeof(BoxCollider) },
+            ["Gate.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Gates.GateAppearances) },
+            ["GateAppearances._constructionRenderers"] = new[] { typeof(MeshRenderer) },
+            ["Tower._collider"] = new[] { typeof(BoxCollider) },
+            ["InfoPanelFooter.buttonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.deconstructionButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.repairButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["InfoPanelFooter.deadaptationButtonPrefab"] = new[] { typeof(UI.InfoPanels.ActionButton), typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
+            ["GameInstaller._farmlandPrefab"] = new[] { typeof(Gameplay.Rebuilding.Farmlands.Farmland), typeof(Zenject.GameObjectContext),
+                typeof(Gameplay.Rebuilding.Farmlands.FarmlandInstaller), typeof(Gameplay.Rebuilding.Farmlands.FarmlandAppearance) },
+            ["GameplayUiManager.topBackgroundUIPrefab"] = new[] { typeof(TopBackgroundCanvas) },
+            ["LoadingScreenCanvas.tipsChanger"] = new[] { typeof(UI.LoadingTipsChanger), typeof(UI.LoadingTipsButtons) },
+            ["TransmissionCanvas.radioButton"] = new[] { typeof(RadioBtnText) },
+            ["WeatherController.rain"] = new[] { typeof(Controllers.Weather.RainController) },
+            ["InfoPanelController.panelsParent"] = new[] { typeof(UI.InfoPanels.InfoPanelsCanvas) },
+        };
+
+        /// <summary>The players of a control's click sounds, by the control they sit beside.</summary>
+        public static readonly Dictionary<Type, Type> ControlSounds = new Dictionary<Type, Type>
+        {
+            [typeof(UI.EscMenu.MenuButton)] = typeof(Audio.StaticAudioMenuButtonPlayer),
+            [typeof(InteractableButton)] = typeof(Audio.StaticAudioInteractableButtonPlayer),
+            [typeof(UnityEngine.UI.Toggle)] = typeof(Audio.StaticAudioTogglePlayer),
+            [typeof(UnityEngine.UI.Slider)] = typeof(Audio.StaticAudioSliderPlayer),
+            [typeof(TMPro.TMP_Dropdown)] = typeof(Audio.StaticAudioDropdownPlayer),
         };
 
         /// <summary>Fields, by class and name, that hold a prefab though their name doesn't say so.</summary>
         public static readonly HashSet<string> PrefabReferences = new HashSet<string> { "TilesGridController.tileSelectorPref", "TilesGridController.tileHQMarker" };
 
         /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
-        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character" };
+        public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character", "GroupAudioChatter.group",
+            "Movement._character" };
 
         /// <summary>Installers' fields, by class and name, that hold a live object of their scene or context, not an asset.</summary>
         public static readonly HashSet<string> LiveReferences = new HashSet<string>
@@ -128,11 +169,16 @@ namespace Host
             "AchievementsInstaller.achievementsManager",
         };
 
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template.</summary>
+        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser" };
+
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
         {
-            // The intro: its player, the follow check and the consent prompt are wired to the initializer.
-            SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) }));
+            // The intro: its player, the follow check and the consent prompt are wired to the initializer; and the Steam
+            // service's object, kept across scenes.
+            SceneManager.RegisterScene("SplashScreen", () => Build(new[] { typeof(SplashScreenInitializer) },
+                new[] { typeof(SteamManagerInitializer), typeof(Utilities.DoNotDestroyOnLoadComponent) }));
             // The publisher-follow prompt.
             SceneManager.RegisterScene("PublisherFollow", () => Build(new[] { typeof(FollowPublisherChecker) }));
             // The menu: its canvas and console commands, the earth, the city picker with its tile grid and
@@ -142,7 +188,9 @@ namespace Host
             // the search field's controller and tip, the offer to start from the player's location, the chosen tile's report,
             // more settings, the level's background and emblems, the loading switch, the roadmap, the version title and demo
             // element that hide themselves, and the follow, Discord, link and store buttons.
+            // The base menu canvas takes in the top background and the back panel, whose button brings the menu back.
             SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
+                new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
@@ -164,6 +212,8 @@ namespace Host
             // pathfinder, the path lines' installer asset and, installed last as it
             // injects during its install, the game's systems from GameInstaller (which binds the map issue report window and
             // popup from their prefabs itself).
+            // Before it, the buttons that centre the camera on the HQ and turn it north, a panel that blocks the camera
+            // while the pointer is over it, the weather fog, and a canvas matched to the screen's aspect.
             SceneManager.RegisterScene("Game", () =>
             {
                 MainCamera();
@@ -175,6 +225,9 @@ namespace Host
                     new[] { typeof(UI.Tooltips.TooltipManager) }, new[] { typeof(Gameplay.Core.Icons.BillboardsInstaller) },
                     new[] { typeof(Gameplay.Units.Icons.PointersInstaller) },
                     new[] { typeof(Expedition.ExpeditionPathFinder), typeof(Expedition.Pathfinding.ExpeditionTilePathfinding) },
+                    new[] { typeof(Cameras.CenterCameraHqUI) }, new[] { typeof(UI.NavigationButton) }, new[] { typeof(CameraMovementBlockerUI) },
+                    new[] { typeof(Controllers.Weather.WeatherFog) },
+                    new[] { typeof(Canvas), typeof(UICanvasScaleMatcher), typeof(UIPositionChangeOnRatioMatch) },
                     new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(Installers.GameInstaller) });
             });
         }
@@ -189,6 +242,7 @@ namespace Host
             go.SetActive(false);
             go.AddComponent<Camera>();
             go.AddComponent<VolumetricFogAndMist.VolumetricFog>();
+            go.AddComponent<EnableCameraDepthInForward>();
             var camera = go.AddComponent<Cameras.GameCamera>();
             new Placeholders().Fill(camera, go.transform, false);
             go.SetActive(true);
@@ -280,6 +334,8 @@ namespace Host
                         roots.Add(go);
                     }
                     Component component = go.AddComponent(type);
+                    // A scene object has its type's data too, where there is some.
+                    Placeholders.Load(component);
                     fill.Own(component);
                     made.Add(component);
                     components.Add(component);
