@@ -156,13 +156,7 @@ namespace Host
             }
             if (type.IsArray)
             {
-                // An array of the parts its prefab carried holds one.
-                Array array = type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), carried != null ? 1 : 0) : null;
-                if (carried != null)
-                {
-                    array?.SetValue(Make(type.GetElementType(), name, owner, asset, depth, carried), 0);
-                }
-                return array;
+                return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
             }
             // The game's objects and the assets are one placeholder each, filled afresh, so only plain values nest too deep.
             bool shared = !own && typeof(Object).IsAssignableFrom(type)
