@@ -8,7 +8,8 @@ namespace ZenjectExtensions.Installers
 {
     /// <summary>
     /// Runs the game's init actions once the game scene is initialized (holding back those asked for
-    /// before), and starts the game once the map is generated: marks it started and raises OnGameStart.
+    /// before), and starts the game once the map is generated: marks it started and raises OnGameStart,
+    /// a loaded game before the game's objects hear that the map is generated, a new game after them.
     /// </summary>
     public class GameInitializer : IInitializable, IDisposable
     {
@@ -19,6 +20,9 @@ namespace ZenjectExtensions.Installers
         public GameInitializer(Map map)
         {
             _map = map;
+            // Made right after the map, before the game's objects: a loaded game starts here, so the save's
+            // loaders have put back its HQ and units before those objects look for them.
+            _map.OnGenerated += OnSavedMapGenerated;
         }
 
         public static event Action OnGameStart;
@@ -53,8 +57,11 @@ namespace ZenjectExtensions.Installers
 
         public void Dispose()
         {
+            _map.OnGenerated -= OnSavedMapGenerated;
             _map.OnGenerated -= OnMapGenerated;
             _heldActions.Clear();
+            // Its listeners went with the scene; the next game's start is raised to that game's own.
+            OnGameStart = null;
             IsGameStarted = false;
         }
 
@@ -81,7 +88,23 @@ namespace ZenjectExtensions.Installers
             IsGameStarted = false;
         }
 
+        private void OnSavedMapGenerated(Map map)
+        {
+            if (Map.LoadedFromSave)
+            {
+                StartGame();
+            }
+        }
+
         private void OnMapGenerated(Map map)
+        {
+            if (!Map.LoadedFromSave)
+            {
+                StartGame();
+            }
+        }
+
+        private static void StartGame()
         {
             IsGameStarted = true;
             OnGameStart?.Invoke();
