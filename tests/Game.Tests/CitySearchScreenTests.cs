@@ -41,6 +41,10 @@ namespace Game.Tests
             input.onEndEdit.Invoke(input.text);
             ((Button)Play.Get(view, "searchButton")).onClick.Invoke();
             yield return () => found != null;
+            yield return Play.Frames(1);
+            // What the server found is listed.
+            Assert.NotEmpty(found);
+            Assert.Equal(found.Count(suggestion => suggestion.context != null), ((Transform)Play.Get(view, "CitySugestionButtonParent")).childCount);
             view.OnSuggestionSelected(found[0]);
             var grid = Object.FindObjectOfType<TilesGridController>();
             yield return () => grid.Zoom >= 15 && grid.tileSelector.CurrentTileCoord.x != 0;

@@ -5,9 +5,7 @@ using System.Linq;
 using Earth;
 using GameCustomization;
 using GameInput;
-using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.Geography.Coordinates;
-using MapOperator.Runtime.TileSelector.CityFinder;
 using TMPro;
 using UI;
 using UI.EscMenu;
@@ -25,9 +23,6 @@ namespace Game.Tests
     public class MenuWindowsTests
     {
         [Fact]
-        public void NewGameSearchesACityAndListsWhatTheServerFound() => Play.Run(SearchCity, "");
-
-        [Fact]
         public void CustomisedValuesReachTheStartedGame() => Play.Run(CustomiseThenStart, "");
 
         [Fact]
@@ -43,26 +38,6 @@ namespace Game.Tests
         {
             MenuCanvas menu = Object.FindObjectOfType<MenuCanvas>();
             return menu != null && menu.isActiveAndEnabled;
-        }
-
-        private static IEnumerable<Func<bool>> SearchCity()
-        {
-            Play.NeverOfferLocation();
-            yield return InMenu;
-            Play.Call(Object.FindObjectOfType<MenuCanvas>(), "ShowCitySearch");
-            Assert.True(FreeGamePanel.Activated);
-            var view = Object.FindObjectOfType<CityFinderView>();
-            CitySuggestion[] found = null;
-            ((CityFinder)Play.Get(view, "_cityFinder")).OnCitySuggestionsFound += suggestions => found = suggestions;
-            var input = (TMP_InputField)Play.Get(view, "inputField");
-            input.text = "gdansk";
-            input.onEndEdit.Invoke(input.text);
-            ((Button)Play.Get(view, "searchButton")).onClick.Invoke();
-            yield return () => found != null;
-            yield return Play.Frames(1);
-            var results = (Transform)Play.Get(view, "CitySugestionButtonParent");
-            Assert.NotEmpty(found);
-            Assert.Equal(found.Count(suggestion => suggestion.context != null), results.childCount);
         }
 
         private static IEnumerable<Func<bool>> CustomiseThenStart()
