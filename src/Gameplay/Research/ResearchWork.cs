@@ -158,16 +158,11 @@ namespace Gameplay.Research
         }
 
         /// <summary>
-        /// Fires for any completed id, including law research; only the technology being researched
-        /// here clears the current research.
+        /// Fires for any completed id, including law research, and always clears the current
+        /// research.
         /// </summary>
         private void FinishCurrentResearch(ResearchID researchId)
         {
-            if (!CurrentResearchData || CurrentResearchData.Research != researchId)
-            {
-                return;
-            }
-
             OnResearchCompleted?.Invoke();
             CurrentResearchData = null;
             // Material progress is not restored here, unlike on cancel; Progress shows 0 until the
