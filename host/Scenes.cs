@@ -49,6 +49,11 @@ namespace Host
             ["TimesOfDay"] = typeof(TimesOfDayContainer),
             ["TransmissionImportList"] = typeof(StringListScriptableObject),
         };
+        // What the game loads through Addressables, by key: the transmission log's background sound.
+        private static readonly Dictionary<string, Type> AddressableAssets = new Dictionary<string, Type>
+        {
+            ["transmission_background"] = typeof(AudioClip),
+        };
 
         // A main menu button swaps its sprites as the pointer enters, leaves and presses it.
         private static readonly Type[] MenuButton = { typeof(UI.EscMenu.MenuButton), typeof(UI.MenuButtonSpriteChanger) };
@@ -257,6 +262,10 @@ namespace Host
             foreach (KeyValuePair<string, Type> resource in ResourceAssets)
             {
                 Resources.Register(resource.Key, (Object)fill.Make(resource.Value));
+            }
+            foreach (KeyValuePair<string, Type> asset in AddressableAssets)
+            {
+                UnityEngine.AddressableAssets.Addressables.RegisterAsset(asset.Key, fill.Make(asset.Value));
             }
             // The text files of its Resources folder (the events system's JSON, the minimum playable version), by their
             // path without the extension.
