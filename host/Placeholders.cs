@@ -92,6 +92,12 @@ namespace Host
                         {
                             Load(part, t.Name + "." + field.Name);
                         }
+                        // A prefab object's components, by its class and field and the component's class:
+                        // InfoPanelFooter.repairButtonPrefab.TooltipTriggerUI.json.
+                        foreach (Component beside in (part as GameObject)?.GetComponents<Component>() ?? new Component[0])
+                        {
+                            Load(beside, t.Name + "." + field.Name + "." + beside.GetType().Name);
+                        }
                     }
                     if (value != null)
                     {
@@ -172,7 +178,7 @@ namespace Host
             if (typeof(GameObject) == type)
             {
                 return carried != null
-                    ? ((Component)Make(carried[0], name, owner, asset, depth, carried))?.gameObject
+                    ? ((Component)Make(carried[0], name, owner, asset, depth, carried, own))?.gameObject
                     : NewObject(name, owner, asset);
             }
             if (!typeof(Object).IsAssignableFrom(type))
