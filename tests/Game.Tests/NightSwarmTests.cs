@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using Controllers.Time;
+using EventsSystem;
+using Gameplay.Units.Swarms;
+using UI.Clock;
+using UITools;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class NightSwarmTests
+    {
+        [Fact]
+        public void AtNightASwarmSpawnsFromTheSwarmData() => Play.Run(SwarmAtNight);
+
+        private static IEnumerable<Func<bool>> SwarmAtNight()
+        {
+            yield return Play.Started;
+            // The tile was loaded by the console's LoadTile, which turns the events off; a game started from the menu has them on.
+            Object.FindObjectOfType<EventsSystemController>().SetActive(true, false);
+            var speeds = (TimeSpeedPanel)Play.Get(Object.FindObjectOfType<ClockUI>(), "timeSpeedPanel");
+            ((EventTriggerComponent)Play.Get(Play.Get(speeds, "fastSpeedBtn"), "eventTrigger")).OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.False(TimeController.IsNight());
+            Swarm swarm = null;
+            yield return () => (swarm = Object.FindObjectOfType<Swarm>()) != null;
+            Assert.True(TimeController.IsNight());
+            Assert.Equal(2, swarm.VirtualGroups.Count);
+            Assert.All(swarm.VirtualGroups, group => Assert.Equal("inf_human", group.Draft.name));
+        }
+    }
+}
