@@ -20,6 +20,8 @@ namespace UnityEngine
         public MethodInfo OnDisable;
         public MethodInfo OnDestroy;
         public MethodInfo OnApplicationQuit;
+        public MethodInfo OnTriggerEnter;
+        public MethodInfo OnTriggerExit;
 
         public static LifecycleMethods For(Type type)
         {
@@ -36,17 +38,19 @@ namespace UnityEngine
                     OnDisable = Find(type, "OnDisable"),
                     OnDestroy = Find(type, "OnDestroy"),
                     OnApplicationQuit = Find(type, "OnApplicationQuit"),
+                    OnTriggerEnter = Find(type, "OnTriggerEnter", typeof(Collider)),
+                    OnTriggerExit = Find(type, "OnTriggerExit", typeof(Collider)),
                 };
                 _cache[type] = methods;
             }
             return methods;
         }
 
-        public static MethodInfo Find(Type type, string name)
+        public static MethodInfo Find(Type type, string name, params Type[] parameters)
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
             {
-                MethodInfo m = t.GetMethod(name, Flags, null, Type.EmptyTypes, null);
+                MethodInfo m = t.GetMethod(name, Flags, null, parameters, null);
                 if (m != null)
                 {
                     return m;
@@ -55,7 +59,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static object Call(MethodInfo method, object target)
+        public static object Call(MethodInfo method, object target, params object[] arguments)
         {
             if (method == null)
             {
@@ -63,7 +67,7 @@ namespace UnityEngine
             }
             try
             {
-                return method.Invoke(target, null);
+                return method.Invoke(target, arguments);
             }
             catch (TargetInvocationException e)
             {

@@ -86,6 +86,7 @@ namespace UnityEngine
                 Time.time = Time.fixedTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 CallAll(m => m.FixedUpdate);
+                TriggerMessages.Step();
                 ResumeCoroutines(Phase.FixedUpdate);
             }
             Time.time = frameTime;

@@ -1,10 +1,22 @@
-// Stand-in for Unity's Collider: no physics runs; holds its settings and gives plain bounds.
+// Stand-in for Unity's Collider: holds its settings (saved as Unity names them), gives plain bounds and meets other colliders in trigger messages.
 namespace UnityEngine
 {
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
+        [SerializeField]
+        private bool m_IsTrigger;
+
+        public bool isTrigger
+        {
+            get => m_IsTrigger;
+            set => m_IsTrigger = value;
+        }
+
+        public Collider()
+        {
+            TriggerMessages.Colliders.Add(this);
+        }
 
         /// <summary>The world bounds of the shape, scaled by the object's scale; rotation is not applied.</summary>
         public Bounds bounds

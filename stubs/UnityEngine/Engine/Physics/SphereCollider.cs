@@ -4,7 +4,14 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        [SerializeField]
+        private float m_Radius = 0.5f;
+
+        public float radius
+        {
+            get => m_Radius;
+            set => m_Radius = value;
+        }
 
         internal override Vector3 LocalCenter => center;
         internal override Vector3 LocalSize => Vector3.one * (radius * 2f);

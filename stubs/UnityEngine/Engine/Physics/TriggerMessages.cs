@@ -1,0 +1,104 @@
+// Part of the Physics stand-in (no Unity counterpart): once a physics step, the trigger messages of colliders that start or stop overlapping.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    internal static class TriggerMessages
+    {
+        internal static readonly List<Collider> Colliders = new List<Collider>();
+
+        private static Dictionary<(int, int), (Collider, Collider)> _touching = new Dictionary<(int, int), (Collider, Collider)>();
+        private static Dictionary<(int, int), (Collider, Collider)> _next = new Dictionary<(int, int), (Collider, Collider)>();
+
+        /// <summary>
+        /// Each enabled trigger on an active object meets each other enabled collider on an active object, except those of its
+        /// own object, its parents and children (one body); OnTriggerEnter and OnTriggerExit go to the scripts of both objects.
+        /// A pair that a disabled or destroyed collider leaves is dropped without an exit, as the engine does.
+        /// </summary>
+        internal static void Step()
+        {
+            Colliders.RemoveAll(c => c.IsDestroyed || c.gameObject == null);
+            List<Collider> live = Colliders.FindAll(c => c.enabled && c.gameObject.activeInHierarchy);
+            // A box around each shape however it is turned, so most pairs are passed over before the exact test.
+            List<Bounds> reach = live.ConvertAll(c => new Bounds(c.bounds.center, Vector3.one * (c.bounds.size.magnitude + 0.001f)));
+            _next.Clear();
+            for (int i = 0; i < live.Count; i++)
+            {
+                Collider trigger = live[i];
+                if (!trigger.isTrigger)
+                {
+                    continue;
+                }
+                for (int j = 0; j < live.Count; j++)
+                {
+                    Collider other = live[j];
+                    if ((other.isTrigger && j <= i) || !reach[i].Intersects(reach[j]) || trigger.transform.IsChildOf(other.transform)
+                        || other.transform.IsChildOf(trigger.transform) || !Overlap(trigger, other))
+                    {
+                        continue;
+                    }
+                    (int, int) key = (trigger.GetInstanceID(), other.GetInstanceID());
+                    _next[key] = (trigger, other);
+                    if (!_touching.Remove(key))
+                    {
+                        Send(trigger, other, m => m.OnTriggerEnter);
+                    }
+                }
+            }
+            foreach ((Collider trigger, Collider other) in _touching.Values)
+            {
+                if (live.Contains(trigger) && live.Contains(other))
+                {
+                    Send(trigger, other, m => m.OnTriggerExit);
+                }
+            }
+            (_touching, _next) = (_next, _touching);
+        }
+
+        private static void Send(Collider trigger, Collider other, System.Func<LifecycleMethods, System.Reflection.MethodInfo> message)
+        {
+            // As in the engine, disabled scripts get them too.
+            foreach ((Collider to, Collider about) in new[] { (trigger, other), (other, trigger) })
+            {
+                foreach (MonoBehaviour script in to.gameObject.GetComponents<MonoBehaviour>())
+                {
+                    if (!script.IsDestroyed)
+                    {
+                        LifecycleMethods.Call(message(script.Methods), script, about);
+                    }
+                }
+            }
+        }
+
+        private static bool Overlap(Collider a, Collider b)
+        {
+            if (b is SphereCollider)
+            {
+                (a, b) = (b, a);
+            }
+            if (!(a is SphereCollider sphere))
+            {
+                // Two boxes (a mesh is its bounds' box) meet as their world bounds do.
+                return a.bounds.Intersects(b.bounds);
+            }
+            float radius = Radius(sphere);
+            Vector3 center = sphere.transform.TransformPoint(sphere.center);
+            if (b is SphereCollider ball)
+            {
+                radius += Radius(ball);
+                return (ball.transform.TransformPoint(ball.center) - center).sqrMagnitude <= radius * radius;
+            }
+            // A box, turned and scaled with its object: its point closest to the sphere's centre, found in its own space.
+            Vector3 local = b.transform.InverseTransformPoint(center) - b.LocalCenter;
+            Vector3 half = b.LocalSize * 0.5f;
+            Vector3 closest = new Vector3(Mathf.Clamp(local.x, -half.x, half.x), Mathf.Clamp(local.y, -half.y, half.y), Mathf.Clamp(local.z, -half.z, half.z));
+            return (b.transform.TransformPoint(b.LocalCenter + closest) - center).sqrMagnitude <= radius * radius;
+        }
+
+        private static float Radius(SphereCollider sphere)
+        {
+            Vector3 scale = sphere.transform.lossyScale;
+            return sphere.radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
+        }
+    }
+}
