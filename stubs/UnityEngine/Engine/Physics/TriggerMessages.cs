@@ -19,8 +19,17 @@ namespace UnityEngine
         {
             Colliders.RemoveAll(c => c.IsDestroyed || c.gameObject == null);
             List<Collider> live = Colliders.FindAll(c => c.enabled && c.gameObject.activeInHierarchy);
-            // A box around each shape however it is turned, so most pairs are passed over before the exact test.
-            List<Bounds> reach = live.ConvertAll(c => new Bounds(c.bounds.center, Vector3.one * (c.bounds.size.magnitude + 0.001f)));
+            // Only pairs that a script hears are looked at, and a box around each shape however it is turned passes over most
+            // of them before the exact test.
+            List<bool> heard = live.ConvertAll(c => System.Array.Exists(c.GetComponents<MonoBehaviour>(),
+                m => m.Methods.OnTriggerEnter != null || m.Methods.OnTriggerExit != null));
+            List<int> all = new List<int>(System.Linq.Enumerable.Range(0, live.Count));
+            List<int> listening = all.FindAll(k => heard[k]);
+            List<Bounds> reach = live.ConvertAll(c =>
+            {
+                Bounds bounds = c.bounds;
+                return new Bounds(bounds.center, Vector3.one * (bounds.size.magnitude + 0.001f));
+            });
             _next.Clear();
             for (int i = 0; i < live.Count; i++)
             {
@@ -29,7 +38,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                for (int j = 0; j < live.Count; j++)
+                foreach (int j in heard[i] ? all : listening)
                 {
                     Collider other = live[j];
                     if ((other.isTrigger && j <= i) || !reach[i].Intersects(reach[j]) || trigger.transform.IsChildOf(other.transform)
