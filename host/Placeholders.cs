@@ -79,6 +79,14 @@ namespace Host
                             (value as Component)?.gameObject.SetActive(false);
                         }
                     }
+                    else if (value is System.Collections.IList parts && parts.Count == 0 && owner != null
+                        && Scenes.PartsBeside.Contains(t.Name + "." + field.Name))
+                    {
+                        foreach (Component beside in owner.GetComponents(field.FieldType.GetGenericArguments()[0]))
+                        {
+                            parts.Add(beside);
+                        }
+                    }
                     else if ((field.FieldType.IsValueType || field.FieldType.IsSerializable) && !field.FieldType.IsEnum
                         && !typeof(Object).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == Game && depth < MaxDepth)
                     {

@@ -49,10 +49,11 @@ namespace Host
             ["TimesOfDay"] = typeof(TimesOfDayContainer),
             ["TransmissionImportList"] = typeof(StringListScriptableObject),
         };
-        // What the game loads through Addressables, by key: the transmission log's background sound.
+        // What the game loads through Addressables, by key: the transmission log's background sound, the vehicles' doors and engine.
         private static readonly Dictionary<string, Type> AddressableAssets = new Dictionary<string, Type>
         {
             ["transmission_background"] = typeof(AudioClip),
+            ["vehicle_door_open"] = typeof(AudioClip), ["vehicle_door_close"] = typeof(AudioClip), ["vehicle_engine_startup"] = typeof(AudioClip),
         };
 
         // A main menu button swaps its sprites as the pointer enters, leaves and presses it.
@@ -93,8 +94,11 @@ namespace Host
             ["PointersInstaller.InfectedPointer"] = new[] { typeof(Gameplay.Units.Icons.InfectedPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
             ["PointersInstaller.SwarmPointer"] = new[] { typeof(Gameplay.Units.Icons.InfectedPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
             ["Pointer._animator"] = new[] { typeof(Gameplay.Units.Icons.Animations.EmptyPointerAnimator) },
-            ["GroupsConfig.Prefab"] = new[] { typeof(Gameplay.Units.Group), typeof(Gameplay.Units.Movements.GroupMovement) },
-            ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement) },
+            ["GroupsConfig.Prefab"] = new[] { typeof(Gameplay.Units.Group), typeof(Gameplay.Units.Movements.GroupMovement),
+                typeof(Utilities.Physic.DynamicTriggerInvoker) },
+            ["Group._detector"] = new[] { typeof(Gameplay.CollisionDetections.CollisionDetector), typeof(Utilities.Physic.DynamicTrigger) },
+            ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement),
+                typeof(Utilities.Physic.DynamicTriggerInvoker) },
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
@@ -168,6 +172,9 @@ namespace Host
             "BugReporterInstaller._bugReportWindow", "BugReporterInstaller._bugDetector", "GameInstaller.escapeMenuCanvas",
             "AchievementsInstaller.achievementsManager",
         };
+
+        /// <summary>Lists, by class and field, that the prefab filled with the parts beside their object: a trigger's listeners.</summary>
+        public static readonly HashSet<string> PartsBeside = new HashSet<string> { "DynamicTrigger.listeners" };
 
         /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template.</summary>
         public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser" };
