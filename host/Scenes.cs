@@ -94,6 +94,8 @@ namespace Host
             ["PointersInstaller.SwarmPointer"] = new[] { typeof(Gameplay.Units.Icons.InfectedPointer), typeof(Gameplay.Units.Enemy.DelayedPointerShower) },
             ["Pointer._animator"] = new[] { typeof(Gameplay.Units.Icons.Animations.EmptyPointerAnimator) },
             ["GroupsConfig.Prefab"] = new[] { typeof(Gameplay.Units.Group), typeof(Gameplay.Units.Movements.GroupMovement) },
+            ["GroupsConfig.VirtualGroupPrefab"] = new[] { typeof(Gameplay.Units.Virtual.VirtualGroup), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
+            ["GroupSpawningConfig.SwarmPrefab"] = new[] { typeof(Gameplay.Units.Swarms.Swarm), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
             ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement) },
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },

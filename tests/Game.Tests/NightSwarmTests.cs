@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using Controllers.Time;
 using EventsSystem;
 using Gameplay.Units.Swarms;
+using MapOperator.Runtime.Utils.Extensions;
 using UI.Clock;
 using UITools;
+using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -14,7 +16,7 @@ namespace Game.Tests
     public class NightSwarmTests
     {
         [Fact]
-        public void AtNightASwarmSpawnsFromTheSwarmData() => Play.Run(SwarmAtNight);
+        public void AtNightASwarmSpawnsFromTheSwarmDataAndHeadsForTheZone() => Play.Run(SwarmAtNight);
 
         private static IEnumerable<Func<bool>> SwarmAtNight()
         {
@@ -29,6 +31,11 @@ namespace Game.Tests
             Assert.True(TimeController.IsNight());
             Assert.Equal(2, swarm.VirtualGroups.Count);
             Assert.All(swarm.VirtualGroups, group => Assert.Equal("inf_human", group.Draft.name));
+            // Its tree takes it toward the zone by night.
+            Vector3 centre = MapEssentials.Map.RawBound.center.ToVector3XZ();
+            float start = (swarm.transform.position - centre).magnitude;
+            yield return () => (swarm.transform.position - centre).magnitude < start - 50;
+            Assert.True(TimeController.IsNight());
         }
     }
 }

@@ -12,13 +12,18 @@ namespace BehaviorDesigner.Runtime
     {
         public delegate void BehaviorHandler(Behavior behavior);
 
+        [SerializeField] private ExternalBehavior externalBehavior;
         private readonly Dictionary<string, SharedVariable> _variables = new Dictionary<string, SharedVariable>();
         private ExternalBehavior _tree;
         private bool _running;
 
         public event BehaviorHandler OnBehaviorStart;
 
-        public ExternalBehavior ExternalBehavior { get; set; }
+        public ExternalBehavior ExternalBehavior
+        {
+            get => externalBehavior;
+            set => externalBehavior = value;
+        }
 
         /// <summary>Starts the tree afresh: its tasks are made for this behaviour, handed out and woken.</summary>
         public void EnableBehavior()
@@ -58,6 +63,12 @@ namespace BehaviorDesigner.Runtime
         public List<T> FindTasks<T>() where T : Task
         {
             return _tree == null ? new List<T>() : _tree.FindTasks<T>();
+        }
+
+        /// <summary>A tree of its own starts when the component starts.</summary>
+        private void Start()
+        {
+            EnableBehavior();
         }
 
         /// <summary>A tree that has finished starts again on the next frame.</summary>
