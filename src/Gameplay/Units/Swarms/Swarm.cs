@@ -267,7 +267,7 @@ namespace Gameplay.Units.Swarms
 
         public void Add(Group group)
         {
-            group.TargetHandler.SetTarget(BuildingsController.MainHeadquarter);
+            group.AttackHq();
             group.OnEmpty += GroupDefeated;
             _groups.Add(group);
         }
