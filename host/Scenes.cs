@@ -97,6 +97,8 @@ namespace Host
             ["GroupsConfig.Prefab"] = new[] { typeof(Gameplay.Units.Group), typeof(Gameplay.Units.Movements.GroupMovement),
                 typeof(Utilities.Physic.DynamicTriggerInvoker) },
             ["Group._detector"] = new[] { typeof(Gameplay.CollisionDetections.CollisionDetector), typeof(Utilities.Physic.DynamicTrigger) },
+            ["GroupsConfig.VirtualGroupPrefab"] = new[] { typeof(Gameplay.Units.Virtual.VirtualGroup), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
+            ["GroupSpawningConfig.SwarmPrefab"] = new[] { typeof(Gameplay.Units.Swarms.Swarm), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
             ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement),
                 typeof(Utilities.Physic.DynamicTriggerInvoker) },
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
