@@ -4,6 +4,7 @@ using System.Linq;
 using Commands;
 using GameInput;
 using Gameplay.Units;
+using Gameplay.Units.Characters;
 using Gameplay.Units.Enemy;
 using Gameplay.Units.Orders;
 using UnityEngine;
@@ -33,7 +34,14 @@ namespace Game.Tests
             squads.OnSquadClicked(squad, null, false);
             horde.GroupMouseEventsHandler.OnReleasedSecondary(CursorsManager.CurrentCursor);
             Assert.IsType<AttackGroupOrder>(squad.OrdersHandlers.CurrentOrder);
+            int hits = 0;
+            foreach (Character member in squad.Characters)
+            {
+                member.Health.OnHealthSubtracted += (reason, amount) => hits += reason == SubtractionHpReason.Enemy ? 1 : 0;
+            }
             yield return () => horde.IsEmpty() || squad.IsEmpty();
+            // The horde fought back through its tree.
+            Assert.True(hits > 0);
         }
     }
 }
