@@ -16,7 +16,7 @@ namespace Game.Tests
     public class SquadOrderTests
     {
         [Fact]
-        public void SelectedSquadMovesIntoABuildingAndArrives() => Play.Run(MoveToBuilding);
+        public void SelectedSquadMovesToAPointThenIntoABuildingAndArrives() => Play.Run(MoveToBuilding);
 
         [Fact]
         public void MoveOffTheMapIsRefused() => Play.Run(MoveOffTheMap);
@@ -29,11 +29,15 @@ namespace Game.Tests
             Group squad = Squads.Squads.Single();
             yield return () => squad.IsInsideEnterable() && TimeController.GameplayTime > 0;
             // A squad has no tree of its own: once the game's clock runs, it carries out the player's orders, out of the HQ,
-            // then back into it by a click on the building.
+            // to a point on the ground, where its members gather, then back into it by a click on the building.
             Assert.False(squad.AIManager.HasActiveAI);
             Squads.OnSquadClicked(squad, null, false);
-            Squads.MoveSelectedTo(squad.Position + new Vector3(60, 0, 60));
-            yield return () => !squad.IsInsideEnterable();
+            Vector3 point = squad.Position + new Vector3(-80, 0, -80);
+            Squads.MoveSelectedTo(point);
+            Assert.IsType<MoveOrder>(squad.OrdersHandlers.CurrentOrder);
+            yield return () => squad.OrdersHandlers.CurrentOrder == null;
+            Assert.True(squad.Movement.HasReachedDestination());
+            Assert.All(squad.Characters, member => Assert.True(Vector3.Distance(member.Position, point) < squad.Radius));
             Squads.MoveSelected(BuildingsController.MainHeadquarter);
             yield return () => squad.IsInsideEnterable(BuildingsController.MainHeadquarter);
         }
