@@ -245,11 +245,6 @@ namespace Host
                     renderer.sharedMaterial = new Material((Shader)null);
                 }
             }
-            else if (type == typeof(Material))
-            {
-                // A material is missing art: a blank one.
-                made = new Material((Shader)null);
-            }
             else
             {
                 // A material is blank, as missing art.
