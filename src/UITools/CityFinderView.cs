@@ -192,8 +192,6 @@ namespace UITools
             var onPointerEnter = new EventTrigger.Entry {eventID = EventTriggerType.PointerEnter};
             onPointerEnter.callback.AddListener((eventData) =>
             {
-                // The hover preview passes coordinates[1] and then coordinates[0].
-                // OnSuggestionSelected passes them in the opposite order.
                 EarthManager.ShowPlace((float) citySuggestion.geometry.coordinates[1], (float) citySuggestion.geometry.coordinates[0], GetCityNameOfSuggestion(citySuggestion));
             });
             result.eventTriggert.triggers.Add(onPointerEnter);
@@ -236,7 +234,7 @@ namespace UITools
                 }
             }
             
-            EarthManager.ShowPlace((float) citySuggestion.geometry.coordinates[0], (float) citySuggestion.geometry.coordinates[1], GetCityNameOfSuggestion(citySuggestion));
+            EarthManager.ShowPlace((float) citySuggestion.geometry.coordinates[1], (float) citySuggestion.geometry.coordinates[0], GetCityNameOfSuggestion(citySuggestion));
             _selectedCitySuggestion = citySuggestion;   
             ShowTilerView();
             

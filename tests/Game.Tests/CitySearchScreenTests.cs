@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Earth;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.TileSelector.CityFinder;
 using MapTiler;
@@ -46,6 +47,8 @@ namespace Game.Tests
             Assert.NotEmpty(found);
             Assert.Equal(found.Count(suggestion => suggestion.context != null), ((Transform)Play.Get(view, "CitySugestionButtonParent")).childCount);
             view.OnSuggestionSelected(found[0]);
+            // The globe shows the picked place at its latitude.
+            Assert.Equal((float)found[0].geometry.coordinates[1], EarthManager.Instance.Latitude);
             var grid = Object.FindObjectOfType<TilesGridController>();
             yield return () => grid.Zoom >= 15 && grid.tileSelector.CurrentTileCoord.x != 0;
 
