@@ -250,7 +250,7 @@ namespace UITools
             // Does not re-init a grid that is already open, but the current selection is still
             // saved to the recent list.
             if (!tilesGridController.IsActive)
-                tilesGridController.Init(coords, startZoom, blockSelector);
+                tilesGridController.Init(coords, startZoom, blockSelector, blockSelector);
 
             InsertClickedSuggestion(_selectedCitySuggestion);
         }

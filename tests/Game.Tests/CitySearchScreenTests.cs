@@ -73,5 +73,23 @@ namespace Game.Tests
             yield return () => (int)parameters["buildingsNO"] > 0;
             Assert.Equal((grid.tileSelector.CurrentTileCoord.x, 45), ((int)parameters["tile15_x"], (int)parameters["buildingsNO"]));
         }
+
+        [Fact]
+        public void ASuggestedCityStartsAGame() => Play.Run(StartInSuggestedCity, "");
+
+        private static IEnumerable<Func<bool>> StartInSuggestedCity()
+        {
+            Play.NeverOfferLocation();
+            yield return () => Object.FindObjectOfType<MenuCanvas>() != null;
+            yield return Play.Frames(2);
+            Play.Call(Object.FindObjectOfType<MenuCanvas>(), "ShowCitySearch");
+            Object.FindObjectOfType<SuggestedLabel>().GetComponent<EventTriggerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+            var grid = Object.FindObjectOfType<TilesGridController>();
+            Button continueButton = ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button;
+            yield return () => continueButton.interactable;
+            continueButton.onClick.Invoke();
+            grid.startButton.onClick.Invoke();
+            yield return Play.Started;
+        }
     }
 }
