@@ -10,6 +10,7 @@ using TMPro;
 using UI.EscMenu;
 using UITools;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
@@ -75,7 +76,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASuggestedCityStartsAGame() => Play.Run(StartInSuggestedCity, "");
+        public void ASuggestedCityStartsAGameAndTheMenuTrackStops() => Play.Run(StartInSuggestedCity, "");
 
         private static IEnumerable<Func<bool>> StartInSuggestedCity()
         {
@@ -90,6 +91,9 @@ namespace Game.Tests
             continueButton.onClick.Invoke();
             grid.startButton.onClick.Invoke();
             yield return Play.Started;
+            // The menu track fades out in the game.
+            var mixer = (AudioMixer)Play.Get(Object.FindObjectOfType<MenuMusicComponent>(), "audioMixer");
+            yield return () => mixer.GetFloat("MenuMusicVolume", out float volume) && volume == -80f;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MapEssentials;
+using UI;
 using UnityEngine;
 using Zenject;
 
@@ -92,7 +93,7 @@ namespace ZenjectExtensions.Installers
         {
             if (Map.LoadedFromSave)
             {
-                StartGame();
+                LoadingScreenCanvas.Instance.PlayIntro(StartGame);
             }
         }
 
@@ -100,7 +101,7 @@ namespace ZenjectExtensions.Installers
         {
             if (!Map.LoadedFromSave)
             {
-                StartGame();
+                LoadingScreenCanvas.Instance.PlayIntro(StartGame);
             }
         }
 
