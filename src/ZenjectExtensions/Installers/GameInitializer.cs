@@ -16,6 +16,8 @@ namespace ZenjectExtensions.Installers
     {
         private readonly Map _map;
         private readonly List<Action> _heldActions = new List<Action>();
+        // The start's listeners from before this scene, those of the objects kept across scenes.
+        private readonly Action _lastingListeners = OnGameStart;
         private bool _initialized;
 
         public GameInitializer(Map map)
@@ -61,8 +63,8 @@ namespace ZenjectExtensions.Installers
             _map.OnGenerated -= OnSavedMapGenerated;
             _map.OnGenerated -= OnMapGenerated;
             _heldActions.Clear();
-            // Its listeners went with the scene; the next game's start is raised to that game's own.
-            OnGameStart = null;
+            // The listeners this scene and its game added went with them.
+            OnGameStart = _lastingListeners;
             IsGameStarted = false;
         }
 
