@@ -193,11 +193,6 @@ namespace UI.EscMenu
 
         private void ContinueGame()
         {
-            if (string.IsNullOrEmpty(SaveHandler.LastMapPlayed))
-            {
-                continueGameBtn.ForceUnhighlight();
-                return;
-            }
             string path = SaveHandler.GetLastPlayedMapDirectory();
             _loadWindow.LoadPath(path, SaveHandler.LoadSaveInfoByDirPath(path));
         }
