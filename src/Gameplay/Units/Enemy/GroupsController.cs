@@ -18,8 +18,8 @@ using Serialization.Data.Characters;
 namespace Gameplay.Units.Enemy
 {
     /// <summary>
-    /// Owns all non-neutral groups, forwards updates to them and handles their saving and click
-    /// cycling.
+    /// Owns all groups but the player's squads, forwards updates to them and handles their saving
+    /// and click cycling.
     /// </summary>
     public class GroupsController : SerializableType, IUpdatable, IHasLoopingList, IObjectsContainer
     {

@@ -41,7 +41,6 @@ namespace MapOperator.Runtime.Generators
                 }
 
                 gameObject.AddComponent<MeshFilter>().mesh = _drafts[i].ToMesh();
-                // No map art ships, so the mesh is drawn with a blank material.
                 gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
                 Progress = (float)i / _drafts.Count;
             }
