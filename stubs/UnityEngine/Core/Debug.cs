@@ -71,7 +71,8 @@ namespace UnityEngine
         {
             if (_playerLog == null)
             {
-                string path = Application.consoleLogPath;
+                string path = Environment.ExpandEnvironmentVariables(
+                    "%USERPROFILE%/AppData/LocalLow/" + Application.companyName + "/" + Application.productName + "/Player.log");
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 if (File.Exists(path))
                 {

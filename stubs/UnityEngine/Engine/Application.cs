@@ -37,10 +37,6 @@ namespace UnityEngine
         /// <summary>UNITY_STREAMING_ASSETS_PATH, or StreamingAssets in the data folder.</summary>
         public static string streamingAssetsPath => FromEnvironment("UNITY_STREAMING_ASSETS_PATH", () => Path.Combine(dataPath, "StreamingAssets"));
 
-        /// <summary>The player log, where the Windows player writes it: Player.log under the user's AppData/LocalLow/company/product.</summary>
-        public static string consoleLogPath => Environment.ExpandEnvironmentVariables(
-            "%USERPROFILE%/AppData/LocalLow/" + companyName + "/" + productName + "/Player.log");
-
         public static string temporaryCachePath => Path.Combine(Path.GetTempPath(), companyName, productName);
 
         public static RuntimePlatform platform
