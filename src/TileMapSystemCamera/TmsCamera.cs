@@ -296,7 +296,7 @@ namespace TileMapSystemCamera
         {
             _followed = null;
             _moveFrom = transform.position;
-            _moveTarget = target;
+            _moveTarget = clampToBounds ? ClampToBounds(target) : target;
             _moveClamped = clampToBounds;
             _moveTimed = time > 0f;
             _moveTime = time;
@@ -345,9 +345,7 @@ namespace TileMapSystemCamera
             float oldZoom = Zoom;
             if (clampToBounds)
             {
-                Rect bounds = Bounds;
-                position.x = Mathf.Clamp(position.x, bounds.xMin, bounds.xMax);
-                position.z = Mathf.Clamp(position.z, bounds.yMin, bounds.yMax);
+                position = ClampToBounds(position);
             }
 
             position.y = ClampZoom(position.y);
@@ -357,6 +355,12 @@ namespace TileMapSystemCamera
             {
                 OnZoomChange?.Invoke(position.y);
             }
+        }
+
+        private Vector3 ClampToBounds(Vector3 position)
+        {
+            Rect bounds = Bounds;
+            return new Vector3(Mathf.Clamp(position.x, bounds.xMin, bounds.xMax), position.y, Mathf.Clamp(position.z, bounds.yMin, bounds.yMax));
         }
 
         private void ApplyYaw(float yaw)

@@ -14,19 +14,20 @@ namespace Game.Tests
         {
             public Vector2 Move;
             public float Zoom;
+            public bool DoubleClick;
 
             public Vector2 GetMousePosition() => new Vector2(Screen.width / 2f, Screen.height / 2f);
             public Vector2 GetMovementDirection() => Move;
             public float GetZoomDelta() => Zoom;
             public float GetRotationDelta() => 0f;
-            public bool DoubleClicked() => false;
+            public bool DoubleClicked() => DoubleClick;
             public bool IsHoldingPrimaryInput() => false;
             public bool IsHoldingMiddleButton() => false;
             public bool Clicked() => false;
         }
 
         [Fact]
-        public void CameraKeysMoveAndZoomTheCamera() => Play.Run(MoveAndZoom);
+        public void CameraKeysMoveAndZoomTheCameraAndADoubleClickPastTheEdgeFliesToIt() => Play.Run(MoveAndZoom);
 
         private static IEnumerable<Func<bool>> MoveAndZoom()
         {
@@ -46,6 +47,17 @@ namespace Game.Tests
             keys.Zoom = 0f;
             yield return Play.Frames(40);
             Assert.True(camera.transform.position.y > start.y + 50f, start + " to " + camera.transform.position);
+
+            // Held forward, the camera stops at the map's edge; a double click on the ground past it flies there, as far
+            // as the edge, and the flight ends.
+            keys.Move = Vector2.up;
+            yield return () => camera.transform.position.z >= camera.Bounds.yMax;
+            keys.Move = Vector2.zero;
+            keys.DoubleClick = true;
+            yield return Play.Frames(1);
+            keys.DoubleClick = false;
+            yield return Play.Frames(60);
+            Assert.False(camera.IsMovingToCustomPosition);
         }
     }
 }
