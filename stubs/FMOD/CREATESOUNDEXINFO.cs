@@ -3,6 +3,5 @@ namespace FMOD
 {
     public struct CREATESOUNDEXINFO
     {
-        public int cbsize;
     }
 }

@@ -8,8 +8,6 @@ namespace FMOD
     {
         private static long _lastHandle;
 
-        public IntPtr handle;
-
         public RESULT createSound(string name, MODE mode, out Sound sound)
         {
             sound = new Sound(new IntPtr(Interlocked.Increment(ref _lastHandle)));

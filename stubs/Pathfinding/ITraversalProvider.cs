@@ -3,6 +3,5 @@ namespace Pathfinding
 {
     public interface ITraversalProvider
     {
-        uint GetTraversalCost(Path path, GraphNode node);
     }
 }

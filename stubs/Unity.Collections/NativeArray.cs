@@ -14,11 +14,6 @@ namespace Unity.Collections
             _items = new T[length];
         }
 
-        public NativeArray(T[] array, Allocator allocator)
-        {
-            _items = (T[])array.Clone();
-        }
-
         public int Length => _items.Length;
         public bool IsCreated => _items != null;
 

@@ -34,8 +34,6 @@ namespace Unity.Collections
 
         public bool Contains(T value) => _items.Contains(value);
 
-        public void Clear() => _items.Clear();
-
         /// <summary>Opens count default-valued slots at index.</summary>
         public void InsertRange(int index, int count) => _items.InsertRange(index, new T[count]);
 

@@ -14,7 +14,6 @@ namespace Unity.Collections
         }
 
         public int Count => _items.Count;
-        public bool IsCreated => _items != null;
 
         public void Enqueue(T value) => _items.Enqueue(value);
 

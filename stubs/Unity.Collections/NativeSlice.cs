@@ -17,12 +17,6 @@ namespace Unity.Collections
 
         public int Length { get; }
 
-        public T this[int index]
-        {
-            get => _items[_start + index];
-            set => _items[_start + index] = value;
-        }
-
         public void Sort() => System.Array.Sort(_items, _start, Length, Comparer<T>.Default);
     }
 }

@@ -41,8 +41,6 @@ namespace Unity.Mathematics
             return t;
         }
 
-        public int NextInt() => (int)NextState() ^ int.MinValue;
-
         public int NextInt(int max) => (int)((NextState() * (ulong)max) >> 32);
 
         public int NextInt(int min, int max)
@@ -52,8 +50,6 @@ namespace Unity.Mathematics
         }
 
         public float NextFloat() => BitConverter.Int32BitsToSingle(0x3f800000 | (int)(NextState() >> 9)) - 1f;
-
-        public float NextFloat(float max) => NextFloat() * max;
 
         public float NextFloat(float min, float max) => NextFloat() * (max - min) + min;
 

@@ -17,12 +17,6 @@ namespace Unity.Mathematics
             this.z = z;
         }
 
-        public static readonly int3 zero = default;
-
-        public static int3 operator +(int3 a, int3 b) => new int3(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static int3 operator -(int3 a, int3 b) => new int3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static int3 operator *(int3 a, int b) => new int3(a.x * b, a.y * b, a.z * b);
-
         public bool Equals(int3 other) => x == other.x && y == other.y && z == other.z;
         public override bool Equals(object o) => o is int3 other && Equals(other);
         public override int GetHashCode() => HashCode.Combine(x, y, z);

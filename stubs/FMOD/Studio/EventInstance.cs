@@ -87,13 +87,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getPlaybackState(out PLAYBACK_STATE playbackState)
-        {
-            State state = Get();
-            playbackState = state != null && state.Playing ? PLAYBACK_STATE.PLAYING : PLAYBACK_STATE.STOPPED;
-            return state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
         public RESULT setPaused(bool paused)
         {
             State state = Get();

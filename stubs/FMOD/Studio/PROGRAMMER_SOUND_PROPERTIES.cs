@@ -5,7 +5,6 @@ namespace FMOD.Studio
 {
     public struct PROGRAMMER_SOUND_PROPERTIES
     {
-        public IntPtr name;
         public IntPtr sound;
         public int subsoundIndex;
     }

@@ -1,12 +1,8 @@
 // Stand-in for FMOD Studio's System: events exist as device-less instances, but no banks are loaded, so audio-table entries are not found.
-using System;
-
 namespace FMOD.Studio
 {
     public struct System
     {
-        public IntPtr handle;
-
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
         {
             return RESULT.OK;

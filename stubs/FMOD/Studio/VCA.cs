@@ -1,12 +1,8 @@
 // Stand-in for FMOD Studio's VCA: a volume control of the mixer; with no audio device, setting it has no effect.
-using System;
-
 namespace FMOD.Studio
 {
     public struct VCA
     {
-        public IntPtr handle;
-
         public RESULT setVolume(float volume)
         {
             return RESULT.OK;
