@@ -18,16 +18,6 @@ namespace UnityEngine
         {
         }
 
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])_keys.Clone();
-            set
-            {
-                _keys = (Keyframe[])value.Clone();
-                Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
-            }
-        }
-
         public float Evaluate(float time)
         {
             int count = _keys.Length;

@@ -27,12 +27,6 @@ namespace UnityEngine
             return new Matrix4x4(new Vector4(x.x, x.y, x.z, 0f), new Vector4(y.x, y.y, y.z, 0f), new Vector4(z.x, z.y, z.z, 0f), new Vector4(pos.x, pos.y, pos.z, 1f));
         }
 
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            float w = 1f / (m30 * point.x + m31 * point.y + m32 * point.z + m33);
-            return MultiplyPoint3x4(point) * w;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
             return new Vector3(
@@ -62,9 +56,6 @@ namespace UnityEngine
             }
             return new Matrix4x4(columns[0], columns[1], columns[2], columns[3]);
         }
-
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) => lhs.Equals(rhs);
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) => !lhs.Equals(rhs);
 
         public bool Equals(Matrix4x4 other)
         {

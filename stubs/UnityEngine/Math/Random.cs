@@ -16,17 +16,6 @@ namespace UnityEngine
 
         private static State _state = Seeded((uint)Environment.TickCount);
 
-        public static State state
-        {
-            get => _state;
-            set => _state = value;
-        }
-
-        public static void InitState(int seed)
-        {
-            _state = Seeded((uint)seed);
-        }
-
         private static State Seeded(uint seed)
         {
             State s;

@@ -103,16 +103,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 max
-        {
-            get => new Vector2(xMax, yMax);
-            set
-            {
-                xMax = value.x;
-                yMax = value.y;
-            }
-        }
-
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
@@ -131,9 +121,6 @@ namespace UnityEngine
 
             return Contains(point);
         }
-
-        public static bool operator ==(Rect lhs, Rect rhs) => lhs.Equals(rhs);
-        public static bool operator !=(Rect lhs, Rect rhs) => !lhs.Equals(rhs);
 
         public bool Equals(Rect other) => _x == other._x && _y == other._y && _width == other._width && _height == other._height;
         public override bool Equals(object other) => other is Rect r && Equals(r);
