@@ -1,6 +1,5 @@
 // Stand-in for Unity's Component: a part of a GameObject, forwarding lookups to its owner.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -35,12 +34,6 @@ namespace UnityEngine
         public GameObject gameObject => Owner;
         public Transform transform => Owner?.TransformComponent;
 
-        public string tag
-        {
-            get => Owner.tag;
-            set => Owner.tag = value;
-        }
-
         internal override string GetName() => Owner != null ? Owner.name : base.GetName();
 
         internal override void SetName(string value)
@@ -60,17 +53,12 @@ namespace UnityEngine
         public T GetComponent<T>() => Owner.GetComponent<T>();
         public Component GetComponent(Type type) => Owner.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => Owner.TryGetComponent(out component);
-        public bool TryGetComponent(Type type, out Component component) => Owner.TryGetComponent(type, out component);
         public T[] GetComponents<T>() => Owner.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => Owner.GetComponents(results);
         public Component[] GetComponents(Type type) => Owner.GetComponents(type);
         public T GetComponentInChildren<T>() => Owner.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => Owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => Owner.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Owner.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => Owner.GetComponentsInChildren(includeInactive, results);
         public T GetComponentInParent<T>() => Owner.GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => Owner.GetComponentInParent<T>(includeInactive);
 
         internal virtual void OnHierarchyActivated()
         {

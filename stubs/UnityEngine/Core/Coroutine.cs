@@ -9,7 +9,6 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal MonoBehaviour Owner;
         internal IEnumerator Routine;
-        internal string MethodName;
         internal bool Done;
         internal object Waiting;
         internal float ResumeTime;

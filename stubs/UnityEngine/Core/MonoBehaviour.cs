@@ -89,30 +89,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return PlayerLoopRunner.StartCoroutine(this, routine, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo method = FindMethod(methodName);
-            if (method == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            object[] args = method.GetParameters().Length == 1 ? new[] { value } : null;
-            if (!(method.Invoke(this, args) is IEnumerator routine))
-            {
-                return null;
-            }
-            Coroutine c = StartCoroutine(routine);
-            if (c != null)
-            {
-                c.MethodName = methodName;
-            }
-            return c;
+            return PlayerLoopRunner.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -124,8 +101,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(IEnumerator routine) => PlayerLoopRunner.StopCoroutines(this, routine);
-
-        public void StopCoroutine(string methodName) => PlayerLoopRunner.StopCoroutines(this, methodName);
 
         public void StopAllCoroutines() => PlayerLoopRunner.StopCoroutines(this, null);
 
@@ -142,13 +117,7 @@ namespace UnityEngine
             PlayerLoopRunner.AddInvoke(this, method, time, repeatRate);
         }
 
-        public void CancelInvoke() => PlayerLoopRunner.CancelInvokes(this, null);
-
         public void CancelInvoke(string methodName) => PlayerLoopRunner.CancelInvokes(this, methodName);
-
-        public bool IsInvoking() => PlayerLoopRunner.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => PlayerLoopRunner.IsInvoking(this, methodName);
 
         private MethodInfo FindMethod(string methodName)
         {

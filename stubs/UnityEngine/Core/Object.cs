@@ -155,8 +155,6 @@ namespace UnityEngine
             return ObjectCloner.Clone(original, null, true, null, null);
         }
 
-        public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
-
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
         {
             return ObjectCloner.Clone(original, parent, instantiateInWorldSpace, null, null);
@@ -173,8 +171,6 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
-
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
 
         public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
 
@@ -196,10 +192,6 @@ namespace UnityEngine
             }
             return result;
         }
-
-        public static Object[] FindObjectsOfType(Type type) => FindAll(type, false, false).ToArray();
-
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => FindAll(type, includeInactive, false).ToArray();
 
         private static List<Object> FindAll(Type type, bool includeInactive, bool firstOnly)
         {

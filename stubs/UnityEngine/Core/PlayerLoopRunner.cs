@@ -1,7 +1,6 @@
 // The stand-in's own entry point (no Unity counterpart): the host calls RunFrame once a frame to drive time, script messages, coroutines, invokes and destroys.
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
 
@@ -30,8 +29,6 @@ namespace UnityEngine
             Update,
             EndOfFrame,
         }
-
-        internal static readonly Stopwatch Clock = Stopwatch.StartNew();
 
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<MonoBehaviour> _pendingStart = new List<MonoBehaviour>();
@@ -122,7 +119,6 @@ namespace UnityEngine
                     root.gameObject.DestroyNow();
                 }
             }
-            Time.LevelLoadTime = Time.time;
         }
 
         /// <summary>The player's exit: every object left, those kept across scenes too, is destroyed.</summary>
@@ -224,11 +220,6 @@ namespace UnityEngine
             _invokes.RemoveAll(e => e.Cancelled);
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string methodName)
-        {
-            return _invokes.Exists(e => !e.Cancelled && e.Target == (object)target && (methodName == null || e.Method.Name == methodName));
-        }
-
         private static void RunInvokes()
         {
             foreach (InvokeEntry e in _invokes.ToArray())
@@ -255,9 +246,9 @@ namespace UnityEngine
             _invokes.RemoveAll(e => e.Cancelled);
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { Owner = owner, Routine = routine, MethodName = methodName };
+            Coroutine c = new Coroutine { Owner = owner, Routine = routine };
             c.Stack.Push(routine);
             _coroutines.Add(c);
             Step(c);
@@ -274,7 +265,7 @@ namespace UnityEngine
         {
             foreach (Coroutine c in _coroutines.ToArray())
             {
-                if (c.Owner == (object)owner && !c.Done && (key == null || key == c.Routine || (key is string s && s == c.MethodName)))
+                if (c.Owner == (object)owner && !c.Done && (key == null || key == c.Routine))
                 {
                     Finish(c);
                 }

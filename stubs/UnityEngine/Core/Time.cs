@@ -11,11 +11,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeSinceLevelLoad => time - LevelLoadTime;
-        public static float realtimeSinceStartup => (float)PlayerLoopRunner.Clock.Elapsed.TotalSeconds;
         public static int frameCount { get; internal set; }
-
-        internal static float LevelLoadTime { get; set; }
 
         public static float timeScale
         {
