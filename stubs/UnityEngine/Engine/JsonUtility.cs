@@ -40,11 +40,6 @@ namespace UnityEngine
             return JsonConvert.DeserializeObject(json, type, Settings);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
-        }
-
         /// <summary>Serializes the fields Unity saves: public or [SerializeField], not static, readonly or [NonSerialized].</summary>
         internal sealed class FieldsResolver : DefaultContractResolver
         {

@@ -23,13 +23,9 @@ namespace UnityEngine
             return (int)hash;
         }
 
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) => _parameters[id] = value;
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => _parameters[id] = value;
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => _parameters[id] = value;
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => _parameters[id] = true;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => default;

@@ -29,10 +29,6 @@ namespace UnityEngine
         {
         }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
-
         public void Pause()
         {
             if (isPlaying)

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        private bool _paused;
         private MinMaxCurve _startLifetime = 5f;
         private MinMaxCurve _startSpeed = 5f;
         private MinMaxCurve _startSize = 1f;
@@ -11,7 +10,6 @@ namespace UnityEngine
         private Vector3 _shapeScale = Vector3.one;
 
         public bool isPlaying { get; private set; }
-        public bool isPaused => _paused;
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
         public ShapeModule shape => new ShapeModule(this);
@@ -19,19 +17,16 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = true;
-            _paused = false;
         }
 
         public void Pause()
         {
-            _paused = isPlaying;
             isPlaying = false;
         }
 
         public void Stop()
         {
             isPlaying = false;
-            _paused = false;
         }
 
         public void Clear()

@@ -8,7 +8,6 @@ namespace UnityEngine
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public float widthMultiplier { get; set; } = 1f;
-        public bool loop { get; set; }
 
         public int positionCount
         {

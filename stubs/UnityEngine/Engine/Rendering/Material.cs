@@ -32,16 +32,9 @@ namespace UnityEngine
         public float GetFloat(int nameID) => Properties.Get<float>(nameID);
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public void SetInt(int nameID, int value) => Properties.Set(nameID, value);
-        public void SetInt(string name, int value) => SetInt(Shader.PropertyToID(name), value);
         public int GetInt(int nameID) => Properties.Get<int>(nameID);
-        public int GetInt(string name) => GetInt(Shader.PropertyToID(name));
         public void SetColor(int nameID, Color value) => Properties.Set(nameID, value);
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public Color GetColor(int nameID) => Properties.Get<Color>(nameID);
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public void SetTexture(int nameID, Texture value) => Properties.Set(nameID, value);
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-        public Texture GetTexture(int nameID) => Properties.Get<Texture>(nameID);
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
     }
 }

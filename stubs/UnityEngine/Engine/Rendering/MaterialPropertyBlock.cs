@@ -5,18 +5,11 @@ namespace UnityEngine
     {
         internal ShaderProperties Properties = new ShaderProperties();
 
-        public bool isEmpty => Properties.IsEmpty;
-
-        public void Clear() => Properties.Clear();
         public void SetFloat(int nameID, float value) => Properties.Set(nameID, value);
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public float GetFloat(int nameID) => Properties.Get<float>(nameID);
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public void SetInt(int nameID, int value) => Properties.Set(nameID, value);
-        public void SetInt(string name, int value) => SetInt(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => Properties.Set(nameID, value);
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => Properties.Set(nameID, value);
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Renderer: nothing is drawn; holds its materials, property block and settings.
+// Stand-in for Unity's Renderer: nothing is drawn; holds its materials and settings.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         private Material[] _shared = new Material[0];
         private bool _ownsMaterials;
-        private MaterialPropertyBlock _block;
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
@@ -84,12 +83,6 @@ namespace UnityEngine
 
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
-            _block = properties == null ? null : new MaterialPropertyBlock { Properties = properties.Properties.Copy() };
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.Properties = _block == null ? new ShaderProperties() : _block.Properties.Copy();
         }
 
         public void UpdateGIMaterials()

@@ -22,6 +22,5 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(int nameID, float value) => _globalFloats[nameID] = value;
-        public static void SetGlobalFloat(string name, float value) => SetGlobalFloat(PropertyToID(name), value);
     }
 }

@@ -23,9 +23,5 @@ namespace UnityEngine
         public T Get<T>(int id) => _values.TryGetValue(id, out object v) && v is T t ? t : default;
 
         public bool Has(int id) => _values.ContainsKey(id);
-
-        public void Clear() => _values.Clear();
-
-        public bool IsEmpty => _values.Count == 0;
     }
 }
