@@ -9,16 +9,6 @@ namespace UnityEngine.AddressableAssets
         [SerializeField]
         private string m_AssetGUID = string.Empty;
 
-        public AssetReference()
-        {
-        }
-
-        public AssetReference(string guid)
-        {
-            m_AssetGUID = guid ?? string.Empty;
-        }
-
-        public string AssetGUID => m_AssetGUID;
         public virtual object RuntimeKey => m_AssetGUID;
 
         public bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);

@@ -6,8 +6,5 @@ namespace UnityEngine.AddressableAssets
     [Serializable]
     public class AssetReferenceSprite : AssetReferenceT<Sprite>
     {
-        public AssetReferenceSprite(string guid) : base(guid)
-        {
-        }
     }
 }

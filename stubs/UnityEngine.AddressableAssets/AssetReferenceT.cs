@@ -7,10 +7,6 @@ namespace UnityEngine.AddressableAssets
     [Serializable]
     public class AssetReferenceT<TObject> : AssetReference where TObject : Object
     {
-        public AssetReferenceT(string guid) : base(guid)
-        {
-        }
-
         public AsyncOperationHandle<TObject> LoadAssetAsync() => Addressables.LoadAssetAsync<TObject>(this);
     }
 }

@@ -9,11 +9,6 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current { get; set; }
 
-        public GameObject currentSelectedGameObject
-        {
-            get { return _currentSelected; }
-        }
-
         protected override void Awake()
         {
             if (current == null)
@@ -61,11 +56,6 @@ namespace UnityEngine.EventSystems
         }
 
         public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
         {
             return false;
         }

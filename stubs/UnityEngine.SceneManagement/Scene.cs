@@ -14,8 +14,6 @@ namespace UnityEngine.SceneManagement
         public string name => SceneManager.NameOf(buildIndex);
         public bool isLoaded => buildIndex >= 0 && SceneManager.GetActiveScene().buildIndex == buildIndex;
 
-        public bool IsValid() => name != null;
-
         /// <summary>The root objects of the loaded scene, without those kept by DontDestroyOnLoad.</summary>
         public GameObject[] GetRootGameObjects()
         {

@@ -21,8 +21,6 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => new Scene(_active);
 
-        public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName));
-
         /// <summary>Destroys the scene's objects (not those kept by DontDestroyOnLoad), runs the new scene's build action and raises sceneLoaded.</summary>
         public static void LoadScene(int sceneBuildIndex)
         {

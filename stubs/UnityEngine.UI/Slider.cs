@@ -1,4 +1,4 @@
-// Stand-in for Unity's Slider: keeps its value within the range (whole numbers if asked) and raises onValueChanged when it changes.
+// Stand-in for Unity's Slider: keeps its value between zero and its maximum and raises onValueChanged when it changes.
 using System;
 using UnityEngine.Events;
 
@@ -11,22 +11,10 @@ namespace UnityEngine.UI
         {
         }
 
-        private float _minValue;
         private float _maxValue = 1f;
-        private bool _wholeNumbers;
         private float _value;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-
-        public float minValue
-        {
-            get { return _minValue; }
-            set
-            {
-                _minValue = value;
-                Set(_value, true);
-            }
-        }
 
         public float maxValue
         {
@@ -34,47 +22,25 @@ namespace UnityEngine.UI
             set
             {
                 _maxValue = value;
-                Set(_value, true);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get { return _wholeNumbers; }
-            set
-            {
-                _wholeNumbers = value;
-                Set(_value, true);
+                Set(_value);
             }
         }
 
         public float value
         {
             get { return _value; }
-            set { Set(value, true); }
+            set { Set(value); }
         }
 
-        public void SetValueWithoutNotify(float input)
+        private void Set(float input)
         {
-            Set(input, false);
-        }
-
-        private void Set(float input, bool sendCallback)
-        {
-            float newValue = Mathf.Clamp(input, _minValue, _maxValue);
-            if (_wholeNumbers)
-            {
-                newValue = Mathf.Round(newValue);
-            }
+            float newValue = Mathf.Clamp(input, 0f, _maxValue);
             if (newValue == _value)
             {
                 return;
             }
             _value = newValue;
-            if (sendCallback)
-            {
-                onValueChanged.Invoke(newValue);
-            }
+            onValueChanged.Invoke(newValue);
         }
     }
 }

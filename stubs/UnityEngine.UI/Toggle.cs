@@ -49,15 +49,6 @@ namespace UnityEngine.UI
             Set(value, false);
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            isOn = !isOn;
-        }
-
         private void Set(bool value, bool sendCallback)
         {
             if (_isOn == value)

@@ -103,11 +103,6 @@ namespace Zenject
             return this;
         }
 
-        public FromBinder AsCached()
-        {
-            return AsSingle();
-        }
-
         public FromBinder AsTransient()
         {
             Registered.Cached = false;
