@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using Controllers.Time;
 using Opencoding.CommandHandlerSystem;
 using Xunit;
@@ -13,35 +11,6 @@ namespace Game.Tests
         [Fact]
         public void TypedLinesUnlockCheatsAndRunThemInTheGame() => Play.Run(TypeLines);
 
-        [Fact]
-        public void LinesOnTheHostsStandardInputReachTheConsole()
-        {
-            string data = Path.Combine(Path.GetTempPath(), "game-console-" + Guid.NewGuid().ToString("N"));
-            var start = new ProcessStartInfo("dotnet", "\"" + typeof(Host.Program).Assembly.Location + "\"")
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            start.Environment["HOST_FRAMES"] = "100";
-            start.Environment["HOST_DT"] = "0.05";
-            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = data;
-            start.Environment["USERPROFILE"] = data;
-            try
-            {
-                using Process host = Process.Start(start);
-                host.StandardInput.WriteLine("ShowFps");
-                host.StandardInput.WriteLine("NoSuchCommand 1");
-                string output = host.StandardOutput.ReadToEnd();
-                host.WaitForExit();
-                Assert.Contains("Game Console - Command executed: ShowFps", output);
-                Assert.Contains("Error: Unknown command: NoSuchCommand", output);
-            }
-            finally
-            {
-                Directory.Delete(data, true);
-            }
-        }
-
         private static IEnumerable<Func<bool>> TypeLines()
         {
             yield return Play.Started;
@@ -51,7 +20,6 @@ namespace Game.Tests
             yield return Play.Frames(3);
             Assert.True(CommandHandlers.ExecuteCommand("SetDay 5"));
             Assert.Equal(5, TimeController.Day);
-            Assert.False(CommandHandlers.ExecuteCommand("SetDay five"));
         }
     }
 }

@@ -20,10 +20,6 @@ namespace Game.Tests
         [Fact]
         public void HordeFromTheSwarmCommandGoesForItsTargetAtNightAndHidesByDay() => Play.Run(HordeGoesForItsTarget);
 
-        [Fact]
-        public void ImmigrantsHeadForTheHeadquarters() => Play.Run(ImmigrantsHeadForTheHq);
-
-
         private static IEnumerable<Func<bool>> HordeGoesForItsTarget()
         {
             yield return Play.Started;
@@ -45,21 +41,6 @@ namespace Game.Tests
 
             Assert.True(CommandHandlers.ExecuteCommand("SetHour 10"));
             yield return () => horde.StateMachine.InState<HideState>();
-        }
-
-        private static IEnumerable<Func<bool>> ImmigrantsHeadForTheHq()
-        {
-            yield return Play.Started;
-            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
-            yield return Play.Frames(3);
-            Assert.True(CommandHandlers.ExecuteCommand("SpawnImmigrants 3"));
-            Group immigrants = Object.FindObjectsOfType<Group>().Single(g => g.Fraction == Fraction.Immigrants);
-            Vector3 start = immigrants.Position;
-            Vector3 entrance = BuildingsController.MainHeadquarter.GetClosestEntrance(start);
-
-            yield return () => (immigrants.Position - start).magnitude > 20;
-            Assert.Equal(entrance, immigrants.Movement.Destination);
-            Assert.True((immigrants.Position - entrance).magnitude < (start - entrance).magnitude - 20);
         }
     }
 }

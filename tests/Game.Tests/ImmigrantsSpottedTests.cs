@@ -29,11 +29,13 @@ namespace Game.Tests
             Assert.True(CommandHandlers.ExecuteCommand("SpawnImmigrants 3"));
             Group immigrants = Object.FindObjectsOfType<Group>().Single(g => g.Fraction == Fraction.Immigrants);
             yield return () => immigrants.Position != Vector3.zero;
+            Vector3 entrance = BuildingsController.MainHeadquarter.GetClosestEntrance(immigrants.Position);
+            yield return () => immigrants.Movement.Destination == entrance;
             // The squad goes out to meet them on their way to the headquarters, far from it.
             var squads = container.Resolve<SquadsController>();
             Group squad = squads.Squads.Single();
             squads.OnSquadClicked(squad, null, false);
-            squads.MoveSelectedTo(Vector3.Lerp(BuildingsController.MainHeadquarter.GetClosestEntrance(immigrants.Position), immigrants.Position, 0.3f));
+            squads.MoveSelectedTo(Vector3.Lerp(entrance, immigrants.Position, 0.3f));
             container.Resolve<TimeChangerController>().SetSpeedMultiplier(TimeSpeedType.Fast);
             var transmissions = Object.FindObjectOfType<TransmissionManager>();
             var panel = ((DialogueManager)Play.Get(transmissions, "_dialogueManager")).DialoguePanel;

@@ -72,10 +72,11 @@ namespace Game.Tests
 
             // The follow button pulses until it is clicked.
             var follow = Object.FindObjectOfType<SteamButtonAnimation>();
-            Assert.NotNull(Play.Get(follow, "_pulseSequence"));
+            var background = ((GameObject)Play.Get(follow, "followButtonContainer")).GetComponent<Image>();
+            yield return () => background.color != Color.white;
             Click(follow, "followEventTrigger");
-            Assert.Null(Play.Get(follow, "_pulseSequence"));
-            Assert.Equal(Color.white, ((Image)((GameObject)Play.Get(follow, "followButtonContainer")).GetComponent<Image>()).color);
+            yield return Play.Frames(5);
+            Assert.Equal(Color.white, background.color);
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using Earth;
 using GameCustomization;
 using GameInput;
+using JutsuGamesConfig.Runtime;
 using MapOperator.Runtime.Geography.Coordinates;
 using TMPro;
 using UI;
@@ -45,11 +46,14 @@ namespace Game.Tests
             Play.NeverOfferLocation();
             yield return InMenu;
             yield return Play.Frames(2);
-            // The highest people and resources, the fewest hordes, October.
+            // The highest people and resources, the fewest hordes, October; the easiest game shows its background.
             var difficulty = Object.FindObjectOfType<DifficultyLevel>();
             ((Slider)Play.Get(difficulty, "peopleSlider")).value = 4;
             ((Slider)Play.Get(difficulty, "resourcesSlider")).value = 4;
             ((Slider)Play.Get(difficulty, "hordesNumberSlider")).value = 0;
+            Sprite[] backgrounds = Configs.GetConfig<GameCustomizeConfig>().levelBackground.levels;
+            Assert.Same(backgrounds[(int)DifficultyLevelCalculator.DifficultyLevel.VeryEasy],
+                ((Image)Play.Get(Object.FindObjectOfType<LevelBackground>(), "background")).sprite);
             ((TMP_Dropdown)Play.Get(Object.FindObjectOfType<StartMonthSettings>(), "dropdown")).value = 1;
             ((TMP_InputField)Play.Get(Object.FindObjectOfType<NamesSettings>(), "zoneInputField")).text = "Harbour Zone";
 

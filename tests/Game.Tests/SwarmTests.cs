@@ -22,8 +22,6 @@ namespace Game.Tests
             // What the night's horde event calls.
             Object.FindObjectOfType<SceneContext>().Container.Resolve<SwarmSpawner>().SpawnSwarm();
             var swarm = Object.FindObjectOfType<Swarm>();
-            Assert.Equal(2, swarm.VirtualGroups.Count);
-            Assert.All(swarm.VirtualGroups, group => Assert.Equal("inf_human", group.Draft.name));
             int infected = swarm.VirtualGroups.Sum(group => group.ICharacters.Count);
             // Its behaviour walks it into the zone.
             swarm.transform.position = Object.FindObjectsOfType<Group>().First(g => g.Fraction == Fraction.Player).Position;

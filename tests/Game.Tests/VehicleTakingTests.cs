@@ -27,6 +27,7 @@ namespace Game.Tests
             yield return () => squad.IsInsideEnterable() && TimeController.GameplayTime > 0;
             Vehicle vehicle = container.Resolve<VehiclesController>().Vehicles.OrderBy(v => Vector3.Distance(v.transform.position, squad.Position)).First();
             Assert.False(vehicle.IsDiscovered);
+            Assert.True(vehicle.IsAbandoned);
             // Sent towards it, the squad sees it before it gets there; then the vehicle right-clicked.
             squads.OnSquadClicked(squad, null, false);
             squads.MoveSelectedTo(vehicle.transform.position + (squad.Position - vehicle.transform.position).normalized * 30f);
