@@ -118,6 +118,7 @@ namespace Host
             ["SquadMemberDragCaller.dragReactor"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragReactor) },
             ["StancesPresenter.switchers"] = new[] { typeof(UI.Buttons.StancesSwitcher) },
             ["BugReporterInstaller._bugReportWindow"] = new[] { typeof(BugReportWindow), typeof(Canvas) },
+            ["GameInstaller.escapeMenuCanvas"] = new[] { typeof(UI.EscMenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
             ["GameInstaller.mapIssueSelectionPopup"] = new[] { typeof(MapIssuePopupController), typeof(Canvas) },
             ["SettingsWindow.languageController"] = new[] { typeof(LanguageSelectionView) },
             ["SaveUIConfig.loadPanelElement"] = new[] { typeof(LoadPanelElement), typeof(UnityEngine.UI.Toggle) },

@@ -54,22 +54,22 @@ namespace Game.Tests
             Assert.True(((Button)Play.Get(settings, "applyButton")).interactable);
             ((Button)Play.Get(settings, "resetButton")).onClick.Invoke();
             Assert.Equal((int)MeasurementUnits.Metric, units.value);
-            settings.CloseWindow();
 
-            // Save into the new-file slot.
+            // Save into the new-file slot; the save window takes the settings' place.
             Play.Call(esc, "SaveGame");
             yield return Play.Frames(1);
+            Assert.False(settings.gameObject.activeSelf);
             var save = (SaveWindow)Play.Get(esc, "_saveWindow");
             var slot = ((ToggleGroup)Play.Get(save, "toggleGroup")).GetComponentInChildren<SavePanelElement>();
             slot.Toggle.isOn = true;
             ((Button)Play.Get(slot, "saveBtn")).onClick.Invoke();
             yield return () => !string.IsNullOrEmpty(slot.DirPath);
             string saved = new System.IO.DirectoryInfo(slot.DirPath).Name;
-            save.CloseWindow();
 
-            // Continue closes the menu and the game runs on; Exit to menu, confirmed, goes to the menu.
+            // Continue closes the menu with its open window, and the game runs on; Exit to menu, confirmed, goes to the menu.
             Play.Call(esc, "Continue");
             Assert.False(esc.IsOpen);
+            Assert.False(save.gameObject.activeSelf);
             Assert.False(TimeController.IsPaused);
             esc = OpenEscMenu();
             Play.Call(esc, "ShowExitToMenuPopup");
