@@ -146,7 +146,6 @@ namespace DialogueSystem.Runtime.Core
 
         public void StopTransmissionBackground()
         {
-            StopLine();
             AudioHandler?.StopCurrentDialogueLine();
         }
 
