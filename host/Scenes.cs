@@ -177,7 +177,7 @@ namespace Host
         public static readonly HashSet<string> LiveReferences = new HashSet<string>
         {
             "BugReporterInstaller._bugReportWindow", "BugReporterInstaller._bugDetector", "GameInstaller.escapeMenuCanvas",
-            "AchievementsInstaller.achievementsManager",
+            "AchievementsInstaller.achievementsManager", "TransmissionPanelInstaller._dialoguePanel",
         };
 
         /// <summary>Lists, by class and field, that the prefab filled with the parts beside their object: a trigger's listeners.</summary>

@@ -48,9 +48,9 @@ namespace Game.Tests
             panel.Options[1].Click();
             yield return () => transmissions.ActiveDialogueId == null;
             Assert.DoesNotContain(Object.FindObjectOfType<EventsSystemController>().ActiveMissions, mission => mission.Id == "mission_survivors");
-            string lines = SaveHandler.SaveData.TransmissionLog.GetAsText();
-            Assert.Contains("Two of us are hiding near your base", lines);
-            Assert.Contains("We have no room for you", lines);
+            // The answer is spoken to its end, then the call goes into the log.
+            yield return () => SaveHandler.SaveData.TransmissionLog.GetAsText().Contains("We have no room for you");
+            Assert.Contains("Two of us are hiding near your base", SaveHandler.SaveData.TransmissionLog.GetAsText());
         }
 
         /// <summary>The player turns the events on from the console and speeds time up until the survivors call on day two.</summary>
@@ -64,6 +64,7 @@ namespace Game.Tests
             yield return () => panel.AnswersVisible;
             Assert.Equal("call_survivors", transmissions.ActiveDialogueId);
             Assert.Equal(2, panel.Options.Count);
+            Assert.Equal("Two of us are hiding near your base. Can you take us in?", panel.TextPrinter.ShownText);
             answers(panel);
         }
     }
