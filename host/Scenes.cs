@@ -81,6 +81,7 @@ namespace Host
                 typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster), typeof(Expedition.Markers.ExpeditionFog),
                 typeof(Expedition.Markers.ExpeditionMarkerController), typeof(Expedition.Markers.MarkersManager) },
             ["ExpeditionMarkerController.canvas"] = new[] { typeof(RectTransform) },
+            ["AreaWorkOptionsPanel._areaWorkGatherButtons"] = new[] { typeof(UI.AreaWork.AreaWorkGatherButton) },
             ["AreaWorkMenuView.areaWork"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.AreaWork.AreaWorkButton) },
             ["BuildingMenuView.showWindowBtnPrefab"] = new[] { typeof(UnityEngine.UI.Button), typeof(BuildingButton) },
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },

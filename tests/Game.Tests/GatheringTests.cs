@@ -26,7 +26,7 @@ namespace Game.Tests
             var menu = Object.FindObjectOfType<AreaWorkMenuCanvas>();
             menu.AreaWorkButton.Button.onClick.Invoke();
             var gatherAll = ((AreaWorkGatherButton[])Play.Get(Play.Get(menu, "_areaWorkOptionsPanel"), "_areaWorkGatherButtons"))[0];
-            Play.Call(gatherAll, "OnClicked");
+            gatherAll.Button.onClick.Invoke();
             var cursor = (AreaWorkCursor)CursorsManager.CurrentCursor;
 
             // The dragged box selects the heaps of rubble by the HQ's street, as its overlap query would.
