@@ -70,10 +70,23 @@ namespace Host
                         {
                             value = up.GetComponent(field.FieldType);
                         }
+                        // A part's control that is its owner's (a language picker's Apply is its settings window's): one for both.
+                        Component holder = null;
+                        FieldInfo shared = null;
+                        if (Scenes.OwnersParts.TryGetValue(t.Name + "." + field.Name, out string held))
+                        {
+                            holder = owner.parent.GetComponents<Component>().First(c => c.GetType().Name == held.Split('.')[0]);
+                            for (Type h = holder.GetType(); shared == null; h = h.BaseType)
+                            {
+                                shared = h.GetField(held.Split('.')[1], all);
+                            }
+                            value = shared.GetValue(holder);
+                        }
                         // An installer's reference to a live object of its scene or context is built beside it.
                         bool live = Scenes.LiveReferences.Contains(t.Name + "." + field.Name);
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
                             : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
+                        shared?.SetValue(holder, value);
                         if (Scenes.HiddenParts.Contains(t.Name + "." + field.Name))
                         {
                             (value as Component)?.gameObject.SetActive(false);

@@ -184,6 +184,13 @@ namespace Host
         /// <summary>Lists, by class and field, that the prefab filled with the parts beside their object: a trigger's listeners.</summary>
         public static readonly HashSet<string> PartsBeside = new HashSet<string> { "DynamicTrigger.listeners" };
 
+        /// <summary>A part's fields, by class and name, that hold its owner's control, by the owner's class and field.</summary>
+        public static readonly Dictionary<string, string> OwnersParts = new Dictionary<string, string>
+        {
+            ["LanguageSelectionView.applyButton"] = "SettingsWindow.applyButton", ["LanguageSelectionView.resetButton"] = "SettingsWindow.resetButton",
+            ["LanguageSelectionView.backButton"] = "SettingsWindow.backButton",
+        };
+
         /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template.</summary>
         public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser" };
 

@@ -113,8 +113,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "English", "Polski" }, dropdown.options.Select(option => option.text));
             dropdown.value = 1;
             Assert.Equal("Język", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
-            ((Button)Play.Get(picker, "applyButton")).onClick.Invoke();
+            ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
             Assert.Equal("pl", PlayerPrefs.GetString(Language.LEManager.LanguagePrefsKey));
+            // A language previewed, then Back: the applied one comes back.
+            dropdown.value = 0;
+            ((Button)Play.Get(settings, "backButton")).onClick.Invoke();
+            Assert.Equal("Język", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
         }
 
         private static IEnumerable<Func<bool>> ClickGlobe()
