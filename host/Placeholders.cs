@@ -87,6 +87,10 @@ namespace Host
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
                             : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
                         shared?.SetValue(holder, value);
+                        if (Scenes.HeadedContainers.Contains(t.Name + "." + field.Name))
+                        {
+                            NewObject("Heading", ((Component)value).transform, false);
+                        }
                         if (Scenes.HiddenParts.Contains(t.Name + "." + field.Name))
                         {
                             (value as Component)?.gameObject.SetActive(false);

@@ -191,6 +191,9 @@ namespace Host
             ["LanguageSelectionView.backButton"] = "SettingsWindow.backButton",
         };
 
+        /// <summary>Containers, by class and field, whose first child is a part of their own before what the game adds: the credits' heading.</summary>
+        public static readonly HashSet<string> HeadedContainers = new HashSet<string> { "CreditsWindow.contentParent" };
+
         /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template.</summary>
         public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser" };
 

@@ -79,9 +79,15 @@ namespace Game.Tests
             yield return Play.Frames(1);
             Assert.True(credits.gameObject.activeSelf);
             Assert.IsType<CreditsKeyboardController>(Play.Get(keyboards, "_activeKeyboardController"));
+            var content = (Transform)Play.Get(credits, "contentParent");
+            int lines = content.GetComponentsInChildren<CreditsTextLine>().Length;
             ((Button)Play.Get(credits, "backButton")).onClick.Invoke();
             Assert.False(credits.gameObject.activeSelf);
             Assert.IsType<EmptyKeyboardController>(Play.Get(keyboards, "_activeKeyboardController"));
+            // Opened again, they show the same lines.
+            Play.Call(menu, "ShowCredits");
+            yield return Play.Frames(1);
+            Assert.Equal(lines, content.GetComponentsInChildren<CreditsTextLine>().Length);
         }
 
         private static IEnumerable<Func<bool>> PickLanguage()
