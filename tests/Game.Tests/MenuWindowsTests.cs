@@ -45,19 +45,26 @@ namespace Game.Tests
             Play.NeverOfferLocation();
             yield return InMenu;
             yield return Play.Frames(2);
-            // The highest people and resources, the fewest hordes, October.
+            // The grid's start button shows with the customisation once the selected tile is confirmed.
+            var grid = Object.FindObjectOfType<TilesGridController>();
+            grid.Init(new GoogleGeoTileCoordinate(9404, 12519, 15), 15, false, true);
+            yield return () => grid.tileSelector.CurrentTileCoord.x == 9404;
+            Assert.False(grid.startButton.gameObject.activeSelf);
+            Button continueButton = ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button;
+            yield return () =>
+            {
+                continueButton.onClick.Invoke();
+                return grid.startButton.gameObject.activeSelf;
+            };
+
+            // The highest people and resources, the fewest hordes, October; then Start.
             var difficulty = Object.FindObjectOfType<DifficultyLevel>();
             ((Slider)Play.Get(difficulty, "peopleSlider")).value = 4;
             ((Slider)Play.Get(difficulty, "resourcesSlider")).value = 4;
             ((Slider)Play.Get(difficulty, "hordesNumberSlider")).value = 0;
             ((TMP_Dropdown)Play.Get(Object.FindObjectOfType<StartMonthSettings>(), "dropdown")).value = 1;
             ((TMP_InputField)Play.Get(Object.FindObjectOfType<NamesSettings>(), "zoneInputField")).text = "Harbour Zone";
-
-            // The grid's start button loads the selected tile.
-            var grid = Object.FindObjectOfType<TilesGridController>();
-            grid.Init(new GoogleGeoTileCoordinate(9404, 12519, 15), 15, false, true);
-            yield return () => grid.tileSelector.CurrentTileCoord.x == 9404;
-            grid.LoadTile();
+            grid.startButton.onClick.Invoke();
             yield return Play.Started;
             var customize = ProjectContext.Instance.Container.Resolve<GameCustomize>();
             Assert.Equal((2f, 2f, 0.5f, DifficultyLevelCalculator.DifficultyLevel.VeryEasy), (customize.PeopleCountMultiplier,
