@@ -99,6 +99,7 @@ namespace Host
                 typeof(Utilities.Physic.DynamicTriggerInvoker) },
             ["Group._detector"] = new[] { typeof(Gameplay.CollisionDetections.CollisionDetector), typeof(Utilities.Physic.DynamicTrigger) },
             ["GroupsConfig.VirtualGroupPrefab"] = new[] { typeof(Gameplay.Units.Virtual.VirtualGroup), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
+            ["GroupSpawningConfig.VirtualGroupPrefab"] = new[] { typeof(Gameplay.Units.Virtual.VirtualGroup), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
             ["GroupSpawningConfig.SwarmPrefab"] = new[] { typeof(Gameplay.Units.Swarms.Swarm), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
             ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement),
                 typeof(Utilities.Physic.DynamicTriggerInvoker) },

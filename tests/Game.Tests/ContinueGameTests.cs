@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Commands;
+using Gameplay.Units.Spawning;
+using Gameplay.Units.Virtual;
 using Serialization;
 using UI.EscMenu;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
@@ -20,6 +24,10 @@ namespace Game.Tests
         {
             yield return Play.Started;
             DiContainer container = Object.FindObjectOfType<SceneContext>().Container;
+            // A horde on its way, out of the zone.
+            container.Resolve<SwarmSpawner>().SpawnSwarm();
+            yield return () => Object.FindObjectsOfType<VirtualGroup>().All(group => group.Position != Vector3.zero);
+            Vector3[] hordes = Object.FindObjectsOfType<VirtualGroup>().Select(group => group.Position).ToArray();
             bool saved = false;
             container.Resolve<SignalBus>().Subscribe<OnSavedSignal>(() => saved = true);
             container.Resolve<GameConsoleCommandHandler>().SaveGame();
@@ -32,6 +40,10 @@ namespace Game.Tests
             yield return Play.Started;
             Assert.True(SaveHandler.MarkedToLoadSave);
             Assert.Equal(save, SaveHandler.LastMapPlayed);
+            // Each horde is back where it was.
+            VirtualGroup[] loaded = Object.FindObjectsOfType<VirtualGroup>();
+            Assert.Equal(hordes.Length, loaded.Length);
+            Assert.All(loaded, group => Assert.InRange(hordes.Min(horde => Vector3.Distance(horde, group.Position)), 0f, 5f));
         }
     }
 }
