@@ -246,6 +246,11 @@ namespace Host
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
                 Carry(go, carried);
+                // The parts under it that the code finds among its children.
+                foreach (Type[] child in Scenes.PrefabChildren.TryGetValue(type, out Type[][] children) ? children : new Type[0][])
+                {
+                    Carry(NewObject(child[0].Name, go.transform, false), child);
+                }
                 // A control carries the player of its sounds beside it, as the scenes' controls did.
                 Carry(go, Scenes.ControlSounds.TryGetValue(type, out Type sound) ? new[] { sound } : null);
                 // A context prefab runs the installers it carries.

@@ -158,6 +158,12 @@ namespace Host
             ["InfoPanelController.panelsParent"] = new[] { typeof(UI.InfoPanels.InfoPanelsCanvas) },
         };
 
+        /// <summary>Parts a prefab held under its component's object that no field names, found by the code among its children: the map report's four issue toggles.</summary>
+        public static readonly Dictionary<Type, Type[][]> PrefabChildren = new Dictionary<Type, Type[][]>
+        {
+            [typeof(MapIssueReportWindow)] = Enumerable.Repeat(new[] { typeof(UnityEngine.UI.Toggle), typeof(ToggleValueChangeCallback) }, 4).ToArray(),
+        };
+
         /// <summary>The players of a control's click sounds, by the control they sit beside.</summary>
         public static readonly Dictionary<Type, Type> ControlSounds = new Dictionary<Type, Type>
         {

@@ -25,7 +25,7 @@ namespace Game.Tests
         public void EscMenuChangesSettingsSavesContinuesAndExitsToTheMenuWhoseLoadWindowLoadsTheSave() => Play.Run(UseEscMenu);
 
         [Fact]
-        public void BugReportFromTheEscMenuReachesTheReportServer() => Play.Run(SendBugReport);
+        public void BugAndMapReportsFromTheEscMenuReachTheReportServer() => Play.Run(SendBugReport);
 
         private static EscMenuCanvas OpenEscMenu()
         {
@@ -106,6 +106,15 @@ namespace Game.Tests
             yield return () => !window.GetComponent<Canvas>().enabled;
             Assert.Equal(new[] { "/report" }, server.Requests);
             Assert.Equal(string.Empty, ((TextMeshProUGUI)Play.Get(window, "resultErrorTxt")).text);
+
+            // A map report with one issue ticked and a line of text.
+            Play.Call(OpenEscMenu(), "ShowMapIssuesReport");
+            var mapWindow = Object.FindObjectOfType<MapIssueReportWindow>();
+            yield return () => mapWindow.gameObject.activeSelf;
+            mapWindow.GetComponentInChildren<ToggleValueChangeCallback>().Toggle.isOn = true;
+            ((TMP_InputField)Play.Get(mapWindow, "otherInputField")).text = "No bridge";
+            ((Button)Play.Get(mapWindow, "sendButton")).onClick.Invoke();
+            yield return () => server.Requests.Count == 2;
         }
     }
 }
