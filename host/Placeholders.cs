@@ -87,6 +87,11 @@ namespace Host
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
                             : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
                         shared?.SetValue(holder, value);
+                        if (Scenes.HeldParts.Contains(t.Name + "." + field.Name))
+                        {
+                            Transform part = ((Component)value).transform;
+                            part.SetParent(NewObject(field.Name + "Holder", part.parent, false).transform, false);
+                        }
                         if (Scenes.HeadedContainers.Contains(t.Name + "." + field.Name))
                         {
                             NewObject("Heading", ((Component)value).transform, false);

@@ -198,6 +198,9 @@ namespace Host
             ["LanguageSelectionView.backButton"] = "SettingsWindow.backButton",
         };
 
+        /// <summary>Parts, by class and field, that sit in a holder of their own under their owner, which the code shows and hides: a marker's progress bar.</summary>
+        public static readonly HashSet<string> HeldParts = new HashSet<string> { "HumanPointer.progressBar" };
+
         /// <summary>Containers, by class and field, whose first child is a part of their own before what the game adds: the credits' heading.</summary>
         public static readonly HashSet<string> HeadedContainers = new HashSet<string> { "CreditsWindow.contentParent" };
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Controllers;
 using Gameplay.Units;
 using Gameplay.Units.Orders;
@@ -20,6 +21,8 @@ namespace Game.Tests
             yield return Play.Started;
             DiContainer container = Object.FindObjectOfType<SceneContext>().Container;
             var squads = container.Resolve<SquadsController>();
+            // The first squad's marker shows on the map.
+            Assert.True(squads.Squads.Single().Pointer.gameObject.activeSelf);
             int workers = WorkersController.WorkersCount;
             // What the HQ panel's new-squad button makes, twice.
             Group first = container.Resolve<SquadsCreator>().TransformCiviliansToSquadAtBuilding(BuildingsController.MainHeadquarter);
