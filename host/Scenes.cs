@@ -103,6 +103,7 @@ namespace Host
             ["GroupSpawningConfig.SwarmPrefab"] = new[] { typeof(Gameplay.Units.Swarms.Swarm), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
             ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement),
                 typeof(Utilities.Physic.DynamicTriggerInvoker) },
+            ["Vehicle._entrances"] = new[] { typeof(Transform) },
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },

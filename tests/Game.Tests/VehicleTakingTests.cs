@@ -37,6 +37,9 @@ namespace Game.Tests
             yield return () => vehicle.Owner == squad;
             Assert.Equal(vehicle, squad.VehicleHandler.Vehicle);
             Assert.False(vehicle.IsAbandoned);
+            // The squad panel's leave button: the squad gets out beside the car.
+            squad.VehicleHandler.UnassignVehicle(false);
+            Assert.All(squad.Characters, character => Assert.InRange(Vector3.Distance(vehicle.transform.position, character.transform.position), 0f, 5f));
         }
     }
 }
