@@ -205,9 +205,9 @@ namespace Host
         /// <summary>Containers, by class and field, whose first child is a part of their own before what the game adds: the credits' heading.</summary>
         public static readonly HashSet<string> HeadedContainers = new HashSet<string> { "CreditsWindow.contentParent" };
 
-        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template, the tile grid's start button.</summary>
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template, the tile grid's start button, the mood panel.</summary>
         public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser",
-            "TilesGridController.startButton" };
+            "TilesGridController.startButton", "MoodCanvas._moodPanelParent" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()

@@ -9,7 +9,7 @@ namespace Game.Tests
     public class MoodTests
     {
         [Fact]
-        public void AMoodModifierChangesTheMood() => Play.Run(NewCitizen);
+        public void AMoodModifierChangesTheMoodAndThePanelOpensOnHover() => Play.Run(NewCitizen);
 
         private static IEnumerable<Func<bool>> NewCitizen()
         {
@@ -22,6 +22,15 @@ namespace Game.Tests
             Assert.True(CommandHandlers.ExecuteCommand("AddMoodModifier NewCitizen"));
 
             Assert.Equal(before + 5f, MoodController.CurrentMood);
+
+            // The mood panel opens while the pointer is over the mood bar, and only then.
+            var mood = UnityEngine.Object.FindObjectOfType<MoodCanvas>();
+            var panel = (UnityEngine.Component)Play.Get(mood, "_moodPanelParent");
+            Assert.False(panel.gameObject.activeSelf);
+            mood.OnPointerEnter(null);
+            Assert.True(panel.gameObject.activeSelf);
+            mood.OnPointerExit(null);
+            Assert.False(panel.gameObject.activeSelf);
         }
     }
 }
