@@ -87,6 +87,10 @@ namespace Host
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
                             : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
                         shared?.SetValue(holder, value);
+                        if (Scenes.TaggedParts.TryGetValue(t.Name + "." + field.Name, out string tag))
+                        {
+                            ((GameObject)value).tag = tag;
+                        }
                         if (Scenes.HeldParts.Contains(t.Name + "." + field.Name))
                         {
                             Transform part = ((Component)value).transform;

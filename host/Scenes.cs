@@ -199,6 +199,9 @@ namespace Host
             ["LanguageSelectionView.backButton"] = "SettingsWindow.backButton",
         };
 
+        /// <summary>The tags of parts, by class and field, that the code finds by their tag: the fog of war's edge.</summary>
+        public static readonly Dictionary<string, string> TaggedParts = new Dictionary<string, string> { ["FogOfWarController._fogEdgeMeshObj"] = "FogOfWar" };
+
         /// <summary>Parts, by class and field, that sit in a holder of their own under their owner, which the code shows and hides: a marker's progress bar.</summary>
         public static readonly HashSet<string> HeldParts = new HashSet<string> { "HumanPointer.progressBar" };
 

@@ -4,6 +4,7 @@ using Controllers.Time;
 using EventsSystem;
 using Gameplay.Units.Swarms;
 using MapOperator.Runtime.Utils.Extensions;
+using Opencoding.CommandHandlerSystem;
 using UI.Clock;
 using UITools;
 using UnityEngine;
@@ -16,7 +17,7 @@ namespace Game.Tests
     public class NightSwarmTests
     {
         [Fact]
-        public void AtNightASwarmSpawnsFromTheSwarmDataAndHeadsForTheZone() => Play.Run(SwarmAtNight);
+        public void AtNightASwarmSpawnsFromTheSwarmDataAndHeadsForTheZoneInTheDarkenedFog() => Play.Run(SwarmAtNight);
 
         private static IEnumerable<Func<bool>> SwarmAtNight()
         {
@@ -36,6 +37,12 @@ namespace Game.Tests
             float start = (swarm.transform.position - centre).magnitude;
             yield return () => (swarm.transform.position - centre).magnitude < start - 50;
             Assert.True(TimeController.IsNight());
+            // The fog has turned to its night colour; the console's SwitchFogOfWar false takes the fog of war away.
+            Assert.InRange(VolumetricFogAndMist.VolumetricFog.instance.color.r, 0.1f, 0.2f);
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("SwitchFogOfWar false"));
+            Assert.False(((GameObject)Play.Get(Object.FindObjectOfType<Controllers.FogOfWarController>(), "_fogEdgeMeshObj")).activeSelf);
         }
     }
 }
