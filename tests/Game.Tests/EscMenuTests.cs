@@ -98,15 +98,6 @@ namespace Game.Tests
             // The report server listens on this machine, where the config points the game.
             using var server = new LocalServer(path => (200, new byte[0]));
             Configs.GetConfig<GameOpsReporterConfig>().serverUrl = server.Url + "/report";
-            Play.Call(OpenEscMenu(), "ShowBugReporter");
-            var window = Object.FindObjectOfType<BugReportWindow>();
-            yield return () => window.GetComponent<Canvas>().enabled;
-            ((TMP_InputField)Play.Get(window, "titleInputField")).text = "Squad stuck";
-            ((Button)Play.Get(window, "sendBtn")).onClick.Invoke();
-            yield return () => !window.GetComponent<Canvas>().enabled;
-            Assert.Equal(new[] { "/report" }, server.Requests);
-            Assert.Equal(string.Empty, ((TextMeshProUGUI)Play.Get(window, "resultErrorTxt")).text);
-
             // A map report with one issue ticked and a line of text.
             Play.Call(OpenEscMenu(), "ShowMapIssuesReport");
             var mapWindow = Object.FindObjectOfType<MapIssueReportWindow>();
@@ -114,7 +105,16 @@ namespace Game.Tests
             mapWindow.GetComponentInChildren<ToggleValueChangeCallback>().Toggle.isOn = true;
             ((TMP_InputField)Play.Get(mapWindow, "otherInputField")).text = "No bridge";
             ((Button)Play.Get(mapWindow, "sendButton")).onClick.Invoke();
-            yield return () => server.Requests.Count == 2;
+            yield return () => server.Requests.Count == 1;
+
+            Play.Call(OpenEscMenu(), "ShowBugReporter");
+            var window = Object.FindObjectOfType<BugReportWindow>();
+            yield return () => window.GetComponent<Canvas>().enabled;
+            ((TMP_InputField)Play.Get(window, "titleInputField")).text = "Squad stuck";
+            ((Button)Play.Get(window, "sendBtn")).onClick.Invoke();
+            yield return () => !window.GetComponent<Canvas>().enabled;
+            Assert.Equal(new[] { "/report", "/report" }, server.Requests);
+            Assert.Equal(string.Empty, ((TextMeshProUGUI)Play.Get(window, "resultErrorTxt")).text);
         }
     }
 }
