@@ -70,10 +70,36 @@ namespace Host
                         {
                             value = up.GetComponent(field.FieldType);
                         }
+                        // A part's control that is its owner's (a language picker's Apply is its settings window's): one for both.
+                        Component holder = null;
+                        FieldInfo shared = null;
+                        if (Scenes.OwnersParts.TryGetValue(t.Name + "." + field.Name, out string held))
+                        {
+                            holder = owner.parent.GetComponents<Component>().First(c => c.GetType().Name == held.Split('.')[0]);
+                            for (Type h = holder.GetType(); shared == null; h = h.BaseType)
+                            {
+                                shared = h.GetField(held.Split('.')[1], all);
+                            }
+                            value = shared.GetValue(holder);
+                        }
                         // An installer's reference to a live object of its scene or context is built beside it.
                         bool live = Scenes.LiveReferences.Contains(t.Name + "." + field.Name);
                         value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
                             : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
+                        shared?.SetValue(holder, value);
+                        if (Scenes.TaggedParts.TryGetValue(t.Name + "." + field.Name, out string tag))
+                        {
+                            ((GameObject)value).tag = tag;
+                        }
+                        if (Scenes.HeldParts.Contains(t.Name + "." + field.Name))
+                        {
+                            Transform part = ((Component)value).transform;
+                            part.SetParent(NewObject(field.Name + "Holder", part.parent, false).transform, false);
+                        }
+                        if (Scenes.HeadedContainers.Contains(t.Name + "." + field.Name))
+                        {
+                            NewObject("Heading", ((Component)value).transform, false);
+                        }
                         if (Scenes.HiddenParts.Contains(t.Name + "." + field.Name))
                         {
                             (value as Component)?.gameObject.SetActive(false);
@@ -229,6 +255,11 @@ namespace Host
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
                 Carry(go, carried);
+                // The parts under it that the code finds among its children.
+                foreach (Type[] child in Scenes.PrefabChildren.TryGetValue(type, out Type[][] children) ? children : new Type[0][])
+                {
+                    Carry(NewObject(child[0].Name, go.transform, false), child);
+                }
                 // A control carries the player of its sounds beside it, as the scenes' controls did.
                 Carry(go, Scenes.ControlSounds.TryGetValue(type, out Type sound) ? new[] { sound } : null);
                 // A context prefab runs the installers it carries.

@@ -81,6 +81,7 @@ namespace Host
                 typeof(CanvasGroup), typeof(UnityEngine.UI.GraphicRaycaster), typeof(Expedition.Markers.ExpeditionFog),
                 typeof(Expedition.Markers.ExpeditionMarkerController), typeof(Expedition.Markers.MarkersManager) },
             ["ExpeditionMarkerController.canvas"] = new[] { typeof(RectTransform) },
+            ["AreaWorkOptionsPanel._areaWorkGatherButtons"] = new[] { typeof(UI.AreaWork.AreaWorkGatherButton) },
             ["AreaWorkMenuView.areaWork"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.AreaWork.AreaWorkButton) },
             ["BuildingMenuView.showWindowBtnPrefab"] = new[] { typeof(UnityEngine.UI.Button), typeof(BuildingButton) },
             ["BuildingMenuView.actionWindowPrefab"] = new[] { typeof(CanvasGroup) },
@@ -98,9 +99,11 @@ namespace Host
                 typeof(Utilities.Physic.DynamicTriggerInvoker) },
             ["Group._detector"] = new[] { typeof(Gameplay.CollisionDetections.CollisionDetector), typeof(Utilities.Physic.DynamicTrigger) },
             ["GroupsConfig.VirtualGroupPrefab"] = new[] { typeof(Gameplay.Units.Virtual.VirtualGroup), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
+            ["GroupSpawningConfig.VirtualGroupPrefab"] = new[] { typeof(Gameplay.Units.Virtual.VirtualGroup), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
             ["GroupSpawningConfig.SwarmPrefab"] = new[] { typeof(Gameplay.Units.Swarms.Swarm), typeof(Gameplay.Units.Movements.ExpeditionMovement) },
             ["VehicleDraft.prefab"] = new[] { typeof(Gameplay.Vehicles.Vehicle), typeof(Gameplay.Units.Movements.Movement),
                 typeof(Utilities.Physic.DynamicTriggerInvoker) },
+            ["Vehicle._entrances"] = new[] { typeof(Transform) },
             ["AIManager._behaviorTree"] = new[] { typeof(BehaviorDesigner.Runtime.BehaviorTree) },
             ["MapIconsInstaller._structureIconPrefab"] = new[] { typeof(UI.MapIcons.StructureIcon) },
             ["MapIconsInstaller._resourceIconPrefab"] = new[] { typeof(UI.MapIcons.ResourceIcon) },
@@ -118,6 +121,7 @@ namespace Host
             ["SquadMemberDragCaller.dragReactor"] = new[] { typeof(UI.InfoPanels.NestedUIElements.SquadMemberDragReactor) },
             ["StancesPresenter.switchers"] = new[] { typeof(UI.Buttons.StancesSwitcher) },
             ["BugReporterInstaller._bugReportWindow"] = new[] { typeof(BugReportWindow), typeof(Canvas) },
+            ["GameInstaller.escapeMenuCanvas"] = new[] { typeof(UI.EscMenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
             ["GameInstaller.mapIssueSelectionPopup"] = new[] { typeof(MapIssuePopupController), typeof(Canvas) },
             ["SettingsWindow.languageController"] = new[] { typeof(LanguageSelectionView) },
             ["SaveUIConfig.loadPanelElement"] = new[] { typeof(LoadPanelElement), typeof(UnityEngine.UI.Toggle) },
@@ -155,6 +159,12 @@ namespace Host
             ["InfoPanelController.panelsParent"] = new[] { typeof(UI.InfoPanels.InfoPanelsCanvas) },
         };
 
+        /// <summary>Parts a prefab held under its component's object that no field names, found by the code among its children: the map report's four issue toggles.</summary>
+        public static readonly Dictionary<Type, Type[][]> PrefabChildren = new Dictionary<Type, Type[][]>
+        {
+            [typeof(MapIssueReportWindow)] = Enumerable.Repeat(new[] { typeof(UnityEngine.UI.Toggle), typeof(ToggleValueChangeCallback) }, 4).ToArray(),
+        };
+
         /// <summary>The players of a control's click sounds, by the control they sit beside.</summary>
         public static readonly Dictionary<Type, Type> ControlSounds = new Dictionary<Type, Type>
         {
@@ -176,14 +186,31 @@ namespace Host
         public static readonly HashSet<string> LiveReferences = new HashSet<string>
         {
             "BugReporterInstaller._bugReportWindow", "BugReporterInstaller._bugDetector", "GameInstaller.escapeMenuCanvas",
-            "AchievementsInstaller.achievementsManager",
+            "AchievementsInstaller.achievementsManager", "TransmissionPanelInstaller._dialoguePanel",
         };
 
         /// <summary>Lists, by class and field, that the prefab filled with the parts beside their object: a trigger's listeners.</summary>
         public static readonly HashSet<string> PartsBeside = new HashSet<string> { "DynamicTrigger.listeners" };
 
-        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template.</summary>
-        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser" };
+        /// <summary>A part's fields, by class and name, that hold its owner's control, by the owner's class and field.</summary>
+        public static readonly Dictionary<string, string> OwnersParts = new Dictionary<string, string>
+        {
+            ["LanguageSelectionView.applyButton"] = "SettingsWindow.applyButton", ["LanguageSelectionView.resetButton"] = "SettingsWindow.resetButton",
+            ["LanguageSelectionView.backButton"] = "SettingsWindow.backButton",
+        };
+
+        /// <summary>The tags of parts, by class and field, that the code finds by their tag: the fog of war's edge.</summary>
+        public static readonly Dictionary<string, string> TaggedParts = new Dictionary<string, string> { ["FogOfWarController._fogEdgeMeshObj"] = "FogOfWar" };
+
+        /// <summary>Parts, by class and field, that sit in a holder of their own under their owner, which the code shows and hides: a marker's progress bar.</summary>
+        public static readonly HashSet<string> HeldParts = new HashSet<string> { "HumanPointer.progressBar" };
+
+        /// <summary>Containers, by class and field, whose first child is a part of their own before what the game adds: the credits' heading.</summary>
+        public static readonly HashSet<string> HeadedContainers = new HashSet<string> { "CreditsWindow.contentParent" };
+
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template, the tile grid's start button, the mood panel.</summary>
+        public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser",
+            "TilesGridController.startButton", "MoodCanvas._moodPanelParent" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()

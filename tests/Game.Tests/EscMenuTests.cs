@@ -25,7 +25,7 @@ namespace Game.Tests
         public void EscMenuChangesSettingsSavesContinuesAndExitsToTheMenuWhoseLoadWindowLoadsTheSave() => Play.Run(UseEscMenu);
 
         [Fact]
-        public void BugReportFromTheEscMenuReachesTheReportServer() => Play.Run(SendBugReport);
+        public void BugAndMapReportsFromTheEscMenuReachTheReportServer() => Play.Run(SendBugReport);
 
         private static EscMenuCanvas OpenEscMenu()
         {
@@ -54,22 +54,22 @@ namespace Game.Tests
             Assert.True(((Button)Play.Get(settings, "applyButton")).interactable);
             ((Button)Play.Get(settings, "resetButton")).onClick.Invoke();
             Assert.Equal((int)MeasurementUnits.Metric, units.value);
-            settings.CloseWindow();
 
-            // Save into the new-file slot.
+            // Save into the new-file slot; the save window takes the settings' place.
             Play.Call(esc, "SaveGame");
             yield return Play.Frames(1);
+            Assert.False(settings.gameObject.activeSelf);
             var save = (SaveWindow)Play.Get(esc, "_saveWindow");
             var slot = ((ToggleGroup)Play.Get(save, "toggleGroup")).GetComponentInChildren<SavePanelElement>();
             slot.Toggle.isOn = true;
             ((Button)Play.Get(slot, "saveBtn")).onClick.Invoke();
             yield return () => !string.IsNullOrEmpty(slot.DirPath);
             string saved = new System.IO.DirectoryInfo(slot.DirPath).Name;
-            save.CloseWindow();
 
-            // Continue closes the menu and the game runs on; Exit to menu, confirmed, goes to the menu.
+            // Continue closes the menu with its open window, and the game runs on; Exit to menu, confirmed, goes to the menu.
             Play.Call(esc, "Continue");
             Assert.False(esc.IsOpen);
+            Assert.False(save.gameObject.activeSelf);
             Assert.False(TimeController.IsPaused);
             esc = OpenEscMenu();
             Play.Call(esc, "ShowExitToMenuPopup");
@@ -98,13 +98,22 @@ namespace Game.Tests
             // The report server listens on this machine, where the config points the game.
             using var server = new LocalServer(path => (200, new byte[0]));
             Configs.GetConfig<GameOpsReporterConfig>().serverUrl = server.Url + "/report";
+            // A map report with one issue ticked and a line of text.
+            Play.Call(OpenEscMenu(), "ShowMapIssuesReport");
+            var mapWindow = Object.FindObjectOfType<MapIssueReportWindow>();
+            yield return () => mapWindow.gameObject.activeSelf;
+            mapWindow.GetComponentInChildren<ToggleValueChangeCallback>().Toggle.isOn = true;
+            ((TMP_InputField)Play.Get(mapWindow, "otherInputField")).text = "No bridge";
+            ((Button)Play.Get(mapWindow, "sendButton")).onClick.Invoke();
+            yield return () => server.Requests.Count == 1;
+
             Play.Call(OpenEscMenu(), "ShowBugReporter");
             var window = Object.FindObjectOfType<BugReportWindow>();
             yield return () => window.GetComponent<Canvas>().enabled;
             ((TMP_InputField)Play.Get(window, "titleInputField")).text = "Squad stuck";
             ((Button)Play.Get(window, "sendBtn")).onClick.Invoke();
             yield return () => !window.GetComponent<Canvas>().enabled;
-            Assert.Equal(new[] { "/report" }, server.Requests);
+            Assert.Equal(new[] { "/report", "/report" }, server.Requests);
             Assert.Equal(string.Empty, ((TextMeshProUGUI)Play.Get(window, "resultErrorTxt")).text);
         }
     }

@@ -46,7 +46,19 @@ namespace Game.Tests
             Play.NeverOfferLocation();
             yield return InMenu;
             yield return Play.Frames(2);
-            // The highest people and resources, the fewest hordes, October; the easiest game shows its background.
+            // The grid's start button shows with the customisation once the selected tile is confirmed.
+            var grid = Object.FindObjectOfType<TilesGridController>();
+            grid.Init(new GoogleGeoTileCoordinate(9404, 12519, 15), 15, false, true);
+            yield return () => grid.tileSelector.CurrentTileCoord.x == 9404;
+            Assert.False(grid.startButton.gameObject.activeSelf);
+            Button continueButton = ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button;
+            yield return () =>
+            {
+                continueButton.onClick.Invoke();
+                return grid.startButton.gameObject.activeSelf;
+            };
+
+            // The highest people and resources, the fewest hordes, October, then Start; the easiest game shows its background.
             var difficulty = Object.FindObjectOfType<DifficultyLevel>();
             ((Slider)Play.Get(difficulty, "peopleSlider")).value = 4;
             ((Slider)Play.Get(difficulty, "resourcesSlider")).value = 4;
@@ -56,12 +68,7 @@ namespace Game.Tests
                 ((Image)Play.Get(Object.FindObjectOfType<LevelBackground>(), "background")).sprite);
             ((TMP_Dropdown)Play.Get(Object.FindObjectOfType<StartMonthSettings>(), "dropdown")).value = 1;
             ((TMP_InputField)Play.Get(Object.FindObjectOfType<NamesSettings>(), "zoneInputField")).text = "Harbour Zone";
-
-            // The grid's start button loads the selected tile.
-            var grid = Object.FindObjectOfType<TilesGridController>();
-            grid.Init(new GoogleGeoTileCoordinate(9404, 12519, 15), 15, false, true);
-            yield return () => grid.tileSelector.CurrentTileCoord.x == 9404;
-            grid.LoadTile();
+            grid.startButton.onClick.Invoke();
             yield return Play.Started;
             var customize = ProjectContext.Instance.Container.Resolve<GameCustomize>();
             Assert.Equal((2f, 2f, 0.5f, DifficultyLevelCalculator.DifficultyLevel.VeryEasy), (customize.PeopleCountMultiplier,
@@ -83,9 +90,15 @@ namespace Game.Tests
             yield return Play.Frames(1);
             Assert.True(credits.gameObject.activeSelf);
             Assert.IsType<CreditsKeyboardController>(Play.Get(keyboards, "_activeKeyboardController"));
+            var content = (Transform)Play.Get(credits, "contentParent");
+            int lines = content.GetComponentsInChildren<CreditsTextLine>().Length;
             ((Button)Play.Get(credits, "backButton")).onClick.Invoke();
             Assert.False(credits.gameObject.activeSelf);
             Assert.IsType<EmptyKeyboardController>(Play.Get(keyboards, "_activeKeyboardController"));
+            // Opened again, they show the same lines.
+            Play.Call(menu, "ShowCredits");
+            yield return Play.Frames(1);
+            Assert.Equal(lines, content.GetComponentsInChildren<CreditsTextLine>().Length);
         }
 
         private static IEnumerable<Func<bool>> PickLanguage()
@@ -117,8 +130,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "English", "Polski" }, dropdown.options.Select(option => option.text));
             dropdown.value = 1;
             Assert.Equal("Język", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
-            ((Button)Play.Get(picker, "applyButton")).onClick.Invoke();
+            ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
             Assert.Equal("pl", PlayerPrefs.GetString(Language.LEManager.LanguagePrefsKey));
+            // A language previewed, then Back: the applied one comes back.
+            dropdown.value = 0;
+            ((Button)Play.Get(settings, "backButton")).onClick.Invoke();
+            Assert.Equal("Język", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
         }
 
         private static IEnumerable<Func<bool>> ClickGlobe()
