@@ -1,4 +1,4 @@
-// An extra argument for injection: its declared type and value, matched to a parameter or member by type.
+// An extra argument for injection: its type (a value's own type where it has one) and value, matched to a parameter or member by type.
 using System;
 using System.Collections.Generic;
 
@@ -36,7 +36,7 @@ namespace Zenject
             var list = new List<TypeValuePair>();
             for (int i = 0; i < types.Length; i++)
             {
-                list.Add(new TypeValuePair(types[i], values[i]));
+                list.Add(new TypeValuePair(values[i] == null ? types[i] : values[i].GetType(), values[i]));
             }
             return list;
         }

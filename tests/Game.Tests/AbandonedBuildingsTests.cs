@@ -49,6 +49,12 @@ namespace Game.Tests
             yield return () => near[0].IsDone && near[1].IsDone && near[2].StateMachine.CurrentState.StateType == StructureStateType.Rubble;
             Assert.All(near.Take(2), b => Assert.Equal("House", b.Draft.Id));
             Assert.Equal(capacity + near.Take(2).Sum(b => house.GetLivingCapacity(b.Volume, 1f)), buildings.GetLivingQuartersCapacity());
+
+            // The first House's panel, and its Deadapt button: the building is abandoned again.
+            near[0].OnReleasedPrimary(CursorsManager.CurrentCursor);
+            buttons = (Dictionary<ButtonType, UnityEngine.UI.Button>)Play.Get(Play.Get(InfoPanelController.Instance.CurrentDisplayedPanel, "footer"), "_buttons");
+            buttons[ButtonType.Deadapt].onClick.Invoke();
+            yield return () => near[0].StateMachine.CurrentState.StateType == StructureStateType.Abandoned;
         }
 
         private static void Click(string id)
