@@ -401,6 +401,11 @@ namespace UnityEngine
 
         private void DestroyTree()
         {
+            // As in the engine, an object's OnDestroy runs before its children's, and finds them still there.
+            foreach (Component c in Components.ToArray())
+            {
+                c.OnComponentDestroyed();
+            }
             foreach (Transform child in TransformComponent.Children.ToArray())
             {
                 // A child that another's OnDestroy destroyed meanwhile is gone already.
@@ -411,7 +416,6 @@ namespace UnityEngine
             }
             foreach (Component c in Components.ToArray())
             {
-                c.OnComponentDestroyed();
                 c.IsDestroyed = true;
             }
             RemoveRef(Transform.Roots, TransformComponent);
