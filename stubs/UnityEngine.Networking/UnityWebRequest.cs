@@ -65,7 +65,11 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            _task ??= Task.Run(Send);
+            if (_task == null)
+            {
+                PlayerLoopRunner.Context.OperationStarted();
+                _task = Task.Run(Send);
+            }
             return new UnityWebRequestAsyncOperation(this);
         }
 
@@ -128,6 +132,10 @@ namespace UnityEngine.Networking
             catch (Exception e)
             {
                 return new Response { Result = Result.ConnectionError, Error = e is TaskCanceledException ? "Request timeout" : e.Message };
+            }
+            finally
+            {
+                PlayerLoopRunner.Context.OperationCompleted();
             }
         }
 

@@ -10,6 +10,7 @@ namespace UnityEngine.SceneManagement
         private static readonly List<KeyValuePair<int, AsyncOperation>> _pending = new List<KeyValuePair<int, AsyncOperation>>();
         private static int _active = -1;
         private static bool _ticking;
+        private static bool _answering;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -77,6 +78,15 @@ namespace UnityEngine.SceneManagement
         /// <summary>Runs the first pending load whose activation is allowed; false once none is left.</summary>
         private static bool RunPendingLoads()
         {
+            // A load takes its own frames in the engine: an answer under way arrives, and is handled on the frame after,
+            // before the old scene goes.
+            bool busy = PlayerLoopRunner.Context.Busy;
+            if (busy || _answering)
+            {
+                _answering = busy;
+                return true;
+            }
+
             for (int i = 0; i < _pending.Count; i++)
             {
                 if (_pending[i].Value.allowSceneActivation)

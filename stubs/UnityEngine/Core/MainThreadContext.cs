@@ -8,6 +8,14 @@ namespace UnityEngine
     {
         private readonly object _lock = new object();
         private List<(SendOrPostCallback, object)> _pending = new List<(SendOrPostCallback, object)>();
+        private int _operations;
+
+        /// <summary>Whether async work begun on the loop (async void methods, web requests) still waits for its end.</summary>
+        internal bool Busy => _operations > 0;
+
+        public override void OperationStarted() => Interlocked.Increment(ref _operations);
+
+        public override void OperationCompleted() => Interlocked.Decrement(ref _operations);
 
         public override void Post(SendOrPostCallback d, object state)
         {

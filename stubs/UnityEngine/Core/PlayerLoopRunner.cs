@@ -39,6 +39,7 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         private static readonly List<DestroyEntry> _destroys = new List<DestroyEntry>();
         private static readonly MainThreadContext _context = new MainThreadContext();
+        internal static MainThreadContext Context => _context;
         private const float MaximumCatchUp = 1f / 3f;
 
         private static int _phaseCounter;
