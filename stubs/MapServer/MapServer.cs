@@ -14,10 +14,10 @@ namespace MapServer
 {
     /// <summary>
     /// Listens on a base URL and answers: data tiles with five buildings, a street, a park and rubble,
-    /// their statistics, blank graphic tiles, flat elevation tiles, searches from a small gazetteer,
-    /// no reverse look-up or city results, a biome with
+    /// their statistics, blank graphic tiles, flat elevation tiles, searches and a tile's cities from a small gazetteer,
+    /// no reverse look-up, a biome with
     /// the seasons of the hemisphere, a year of dry calm weather with a temperature that follows
-    /// the latitude and the season, a look-up of no known place, and the status check.
+    /// the latitude and the season, an address look-up that cannot place this machine, and the status check.
     /// </summary>
     public static class MapServer
     {
@@ -80,6 +80,7 @@ namespace MapServer
             double lat = Number(context.Request.QueryString["lat"]);
             object json = null;
             byte[] png = null;
+            int status = 200;
             switch (parts[0])
             {
                 case "data":
@@ -109,7 +110,12 @@ namespace MapServer
                     json = new { features = new object[0] };
                     break;
                 case "cities":
-                    json = new object[0];
+                    // The gazetteer's places that lie on the tile.
+                    int tiles = 1 << (int)Number(parts[1]);
+                    json = Gazetteer.Select(place => (place, lon: (double)place["geometry"]["coordinates"][0], lat: (double)place["geometry"]["coordinates"][1]))
+                        .Where(p => (int)Math.Floor((p.lon + 180) / 360 * tiles) == (int)Number(parts[2])
+                            && (int)Math.Floor((1 - Math.Asinh(Math.Tan(p.lat * Math.PI / 180)) / Math.PI) / 2 * tiles) == (int)Number(parts[3]))
+                        .Select(p => new { name = (string)p.place["text"], country = (string)p.place["context"][0]["text"], p.lat, p.lon });
                     break;
                 case "biome":
                     json = Biome(lat);
@@ -118,11 +124,9 @@ namespace MapServer
                     json = new { Days = Enumerable.Range(0, 365).Select(day => Day(lat, day)) };
                     break;
                 case "ip-query":
-                    json = new
-                    {
-                        country = "", city = "", longitude = 0.0, latitude = 0.0, radius = 10, postalCode = "",
-                        countryTranslations = new Dictionary<string, string>(), cityTranslations = new Dictionary<string, string>()
-                    };
+                    // The asking address is this machine's, which no look-up service can place.
+                    status = 404;
+                    json = new { code = "IP_ADDRESS_NOT_FOUND", error = "The address " + context.Request.RemoteEndPoint.Address + " is not in the database." };
                     break;
                 default:
                     // The status check and any other path: the server is up.
@@ -132,6 +136,7 @@ namespace MapServer
 
             byte[] body = png ?? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(json));
             var response = context.Response;
+            response.StatusCode = status;
             response.ContentType = png != null ? "image/png" : "application/json";
             response.ContentLength64 = body.Length;
             response.OutputStream.Write(body, 0, body.Length);

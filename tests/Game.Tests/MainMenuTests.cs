@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using DecisionPopup;
+using JutsuGamesConfig.Runtime;
+using MapOperator.Runtime.Configs;
 using Roadmap;
 using UI;
 using UI.EscMenu;
@@ -30,6 +33,10 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> AcceptLocationThenReadRoadmap()
         {
+            // A look-up service that places the player in Warsaw, beside the map server, which cannot place this machine.
+            using var lookUp = new LocalServer(path => path == "/ip-query"
+                ? (200, Encoding.UTF8.GetBytes("{\"latitude\":52.23,\"longitude\":21.01,\"radius\":10}")) : (404, new byte[0]));
+            Configs.GetConfig<ServersConfig>().GenerateServers.Add(new ServerSettings { Url = lookUp.Url });
             DecisionPopupController popup = null;
             yield return () => (popup = Object.FindObjectOfType<DecisionPopupController>()) != null
                 && popup.CurrentContainerLabel == PlayFromCurrentLocation.LocationPermissionTranslationKey;
