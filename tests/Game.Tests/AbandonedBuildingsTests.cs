@@ -29,13 +29,15 @@ namespace Game.Tests
                 .OrderBy(b => (b.transform.position - hq.transform.position).magnitude).Take(3).ToList();
             int capacity = buildings.GetLivingQuartersCapacity();
 
-            // The House from the building menu, then what the adapt cursor's click on each of two buildings calls.
+            // The House from the building menu, the adapt cursor released with the pointer over the first building, then what
+            // its click on the second calls.
             Object.FindObjectOfType<BuildingMenuCanvas>().ShowBuildingWindowBtn.onClick.Invoke();
             Click("Code.buildingMenu.MainSectionButtons_buildings");
             Click("House");
             var cursor = (StartAdaptCursor)CursorsManager.CurrentCursor;
             var house = (PlaceableObjectDraft)Play.Get(cursor, "_placeableObjectDraftTypeToAdapt");
-            container.Resolve<AdaptController>().StartFullAdapt(near[0], house);
+            UnityEngine.Input.mousePosition = Cameras.GameCamera.Active.UnityCamera.WorldToScreenPoint(near[0].transform.position);
+            cursor.OnReleasedPrimary(0f);
             container.Resolve<AdaptController>().StartFullAdapt(near[1], house);
             cursor.OnPressedSecondary();
             Assert.All(near.Take(2), b => Assert.Equal(StructureStateType.Constructing, b.StateMachine.CurrentState.StateType));

@@ -40,8 +40,8 @@ namespace Game.Tests
             Assert.True(horde.AIManager.HasActiveAI);
             Assert.True(horde.OrdersHandlers.HasNoOrder());
 
-            Vector3 entrance = hq.GetClosestEntrance(horde.Position);
-            yield return () => (horde.Position - entrance).magnitude < 1;
+            // It stands at the HQ's wall, where its melee fighters take their attack points.
+            yield return () => (hq.GetComponent<Collider>().ClosestPoint(horde.Position) - horde.Position).magnitude < 1;
 
             Assert.True(CommandHandlers.ExecuteCommand("SetHour 10"));
             yield return () => horde.StateMachine.InState<HideState>();

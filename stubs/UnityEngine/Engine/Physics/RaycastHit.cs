@@ -1,4 +1,4 @@
-// Stand-in for Unity's RaycastHit: what a physics query hit (never filled here, as nothing is hit).
+// Stand-in for Unity's RaycastHit: what a physics query hit.
 namespace UnityEngine
 {
     public struct RaycastHit

@@ -90,21 +90,33 @@ namespace UnityEngine
                 // Two boxes (a mesh is its bounds' box) meet as their world bounds do.
                 return a.bounds.Intersects(b.bounds);
             }
-            float radius = Radius(sphere);
-            Vector3 center = sphere.transform.TransformPoint(sphere.center);
+            return SphereMeets(sphere.transform.TransformPoint(sphere.center), Radius(sphere), b);
+        }
+
+        /// <summary>Whether a sphere in the world meets the collider's shape.</summary>
+        internal static bool SphereMeets(Vector3 center, float radius, Collider b)
+        {
             if (b is SphereCollider ball)
             {
                 radius += Radius(ball);
                 return (ball.transform.TransformPoint(ball.center) - center).sqrMagnitude <= radius * radius;
             }
-            // A box, turned and scaled with its object: its point closest to the sphere's centre, found in its own space.
-            Vector3 local = b.transform.InverseTransformPoint(center) - b.LocalCenter;
-            Vector3 half = b.LocalSize * 0.5f;
-            Vector3 closest = new Vector3(Mathf.Clamp(local.x, -half.x, half.x), Mathf.Clamp(local.y, -half.y, half.y), Mathf.Clamp(local.z, -half.z, half.z));
-            return (b.transform.TransformPoint(b.LocalCenter + closest) - center).sqrMagnitude <= radius * radius;
+            return SphereMeetsBox(center, radius, b.transform.InverseTransformPoint, b.transform.TransformPoint, b.LocalCenter, b.LocalSize * 0.5f);
         }
 
-        private static float Radius(SphereCollider sphere)
+        /// <summary>
+        /// Whether a sphere meets a box, turned and scaled, given the ways into its own space and back: its point closest to
+        /// the sphere's centre, found in its own space.
+        /// </summary>
+        internal static bool SphereMeetsBox(Vector3 center, float radius, System.Func<Vector3, Vector3> toBox, System.Func<Vector3, Vector3> fromBox,
+            Vector3 boxCenter, Vector3 half)
+        {
+            Vector3 local = toBox(center) - boxCenter;
+            Vector3 closest = new Vector3(Mathf.Clamp(local.x, -half.x, half.x), Mathf.Clamp(local.y, -half.y, half.y), Mathf.Clamp(local.z, -half.z, half.z));
+            return (fromBox(boxCenter + closest) - center).sqrMagnitude <= radius * radius;
+        }
+
+        internal static float Radius(SphereCollider sphere)
         {
             Vector3 scale = sphere.transform.lossyScale;
             return sphere.radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
