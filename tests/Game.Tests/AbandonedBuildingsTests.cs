@@ -29,13 +29,15 @@ namespace Game.Tests
                 .OrderBy(b => (b.transform.position - hq.transform.position).magnitude).Take(3).ToList();
             int capacity = buildings.GetLivingQuartersCapacity();
 
-            // The House from the building menu, then what the adapt cursor's click on each of two buildings calls.
+            // The House from the building menu, the adapt cursor released with the pointer over the first building, then what
+            // its click on the second calls.
             Object.FindObjectOfType<BuildingMenuCanvas>().ShowBuildingWindowBtn.onClick.Invoke();
             Click("Code.buildingMenu.MainSectionButtons_buildings");
             Click("House");
             var cursor = (StartAdaptCursor)CursorsManager.CurrentCursor;
             var house = (PlaceableObjectDraft)Play.Get(cursor, "_placeableObjectDraftTypeToAdapt");
-            container.Resolve<AdaptController>().StartFullAdapt(near[0], house);
+            UnityEngine.Input.mousePosition = Cameras.GameCamera.Active.UnityCamera.WorldToScreenPoint(near[0].transform.position);
+            cursor.OnReleasedPrimary(0f);
             container.Resolve<AdaptController>().StartFullAdapt(near[1], house);
             cursor.OnPressedSecondary();
             Assert.All(near.Take(2), b => Assert.Equal(StructureStateType.Constructing, b.StateMachine.CurrentState.StateType));
@@ -49,6 +51,12 @@ namespace Game.Tests
             yield return () => near[0].IsDone && near[1].IsDone && near[2].StateMachine.CurrentState.StateType == StructureStateType.Rubble;
             Assert.All(near.Take(2), b => Assert.Equal("House", b.Draft.Id));
             Assert.Equal(capacity + near.Take(2).Sum(b => house.GetLivingCapacity(b.Volume, 1f)), buildings.GetLivingQuartersCapacity());
+
+            // The first House's panel, and its Deadapt button: the building is abandoned again.
+            near[0].OnReleasedPrimary(CursorsManager.CurrentCursor);
+            buttons = (Dictionary<ButtonType, UnityEngine.UI.Button>)Play.Get(Play.Get(InfoPanelController.Instance.CurrentDisplayedPanel, "footer"), "_buttons");
+            buttons[ButtonType.Deadapt].onClick.Invoke();
+            yield return () => near[0].StateMachine.CurrentState.StateType == StructureStateType.Abandoned;
         }
 
         private static void Click(string id)
