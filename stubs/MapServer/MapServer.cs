@@ -15,8 +15,7 @@ namespace MapServer
     /// <summary>
     /// Listens on a base URL and answers: data tiles with five buildings, a street, a park and rubble,
     /// their statistics, blank graphic tiles, flat elevation tiles, searches and a tile's cities from a small gazetteer,
-    /// no reverse look-up, a biome with
-    /// the seasons of the hemisphere, a year of dry calm weather with a temperature that follows
+    /// a biome with the seasons of the hemisphere, a year of dry calm weather with a temperature that follows
     /// the latitude and the season, an address look-up that cannot place this machine, and the status check.
     /// </summary>
     public static class MapServer
@@ -105,9 +104,6 @@ namespace MapServer
                 case "search":
                     string query = context.Request.QueryString["q"] ?? "";
                     json = new { features = Gazetteer.Where(place => ((string)place["text"]).StartsWith(query, StringComparison.OrdinalIgnoreCase)) };
-                    break;
-                case "reverse":
-                    json = new { features = new object[0] };
                     break;
                 case "cities":
                     // The gazetteer's places that lie on the tile.

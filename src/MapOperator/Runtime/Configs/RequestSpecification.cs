@@ -16,7 +16,6 @@ namespace MapOperator.Runtime.Configs
             { "data-tile", new RequestSpecification("data-tile", "data/{z}/{x}/{y}", true) },
             { "graphic-tile", new RequestSpecification("graphic-tile", "tiles/{style}/{z}/{x}/{y}.png", false) },
             { "city-search", new RequestSpecification("city-search", "search?q={query}&lang={lang}", false) },
-            { "city-reverse", new RequestSpecification("city-reverse", "reverse?lat={lat}&lon={lon}&lang={lang}", false) },
             { "tile-cities", new RequestSpecification("tile-cities", "cities/{z}/{x}/{y}", false) },
             { "biome", new RequestSpecification("biome", "biome?lat={lat}&lon={lon}", false) },
             { "weather", new RequestSpecification("weather", "weather?lat={lat}&lon={lon}", false) },
