@@ -4,6 +4,7 @@ using System.Linq;
 using Controllers;
 using GameInput;
 using Gameplay.Buildings;
+using Gameplay.GameResources;
 using Gameplay.Rebuilding.StateMachine;
 using UI;
 using UI.Clock;
@@ -17,7 +18,7 @@ namespace Game.Tests
     public class AbandonedBuildingsTests
     {
         [Fact]
-        public void TwoBuildingsAdaptedAsHousesRaiseTheHousingCapacityAndAThirdIsDeconstructed() => Play.Run(AdaptTwoDeconstructOne);
+        public void TwoBuildingsAdaptedAsHousesRaiseTheHousingCapacityAndAThirdIsDeconstructedIntoTheStock() => Play.Run(AdaptTwoDeconstructOne);
 
         private static IEnumerable<Func<bool>> AdaptTwoDeconstructOne()
         {
@@ -40,14 +41,18 @@ namespace Game.Tests
             cursor.OnPressedSecondary();
             Assert.All(near.Take(2), b => Assert.Equal(StructureStateType.Constructing, b.StateMachine.CurrentState.StateType));
 
-            // The third building's panel, and its Deconstruct button.
+            // The third building's panel, and its Deconstruct button: its materials go to the stock.
+            ResourcesContainer stock = hq.ResourcesContainer;
+            float bricks = stock.GetResourceQuantity(ResourceID.res_bricks) + near[2].GetPossibleDeconstructionProfit().Single().Value;
             near[2].OnReleasedPrimary(CursorsManager.CurrentCursor);
             var buttons = (Dictionary<ButtonType, UnityEngine.UI.Button>)Play.Get(Play.Get(InfoPanelController.Instance.CurrentDisplayedPanel, "footer"), "_buttons");
             buttons[ButtonType.Deconstruct].onClick.Invoke();
 
             ((TimeSpeedSetter)Play.Get(Object.FindObjectOfType<TimePanelCanvas>(), "_timeSpeedSetter")).SetFastSpeed();
-            yield return () => near[0].IsDone && near[1].IsDone && near[2].StateMachine.CurrentState.StateType == StructureStateType.Rubble;
+            yield return () => near[0].IsDone && near[1].IsDone && near[2].StateMachine.CurrentState.StateType == StructureStateType.Rubble
+                && stock.GetResourceQuantity(ResourceID.res_bricks) >= bricks;
             Assert.All(near.Take(2), b => Assert.Equal("House", b.Draft.Id));
+            Assert.Equal(bricks, stock.GetResourceQuantity(ResourceID.res_bricks));
             Assert.Equal(capacity + near.Take(2).Sum(b => house.GetLivingCapacity(b.Volume, 1f)), buildings.GetLivingQuartersCapacity());
         }
 
