@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Controllers;
 using GameInput;
+using Gameplay.GameResources;
 using Gameplay.Rebuilding;
 using Gameplay.Rebuilding.Farmlands;
 using Gameplay.Rebuilding.Gates;
@@ -20,7 +21,7 @@ namespace Game.Tests
     public class PlacingTests
     {
         [Fact]
-        public void AWallAGateATowerAndAFarmlandArePlacedAndBuilt() => Play.Run(PlaceFour);
+        public void AWallAGateATowerAndAFarmlandArePlacedAndBuiltAndTheFarmlandGrowsFood() => Play.Run(PlaceFour);
 
         private static IEnumerable<Func<bool>> PlaceFour()
         {
@@ -44,6 +45,9 @@ namespace Game.Tests
             Assert.All(placed, s => Assert.Equal(StructureStateType.Constructing, s.StateMachine.CurrentState.StateType));
             ((UI.Clock.TimeSpeedSetter)Play.Get(Object.FindObjectOfType<TimePanelCanvas>(), "_timeSpeedSetter")).SetFastSpeed();
             yield return () => placed.All(s => s.IsDone);
+
+            // The farm's worker grows food at the day's temperature.
+            yield return () => placed[3].ResourcesContainer.GetResourceQuantity(ResourceID.res_food_rations) > 0;
         }
 
         private static GameCursor Pick(string section, string id)

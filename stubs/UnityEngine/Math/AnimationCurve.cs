@@ -6,7 +6,7 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        private Keyframe[] _keys;
+        [SerializeField] private Keyframe[] _keys;
 
         public AnimationCurve(params Keyframe[] keys)
         {
