@@ -1,27 +1,33 @@
 using System;
 using System.Collections.Generic;
 using Gameplay.Mood;
+using Gameplay.Units.Characters;
 using Opencoding.CommandHandlerSystem;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
     public class MoodTests
     {
         [Fact]
-        public void AMoodModifierChangesTheMood() => Play.Run(NewCitizen);
+        public void AMoodModifierChangesTheMoodAndALowMoodSlowsTheWorkers() => Play.Run(NewCitizen);
 
         private static IEnumerable<Func<bool>> NewCitizen()
         {
             yield return Play.Started;
             Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
             yield return Play.Frames(3);
-            Assert.True(CommandHandlers.ExecuteCommand("UnlockContent mood"));
             float before = MoodController.CurrentMood;
+            var worker = Object.FindObjectOfType<Character>();
+            Assert.Equal(1f, worker.WorkerEfficiencyModifier);
 
             Assert.True(CommandHandlers.ExecuteCommand("AddMoodModifier NewCitizen"));
-
             Assert.Equal(before + 5f, MoodController.CurrentMood);
+
+            Assert.True(CommandHandlers.ExecuteCommand("AddMoodModifier ChildDied"));
+            Assert.True(CommandHandlers.ExecuteCommand("AddMoodModifier ChildDied"));
+            Assert.Equal(0.5f, worker.WorkerEfficiencyModifier);
         }
     }
 }
