@@ -5,6 +5,7 @@ using Controllers;
 using GameInput;
 using Gameplay.Buildings;
 using Gameplay.GameResources;
+using Gameplay.Mood;
 using Gameplay.Rebuilding.StateMachine;
 using UI;
 using UI.Clock;
@@ -18,7 +19,7 @@ namespace Game.Tests
     public class AbandonedBuildingsTests
     {
         [Fact]
-        public void TwoBuildingsAdaptedAsHousesRaiseTheHousingCapacityAndAThirdIsDeconstructedIntoTheStock() => Play.Run(AdaptTwoDeconstructOne);
+        public void TwoBuildingsAdaptedAsHousesTakeInCitizensAndAThirdIsDeconstructedIntoTheStock() => Play.Run(AdaptTwoDeconstructOne);
 
         private static IEnumerable<Func<bool>> AdaptTwoDeconstructOne()
         {
@@ -54,6 +55,10 @@ namespace Game.Tests
             Assert.All(near.Take(2), b => Assert.Equal("House", b.Draft.Id));
             Assert.Equal(bricks, stock.GetResourceQuantity(ResourceID.res_bricks));
             Assert.Equal(capacity + near.Take(2).Sum(b => house.GetLivingCapacity(b.Volume, 1f)), buildings.GetLivingQuartersCapacity());
+
+            // Citizens move into the houses, which lifts the mood.
+            Assert.Contains(near.Take(2), b => b.LivingCitizens.Count > 0);
+            Assert.True(container.Resolve<MoodController>().MoodModifiers.Single(m => m.MoodModifierId == "LivingQuarters").ModifierValue > 0f);
         }
 
         private static void Click(string id)
