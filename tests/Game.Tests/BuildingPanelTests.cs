@@ -26,6 +26,7 @@ namespace Game.Tests
             Assert.True(panel.gameObject.activeSelf);
             Assert.True(Module(panel, "storagePanel").activeSelf);
             Assert.True(Module(panel, "livingQuartersPanel").activeSelf);
+            Assert.True(((Component)Play.Get(Play.Get(panel, "header"), "integrityPanel")).gameObject.activeSelf);
 
             Building abandoned = Object.FindObjectsOfType<Building>().First(b => b.Draft.Id == "bld_abandoned");
             abandoned.OnReleasedPrimary(CursorsManager.CurrentCursor);
