@@ -26,7 +26,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CameraKeysMoveAndZoomTheCamera() => Play.Run(MoveAndZoom);
+        public void CameraKeysMoveAndZoomTheCameraWhichTiltsWithHeight() => Play.Run(MoveAndZoom);
 
         private static IEnumerable<Func<bool>> MoveAndZoom()
         {
@@ -36,16 +36,19 @@ namespace Game.Tests
             var keys = new Keys { Move = Vector2.right };
             camera.Input = keys;
             Vector3 start = camera.transform.position;
+            float pitch = camera.transform.eulerAngles.x;
             yield return Play.Frames(10);
             keys.Move = Vector2.zero;
             Assert.True(camera.transform.position.x > start.x + 10f, start + " to " + camera.transform.position);
 
-            // The zoom key pressed once takes the camera, which starts as low as it goes, up by a tenth of its height range.
+            // The zoom key pressed once takes the camera, which starts as low as it goes, up by a tenth of its height range,
+            // and the camera looks more steeply down.
             keys.Zoom = 0.1f;
             yield return Play.Frames(1);
             keys.Zoom = 0f;
             yield return Play.Frames(40);
             Assert.True(camera.transform.position.y > start.y + 50f, start + " to " + camera.transform.position);
+            Assert.True(camera.transform.eulerAngles.x > pitch + 1f, pitch + " to " + camera.transform.eulerAngles.x);
         }
     }
 }
