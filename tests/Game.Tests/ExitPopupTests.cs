@@ -13,7 +13,7 @@ namespace Game.Tests
     public class ExitPopupTests
     {
         [Fact]
-        public void ExitPopupShowsItsTwoButtonsEachTimeAndCancelThenExitQuits() => Play.Run(CancelThenExit, "");
+        public void ExitPopupShowsItsQuestionAndTwoButtonsEachTimeAndCancelThenExitQuits() => Play.Run(CancelThenExit, "");
 
         private static IEnumerable<Func<bool>> CancelThenExit()
         {
@@ -29,7 +29,7 @@ namespace Game.Tests
             yield return Play.Frames(1);
             DecisionButton[] buttons = Buttons();
             Assert.Equal(2, buttons.Length);
-            Assert.True((TextMeshProUGUI)Play.Get(Window(), "messageContainer"), "the popup's message is still there");
+            Assert.Equal("Quit the game?", ((TextMeshProUGUI)Play.Get(Window(), "messageContainer")).text);
             bool quit = false;
             Application.quitting += () => quit = true;
             buttons[0].button.onClick.Invoke();
