@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Earth;
 using GameCustomization;
@@ -32,7 +31,7 @@ namespace Game.Tests
         public void ClickingTheGlobeOpensTheTileGridThere() => Play.Run(ClickGlobe, "");
 
         [Fact]
-        public void PickedLanguageChangesTheTextsAndIsKept() => Play.Run(PickLanguage, "");
+        public void ChineseIsPickedInTheSettingsAndEnglishAgain() => Play.Run(PickLanguage, "");
 
         private static bool InMenu()
         {
@@ -94,27 +93,17 @@ namespace Game.Tests
             var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
             var picker = ((GameObject)Play.Get(settings, "languageController")).GetComponent<LanguageSelectionView>();
             var dropdown = (TMP_Dropdown)Play.Get(picker, "dropdown");
-            // The shipped language is listed and its labels show text.
-            Assert.Equal(new[] { "English" }, dropdown.options.Select(option => option.text));
+            // The shipped languages are listed; Chinese is picked and applied, then English again.
+            Assert.Equal(new[] { "English", "简体中文" }, dropdown.options.Select(option => option.text));
             Assert.Equal("Sound", ((TextMeshProUGUI)Play.Get(settings, "soundLabel")).text);
-            settings.CloseWindow();
-
-            // Two languages with the settings' own label, in a localisation folder of this game's own.
-            string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
-            string folder = Path.Combine(assets, "Localization");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "_LanguageList.txt"), "en,English\npl,Polski");
-            File.WriteAllText(Path.Combine(folder, "en.csv"), "Code.settings.language,Language\n");
-            File.WriteAllText(Path.Combine(folder, "pl.csv"), "Code.settings.language,Język\n");
-            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", assets);
-
-            Play.Call(menu, "ShowSettings");
-            yield return Play.Frames(1);
-            Assert.Equal(new[] { "English", "Polski" }, dropdown.options.Select(option => option.text));
             dropdown.value = 1;
-            Assert.Equal("Język", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
+            Assert.Equal("语言", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
             ((Button)Play.Get(picker, "applyButton")).onClick.Invoke();
-            Assert.Equal("pl", PlayerPrefs.GetString(Language.LEManager.LanguagePrefsKey));
+            Assert.Equal("zh-CN", PlayerPrefs.GetString(Language.LEManager.LanguagePrefsKey));
+            dropdown.value = 0;
+            ((Button)Play.Get(picker, "applyButton")).onClick.Invoke();
+            Assert.Equal("Language", ((TextMeshProUGUI)Play.Get(settings, "languageLabel")).text);
+            Assert.Equal("en", PlayerPrefs.GetString(Language.LEManager.LanguagePrefsKey));
         }
 
         private static IEnumerable<Func<bool>> ClickGlobe()
