@@ -50,10 +50,11 @@ namespace Host
                 if (reader.TokenType == JsonToken.String)
                 {
                     // "GameObject" names a blank prefab; "GroupDraft/player" one of several assets of a type, by its name; of
-                    // two classes of one name, the one the field holds, which may be from outside the game (an ExternalBehavior).
+                    // two classes of one name, the one the field holds, which may be from outside the game (an ExternalBehavior),
+                    // or the one its full name names.
                     string[] name = ((string)reader.Value).Split('/');
                     Type type = name[0] == nameof(GameObject) ? typeof(GameObject)
-                        : GameTypes.Append(objectType).Where(t => t.Name == name[0]).OrderBy(t => objectType.IsAssignableFrom(t) ? 0 : 1).First();
+                        : GameTypes.Append(objectType).Where(t => t.Name == name[0] || t.FullName == name[0]).OrderBy(t => objectType.IsAssignableFrom(t) ? 0 : 1).First();
                     object made = name.Length > 1 ? new Placeholders().Make(type, name[1]) : new Placeholders().Make(type);
                     return objectType == typeof(GameObject) ? made as GameObject ?? ((Component)made).gameObject : made;
                 }

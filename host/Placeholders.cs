@@ -231,6 +231,7 @@ namespace Host
                 Carry(go, carried);
                 // A control carries the player of its sounds beside it, as the scenes' controls did.
                 Carry(go, Scenes.ControlSounds.TryGetValue(type, out Type sound) ? new[] { sound } : null);
+                Carry(go, Scenes.CarriedBeside.TryGetValue(type, out Type[] beside) ? beside : null);
                 // A context prefab runs the installers it carries.
                 go.GetComponent<Zenject.Context>()?.Installers.AddRange(go.GetComponents<Zenject.MonoInstaller>());
                 Load(made);

@@ -165,6 +165,12 @@ namespace Host
             [typeof(TMPro.TMP_Dropdown)] = typeof(Audio.StaticAudioDropdownPlayer),
         };
 
+        /// <summary>The game components a prefab carried beside the one it is named by: an antenna is a tower's.</summary>
+        public static readonly Dictionary<Type, Type[]> CarriedBeside = new Dictionary<Type, Type[]>
+        {
+            [typeof(Gameplay.Rebuilding.Towers.Antenna)] = new[] { typeof(Gameplay.Rebuilding.Towers.Tower) },
+        };
+
         /// <summary>Fields, by class and name, that hold a prefab though their name doesn't say so.</summary>
         public static readonly HashSet<string> PrefabReferences = new HashSet<string> { "TilesGridController.tileSelectorPref", "TilesGridController.tileHQMarker" };
 

@@ -50,7 +50,7 @@ namespace Game.Tests
             yield return () => placed[3].ResourcesContainer.GetResourceQuantity(ResourceID.res_food_rations) > 0;
         }
 
-        private static GameCursor Pick(string section, string id)
+        internal static GameCursor Pick(string section, string id)
         {
             Object.FindObjectOfType<BuildingMenuCanvas>().ShowBuildingWindowBtn.onClick.Invoke();
             Click("Code.buildingMenu.MainSectionButtons_" + section);
@@ -64,7 +64,7 @@ namespace Game.Tests
                 .OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
-        private static void Put(GameCursor cursor, Vector3 at)
+        internal static void Put(GameCursor cursor, Vector3 at)
         {
             Point(at);
             cursor.OnUpdate();
@@ -78,7 +78,7 @@ namespace Game.Tests
             Input.mousePosition = Cameras.GameCamera.Active.UnityCamera.WorldToScreenPoint(world);
         }
 
-        private static T Placed<T>() where T : Structure
+        internal static T Placed<T>() where T : Structure
         {
             return Object.FindObjectsOfType<T>().First(s => s.StateMachine.CurrentState.StateType != StructureStateType.Placing
                 && s.StateMachine.CurrentState.StateType != StructureStateType.Empty);
