@@ -27,7 +27,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CameraKeysMoveAndZoomTheCameraAndADoubleClickPastTheEdgeFliesToIt() => Play.Run(MoveAndZoom);
+        public void CameraKeysMoveAndZoomTheCameraWhichTiltsWithHeightAndADoubleClickPastTheEdgeFliesToIt() => Play.Run(MoveAndZoom);
 
         private static IEnumerable<Func<bool>> MoveAndZoom()
         {
@@ -37,16 +37,19 @@ namespace Game.Tests
             var keys = new Keys { Move = Vector2.right };
             camera.Input = keys;
             Vector3 start = camera.transform.position;
+            float pitch = camera.transform.eulerAngles.x;
             yield return Play.Frames(10);
             keys.Move = Vector2.zero;
             Assert.True(camera.transform.position.x > start.x + 10f, start + " to " + camera.transform.position);
 
-            // The zoom key pressed once takes the camera, which starts as low as it goes, up by a tenth of its height range.
+            // The zoom key pressed once takes the camera, which starts as low as it goes, up by a tenth of its height range,
+            // and the camera looks more steeply down.
             keys.Zoom = 0.1f;
             yield return Play.Frames(1);
             keys.Zoom = 0f;
             yield return Play.Frames(40);
             Assert.True(camera.transform.position.y > start.y + 50f, start + " to " + camera.transform.position);
+            Assert.True(camera.transform.eulerAngles.x > pitch + 1f, pitch + " to " + camera.transform.eulerAngles.x);
 
             // Held forward, the camera stops at the map's edge; a double click on the ground past it flies there, as far
             // as the edge, and the flight ends.

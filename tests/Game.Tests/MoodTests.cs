@@ -1,30 +1,36 @@
 using System;
 using System.Collections.Generic;
 using Gameplay.Mood;
+using Gameplay.Units.Characters;
 using Opencoding.CommandHandlerSystem;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
     public class MoodTests
     {
         [Fact]
-        public void AMoodModifierChangesTheMoodAndThePanelOpensOnHover() => Play.Run(NewCitizen);
+        public void AMoodModifierChangesTheMoodALowMoodSlowsTheWorkersAndThePanelOpensOnHover() => Play.Run(NewCitizen);
 
         private static IEnumerable<Func<bool>> NewCitizen()
         {
             yield return Play.Started;
             Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
             yield return Play.Frames(3);
-            Assert.True(CommandHandlers.ExecuteCommand("UnlockContent mood"));
             float before = MoodController.CurrentMood;
+            var worker = Object.FindObjectOfType<Character>();
+            Assert.Equal(1f, worker.WorkerEfficiencyModifier);
 
             Assert.True(CommandHandlers.ExecuteCommand("AddMoodModifier NewCitizen"));
-
             Assert.Equal(before + 5f, MoodController.CurrentMood);
 
+            Assert.True(CommandHandlers.ExecuteCommand("AddMoodModifier ChildDied"));
+            Assert.True(CommandHandlers.ExecuteCommand("AddMoodModifier ChildDied"));
+            Assert.Equal(0.5f, worker.WorkerEfficiencyModifier);
+
             // The mood panel opens while the pointer is over the mood bar, and only then.
-            var mood = UnityEngine.Object.FindObjectOfType<MoodCanvas>();
+            var mood = Object.FindObjectOfType<MoodCanvas>();
             var panel = (UnityEngine.Component)Play.Get(mood, "_moodPanelParent");
             Assert.False(panel.gameObject.activeSelf);
             mood.OnPointerEnter(null);
