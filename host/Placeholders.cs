@@ -254,6 +254,11 @@ namespace Host
             {
                 GameObject go = NewObject(shared ? type.Name : name, owner, asset);
                 made = go.GetComponent(type) ?? go.AddComponent(type);
+                if (Scenes.PrefabLayers.TryGetValue(type, out string layer))
+                {
+                    go.layer = LayerMask.NameToLayer(layer);
+                    go.AddComponent<BoxCollider>();
+                }
                 Carry(go, carried);
                 // The parts under it that the code finds among its children.
                 foreach (Type[] child in Scenes.PrefabChildren.TryGetValue(type, out Type[][] children) ? children : new Type[0][])

@@ -140,9 +140,7 @@ namespace Host
             ["InfoPanelHeader.helpBtn"] = new[] { typeof(UnityEngine.UI.Button), typeof(UI.Tooltips.TooltipTriggerUI) },
             ["SquadPanelInfo.leaveVehicleTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
             ["SquadPanelInfo.leaveTooltipTrigger"] = new[] { typeof(UI.Tooltips.TooltipTriggerUI), typeof(UnityEngine.UI.Button) },
-            ["Wall._collider"] = new[] { typeof(BoxCollider) },
             ["Wall.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Walls.WallAppearance) },
-            ["Gate._collider"] = new[] { typeof(BoxCollider) },
             ["Gate.structureApperance"] = new[] { typeof(Gameplay.Rebuilding.Gates.GateAppearances) },
             ["GateAppearances._constructionRenderers"] = new[] { typeof(MeshRenderer) },
             ["Tower._collider"] = new[] { typeof(BoxCollider) },
@@ -165,6 +163,12 @@ namespace Host
             [typeof(MapIssueReportWindow)] = Enumerable.Repeat(new[] { typeof(UnityEngine.UI.Toggle), typeof(ToggleValueChangeCallback) }, 4).ToArray(),
         };
 
+        /// <summary>The layers of prefabs whose own object carries their box collider, by their class: a wall's and a gate's, which placing looks for by layer.</summary>
+        public static readonly Dictionary<Type, string> PrefabLayers = new Dictionary<Type, string>
+        {
+            [typeof(Gameplay.Rebuilding.Walls.Wall)] = "Wall", [typeof(Gameplay.Rebuilding.Gates.Gate)] = "Gate",
+        };
+
         /// <summary>The players of a control's click sounds, by the control they sit beside.</summary>
         public static readonly Dictionary<Type, Type> ControlSounds = new Dictionary<Type, Type>
         {
@@ -178,9 +182,9 @@ namespace Host
         /// <summary>Fields, by class and name, that hold a prefab though their name doesn't say so.</summary>
         public static readonly HashSet<string> PrefabReferences = new HashSet<string> { "TilesGridController.tileSelectorPref", "TilesGridController.tileHQMarker" };
 
-        /// <summary>Fields that only ever name a component above their object, by class and name: left empty where there is none.</summary>
+        /// <summary>Fields that only ever name a component above their object, or one the game sets itself (the wall a gate is placed on), by class and name: left empty where there is none.</summary>
         public static readonly HashSet<string> ReferencesAbove = new HashSet<string> { "Billboard._relatedResourceIcon", "PathFollower._character", "GroupAudioChatter.group",
-            "Movement._character" };
+            "Movement._character", "Gate.PlacedOnWall" };
 
         /// <summary>Installers' fields, by class and name, that hold a live object of their scene or context, not an asset.</summary>
         public static readonly HashSet<string> LiveReferences = new HashSet<string>

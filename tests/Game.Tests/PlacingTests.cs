@@ -9,6 +9,7 @@ using Gameplay.Rebuilding.Gates;
 using Gameplay.Rebuilding.StateMachine;
 using Gameplay.Rebuilding.Towers;
 using Gameplay.Rebuilding.Walls;
+using MapOperator.Runtime.Utils.Geometry;
 using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -20,7 +21,7 @@ namespace Game.Tests
     public class PlacingTests
     {
         [Fact]
-        public void AWallAGateATowerAndAFarmlandArePlacedAndBuilt() => Play.Run(PlaceFour);
+        public void AWallAGateOnItATowerAndAFarmlandArePlacedAndBuilt() => Play.Run(PlaceFour);
 
         private static IEnumerable<Func<bool>> PlaceFour()
         {
@@ -36,11 +37,17 @@ namespace Game.Tests
             cursor.OnHoldPrimary(0.55f);
             cursor.OnReleasedPrimary(0.55f);
             cursor.OnPressedSecondary();
-            Put(Pick("defence", "bld_gate"), front + new Vector3(-10f, 0f, 0f));
+            Put(Pick("defence", "bld_gate"), front + new Vector3(2.2f, 0f, 0.3f));
             Put(Pick("defence", "bld_tower"), front + new Vector3(10f, 0f, 0f));
             Put(Pick("farms", "bld_farm"), front + new Vector3(-30f, 0f, 0f));
+            yield return Play.Frames(1);
 
-            var placed = new Structure[] { Placed<Wall>(), Placed<Gate>(), Placed<Tower>(), Placed<Farmland>() };
+            // The gate snapped to the wall, which no longer runs through it.
+            Gate gate = Placed<Gate>();
+            Assert.NotNull(gate.PlacedOnWall);
+            Assert.DoesNotContain(Object.FindObjectsOfType<Wall>(), w => Distance.PointSegment(gate.Segment.Center, w.Segment) < 0.1f);
+
+            var placed = new Structure[] { Placed<Wall>(), gate, Placed<Tower>(), Placed<Farmland>() };
             Assert.All(placed, s => Assert.Equal(StructureStateType.Constructing, s.StateMachine.CurrentState.StateType));
             ((UI.Clock.TimeSpeedSetter)Play.Get(Object.FindObjectOfType<TimePanelCanvas>(), "_timeSpeedSetter")).SetFastSpeed();
             yield return () => placed.All(s => s.IsDone);
