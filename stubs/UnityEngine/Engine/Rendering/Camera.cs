@@ -1,16 +1,25 @@
 // Stand-in for Unity's Camera: nothing renders; holds its settings and projects points with a plain perspective model.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
+        private static readonly List<Camera> _all = new List<Camera>();
         private float? _aspect;
+
+        public Camera()
+        {
+            _all.Add(this);
+        }
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main
         {
             get
             {
-                foreach (Camera camera in FindObjectsOfType<Camera>())
+                _all.RemoveAll(camera => camera.IsDestroyed);
+                foreach (Camera camera in _all)
                 {
                     if (camera.isActiveAndEnabled && camera.CompareTag("MainCamera"))
                     {
