@@ -132,9 +132,22 @@ namespace Game.Tests
 
             Host.Scenes.Register();
             Host.Scenes.RunProjectContext();
-            // Each game's map server listens on a port of its own, so games run side by side.
+            // Each game's map server listens on a port of its own, so games run side by side; a port that another game
+            // took meanwhile is passed over.
             var servers = Configs.GetConfig<ServersConfig>();
-            string url = "http://localhost:" + FreePort();
+            string url;
+            while (true)
+            {
+                url = "http://localhost:" + FreePort();
+                try
+                {
+                    MapServer.MapServer.Start(url);
+                    break;
+                }
+                catch (HttpListenerException)
+                {
+                }
+            }
             servers.GenerateServers.Concat(servers.StorageServers).ToList().ForEach(server => server.Url = url);
             Host.Program.Open();
 
