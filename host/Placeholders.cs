@@ -44,16 +44,17 @@ namespace Host
                     {
                         continue;
                     }
+                    string key = t.Name + "." + field.Name;
                     object value = field.GetValue(target);
                     if (value == null)
                     {
                         // A field named a prefab holds another asset, not a part of its owner.
                         bool other = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
-                            || Scenes.PrefabReferences.Contains(t.Name + "." + field.Name);
+                            || Scenes.PrefabReferences.Contains(key);
                         // What the prefab carried is named by the class of the object that holds the field, or the field's class.
                         if (!Scenes.PrefabComponents.TryGetValue(target.GetType().Name + "." + field.Name, out Type[] carried))
                         {
-                            Scenes.PrefabComponents.TryGetValue(t.Name + "." + field.Name, out carried);
+                            Scenes.PrefabComponents.TryGetValue(key, out carried);
                         }
                         // Fields of one class that hold the same type hold different objects (its buttons, its panels).
                         bool own = fields.Count(f => f.FieldType == field.FieldType) > 1;
@@ -73,40 +74,41 @@ namespace Host
                         // A part's control that is its owner's (a language picker's Apply is its settings window's): one for both.
                         Component holder = null;
                         FieldInfo shared = null;
-                        if (Scenes.OwnersParts.TryGetValue(t.Name + "." + field.Name, out string held))
+                        if (Scenes.OwnersParts.TryGetValue(key, out string held))
                         {
-                            holder = owner.parent.GetComponents<Component>().First(c => c.GetType().Name == held.Split('.')[0]);
+                            string[] heldField = held.Split('.');
+                            holder = owner.parent.GetComponents<Component>().First(c => c.GetType().Name == heldField[0]);
                             for (Type h = holder.GetType(); shared == null; h = h.BaseType)
                             {
-                                shared = h.GetField(held.Split('.')[1], all);
+                                shared = h.GetField(heldField[1], all);
                             }
                             value = shared.GetValue(holder);
                         }
                         // An installer's reference to a live object of its scene or context is built beside it.
-                        bool live = Scenes.LiveReferences.Contains(t.Name + "." + field.Name);
-                        value = value ?? (Scenes.ReferencesAbove.Contains(t.Name + "." + field.Name) ? null
+                        bool live = Scenes.LiveReferences.Contains(key);
+                        value = value ?? (Scenes.ReferencesAbove.Contains(key) ? null
                             : Make(field.FieldType, field.Name, other ? null : owner, (asset || other) && !live, depth, carried, own));
                         shared?.SetValue(holder, value);
-                        if (Scenes.TaggedParts.TryGetValue(t.Name + "." + field.Name, out string tag))
+                        if (Scenes.TaggedParts.TryGetValue(key, out string tag))
                         {
                             ((GameObject)value).tag = tag;
                         }
-                        if (Scenes.HeldParts.Contains(t.Name + "." + field.Name))
+                        if (Scenes.HeldParts.Contains(key))
                         {
                             Transform part = ((Component)value).transform;
                             part.SetParent(NewObject(field.Name + "Holder", part.parent, false).transform, false);
                         }
-                        if (Scenes.HeadedContainers.Contains(t.Name + "." + field.Name))
+                        if (Scenes.HeadedContainers.Contains(key))
                         {
                             NewObject("Heading", ((Component)value).transform, false);
                         }
-                        if (Scenes.HiddenParts.Contains(t.Name + "." + field.Name))
+                        if (Scenes.HiddenParts.Contains(key))
                         {
                             (value as Component)?.gameObject.SetActive(false);
                         }
                     }
                     else if (value is System.Collections.IList parts && parts.Count == 0 && owner != null
-                        && Scenes.PartsBeside.Contains(t.Name + "." + field.Name))
+                        && Scenes.PartsBeside.Contains(key))
                     {
                         foreach (Component beside in owner.GetComponents(field.FieldType.GetGenericArguments()[0]))
                         {
@@ -124,13 +126,13 @@ namespace Host
                         // A prefab part's own data, by its owner's class and field: SettingsWindow.targetFramerateDropdown.json.
                         if (part is Component)
                         {
-                            Load(part, t.Name + "." + field.Name);
+                            Load(part, key);
                         }
                         // A prefab object's components, by its class and field and the component's class:
                         // InfoPanelFooter.repairButtonPrefab.TooltipTriggerUI.json.
                         foreach (Component beside in (part as GameObject)?.GetComponents<Component>() ?? new Component[0])
                         {
-                            Load(beside, t.Name + "." + field.Name + "." + beside.GetType().Name);
+                            Load(beside, key + "." + beside.GetType().Name);
                         }
                     }
                     if (value != null)
