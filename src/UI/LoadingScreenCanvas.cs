@@ -172,7 +172,7 @@ namespace UI
             // type.
             return runningGenerator switch
             {
-                MapLoadProgress => GetProgressText(MapLoadProgressLmKey),
+                MapLoadProgress => GetProgressText(LEManager.Get(MapLoadProgressLmKey)),
                 MapEssentials.Generators.BridgeNavMesh => GetProgressText(LEManager.Get(NavigationLmKey)),
                 DebrisGenerator => GetProgressText(LEManager.Get(DebrisLmKey)),
                 MapEssentials.Generators.ExpeditionTilesGenerator => GetProgressText(LEManager.Get(TilesStatsLmKey)),
