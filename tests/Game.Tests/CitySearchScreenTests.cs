@@ -7,6 +7,7 @@ using MapOperator.Runtime.TileSelector.CityFinder;
 using MapTiler;
 using Menu.CityFinder;
 using TMPro;
+using UI;
 using UI.EscMenu;
 using UITools;
 using UnityEngine;
@@ -76,7 +77,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASuggestedCityStartsAGameAndTheMenuTrackStops() => Play.Run(StartInSuggestedCity, "");
+        public void ASuggestedCityStartsAGameThroughTheLoadingScreenAndTheMenuTrackStops() => Play.Run(StartInSuggestedCity, "");
 
         private static IEnumerable<Func<bool>> StartInSuggestedCity()
         {
@@ -90,7 +91,15 @@ namespace Game.Tests
             yield return () => continueButton.interactable;
             continueButton.onClick.Invoke();
             grid.startButton.onClick.Invoke();
+            // The loading screen shows the map's progress while it loads and goes once the game has started.
+            GameObject loadingScreen = LoadingScreenCanvas.Instance.gameObject;
+            Assert.True(loadingScreen.activeSelf);
+            var progress = (TextMeshProUGUI)Play.Get(LoadingScreenCanvas.Instance, "progressText");
+            yield return () => progress.text != string.Empty;
+            Assert.StartsWith("Downloading map data - ", progress.text);
             yield return Play.Started;
+            yield return Play.Frames(1);
+            Assert.False(loadingScreen.activeSelf);
             // The menu track fades out in the game.
             var mixer = (AudioMixer)Play.Get(Object.FindObjectOfType<MenuMusicComponent>(), "audioMixer");
             yield return () => mixer.GetFloat("MenuMusicVolume", out float volume) && volume == -80f;

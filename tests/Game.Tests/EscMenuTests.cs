@@ -36,7 +36,11 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> UseEscMenu()
         {
+            GameObject loadingScreen = LoadingScreenCanvas.Instance.gameObject;
             yield return Play.Started;
+            // The loading screen goes once the game has started, with the intro skipped.
+            yield return Play.Frames(1);
+            Assert.False(loadingScreen.activeSelf);
             EscMenuCanvas esc = OpenEscMenu();
             Assert.True(esc.IsOpen);
             Assert.True(TimeController.IsPaused);
@@ -76,7 +80,11 @@ namespace Game.Tests
             yield return Play.Frames(1);
             var window = (DecisionPopupWindow)Play.Get(Object.FindObjectOfType<DecisionPopupController>(), "decisionPopupWindow");
             ((Transform)Play.Get(window, "buttonsContainer")).GetChild(0).GetComponent<DecisionButton>().button.onClick.Invoke();
+            Assert.True(loadingScreen.activeSelf);
             yield return () => SceneManager.GetActiveScene().name == "Main" && Object.FindObjectOfType<MenuCanvas>() != null;
+            // The loading screen that covered the way goes once the menu is up.
+            yield return Play.Frames(1);
+            Assert.False(loadingScreen.activeSelf);
 
             // The menu's Load window loads the selected save into a game.
             var menu = Object.FindObjectOfType<MenuCanvas>();
@@ -90,6 +98,8 @@ namespace Game.Tests
             yield return () => SaveHandler.MarkedToLoadSave;
             Assert.Equal(saved, SaveHandler.LastMapPlayed);
             yield return Play.Started;
+            yield return Play.Frames(1);
+            Assert.False(loadingScreen.activeSelf);
         }
 
         private static IEnumerable<Func<bool>> SendBugReport()

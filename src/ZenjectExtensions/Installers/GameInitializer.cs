@@ -111,6 +111,7 @@ namespace ZenjectExtensions.Installers
         {
             IsGameStarted = true;
             OnGameStart?.Invoke();
+            LoadingScreenCanvas.Instance.Hide();
         }
     }
 }

@@ -48,6 +48,7 @@ namespace ZenjectExtensions.Installers
             int size = padding * 2 + 1;
             var bottomLeft = new GoogleGeoTileCoordinate(centre.Tx - padding, centre.Ty + padding, centre.Zoom);
             Map.SetData(bottomLeft, new Vector2Int(size, size), cacheParameters, hqPosition);
+            LoadingScreenCanvas.Instance.Show();
             return LoadScene(GameScene);
         }
 
@@ -63,7 +64,13 @@ namespace ZenjectExtensions.Installers
 
         public static void GoToMenu(bool showLoadingScreen)
         {
-            Observe(LoadMenu(showLoadingScreen));
+            Observe(LoadMenuAndHideLoadingScreen(showLoadingScreen));
+        }
+
+        private static async Task LoadMenuAndHideLoadingScreen(bool showLoadingScreen)
+        {
+            await LoadMenu(showLoadingScreen);
+            LoadingScreenCanvas.Instance.Hide();
         }
 
         /// <summary>
