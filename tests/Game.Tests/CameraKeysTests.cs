@@ -51,16 +51,20 @@ namespace Game.Tests
             Assert.True(camera.transform.position.y > start.y + 50f, start + " to " + camera.transform.position);
             Assert.True(camera.transform.eulerAngles.x > pitch + 1f, pitch + " to " + camera.transform.eulerAngles.x);
 
-            // Held forward, the camera stops at the map's edge; a double click on the ground past it flies there, as far
-            // as the edge, and the flight ends.
+            // Held forward, the camera stops at the map's edge; backed off, a double click on the ground past the edge flies
+            // there, as far as the edge, and the flight ends.
             keys.Move = Vector2.up;
             yield return () => camera.transform.position.z >= camera.Bounds.yMax;
+            keys.Move = Vector2.down;
+            yield return Play.Frames(2);
             keys.Move = Vector2.zero;
+            Assert.True(camera.transform.position.z < camera.Bounds.yMax - 5f, camera.transform.position + " in " + camera.Bounds);
             keys.DoubleClick = true;
             yield return Play.Frames(1);
             keys.DoubleClick = false;
             yield return Play.Frames(60);
             Assert.False(camera.IsMovingToCustomPosition);
+            Assert.Equal(camera.Bounds.yMax, camera.transform.position.z, 2);
         }
     }
 }

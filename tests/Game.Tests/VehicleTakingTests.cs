@@ -6,7 +6,10 @@ using Controllers.Time;
 using GameInput;
 using Gameplay.Units;
 using Gameplay.Vehicles;
+using UI.InfoPanels;
+using UI.Tooltips;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using Object = UnityEngine.Object;
@@ -39,7 +42,9 @@ namespace Game.Tests
             Assert.Equal(vehicle, squad.VehicleHandler.Vehicle);
             Assert.False(vehicle.IsAbandoned);
             // The squad panel's leave button: the squad gets out beside the car.
-            squad.VehicleHandler.UnassignVehicle(false);
+            var panel = (SquadPanelInfo)InfoPanelController.Instance.CurrentDisplayedPanel;
+            ((TooltipTriggerUI)Play.Get(panel, "leaveVehicleTooltipTrigger")).GetComponent<Button>().onClick.Invoke();
+            Assert.False(squad.VehicleHandler.HaveVehicle());
             Assert.All(squad.Characters, character => Assert.InRange(Vector3.Distance(vehicle.transform.position, character.transform.position), 0f, 5f));
         }
     }
