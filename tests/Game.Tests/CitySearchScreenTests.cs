@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Earth;
+using GameCustomization;
+using JutsuGamesConfig.Runtime;
 using MapOperator.Runtime.Data.Dto;
 using MapOperator.Runtime.TileSelector.CityFinder;
 using MapTiler;
@@ -14,6 +16,7 @@ using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using Zenject;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
@@ -76,7 +79,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASuggestedCityStartsAGameAndTheMenuTrackStops() => Play.Run(StartInSuggestedCity, "");
+        public void ASuggestedCityStartsAGameWithTheCustomisedValuesAndTheMenuTrackStops() => Play.Run(StartInSuggestedCity, "");
 
         private static IEnumerable<Func<bool>> StartInSuggestedCity()
         {
@@ -88,9 +91,30 @@ namespace Game.Tests
             var grid = Object.FindObjectOfType<TilesGridController>();
             Button continueButton = ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button;
             yield return () => continueButton.interactable;
+            // The start button shows with the customisation once the selected tile is confirmed.
+            Assert.False(grid.startButton.gameObject.activeSelf);
             continueButton.onClick.Invoke();
+            Assert.True(grid.startButton.gameObject.activeSelf);
+
+            // The highest people and resources, the fewest hordes, October, then Start; the easiest game shows its background.
+            var difficulty = Object.FindObjectOfType<DifficultyLevel>();
+            ((Slider)Play.Get(difficulty, "peopleSlider")).value = 4;
+            ((Slider)Play.Get(difficulty, "resourcesSlider")).value = 4;
+            ((Slider)Play.Get(difficulty, "hordesNumberSlider")).value = 0;
+            Sprite[] backgrounds = Configs.GetConfig<GameCustomizeConfig>().levelBackground.levels;
+            Assert.Same(backgrounds[(int)DifficultyLevelCalculator.DifficultyLevel.VeryEasy],
+                ((Image)Play.Get(Object.FindObjectOfType<LevelBackground>(), "background")).sprite);
+            ((TMP_Dropdown)Play.Get(Object.FindObjectOfType<StartMonthSettings>(), "dropdown")).value = 1;
+            ((TMP_InputField)Play.Get(Object.FindObjectOfType<NamesSettings>(), "zoneInputField")).text = "Harbour Zone";
             grid.startButton.onClick.Invoke();
             yield return Play.Started;
+            var customize = ProjectContext.Instance.Container.Resolve<GameCustomize>();
+            Assert.Equal((2f, 2f, 0.5f, DifficultyLevelCalculator.DifficultyLevel.VeryEasy), (customize.PeopleCountMultiplier,
+                customize.ResourcesFoundQuantityMultiplier, customize.HordeSizeMultiplier, customize.DifficultyLevel));
+            Assert.Equal("Harbour Zone", customize.ZoneName);
+            // Twice the 50 adults and 4 children of a default game.
+            Assert.Equal(108, Controllers.CharacterLogic.CitizensController.CitizensCount);
+            Assert.Equal(10, ((Controllers.Time.TimeController)Play.Get(Object.FindObjectOfType<GameManager>(), "timer")).Month);
             // The menu track fades out in the game.
             var mixer = (AudioMixer)Play.Get(Object.FindObjectOfType<MenuMusicComponent>(), "audioMixer");
             yield return () => mixer.GetFloat("MenuMusicVolume", out float volume) && volume == -80f;

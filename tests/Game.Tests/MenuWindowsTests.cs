@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Earth;
-using GameCustomization;
 using GameInput;
-using JutsuGamesConfig.Runtime;
-using MapOperator.Runtime.Geography.Coordinates;
 using TMPro;
 using UI;
 using UI.EscMenu;
 using UI.EscapeWindow;
-using UITools;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -22,9 +18,6 @@ namespace Game.Tests
 {
     public class MenuWindowsTests
     {
-        [Fact]
-        public void CustomisedValuesReachTheStartedGame() => Play.Run(CustomiseThenStart, "");
-
         [Fact]
         public void CreditsOpenWithTheirKeysAndCloseWithTheBackButton() => Play.Run(OpenAndCloseCredits, "");
 
@@ -38,44 +31,6 @@ namespace Game.Tests
         {
             MenuCanvas menu = Object.FindObjectOfType<MenuCanvas>();
             return menu != null && menu.isActiveAndEnabled;
-        }
-
-        private static IEnumerable<Func<bool>> CustomiseThenStart()
-        {
-            Play.NeverOfferLocation();
-            yield return InMenu;
-            yield return Play.Frames(2);
-            // The grid's start button shows with the customisation once the selected tile is confirmed.
-            var grid = Object.FindObjectOfType<TilesGridController>();
-            grid.Init(new GoogleGeoTileCoordinate(9404, 12519, 15), 15, false, true);
-            yield return () => grid.tileSelector.CurrentTileCoord.x == 9404;
-            Assert.False(grid.startButton.gameObject.activeSelf);
-            Button continueButton = ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button;
-            yield return () =>
-            {
-                continueButton.onClick.Invoke();
-                return grid.startButton.gameObject.activeSelf;
-            };
-
-            // The highest people and resources, the fewest hordes, October, then Start; the easiest game shows its background.
-            var difficulty = Object.FindObjectOfType<DifficultyLevel>();
-            ((Slider)Play.Get(difficulty, "peopleSlider")).value = 4;
-            ((Slider)Play.Get(difficulty, "resourcesSlider")).value = 4;
-            ((Slider)Play.Get(difficulty, "hordesNumberSlider")).value = 0;
-            Sprite[] backgrounds = Configs.GetConfig<GameCustomizeConfig>().levelBackground.levels;
-            Assert.Same(backgrounds[(int)DifficultyLevelCalculator.DifficultyLevel.VeryEasy],
-                ((Image)Play.Get(Object.FindObjectOfType<LevelBackground>(), "background")).sprite);
-            ((TMP_Dropdown)Play.Get(Object.FindObjectOfType<StartMonthSettings>(), "dropdown")).value = 1;
-            ((TMP_InputField)Play.Get(Object.FindObjectOfType<NamesSettings>(), "zoneInputField")).text = "Harbour Zone";
-            grid.startButton.onClick.Invoke();
-            yield return Play.Started;
-            var customize = ProjectContext.Instance.Container.Resolve<GameCustomize>();
-            Assert.Equal((2f, 2f, 0.5f, DifficultyLevelCalculator.DifficultyLevel.VeryEasy), (customize.PeopleCountMultiplier,
-                customize.ResourcesFoundQuantityMultiplier, customize.HordeSizeMultiplier, customize.DifficultyLevel));
-            Assert.Equal("Harbour Zone", customize.ZoneName);
-            // Twice the 50 adults and 4 children of a default game.
-            Assert.Equal(108, Controllers.CharacterLogic.CitizensController.CitizensCount);
-            Assert.Equal(10, ((Controllers.Time.TimeController)Play.Get(Object.FindObjectOfType<GameManager>(), "timer")).Month);
         }
 
         private static IEnumerable<Func<bool>> OpenAndCloseCredits()
