@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Earth;
 using GameInput;
@@ -26,6 +27,23 @@ namespace Game.Tests
 
         [Fact]
         public void ChineseIsPickedInTheSettingsAndEnglishAgain() => Play.Run(PickLanguage, "");
+
+        [Fact]
+        public void AnalyticsConsentRefusedOrAcceptedInTheSettingsIsReadBackOnTheNextStart()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-consent-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // Given by default at the first start and refused; refused at the next and accepted; accepted at the third.
+                Play.Run(RefuseConsent, "", data: data);
+                Play.Run(AcceptConsent, "", data: data);
+                Play.Run(RefuseConsent, "", data: data);
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
+        }
 
         private static bool InMenu()
         {
@@ -80,6 +98,26 @@ namespace Game.Tests
             dropdown.value = 0;
             ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
             Assert.Equal("en", PlayerPrefs.GetString(Language.LEManager.LanguagePrefsKey));
+        }
+
+        private static IEnumerable<Func<bool>> RefuseConsent() => SwitchConsent(false);
+
+        private static IEnumerable<Func<bool>> AcceptConsent() => SwitchConsent(true);
+
+        private static IEnumerable<Func<bool>> SwitchConsent(bool consent)
+        {
+            Play.NeverOfferLocation();
+            yield return InMenu;
+            var menu = Object.FindObjectOfType<MenuCanvas>();
+            Play.Call(menu, "ShowSettings");
+            yield return Play.Frames(1);
+            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
+            var toggle = (Toggle)Play.Get(settings, "analyticsConsentToggle");
+            Assert.Equal(!consent, toggle.isOn);
+            toggle.isOn = consent;
+            ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
+            Assert.Contains($"\"{AnalyticsHandler.OptInKey}\": {(consent ? 1 : 0)}",
+                File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
         }
 
         private static IEnumerable<Func<bool>> ClickGlobe()

@@ -26,11 +26,15 @@ namespace Game.Tests
         private const float FrameTime = 0.05f;
         private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        /// <summary>Runs the job in a game started with the arguments; returns what the game printed.</summary>
-        public static string[] Run(Func<IEnumerable<Func<bool>>> job, string arguments = Tile, int frames = 20000)
+        /// <summary>
+        /// Runs the job in a game started with the arguments; returns what the game printed. A data folder given is left
+        /// for the next start; else the game's temporary one is removed.
+        /// </summary>
+        public static string[] Run(Func<IEnumerable<Func<bool>>> job, string arguments = Tile, int frames = 20000, string data = null)
         {
             MethodInfo method = job.Method;
-            string data = Path.Combine(Path.GetTempPath(), "game-play-" + Guid.NewGuid().ToString("N"));
+            bool temporary = data == null;
+            data ??= Path.Combine(Path.GetTempPath(), "game-play-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet",
                 $"\"{typeof(Play).Assembly.Location}\" {method.DeclaringType.FullName}.{method.Name} {frames} {arguments}")
             {
@@ -51,7 +55,7 @@ namespace Game.Tests
             }
             finally
             {
-                if (Directory.Exists(data))
+                if (temporary && Directory.Exists(data))
                 {
                     Directory.Delete(data, true);
                 }
