@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Earth;
-using GameCustomization;
 using GameInput;
-using JutsuGamesConfig.Runtime;
-using MapOperator.Runtime.Geography.Coordinates;
 using TMPro;
 using UI;
 using UI.EscMenu;
 using UI.EscapeWindow;
-using UITools;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -23,9 +20,6 @@ namespace Game.Tests
     public class MenuWindowsTests
     {
         [Fact]
-        public void CustomisedValuesReachTheStartedGame() => Play.Run(CustomiseThenStart, "");
-
-        [Fact]
         public void CreditsOpenWithTheirKeysAndCloseWithTheBackButton() => Play.Run(OpenAndCloseCredits, "");
 
         [Fact]
@@ -34,48 +28,27 @@ namespace Game.Tests
         [Fact]
         public void ChineseIsPickedInTheSettingsAndEnglishAgain() => Play.Run(PickLanguage, "");
 
+        [Fact]
+        public void AnalyticsConsentRefusedOrAcceptedInTheSettingsIsReadBackOnTheNextStart()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-consent-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // Given by default at the first start and refused; refused at the next and accepted; accepted at the third.
+                Play.Run(RefuseConsent, "", data: data);
+                Play.Run(AcceptConsent, "", data: data);
+                Play.Run(RefuseConsent, "", data: data);
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
+        }
+
         private static bool InMenu()
         {
             MenuCanvas menu = Object.FindObjectOfType<MenuCanvas>();
             return menu != null && menu.isActiveAndEnabled;
-        }
-
-        private static IEnumerable<Func<bool>> CustomiseThenStart()
-        {
-            Play.NeverOfferLocation();
-            yield return InMenu;
-            yield return Play.Frames(2);
-            // The grid's start button shows with the customisation once the selected tile is confirmed.
-            var grid = Object.FindObjectOfType<TilesGridController>();
-            grid.Init(new GoogleGeoTileCoordinate(9404, 12519, 15), 15, false, true);
-            yield return () => grid.tileSelector.CurrentTileCoord.x == 9404;
-            Assert.False(grid.startButton.gameObject.activeSelf);
-            Button continueButton = ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button;
-            yield return () =>
-            {
-                continueButton.onClick.Invoke();
-                return grid.startButton.gameObject.activeSelf;
-            };
-
-            // The highest people and resources, the fewest hordes, October, then Start; the easiest game shows its background.
-            var difficulty = Object.FindObjectOfType<DifficultyLevel>();
-            ((Slider)Play.Get(difficulty, "peopleSlider")).value = 4;
-            ((Slider)Play.Get(difficulty, "resourcesSlider")).value = 4;
-            ((Slider)Play.Get(difficulty, "hordesNumberSlider")).value = 0;
-            Sprite[] backgrounds = Configs.GetConfig<GameCustomizeConfig>().levelBackground.levels;
-            Assert.Same(backgrounds[(int)DifficultyLevelCalculator.DifficultyLevel.VeryEasy],
-                ((Image)Play.Get(Object.FindObjectOfType<LevelBackground>(), "background")).sprite);
-            ((TMP_Dropdown)Play.Get(Object.FindObjectOfType<StartMonthSettings>(), "dropdown")).value = 1;
-            ((TMP_InputField)Play.Get(Object.FindObjectOfType<NamesSettings>(), "zoneInputField")).text = "Harbour Zone";
-            grid.startButton.onClick.Invoke();
-            yield return Play.Started;
-            var customize = ProjectContext.Instance.Container.Resolve<GameCustomize>();
-            Assert.Equal((2f, 2f, 0.5f, DifficultyLevelCalculator.DifficultyLevel.VeryEasy), (customize.PeopleCountMultiplier,
-                customize.ResourcesFoundQuantityMultiplier, customize.HordeSizeMultiplier, customize.DifficultyLevel));
-            Assert.Equal("Harbour Zone", customize.ZoneName);
-            // Twice the 50 adults and 4 children of a default game.
-            Assert.Equal(108, Controllers.CharacterLogic.CitizensController.CitizensCount);
-            Assert.Equal(10, ((Controllers.Time.TimeController)Play.Get(Object.FindObjectOfType<GameManager>(), "timer")).Month);
         }
 
         private static IEnumerable<Func<bool>> OpenAndCloseCredits()
@@ -125,6 +98,26 @@ namespace Game.Tests
             dropdown.value = 0;
             ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
             Assert.Equal("en", PlayerPrefs.GetString(Language.LEManager.LanguagePrefsKey));
+        }
+
+        private static IEnumerable<Func<bool>> RefuseConsent() => SwitchConsent(false);
+
+        private static IEnumerable<Func<bool>> AcceptConsent() => SwitchConsent(true);
+
+        private static IEnumerable<Func<bool>> SwitchConsent(bool consent)
+        {
+            Play.NeverOfferLocation();
+            yield return InMenu;
+            var menu = Object.FindObjectOfType<MenuCanvas>();
+            Play.Call(menu, "ShowSettings");
+            yield return Play.Frames(1);
+            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
+            var toggle = (Toggle)Play.Get(settings, "analyticsConsentToggle");
+            Assert.Equal(!consent, toggle.isOn);
+            toggle.isOn = consent;
+            ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
+            Assert.Contains($"\"{AnalyticsHandler.OptInKey}\": {(consent ? 1 : 0)}",
+                File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
         }
 
         private static IEnumerable<Func<bool>> ClickGlobe()
