@@ -69,6 +69,10 @@ namespace UnityEngine.Networking
             {
                 PlayerLoopRunner.Context.OperationStarted();
                 _task = Task.Run(Send);
+                // The request stays under way until the loop has run twice since its answer came: by then a coroutine
+                // waiting on it has taken the answer and handled it, and what the handling began is under way itself.
+                _task.ContinueWith(answered => PlayerLoopRunner.Context.Post(
+                    first => PlayerLoopRunner.Context.Post(second => PlayerLoopRunner.Context.OperationCompleted(), null), null));
             }
             return new UnityWebRequestAsyncOperation(this);
         }
@@ -132,10 +136,6 @@ namespace UnityEngine.Networking
             catch (Exception e)
             {
                 return new Response { Result = Result.ConnectionError, Error = e is TaskCanceledException ? "Request timeout" : e.Message };
-            }
-            finally
-            {
-                PlayerLoopRunner.Context.OperationCompleted();
             }
         }
 

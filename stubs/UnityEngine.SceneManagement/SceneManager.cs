@@ -10,7 +10,6 @@ namespace UnityEngine.SceneManagement
         private static readonly List<KeyValuePair<int, AsyncOperation>> _pending = new List<KeyValuePair<int, AsyncOperation>>();
         private static int _active = -1;
         private static bool _ticking;
-        private static bool _answering;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -76,12 +75,10 @@ namespace UnityEngine.SceneManagement
         /// <summary>Runs the first pending load whose activation is allowed; false once none is left.</summary>
         private static bool RunPendingLoads()
         {
-            // A load takes its own frames in the engine: an answer under way arrives, and is handled on the frame after,
-            // before the old scene goes.
-            bool busy = PlayerLoopRunner.Context.Busy;
-            if (busy || _answering)
+            // A load takes its own frames in the engine: the requests under way are answered and handled, with those
+            // their handling sends, before the old scene goes.
+            if (PlayerLoopRunner.Context.Busy)
             {
-                _answering = busy;
                 return true;
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using MapEssentials;
 using MapOperator.Runtime.Data.Dto;
@@ -8,6 +9,8 @@ using MapOperator.Runtime.Geography.Coordinates;
 using MapOperator.Runtime.Geography.Units;
 using MapOperator.Runtime.TileSelector.CityFinder;
 using MapOperator.Runtime.Utils.Async;
+using MapSelector;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
@@ -48,6 +51,10 @@ namespace Game.Tests
             GeoCoordinate centre = map.GetGeoCoordinate();
             Assert.InRange((double)centre.Latitude, 54.3, 54.4);
             Assert.InRange((double)centre.Longitude, 18.6, 18.7);
+            // The tile, not a suggested one, joined the downloaded cities under the gazetteer's name, which the menu lists.
+            var downloaded = JsonUtility.FromJson<DownloadedCitiesController.DownloadedCitiesData>(
+                File.ReadAllText(Path.Combine(Application.persistentDataPath, "DownloadedCitiesData.json")));
+            Assert.Contains(downloaded.cities, city => city.tx == tile.Tx && city.ty == tile.Ty && city.name == "Gdansk" && city.country == "Poland");
         }
     }
 }
