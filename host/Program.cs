@@ -83,12 +83,35 @@ namespace Host
         }
 
         /// <summary>
-        /// Starts the map server stand-in at the ServersConfig address, then loads the first scene and calls the game's
-        /// load-time methods inside the frame loop's context, as the engine does.
+        /// Starts the map server stand-in at the ServersConfig address before the game can send to it; when another game
+        /// holds that port, it listens on a free one, and the game's servers are pointed there, so each game is answered
+        /// by its own server.
         /// </summary>
+        public static void StartMapServer()
+        {
+            var servers = JutsuGamesConfig.Runtime.Configs.GetConfig<MapOperator.Runtime.Configs.ServersConfig>();
+            string url = servers.GenerateServers[0].Url;
+            while (true)
+            {
+                try
+                {
+                    MapServer.MapServer.Start(url);
+                    break;
+                }
+                catch (System.Net.HttpListenerException)
+                {
+                    var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                    probe.Start();
+                    url = "http://localhost:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+                    probe.Stop();
+                }
+            }
+            servers.GenerateServers.Concat(servers.StorageServers).ToList().ForEach(server => server.Url = url);
+        }
+
+        /// <summary>Loads the first scene and calls the game's load-time methods inside the frame loop's context, as the engine does.</summary>
         public static void Open()
         {
-            Scenes.Guard(() => MapServer.MapServer.Start(JutsuGamesConfig.Runtime.Configs.GetConfig<MapOperator.Runtime.Configs.ServersConfig>().GenerateServers[0].Url));
             PlayerLoopRunner.RunInLoop(() =>
             {
                 SceneManager.LoadScene(0);

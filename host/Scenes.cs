@@ -343,6 +343,8 @@ namespace Host
             typeof(SortedMonoInstaller).GetField("monoBehaviourPrefabs", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(sorted, ProjectObjects.Select(t => (MonoBehaviour)fill.Make(t, true)).ToArray());
             sorted.AddZenjectBinding(go.transform);
+            // The project context's installers already send to the map server.
+            Guard(Program.StartMapServer);
             Guard(context.Run);
             go.SetActive(true);
         }

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
-using JutsuGamesConfig.Runtime;
-using MapOperator.Runtime.Configs;
 using UnityEngine;
 using Xunit;
 
@@ -16,7 +12,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Plays a job as the player would, in a game of its own: the test starts this assembly as a process that starts
-    /// the game as host/ does (its map server on a free port, its saves in a temporary folder) and steps the job once
+    /// the game as host/ does (its map server on a port of its own, its saves in a temporary folder) and steps the job once
     /// a frame inside the frame loop. A job is a static iterator of a test class; each step it yields is a condition
     /// it waits for. The job fails on an exception, and when it still waits at the frame cap.
     /// </summary>
@@ -132,23 +128,6 @@ namespace Game.Tests
 
             Host.Scenes.Register();
             Host.Scenes.RunProjectContext();
-            // Each game's map server listens on a port of its own, so games run side by side; a port that another game
-            // took meanwhile is passed over.
-            var servers = Configs.GetConfig<ServersConfig>();
-            string url;
-            while (true)
-            {
-                url = "http://localhost:" + FreePort();
-                try
-                {
-                    MapServer.MapServer.Start(url);
-                    break;
-                }
-                catch (HttpListenerException)
-                {
-                }
-            }
-            servers.GenerateServers.Concat(servers.StorageServers).ToList().ForEach(server => server.Url = url);
             Host.Program.Open();
 
             IEnumerator<Func<bool>> steps = ((IEnumerable<Func<bool>>)method.Invoke(null, null)).GetEnumerator();
@@ -183,15 +162,6 @@ namespace Game.Tests
             Application.Quit();
             Host.Scenes.Guard(PlayerLoopRunner.DestroyAll);
             return 0;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }
