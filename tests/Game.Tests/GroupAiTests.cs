@@ -38,6 +38,8 @@ namespace Game.Tests
 
             // It stands at the HQ's wall, where its melee fighters take their attack points.
             yield return () => (hq.GetComponent<Collider>().ClosestPoint(horde.Position) - horde.Position).magnitude < 1;
+            // Its fighters strike the HQ from there.
+            yield return () => hq.Health.Hp < hq.Health.MaxHp;
 
             Assert.True(CommandHandlers.ExecuteCommand("SetHour 10"));
             yield return () => horde.StateMachine.InState<HideState>();

@@ -252,7 +252,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     {
                         return false;
                     }
-                    character.FightModule.Attack(attackBuilding);
+                    character.FightModule.Attack(attackBuilding, checkIfCanAttack: false);
                     return true;
                 }
             }
@@ -280,7 +280,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                 character.transform.rotation = Quaternion.LookRotation(dir);
             }
             
-            character.FightModule.Attack(attackable);
+            character.FightModule.Attack(attackable, checkIfCanAttack: false);
             return true;
         }
 
@@ -323,7 +323,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     points[i] = targetPoint.SetY(0f);
                     if (hit && character.FightModule.CanAttack(targetPoint, true))
                     {
-                        character.FightModule.Attack(structure);
+                        character.FightModule.Attack(structure, checkIfCanAttack: false);
                     }
                 }
                 else
@@ -377,7 +377,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     endPoints[endPointIndex] = character.Movement.Position;
                 }
                 
-                character.FightModule.Attack(structureTarget);
+                character.FightModule.Attack(structureTarget, checkIfCanAttack: false);
             }
             else if (canShoot == false && character.FightModule.IsAttackOnCooldown() == false)
             {
@@ -464,7 +464,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                     
                     if (target.IsInsideEnterable() == false && character.FightModule.CanAttack(target, true))
                     {
-                        character.FightModule.Attack(target);
+                        character.FightModule.Attack(target, checkIfCanAttack: false);
                     }
                 }
                 // If every character is already in range with a clear shot, the group holds
