@@ -4,9 +4,12 @@ using Commands;
 using DialogueSystem.Runtime.Core;
 using DialogueSystem.Runtime.Core.UI;
 using EventsSystem;
+using Opencoding.CommandHandlerSystem;
 using Gameplay.Units.Player.Workers;
 using TransmissionSystem;
+using TransmissionSystem.UI;
 using UI.Clock;
+using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -44,11 +47,19 @@ namespace Game.Tests
                 yield return step;
             }
             var transmissions = Object.FindObjectOfType<TransmissionManager>();
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("UnlockContent outtrans_welcome"));
 
             panel.Options[1].Click();
             yield return () => transmissions.ActiveDialogueId == null;
             Assert.DoesNotContain(Object.FindObjectOfType<EventsSystemController>().ActiveMissions, mission => mission.Id == "mission_survivors");
-            // The answer is spoken to its end, then the call goes into the log.
+            // The player makes a broadcast from the radio while the answer is still spoken: the answer ends there and the
+            // call goes into the log.
+            Object.FindObjectOfType<TransmissionCanvas>().PushToTalkBtn.OnPointerClick(new PointerEventData(EventSystem.current));
+            yield return () => panel.AnswersVisible;
+            panel.Options[0].Click();
+            Assert.Equal("outtrans_welcome", transmissions.ActiveDialogueId);
             yield return () => SaveHandler.SaveData.TransmissionLog.GetAsText().Contains("We have no room for you");
             Assert.Contains("Two of us are hiding near your base", SaveHandler.SaveData.TransmissionLog.GetAsText());
         }

@@ -26,6 +26,7 @@ namespace DialogueSystem.Runtime.Core
         private Coroutine _lineRoutine;
         private int _lineVersion;
         private bool _lineInProgress;
+        private DialogueLine _spokenLine;
         private float _speedMultiplier = 1f;
         private bool _speedBlocked;
         private bool _paused;
@@ -161,7 +162,17 @@ namespace DialogueSystem.Runtime.Core
 
         public void SetDialogue(Dialogue dialogue)
         {
+            DialogueLine cutLine = _lineInProgress ? _spokenLine : null;
             StopLine();
+            if (cutLine != null)
+            {
+                OnLinePlayed?.Invoke(cutLine);
+                if (NextLines(cutLine).Count == 0)
+                {
+                    OnDialogueEnded?.Invoke(CurrentDialogue);
+                }
+            }
+
             CurrentDialogue = dialogue;
             _remindersWhileWaiting = 0;
         }
@@ -245,6 +256,7 @@ namespace DialogueSystem.Runtime.Core
         private IEnumerator LineRoutine(DialogueLine line, bool reminder, bool wait, int version)
         {
             _lineInProgress = !reminder;
+            _spokenLine = line;
             line.SetShownText(PatternsReplacer.Replace(line.Text));
             OnPlayLine?.Invoke(line);
             foreach (string call in line.Actions)
