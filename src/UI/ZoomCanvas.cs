@@ -33,6 +33,8 @@ namespace UI
         {
             // The expedition controller is found once at Start. One created later is not seen.
             _expedition = FindObjectOfType<ExpeditionGridController>();
+            _gameCamera = GameCamera.Active;
+            _gameCamera.OnZoomChange += OnZoomChanged;
         }
 
         private void OnDestroy()

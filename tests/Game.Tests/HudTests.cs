@@ -46,6 +46,11 @@ namespace Game.Tests
             Assert.True(input.IsZoomBlocked && input.IsMovementMouseBlocked && input.IsMovementKeyboardBlocked);
             blocker.OnPointerExit(null);
             Assert.False(input.IsZoomBlocked || input.IsMovementMouseBlocked || input.IsMovementKeyboardBlocked);
+
+            // The zoom slider pushed to its top takes the camera up.
+            float height = camera.Zoom;
+            Object.FindObjectOfType<ZoomCanvas>().SliderOnValueChanged(1f);
+            yield return () => camera.Zoom > height + 100f;
         }
     }
 }
