@@ -26,11 +26,6 @@ namespace GameOpsReporter
         {
         }
 
-        /// <summary>
-        /// Turns the screenshot into PNG bytes; without it the screenshot is not sent.
-        /// </summary>
-        public static Func<Texture2D, byte[]> ScreenshotEncoder { get; set; }
-
         public string Title { get; private set; } = string.Empty;
 
         public string Description { get; private set; } = string.Empty;
@@ -90,10 +85,9 @@ namespace GameOpsReporter
                 form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(file.Value ?? string.Empty)), "files", file.Key);
             }
 
-            byte[] screenshot = Screenshot != null ? ScreenshotEncoder?.Invoke(Screenshot) : null;
-            if (screenshot != null)
+            if (Screenshot != null)
             {
-                form.Add(new ByteArrayContent(screenshot), "screenshot", "screenshot.png");
+                form.Add(new ByteArrayContent(Screenshot.EncodeToJPG()), "screenshot", "screenshot.jpg");
             }
 
             using var request = new HttpRequestMessage(HttpMethod.Post, config.serverUrl) { Content = form };

@@ -114,6 +114,8 @@ namespace Game.Tests
             ((Button)Play.Get(window, "sendBtn")).onClick.Invoke();
             yield return () => !window.GetComponent<Canvas>().enabled;
             Assert.Equal(new[] { "/report", "/report" }, server.Requests);
+            // The bug report carries the screenshot the window took.
+            Assert.Contains("filename=screenshot.jpg", server.Bodies.Last());
             Assert.Equal(string.Empty, ((TextMeshProUGUI)Play.Get(window, "resultErrorTxt")).text);
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -16,6 +17,7 @@ namespace Game.Tests
 
         public string Url { get; }
         public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+        public ConcurrentQueue<string> Bodies { get; } = new ConcurrentQueue<string>();
 
         public LocalServer(Func<string, (int status, byte[] body)> answer)
         {
@@ -39,6 +41,7 @@ namespace Game.Tests
                         return;
                     }
                     Requests.Enqueue(context.Request.Url.AbsolutePath);
+                    Bodies.Enqueue(await new StreamReader(context.Request.InputStream).ReadToEndAsync());
                     var (status, body) = answer(context.Request.Url.AbsolutePath);
                     context.Response.StatusCode = status;
                     await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
