@@ -163,10 +163,10 @@ namespace Host
             [typeof(MapIssueReportWindow)] = Enumerable.Repeat(new[] { typeof(UnityEngine.UI.Toggle), typeof(ToggleValueChangeCallback) }, 4).ToArray(),
         };
 
-        /// <summary>The layers of prefabs whose own object carries their box collider, by their class: a wall's and a gate's, which placing looks for by layer.</summary>
+        /// <summary>The layers of prefabs whose own object carries their box collider, by their class: a wall's and a gate's, which placing looks for by layer, and a rubble heap's, which the area-work box looks for.</summary>
         public static readonly Dictionary<Type, string> PrefabLayers = new Dictionary<Type, string>
         {
-            [typeof(Gameplay.Rebuilding.Walls.Wall)] = "Wall", [typeof(Gameplay.Rebuilding.Gates.Gate)] = "Gate",
+            [typeof(Gameplay.Rebuilding.Walls.Wall)] = "Wall", [typeof(Gameplay.Rebuilding.Gates.Gate)] = "Gate", [typeof(Debris)] = "Obstacle",
         };
 
         /// <summary>The players of a control's click sounds, by the control they sit beside.</summary>
