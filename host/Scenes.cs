@@ -237,7 +237,7 @@ namespace Host
             // credits window with the keyboard controller that the scene's installer bound for it; the menu's panel handler,
             // the search field's controller and tip, the offer to start from the player's location, the chosen tile's report,
             // more settings, the level's background and emblems, the loading switch, the roadmap, the version title and demo
-            // element that hide themselves, the follow, Discord, link and store buttons, and the UI's event system.
+            // element that hide themselves, the version label, the follow, Discord, link and store buttons, and the UI's event system.
             // The base menu canvas takes in the top background and the back panel, whose button brings the menu back.
             SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
                 new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
@@ -254,13 +254,14 @@ namespace Host
                 new[] { typeof(Menu.CityFinder.CityFinderTip) }, new[] { typeof(UI.PlayFromCurrentLocation) }, new[] { typeof(TileSelectConfirmSender) },
                 new[] { typeof(GameCustomization.MoreSettings) }, new[] { typeof(GameCustomization.MoreSettingsButton) },
                 new[] { typeof(GameCustomization.LevelEmblem) }, new[] { typeof(UIEmblem) }, new[] { typeof(LoadingHandlerComponent) },
-                new[] { typeof(Roadmap.RoadmapController) }, new[] { typeof(MenuTitleVersion) }, new[] { typeof(UI.PrologOrDemoUIElement) },
+                new[] { typeof(Roadmap.RoadmapController) }, new[] { typeof(MenuTitleVersion) }, new[] { typeof(Utilities.VersionText) },
+                new[] { typeof(UI.PrologOrDemoUIElement) },
                 new[] { typeof(SteamButtonAnimation) }, new[] { typeof(UI.MainMenu.DemoButtonsBlur) }, new[] { typeof(UI.MainMenu.JoinDiscordButton) },
                 new[] { typeof(UI.MainMenu.OpenLinkButton) }, new[] { typeof(UI.MainMenu.SteamOpenLinkButton) },
                 new[] { typeof(UnityEngine.EventSystems.EventSystem) }));
             // The game: its main camera, the pathfinder with its navmesh, the units' movement simulator, the dialogue panel,
             // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset, the expedition
-            // pathfinder, the path lines' installer asset, the UI's event system and, installed last as it
+            // pathfinder, the path lines' installer asset, the version label, the UI's event system and, installed last as it
             // injects during its install, the game's systems from GameInstaller (which binds the map issue report window and
             // popup from their prefabs itself).
             // Before it, the buttons that centre the camera on the HQ and turn it north, a panel that blocks the camera
@@ -279,7 +280,8 @@ namespace Host
                     new[] { typeof(Cameras.CenterCameraHqUI) }, new[] { typeof(UI.NavigationButton) }, new[] { typeof(CameraMovementBlockerUI) },
                     new[] { typeof(Controllers.Weather.WeatherFog) },
                     new[] { typeof(Canvas), typeof(UICanvasScaleMatcher), typeof(UIPositionChangeOnRatioMatch) },
-                    new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(UnityEngine.EventSystems.EventSystem) },
+                    new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(Utilities.VersionText) },
+                    new[] { typeof(UnityEngine.EventSystems.EventSystem) },
                     new[] { typeof(Installers.GameInstaller) });
             });
         }
