@@ -104,7 +104,11 @@ namespace Host
                         }
                         if (Scenes.HiddenParts.Contains(key))
                         {
-                            (value as Component)?.gameObject.SetActive(false);
+                            ((value as Component)?.gameObject ?? value as GameObject)?.SetActive(false);
+                        }
+                        if (Scenes.DisabledParts.Contains(key))
+                        {
+                            ((Behaviour)value).enabled = false;
                         }
                     }
                     else if (value is System.Collections.IList parts && parts.Count == 0 && owner != null

@@ -218,9 +218,12 @@ namespace Host
         /// <summary>Containers, by class and field, whose first child is a part of their own before what the game adds: the credits' heading.</summary>
         public static readonly HashSet<string> HeadedContainers = new HashSet<string> { "CreditsWindow.contentParent" };
 
-        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template, the tile grid's start button, the mood panel.</summary>
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template, the tile grid's start button, the mood panel, the bug report's progress.</summary>
         public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser",
-            "TilesGridController.startButton", "MoodCanvas._moodPanelParent" };
+            "TilesGridController.startButton", "MoodCanvas._moodPanelParent", "BugReportWindow.progressObject" };
+
+        /// <summary>Parts of a prefab whose component it holds disabled until the game enables it, by class and field: the map report's input warning.</summary>
+        public static readonly HashSet<string> DisabledParts = new HashSet<string> { "MapIssueReportWindow.inputFieldWarning" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()

@@ -102,7 +102,12 @@ namespace Game.Tests
             Play.Call(OpenEscMenu(), "ShowMapIssuesReport");
             var mapWindow = Object.FindObjectOfType<MapIssueReportWindow>();
             yield return () => mapWindow.gameObject.activeSelf;
+            var warning = (TextMeshProUGUI)Play.Get(mapWindow, "inputFieldWarning");
+            Assert.False(warning.isActiveAndEnabled);
             mapWindow.GetComponentInChildren<ToggleValueChangeCallback>().Toggle.isOn = true;
+            // Send with no text shows the warning instead.
+            ((Button)Play.Get(mapWindow, "sendButton")).onClick.Invoke();
+            Assert.True(warning.isActiveAndEnabled);
             ((TMP_InputField)Play.Get(mapWindow, "otherInputField")).text = "No bridge";
             ((Button)Play.Get(mapWindow, "sendButton")).onClick.Invoke();
             yield return () => server.Requests.Count == 1;
@@ -110,6 +115,7 @@ namespace Game.Tests
             Play.Call(OpenEscMenu(), "ShowBugReporter");
             var window = Object.FindObjectOfType<BugReportWindow>();
             yield return () => window.GetComponent<Canvas>().enabled;
+            Assert.False(((GameObject)Play.Get(window, "progressObject")).activeSelf);
             ((TMP_InputField)Play.Get(window, "titleInputField")).text = "Squad stuck";
             ((Button)Play.Get(window, "sendBtn")).onClick.Invoke();
             yield return () => !window.GetComponent<Canvas>().enabled;
