@@ -98,9 +98,9 @@ namespace Host
                             Transform part = ((Component)value).transform;
                             part.SetParent(NewObject(field.Name + "Holder", part.parent, false).transform, false);
                         }
-                        if (Scenes.HeadedContainers.Contains(key))
+                        if (Scenes.HeadedContainers.TryGetValue(key, out string heading))
                         {
-                            NewObject("Heading", ((Component)value).transform, false);
+                            NewObject("Heading", ((Component)value).transform, false).AddComponent<TMPro.TextMeshProUGUI>().text = heading;
                         }
                         if (Scenes.HiddenParts.Contains(key))
                         {

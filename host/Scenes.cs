@@ -215,8 +215,8 @@ namespace Host
         /// <summary>Parts, by class and field, that sit in a holder of their own under their owner, which the code shows and hides: a marker's progress bar.</summary>
         public static readonly HashSet<string> HeldParts = new HashSet<string> { "HumanPointer.progressBar" };
 
-        /// <summary>Containers, by class and field, whose first child is a part of their own before what the game adds: the credits' heading.</summary>
-        public static readonly HashSet<string> HeadedContainers = new HashSet<string> { "CreditsWindow.contentParent" };
+        /// <summary>Containers, by class and field, whose first child is a heading of their own before what the game adds, with its text: the credits' heading.</summary>
+        public static readonly Dictionary<string, string> HeadedContainers = new Dictionary<string, string> { ["CreditsWindow.contentParent"] = "Credits" };
 
         /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template, the tile grid's start button, the mood panel, the bug report's progress.</summary>
         public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser",

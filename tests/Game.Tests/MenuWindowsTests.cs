@@ -98,6 +98,8 @@ namespace Game.Tests
             Play.Call(menu, "ShowCredits");
             yield return Play.Frames(1);
             Assert.Equal(lines, content.GetComponentsInChildren<CreditsTextLine>().Length);
+            // Their heading stays first, with its text.
+            Assert.NotEmpty(content.GetChild(0).GetComponent<TextMeshProUGUI>().text);
         }
 
         private static IEnumerable<Func<bool>> PickLanguage()

@@ -25,22 +25,32 @@ namespace Game.Tests
             var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
             // The HQ is clicked and its new-squad button pressed, over and over; the new squad's panel replaces the HQ's.
             Button button = null;
+            object panel = null;
+            string tooltip = null;
             for (int i = 0; i < 12; i++)
             {
                 BuildingsController.MainHeadquarter.OnReleasedPrimary(CursorsManager.CurrentCursor);
-                button = (Button)Play.Get(Play.Get(InfoPanelController.Instance.CurrentDisplayedPanel, "createSquadPanel"), "newSquadButton");
+                panel = Play.Get(InfoPanelController.Instance.CurrentDisplayedPanel, "createSquadPanel");
+                button = (Button)Play.Get(panel, "newSquadButton");
                 if (!button.interactable)
                 {
                     break;
                 }
+                tooltip = TooltipId(panel);
                 button.OnPointerClick(click);
             }
             Assert.Equal(squads.MaxSquadToCreateCount, SquadsController.AllSquadCount);
+            // The button's tooltip tells why it is off, in place of what it does.
+            Assert.NotEmpty(tooltip);
+            Assert.NotEmpty(TooltipId(panel));
+            Assert.NotEqual(tooltip, TooltipId(panel));
             int workers = WorkersController.WorkersCount;
             Assert.True(workers > 0);
             button.OnPointerClick(click);
             Assert.Equal(squads.MaxSquadToCreateCount, SquadsController.AllSquadCount);
             Assert.Equal(workers, WorkersController.WorkersCount);
         }
+
+        private static string TooltipId(object panel) => (string)Play.Get(Play.Get(panel, "_tooltipTriggerUI"), "_uiElementID");
     }
 }
