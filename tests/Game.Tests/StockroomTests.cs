@@ -3,11 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Controllers;
 using Controllers.Time;
+using GameInput;
 using Gameplay.GameResources;
 using Opencoding.CommandHandlerSystem;
 using TMPro;
 using UI;
 using UI.Clock;
+using UI.InfoPanels;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -36,6 +39,16 @@ namespace Game.Tests
             Assert.Equal(70f, Food(stock));
             yield return () => TimeController.Day > day;
             Assert.True(Food(stock) < 70f);
+
+            // A worker assigned from the HQ's panel turns its cans into rations.
+            BuildingsController.MainHeadquarter.OnReleasedPrimary(CursorsManager.CurrentCursor);
+            var workers = (WorkersCountChanger)Play.Get(InfoPanelController.Instance.CurrentDisplayedPanel, "workersPanel");
+            ((Button)Play.Get(workers, "addWorkerBtn")).onClick.Invoke();
+            Assert.Single(BuildingsController.MainHeadquarter.ProductionWork.Workers);
+            float rations = stock.GetResourceQuantity(ResourceID.res_food_rations);
+            float cans = stock.GetResourceQuantity(ResourceID.res_cans);
+            yield return () => stock.GetResourceQuantity(ResourceID.res_food_rations) > rations;
+            Assert.True(stock.GetResourceQuantity(ResourceID.res_cans) < cans);
         }
 
         private static float Food(ResourcesContainer stock) =>

@@ -292,7 +292,8 @@ namespace Gameplay.Production
         /// </summary>
         private bool ReturnProductionResource(Character worker)
         {
-            if (Structure.ResourcesContainer.HasResources == false)
+            // A stockroom's container is the stock itself, so nothing in it is carried out.
+            if (Structure.ResourcesContainer.HasResources == false || Structure.IsStockroom())
             {
                 return false;
             }
