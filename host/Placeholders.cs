@@ -98,13 +98,17 @@ namespace Host
                             Transform part = ((Component)value).transform;
                             part.SetParent(NewObject(field.Name + "Holder", part.parent, false).transform, false);
                         }
-                        if (Scenes.HeadedContainers.Contains(key))
+                        if (Scenes.HeadedContainers.TryGetValue(key, out string heading))
                         {
-                            NewObject("Heading", ((Component)value).transform, false);
+                            NewObject("Heading", ((Component)value).transform, false).AddComponent<TMPro.TextMeshProUGUI>().text = heading;
                         }
                         if (Scenes.HiddenParts.Contains(key))
                         {
-                            (value as Component)?.gameObject.SetActive(false);
+                            ((value as Component)?.gameObject ?? value as GameObject)?.SetActive(false);
+                        }
+                        if (Scenes.DisabledParts.Contains(key))
+                        {
+                            ((Behaviour)value).enabled = false;
                         }
                     }
                     else if (value is System.Collections.IList parts && parts.Count == 0 && owner != null

@@ -163,10 +163,10 @@ namespace Host
             [typeof(MapIssueReportWindow)] = Enumerable.Repeat(new[] { typeof(UnityEngine.UI.Toggle), typeof(ToggleValueChangeCallback) }, 4).ToArray(),
         };
 
-        /// <summary>The layers of prefabs whose own object carries their box collider, by their class: a wall's and a gate's, which placing looks for by layer.</summary>
+        /// <summary>The layers of prefabs whose own object carries their box collider, by their class: a wall's and a gate's, which placing looks for by layer, and a rubble heap's, which the area-work box looks for.</summary>
         public static readonly Dictionary<Type, string> PrefabLayers = new Dictionary<Type, string>
         {
-            [typeof(Gameplay.Rebuilding.Walls.Wall)] = "Wall", [typeof(Gameplay.Rebuilding.Gates.Gate)] = "Gate",
+            [typeof(Gameplay.Rebuilding.Walls.Wall)] = "Wall", [typeof(Gameplay.Rebuilding.Gates.Gate)] = "Gate", [typeof(Debris)] = "Obstacle",
         };
 
         /// <summary>The players of a control's click sounds, by the control they sit beside.</summary>
@@ -215,12 +215,15 @@ namespace Host
         /// <summary>Parts, by class and field, that sit in a holder of their own under their owner, which the code shows and hides: a marker's progress bar.</summary>
         public static readonly HashSet<string> HeldParts = new HashSet<string> { "HumanPointer.progressBar" };
 
-        /// <summary>Containers, by class and field, whose first child is a part of their own before what the game adds: the credits' heading.</summary>
-        public static readonly HashSet<string> HeadedContainers = new HashSet<string> { "CreditsWindow.contentParent" };
+        /// <summary>Containers, by class and field, whose first child is a heading of their own before what the game adds, with its text: the credits' heading.</summary>
+        public static readonly Dictionary<string, string> HeadedContainers = new Dictionary<string, string> { ["CreditsWindow.contentParent"] = "Credits" };
 
-        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template, the tile grid's start button, the mood panel.</summary>
+        /// <summary>Parts of a prefab that it holds hidden until the game shows them, by class and field: the dragged soldier, a dropdown's template, the tile grid's start button, the mood panel, the bug report's progress.</summary>
         public static readonly HashSet<string> HiddenParts = new HashSet<string> { "DragCanvas.soldierPanel", "DropdownCloseHandler.templateCloser",
-            "TilesGridController.startButton", "MoodCanvas._moodPanelParent" };
+            "TilesGridController.startButton", "MoodCanvas._moodPanelParent", "BugReportWindow.progressObject" };
+
+        /// <summary>Parts of a prefab whose component it holds disabled until the game enables it, by class and field: the map report's input warning.</summary>
+        public static readonly HashSet<string> DisabledParts = new HashSet<string> { "MapIssueReportWindow.inputFieldWarning" };
 
         /// <summary>The scenes in build order; each object is the list of its components.</summary>
         public static void Register()
@@ -237,7 +240,7 @@ namespace Host
             // credits window with the keyboard controller that the scene's installer bound for it; the menu's panel handler,
             // the search field's controller and tip, the offer to start from the player's location, the chosen tile's report,
             // more settings, the level's background and emblems, the loading switch, the roadmap, the version title and demo
-            // element that hide themselves, the follow, Discord, link and store buttons, and the UI's event system.
+            // element that hide themselves, the version label, the follow, Discord, link and store buttons, and the UI's event system.
             // The base menu canvas takes in the top background and the back panel, whose button brings the menu back.
             SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
                 new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
@@ -254,13 +257,14 @@ namespace Host
                 new[] { typeof(Menu.CityFinder.CityFinderTip) }, new[] { typeof(UI.PlayFromCurrentLocation) }, new[] { typeof(TileSelectConfirmSender) },
                 new[] { typeof(GameCustomization.MoreSettings) }, new[] { typeof(GameCustomization.MoreSettingsButton) },
                 new[] { typeof(GameCustomization.LevelEmblem) }, new[] { typeof(UIEmblem) }, new[] { typeof(LoadingHandlerComponent) },
-                new[] { typeof(Roadmap.RoadmapController) }, new[] { typeof(MenuTitleVersion) }, new[] { typeof(UI.PrologOrDemoUIElement) },
+                new[] { typeof(Roadmap.RoadmapController) }, new[] { typeof(MenuTitleVersion) }, new[] { typeof(Utilities.VersionText) },
+                new[] { typeof(UI.PrologOrDemoUIElement) },
                 new[] { typeof(SteamButtonAnimation) }, new[] { typeof(UI.MainMenu.DemoButtonsBlur) }, new[] { typeof(UI.MainMenu.JoinDiscordButton) },
                 new[] { typeof(UI.MainMenu.OpenLinkButton) }, new[] { typeof(UI.MainMenu.SteamOpenLinkButton) },
                 new[] { typeof(UnityEngine.EventSystems.EventSystem) }));
             // The game: its main camera, the pathfinder with its navmesh, the units' movement simulator, the dialogue panel,
             // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset, the expedition
-            // pathfinder, the path lines' installer asset, the UI's event system and, installed last as it
+            // pathfinder, the path lines' installer asset, the version label, the UI's event system and, installed last as it
             // injects during its install, the game's systems from GameInstaller (which binds the map issue report window and
             // popup from their prefabs itself).
             // Before it, the buttons that centre the camera on the HQ and turn it north, a panel that blocks the camera
@@ -279,7 +283,8 @@ namespace Host
                     new[] { typeof(Cameras.CenterCameraHqUI) }, new[] { typeof(UI.NavigationButton) }, new[] { typeof(CameraMovementBlockerUI) },
                     new[] { typeof(Controllers.Weather.WeatherFog) },
                     new[] { typeof(Canvas), typeof(UICanvasScaleMatcher), typeof(UIPositionChangeOnRatioMatch) },
-                    new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(UnityEngine.EventSystems.EventSystem) },
+                    new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(Utilities.VersionText) },
+                    new[] { typeof(UnityEngine.EventSystems.EventSystem) },
                     new[] { typeof(Installers.GameInstaller) });
             });
         }
