@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -24,9 +23,9 @@ namespace MapServer
         private const int Levels = 3;
         private const double HalfWorld = Math.PI * 6378137;
 
-        private static readonly byte[] GraphicTile = Png(0xE0, 0xE0, 0xE0);
+        private static readonly byte[] GraphicTile = UnityEngine.ImageConversion.SolidPng(TileSize, TileSize, 0xE0, 0xE0, 0xE0);
         // Terrain-RGB of height 0: -10000 + (R * 65536 + G * 256 + B) * 0.1.
-        private static readonly byte[] ElevationTile = Png(0x01, 0x86, 0xA0);
+        private static readonly byte[] ElevationTile = UnityEngine.ImageConversion.SolidPng(TileSize, TileSize, 0x01, 0x86, 0xA0);
 
         // The places a search finds, in the form the game's city search reads.
         private static readonly JArray Gazetteer = JArray.Parse(
@@ -231,67 +230,6 @@ namespace MapServer
         private static double Number(string text)
         {
             return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double value) ? value : 0;
-        }
-
-        /// <summary>A tile-sized PNG of one opaque colour.</summary>
-        private static byte[] Png(byte r, byte g, byte b)
-        {
-            var pixels = new MemoryStream();
-            using (var zlib = new ZLibStream(pixels, CompressionLevel.Optimal, true))
-            {
-                var row = new byte[1 + TileSize * 3];
-                for (int x = 0; x < TileSize; x++)
-                {
-                    row[1 + x * 3] = r;
-                    row[2 + x * 3] = g;
-                    row[3 + x * 3] = b;
-                }
-
-                for (int y = 0; y < TileSize; y++)
-                {
-                    zlib.Write(row, 0, row.Length);
-                }
-            }
-
-            var header = new byte[13];
-            BigEndian(header, 0, TileSize);
-            BigEndian(header, 4, TileSize);
-            header[8] = 8;
-            header[9] = 2;
-            var png = new MemoryStream();
-            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-            Chunk(png, "IHDR", header);
-            Chunk(png, "IDAT", pixels.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        private static void Chunk(Stream png, string type, byte[] data)
-        {
-            var chunk = new byte[12 + data.Length];
-            BigEndian(chunk, 0, data.Length);
-            Encoding.ASCII.GetBytes(type, 0, 4, chunk, 4);
-            Buffer.BlockCopy(data, 0, chunk, 8, data.Length);
-            uint crc = 0xFFFFFFFF;
-            for (int i = 4; i < 8 + data.Length; i++)
-            {
-                crc ^= chunk[i];
-                for (int k = 0; k < 8; k++)
-                {
-                    crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
-                }
-            }
-
-            BigEndian(chunk, 8 + data.Length, (int)~crc);
-            png.Write(chunk, 0, chunk.Length);
-        }
-
-        private static void BigEndian(byte[] buffer, int offset, int value)
-        {
-            buffer[offset] = (byte)(value >> 24);
-            buffer[offset + 1] = (byte)(value >> 16);
-            buffer[offset + 2] = (byte)(value >> 8);
-            buffer[offset + 3] = (byte)value;
         }
     }
 }

@@ -1,5 +1,8 @@
-// Stand-in for Unity's ImageConversion: reads a PNG or JPEG's size into a texture; encoding gives an empty image.
+// Stand-in for Unity's ImageConversion: reads a PNG or JPEG's size into a texture; encoding gives an empty image, and a blank PNG is made of one colour.
 using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -43,6 +46,67 @@ namespace UnityEngine
         }
 
         public static byte[] EncodeToJPG(this Texture2D tex) => Array.Empty<byte>();
+
+        /// <summary>A PNG of the size in one opaque colour.</summary>
+        internal static byte[] SolidPng(int width, int height, byte r, byte g, byte b)
+        {
+            var pixels = new MemoryStream();
+            using (var zlib = new ZLibStream(pixels, CompressionLevel.Optimal, true))
+            {
+                var row = new byte[1 + width * 3];
+                for (int x = 0; x < width; x++)
+                {
+                    row[1 + x * 3] = r;
+                    row[2 + x * 3] = g;
+                    row[3 + x * 3] = b;
+                }
+
+                for (int y = 0; y < height; y++)
+                {
+                    zlib.Write(row, 0, row.Length);
+                }
+            }
+
+            var header = new byte[13];
+            BigEndian(header, 0, width);
+            BigEndian(header, 4, height);
+            header[8] = 8;
+            header[9] = 2;
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+            Chunk(png, "IHDR", header);
+            Chunk(png, "IDAT", pixels.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        private static void Chunk(Stream png, string type, byte[] data)
+        {
+            var chunk = new byte[12 + data.Length];
+            BigEndian(chunk, 0, data.Length);
+            Encoding.ASCII.GetBytes(type, 0, 4, chunk, 4);
+            Buffer.BlockCopy(data, 0, chunk, 8, data.Length);
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < 8 + data.Length; i++)
+            {
+                crc ^= chunk[i];
+                for (int k = 0; k < 8; k++)
+                {
+                    crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
+                }
+            }
+
+            BigEndian(chunk, 8 + data.Length, (int)~crc);
+            png.Write(chunk, 0, chunk.Length);
+        }
+
+        private static void BigEndian(byte[] buffer, int offset, int value)
+        {
+            buffer[offset] = (byte)(value >> 24);
+            buffer[offset + 1] = (byte)(value >> 16);
+            buffer[offset + 2] = (byte)(value >> 8);
+            buffer[offset + 3] = (byte)value;
+        }
 
         private static int ReadBigEndian(byte[] data, int offset, int count)
         {
