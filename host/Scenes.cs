@@ -31,14 +31,14 @@ namespace Host
         private static readonly Type[] ProjectObjects =
         {
             typeof(Controllers.VideoController), typeof(UI.LoadingScreenCanvas), typeof(SubtitlesController),
-            typeof(MenuMusicComponent), typeof(AnalyticsHandler), typeof(MapTiler.TilesStatsManager),
+            typeof(MenuMusicComponent), typeof(AnalyticsHandler),
             typeof(Analytics.UIAnalyticsSender), typeof(Opencoding.CommandHandlerSystem.DebugConsoleController),
             typeof(GlobalConsoleCommandHandler),
             typeof(UITools.FontReplacer),
         };
         private static readonly Type[] ProjectServices =
         {
-            typeof(GameCustomization.GameCustomize), typeof(GameInput.KeyboardControllersManager), typeof(IslandAreaChecker),
+            typeof(GameCustomization.GameCustomize), typeof(GameInput.KeyboardControllersManager),
             typeof(SaveValidator), typeof(MapOperator.Runtime.Data.BiomesController), typeof(GameCustomization.Emblem.EmblemMaterial),
         };
         // Assets the contexts bound that no installer of the game binds: the map's building style.
@@ -234,8 +234,8 @@ namespace Host
                 new[] { typeof(SteamManagerInitializer), typeof(Utilities.DoNotDestroyOnLoadComponent) }));
             // The publisher-follow prompt.
             SceneManager.RegisterScene("PublisherFollow", () => Build(new[] { typeof(FollowPublisherChecker) }));
-            // The menu: its canvas and console commands, the earth, the city picker with its tile grid and
-            // playable-tile overlay, downloaded cities and new-game settings, and the map server status; the city
+            // The menu: its canvas and console commands, the earth, the city picker with its tile grid, tile stats, island
+            // check and playable-tile overlay, downloaded cities and new-game settings, and the map server status; the city
             // search screen with its downloaded and suggested cities, the new-game customisation controls, and the
             // credits window with the keyboard controller that the scene's installer bound for it; the menu's panel handler,
             // the search field's controller and tip, the offer to start from the player's location, the chosen tile's report,
@@ -246,6 +246,7 @@ namespace Host
                 new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
+                new[] { typeof(MapTiler.TilesStatsManager) }, new[] { typeof(IslandAreaChecker) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
                 new[] { typeof(GameCustomization.GameCustomizeController) }, new[] { typeof(FreeGamePanel) },
                 new[] { typeof(UITools.CityFinderView), typeof(Menu.CityFinder.CityFinderController) }, new[] { typeof(MapSelector.DownloadedCitiesPanel) },
@@ -264,7 +265,8 @@ namespace Host
                 new[] { typeof(UnityEngine.EventSystems.EventSystem) }));
             // The game: its main camera, the pathfinder with its navmesh, the units' movement simulator, the dialogue panel,
             // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset, the expedition
-            // pathfinder, the path lines' installer asset, the version label, the UI's event system and, installed last as it
+            // pathfinder, the path lines' installer asset, the version label, the UI's event system, its own tile stats and
+            // island check (the map generation disposes the stats) and, installed last as it
             // injects during its install, the game's systems from GameInstaller (which binds the map issue report window and
             // popup from their prefabs itself).
             // Before it, the buttons that centre the camera on the HQ and turn it north, a panel that blocks the camera
@@ -285,6 +287,7 @@ namespace Host
                     new[] { typeof(Canvas), typeof(UICanvasScaleMatcher), typeof(UIPositionChangeOnRatioMatch) },
                     new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(Utilities.VersionText) },
                     new[] { typeof(UnityEngine.EventSystems.EventSystem) },
+                    new[] { typeof(MapTiler.TilesStatsManager) }, new[] { typeof(IslandAreaChecker) },
                     new[] { typeof(Installers.GameInstaller) });
             });
         }
@@ -414,10 +417,10 @@ namespace Host
                     go.AddComponent<ZenjectBinding>().Components = components.ToArray();
                 }
             }
-            // A plain service the scene context's installer bound, one instance with its interfaces.
+            // A plain service the scene context's installer bound, one instance with its interfaces, before the installers use it.
             var installed = context.gameObject.AddComponent<ServiceInstaller>();
             installed.Services = services.ToArray();
-            context.Installers.Add(installed);
+            context.Installers.Insert(0, installed);
             // Filled once all are there, so a reference to one of the scene's objects finds it.
             made.ForEach(component => fill.Fill(component, component.transform, component is MonoInstaller));
             // An object with nothing to inject is live while the scene installs, as scene objects are, so it can be found.

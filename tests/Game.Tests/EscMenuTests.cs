@@ -6,12 +6,15 @@ using Controllers.Time;
 using DecisionPopup;
 using GameOpsReporter;
 using JutsuGamesConfig.Runtime;
+using MapTiler;
 using Settings;
 using TMPro;
 using UI;
 using UI.EscapeWindow;
 using UI.EscMenu;
+using UITools;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -75,16 +78,10 @@ namespace Game.Tests
             Assert.False(esc.IsOpen);
             Assert.False(save.gameObject.activeSelf);
             Assert.False(TimeController.IsPaused);
-            esc = OpenEscMenu();
-            Play.Call(esc, "ShowExitToMenuPopup");
-            yield return Play.Frames(1);
-            var window = (DecisionPopupWindow)Play.Get(Object.FindObjectOfType<DecisionPopupController>(), "decisionPopupWindow");
-            ((Transform)Play.Get(window, "buttonsContainer")).GetChild(0).GetComponent<DecisionButton>().button.onClick.Invoke();
-            Assert.True(loadingScreen.activeSelf);
-            yield return () => SceneManager.GetActiveScene().name == "Main" && Object.FindObjectOfType<MenuCanvas>() != null;
-            // The loading screen that covered the way goes once the menu is up.
-            yield return Play.Frames(1);
-            Assert.False(loadingScreen.activeSelf);
+            foreach (Func<bool> step in ExitToMenu(loadingScreen))
+            {
+                yield return step;
+            }
 
             // The menu's Load window loads the selected save into a game.
             var menu = Object.FindObjectOfType<MenuCanvas>();
@@ -98,6 +95,36 @@ namespace Game.Tests
             yield return () => SaveHandler.MarkedToLoadSave;
             Assert.Equal(saved, SaveHandler.LastMapPlayed);
             yield return Play.Started;
+            yield return Play.Frames(1);
+            Assert.False(loadingScreen.activeSelf);
+
+            // After each further exit, a new game from the grid on the suggested city starts.
+            for (int game = 0; game < 2; game++)
+            {
+                foreach (Func<bool> step in ExitToMenu(loadingScreen))
+                {
+                    yield return step;
+                }
+                Play.Call(Object.FindObjectOfType<MenuCanvas>(), "ShowCitySearch");
+                Object.FindObjectOfType<SuggestedLabel>().GetComponent<EventTriggerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+                var grid = Object.FindObjectOfType<TilesGridController>();
+                Button continueButton = ((TilerContinueGameButton)Play.Get(grid, "continueButton")).button;
+                yield return () => continueButton.interactable;
+                continueButton.onClick.Invoke();
+                grid.startButton.onClick.Invoke();
+                yield return Play.Started;
+            }
+        }
+
+        private static IEnumerable<Func<bool>> ExitToMenu(GameObject loadingScreen)
+        {
+            Play.Call(OpenEscMenu(), "ShowExitToMenuPopup");
+            yield return Play.Frames(1);
+            var window = (DecisionPopupWindow)Play.Get(Object.FindObjectOfType<DecisionPopupController>(), "decisionPopupWindow");
+            ((Transform)Play.Get(window, "buttonsContainer")).GetChild(0).GetComponent<DecisionButton>().button.onClick.Invoke();
+            Assert.True(loadingScreen.activeSelf);
+            yield return () => SceneManager.GetActiveScene().name == "Main" && Object.FindObjectOfType<MenuCanvas>() != null;
+            // The loading screen that covered the way goes once the menu is up.
             yield return Play.Frames(1);
             Assert.False(loadingScreen.activeSelf);
         }
