@@ -2,6 +2,7 @@ using Cameras;
 using Expedition;
 using UITools;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace UI
 {
@@ -9,6 +10,8 @@ namespace UI
     {
         [SerializeField]
         private ExpeditionBtn expeditionBtn;
+        [SerializeField]
+        private Slider slider;
 
         private GameCamera _gameCamera;
         private ExpeditionGridController _expedition;
@@ -35,6 +38,7 @@ namespace UI
             _expedition = FindObjectOfType<ExpeditionGridController>();
             _gameCamera = GameCamera.Active;
             _gameCamera.OnZoomChange += OnZoomChanged;
+            slider.onValueChanged.AddListener(SliderOnValueChanged);
         }
 
         private void OnDestroy()
@@ -52,6 +56,7 @@ namespace UI
 
         private void UpdateSliderValue()
         {
+            slider.SetValueWithoutNotify(_gameCamera.NormalizedGameZoom());
         }
     }
 }

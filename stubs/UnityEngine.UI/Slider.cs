@@ -1,4 +1,4 @@
-// Stand-in for Unity's Slider: keeps its value between zero and its maximum and raises onValueChanged when it changes.
+// Stand-in for Unity's Slider: keeps its value between zero and its maximum and raises onValueChanged when it changes, unless set without notifying.
 using System;
 using UnityEngine.Events;
 
@@ -32,7 +32,12 @@ namespace UnityEngine.UI
             set { Set(value); }
         }
 
-        private void Set(float input)
+        public void SetValueWithoutNotify(float input)
+        {
+            Set(input, false);
+        }
+
+        private void Set(float input, bool sendCallback = true)
         {
             float newValue = Mathf.Clamp(input, 0f, _maxValue);
             if (newValue == _value)
@@ -40,7 +45,10 @@ namespace UnityEngine.UI
                 return;
             }
             _value = newValue;
-            onValueChanged.Invoke(newValue);
+            if (sendCallback)
+            {
+                onValueChanged.Invoke(newValue);
+            }
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Game.Tests
     public class CameraKeysTests
     {
         /// <summary>The camera keys the player holds, as the camera's input reads them.</summary>
-        private sealed class Keys : ITmsCameraInput
+        internal sealed class Keys : ITmsCameraInput
         {
             public Vector2 Move;
             public float Zoom;

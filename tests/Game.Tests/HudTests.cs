@@ -47,10 +47,14 @@ namespace Game.Tests
             blocker.OnPointerExit(null);
             Assert.False(input.IsZoomBlocked || input.IsMovementMouseBlocked || input.IsMovementKeyboardBlocked);
 
-            // The zoom slider pushed to its top takes the camera up.
+            // The zoom slider pushed to its top takes the camera up; the zoom key brings it down and the slider follows.
             float height = camera.Zoom;
-            Object.FindObjectOfType<ZoomCanvas>().SliderOnValueChanged(1f);
+            var slider = (UnityEngine.UI.Slider)Play.Get(Object.FindObjectOfType<ZoomCanvas>(), "slider");
+            slider.value = 1f;
             yield return () => camera.Zoom > height + 100f;
+            camera.Input = new CameraKeysTests.Keys { Zoom = -1f };
+            yield return () => camera.Zoom < height + 100f;
+            Assert.Equal(camera.NormalizedGameZoom(), slider.value, 3);
         }
     }
 }
