@@ -130,8 +130,13 @@ namespace Game.Tests
             ((Button)Play.Get(window, "sendBtn")).onClick.Invoke();
             yield return () => !window.GetComponent<Canvas>().enabled;
             Assert.Equal(new[] { "/report", "/report" }, server.Requests);
-            // The bug report carries the screenshot the window took.
-            Assert.Contains("filename=screenshot.jpg", server.Bodies.Last());
+            // The bug report carries the screenshot the window took, as a JPEG of its size.
+            string body = server.Bodies.Last();
+            string part = body.Substring(body.IndexOf("\r\n\r\n", body.IndexOf("filename=screenshot.jpg")) + 4);
+            var shot = (Texture2D)Play.Get(window, "_screenshot");
+            var jpeg = new Texture2D(1, 1);
+            Assert.True(jpeg.LoadImage(System.Text.Encoding.Latin1.GetBytes(part.Substring(0, part.IndexOf("\r\n--")))));
+            Assert.Equal((shot.width, shot.height), (jpeg.width, jpeg.height));
             Assert.Equal(string.Empty, ((TextMeshProUGUI)Play.Get(window, "resultErrorTxt")).text);
         }
     }

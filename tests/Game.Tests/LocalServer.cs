@@ -41,7 +41,7 @@ namespace Game.Tests
                         return;
                     }
                     Requests.Enqueue(context.Request.Url.AbsolutePath);
-                    Bodies.Enqueue(await new StreamReader(context.Request.InputStream).ReadToEndAsync());
+                    Bodies.Enqueue(await new StreamReader(context.Request.InputStream, System.Text.Encoding.Latin1).ReadToEndAsync());
                     var (status, body) = answer(context.Request.Url.AbsolutePath);
                     context.Response.StatusCode = status;
                     await context.Response.OutputStream.WriteAsync(body, 0, body.Length);

@@ -1,8 +1,11 @@
-// Stand-in for Unity's ImageConversion: reads a PNG or JPEG's size into a texture; encoding gives an empty image, and a blank PNG is made of one colour.
+// Stand-in for Unity's ImageConversion: reads a PNG or JPEG's size into a texture; a texture is encoded by the JpegLibrary package as a black JPEG of its size (pixels are not kept), and a blank PNG is made of one colour.
 using System;
+using System.Buffers;
 using System.IO;
 using System.IO.Compression;
+using System.Runtime.InteropServices;
 using System.Text;
+using JpegLibrary;
 
 namespace UnityEngine
 {
@@ -45,7 +48,34 @@ namespace UnityEngine
             return false;
         }
 
-        public static byte[] EncodeToJPG(this Texture2D tex) => Array.Empty<byte>();
+        public static byte[] EncodeToJPG(this Texture2D tex)
+        {
+            var encoder = new JpegEncoder();
+            encoder.SetQuantizationTable(JpegStandardQuantizationTable.GetLuminanceTable(JpegElementPrecision.Precision8Bit, 0));
+            encoder.SetHuffmanTable(true, 0, JpegStandardHuffmanEncodingTable.GetLuminanceDCTable());
+            encoder.SetHuffmanTable(false, 0, JpegStandardHuffmanEncodingTable.GetLuminanceACTable());
+            encoder.AddComponent(0, 0, 0, 0, 1, 1);
+            encoder.SetInputReader(new BlackBlocks(tex.width, tex.height));
+            var output = new ArrayBufferWriter<byte>();
+            encoder.SetOutput(output);
+            encoder.Encode();
+            return output.WrittenSpan.ToArray();
+        }
+
+        private sealed class BlackBlocks : JpegBlockInputReader
+        {
+            public BlackBlocks(int width, int height)
+            {
+                Width = width;
+                Height = height;
+            }
+
+            public override int Width { get; }
+
+            public override int Height { get; }
+
+            public override void ReadBlock(ref short blockRef, int componentIndex, int x, int y) => MemoryMarshal.CreateSpan(ref blockRef, 64).Clear();
+        }
 
         /// <summary>A PNG of the size in one opaque colour.</summary>
         internal static byte[] SolidPng(int width, int height, byte r, byte g, byte b)
