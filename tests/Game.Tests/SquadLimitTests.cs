@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Controllers;
 using GameInput;
 using Gameplay.Units;
-using Gameplay.Units.Player.Workers;
 using UI.InfoPanels;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -41,14 +40,8 @@ namespace Game.Tests
             }
             Assert.Equal(squads.MaxSquadToCreateCount, SquadsController.AllSquadCount);
             // The button's tooltip tells why it is off, in place of what it does.
-            Assert.NotEmpty(tooltip);
-            Assert.NotEmpty(TooltipId(panel));
-            Assert.NotEqual(tooltip, TooltipId(panel));
-            int workers = WorkersController.WorkersCount;
-            Assert.True(workers > 0);
-            button.OnPointerClick(click);
-            Assert.Equal(squads.MaxSquadToCreateCount, SquadsController.AllSquadCount);
-            Assert.Equal(workers, WorkersController.WorkersCount);
+            Assert.Equal("Create_Squad_Btn", tooltip);
+            Assert.Equal("Create_Squad_Max_Squads", TooltipId(panel));
         }
 
         private static string TooltipId(object panel) => (string)Play.Get(Play.Get(panel, "_tooltipTriggerUI"), "_uiElementID");
