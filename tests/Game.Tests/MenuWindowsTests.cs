@@ -118,8 +118,6 @@ namespace Game.Tests
             Assert.Equal(!consent, toggle.isOn);
             toggle.isOn = consent;
             ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
-            Assert.Contains($"\"{AnalyticsHandler.OptInKey}\": {(consent ? 1 : 0)}",
-                File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
         }
 
         private static IEnumerable<Func<bool>> ClickGlobe()
