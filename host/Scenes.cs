@@ -234,19 +234,18 @@ namespace Host
                 new[] { typeof(SteamManagerInitializer), typeof(Utilities.DoNotDestroyOnLoadComponent) }));
             // The publisher-follow prompt.
             SceneManager.RegisterScene("PublisherFollow", () => Build(new[] { typeof(FollowPublisherChecker) }));
-            // The menu: its canvas and console commands, the earth, the city picker with its tile grid, tile stats, island
-            // check and playable-tile overlay, downloaded cities and new-game settings, and the map server status; the city
+            // The menu: its canvas and console commands, the earth, the city picker with its tile grid and
+            // playable-tile overlay, downloaded cities and new-game settings, and the map server status; the city
             // search screen with its downloaded and suggested cities, the new-game customisation controls, and the
             // credits window with the keyboard controller that the scene's installer bound for it; the menu's panel handler,
             // the search field's controller and tip, the offer to start from the player's location, the chosen tile's report,
             // more settings, the level's background and emblems, the loading switch, the roadmap, the version title and demo
             // element that hide themselves, the version label, the follow, Discord, link and store buttons, and the UI's event system.
             // The base menu canvas takes in the top background and the back panel, whose button brings the menu back.
-            SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
+            SceneManager.RegisterScene("Main", () => RenewTileStats(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
                 new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
-                new[] { typeof(MapTiler.TilesStatsManager) }, new[] { typeof(IslandAreaChecker) },
                 new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
                 new[] { typeof(GameCustomization.GameCustomizeController) }, new[] { typeof(FreeGamePanel) },
                 new[] { typeof(UITools.CityFinderView), typeof(Menu.CityFinder.CityFinderController) }, new[] { typeof(MapSelector.DownloadedCitiesPanel) },
@@ -265,8 +264,7 @@ namespace Host
                 new[] { typeof(UnityEngine.EventSystems.EventSystem) }));
             // The game: its main camera, the pathfinder with its navmesh, the units' movement simulator, the dialogue panel,
             // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset, the expedition
-            // pathfinder, the path lines' installer asset, the version label, the UI's event system, its own tile stats and
-            // island check (the map generation disposes the stats) and, installed last as it
+            // pathfinder, the path lines' installer asset, the version label, the UI's event system and, installed last as it
             // injects during its install, the game's systems from GameInstaller (which binds the map issue report window and
             // popup from their prefabs itself).
             // Before it, the buttons that centre the camera on the HQ and turn it north, a panel that blocks the camera
@@ -287,7 +285,6 @@ namespace Host
                     new[] { typeof(Canvas), typeof(UICanvasScaleMatcher), typeof(UIPositionChangeOnRatioMatch) },
                     new[] { typeof(Navigation.Paths.PathLinesInstaller) }, new[] { typeof(Utilities.VersionText) },
                     new[] { typeof(UnityEngine.EventSystems.EventSystem) },
-                    new[] { typeof(MapTiler.TilesStatsManager) }, new[] { typeof(IslandAreaChecker) },
                     new[] { typeof(Installers.GameInstaller) });
             });
         }
@@ -307,6 +304,21 @@ namespace Host
             new Placeholders().Fill(camera, go.transform, false);
             go.SetActive(true);
             camera.Initialize();
+        }
+
+        /// <summary>
+        /// The project context's tile stats and island check, made anew for each menu before its objects: the menu's grid
+        /// downloads and checks with them, and the game takes them over (its map generation copies the stats and disposes
+        /// them, its map reads the checked tiles).
+        /// </summary>
+        private static void RenewTileStats(params Type[][] objects)
+        {
+            ProjectContext context = ProjectContext.Instance;
+            Object.Destroy(Object.FindObjectOfType<MapTiler.TilesStatsManager>()?.gameObject);
+            var stats = (MapTiler.TilesStatsManager)new Placeholders().Make(typeof(MapTiler.TilesStatsManager), true);
+            context.Container.Rebind<MapTiler.TilesStatsManager>().FromInstance(Object.Instantiate(stats, context.transform));
+            context.Container.Rebind<IslandAreaChecker>().AsSingle();
+            Build(objects);
         }
 
         /// <summary>Registers every config at its defaults and runs the project context.</summary>
@@ -417,10 +429,10 @@ namespace Host
                     go.AddComponent<ZenjectBinding>().Components = components.ToArray();
                 }
             }
-            // A plain service the scene context's installer bound, one instance with its interfaces, before the installers use it.
+            // A plain service the scene context's installer bound, one instance with its interfaces.
             var installed = context.gameObject.AddComponent<ServiceInstaller>();
             installed.Services = services.ToArray();
-            context.Installers.Insert(0, installed);
+            context.Installers.Add(installed);
             // Filled once all are there, so a reference to one of the scene's objects finds it.
             made.ForEach(component => fill.Fill(component, component.transform, component is MonoInstaller));
             // An object with nothing to inject is live while the scene installs, as scene objects are, so it can be found.

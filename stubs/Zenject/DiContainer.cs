@@ -1,4 +1,4 @@
-// Stand-in for Zenject's DiContainer: holds bindings, creates and injects objects, resolves single objects and lists, falls back to its parent.
+// Stand-in for Zenject's DiContainer: holds and replaces bindings, creates and injects objects, resolves single objects and lists, falls back to its parent.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,6 +44,13 @@ namespace Zenject
         public FromBinder Bind(params Type[] contracts)
         {
             return new FromBinder(AddBinding(contracts, null));
+        }
+
+        public FromBinder Rebind<TContract>()
+        {
+            Flush();
+            _bindings.Remove((typeof(TContract), null));
+            return Bind<TContract>();
         }
 
         public FromBinder BindInterfacesTo<T>()

@@ -113,6 +113,8 @@ namespace Game.Tests
                 continueButton.onClick.Invoke();
                 grid.startButton.onClick.Invoke();
                 yield return Play.Started;
+                // The game's map takes over the tiles that the menu's island check went through.
+                Assert.NotEmpty(Object.FindObjectOfType<Zenject.SceneContext>().Container.Resolve<MapEssentials.Map>().CheckedTilesData);
             }
         }
 
