@@ -31,14 +31,14 @@ namespace Host
         private static readonly Type[] ProjectObjects =
         {
             typeof(Controllers.VideoController), typeof(UI.LoadingScreenCanvas), typeof(SubtitlesController),
-            typeof(MenuMusicComponent), typeof(AnalyticsHandler), typeof(MapTiler.TilesStatsManager),
+            typeof(MenuMusicComponent), typeof(AnalyticsHandler),
             typeof(Analytics.UIAnalyticsSender), typeof(Opencoding.CommandHandlerSystem.DebugConsoleController),
             typeof(GlobalConsoleCommandHandler),
             typeof(UITools.FontReplacer),
         };
         private static readonly Type[] ProjectServices =
         {
-            typeof(GameCustomization.GameCustomize), typeof(GameInput.KeyboardControllersManager), typeof(IslandAreaChecker),
+            typeof(GameCustomization.GameCustomize), typeof(GameInput.KeyboardControllersManager),
             typeof(SaveValidator), typeof(MapOperator.Runtime.Data.BiomesController), typeof(GameCustomization.Emblem.EmblemMaterial),
         };
         // Assets the contexts bound that no installer of the game binds: the map's building style.
@@ -242,7 +242,7 @@ namespace Host
             // more settings, the level's background and emblems, the loading switch, the roadmap, the version title and demo
             // element that hide themselves, the version label, the follow, Discord, link and store buttons, and the UI's event system.
             // The base menu canvas takes in the top background and the back panel, whose button brings the menu back.
-            SceneManager.RegisterScene("Main", () => Build(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
+            SceneManager.RegisterScene("Main", () => RenewTileStats(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
                 new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
                 new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
                 new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
@@ -304,6 +304,21 @@ namespace Host
             new Placeholders().Fill(camera, go.transform, false);
             go.SetActive(true);
             camera.Initialize();
+        }
+
+        /// <summary>
+        /// The project context's tile stats and island check, made anew for each menu before its objects: the menu's grid
+        /// downloads and checks with them, and the game takes them over (its map generation copies the stats and disposes
+        /// them, its map reads the checked tiles).
+        /// </summary>
+        private static void RenewTileStats(params Type[][] objects)
+        {
+            ProjectContext context = ProjectContext.Instance;
+            Object.Destroy(Object.FindObjectOfType<MapTiler.TilesStatsManager>()?.gameObject);
+            var stats = (MapTiler.TilesStatsManager)new Placeholders().Make(typeof(MapTiler.TilesStatsManager), true);
+            context.Container.Rebind<MapTiler.TilesStatsManager>().FromInstance(Object.Instantiate(stats, context.transform));
+            context.Container.Rebind<IslandAreaChecker>().AsSingle();
+            Build(objects);
         }
 
         /// <summary>Registers every config at its defaults and runs the project context.</summary>
