@@ -160,11 +160,10 @@ namespace Game.Tests
             yield return () => !window.GetComponent<Canvas>().enabled;
             Assert.Equal(new[] { "/report", "/report" }, server.Requests);
             // The bug report carries the screenshot the window took, as a JPEG of its size.
-            string body = server.Bodies.Last();
-            string part = body.Substring(body.IndexOf("\r\n\r\n", body.IndexOf("filename=screenshot.jpg")) + 4);
+            string part = server.Bodies.Last().Split("filename=screenshot.jpg")[1].Split("\r\n\r\n", 2)[1].Split("\r\n--")[0];
             var shot = (Texture2D)Play.Get(window, "_screenshot");
             var jpeg = new Texture2D(1, 1);
-            Assert.True(jpeg.LoadImage(System.Text.Encoding.Latin1.GetBytes(part.Substring(0, part.IndexOf("\r\n--")))));
+            Assert.True(jpeg.LoadImage(System.Text.Encoding.Latin1.GetBytes(part)));
             Assert.Equal((shot.width, shot.height), (jpeg.width, jpeg.height));
             Assert.Equal(string.Empty, ((TextMeshProUGUI)Play.Get(window, "resultErrorTxt")).text);
         }

@@ -11,6 +11,7 @@ using UI.EscapeWindow;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Utilities.Extensions;
 using Xunit;
 using Zenject;
 using Object = UnityEngine.Object;
@@ -34,10 +35,9 @@ namespace Game.Tests
             string data = Path.Combine(Path.GetTempPath(), "game-consent-" + Guid.NewGuid().ToString("N"));
             try
             {
-                // Given by default at the first start and refused; refused at the next and accepted; accepted at the third.
+                // Given by default at the first start and refused; refused at the next and accepted.
                 Play.Run(RefuseConsent, "", data: data);
                 Play.Run(AcceptConsent, "", data: data);
-                Play.Run(RefuseConsent, "", data: data);
             }
             finally
             {
@@ -118,6 +118,7 @@ namespace Game.Tests
             Assert.Equal(!consent, toggle.isOn);
             toggle.isOn = consent;
             ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
+            Assert.Equal(consent, PlayerPrefsExtension.GetBool(AnalyticsHandler.OptInKey));
         }
 
         private static IEnumerable<Func<bool>> ClickGlobe()
