@@ -242,26 +242,30 @@ namespace Host
             // more settings, the level's background and emblems, the loading switch, the roadmap, the version title and demo
             // element that hide themselves, the version label, the follow, Discord, link and store buttons, and the UI's event system.
             // The base menu canvas takes in the top background and the back panel, whose button brings the menu back.
-            SceneManager.RegisterScene("Main", () => RenewTileStats(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
-                new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
-                new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
-                new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
-                new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
-                new[] { typeof(GameCustomization.GameCustomizeController) }, new[] { typeof(FreeGamePanel) },
-                new[] { typeof(UITools.CityFinderView), typeof(Menu.CityFinder.CityFinderController) }, new[] { typeof(MapSelector.DownloadedCitiesPanel) },
-                new[] { typeof(SuggestedPanelController) }, new[] { typeof(GameCustomization.DifficultyLevel), typeof(GameCustomization.LevelBackground) },
-                new[] { typeof(GameCustomization.NamesSettings) }, new[] { typeof(GameCustomization.StartMonthSettings) },
-                new[] { typeof(GameCustomization.StoryEvents) }, new[] { typeof(GameCustomization.TutorialEvents) },
-                new[] { typeof(GameCustomization.Emblem.Emblem) },
-                new[] { typeof(UI.CreditsWindow) }, new[] { typeof(GameInput.CreditsKeyboardController) },
-                new[] { typeof(Menu.CityFinder.CityFinderTip) }, new[] { typeof(UI.PlayFromCurrentLocation) }, new[] { typeof(TileSelectConfirmSender) },
-                new[] { typeof(GameCustomization.MoreSettings) }, new[] { typeof(GameCustomization.MoreSettingsButton) },
-                new[] { typeof(GameCustomization.LevelEmblem) }, new[] { typeof(UIEmblem) }, new[] { typeof(LoadingHandlerComponent) },
-                new[] { typeof(Roadmap.RoadmapController) }, new[] { typeof(MenuTitleVersion) }, new[] { typeof(Utilities.VersionText) },
-                new[] { typeof(UI.PrologOrDemoUIElement) },
-                new[] { typeof(SteamButtonAnimation) }, new[] { typeof(UI.MainMenu.DemoButtonsBlur) }, new[] { typeof(UI.MainMenu.JoinDiscordButton) },
-                new[] { typeof(UI.MainMenu.OpenLinkButton) }, new[] { typeof(UI.MainMenu.SteamOpenLinkButton) },
-                new[] { typeof(UnityEngine.EventSystems.EventSystem) }));
+            SceneManager.RegisterScene("Main", () =>
+            {
+                RenewTileStats();
+                Build(new[] { typeof(UI.EscMenu.MenuCanvas), typeof(UI.EscMenu.MenuPanelsHandler) },
+                    new[] { typeof(BaseMenuCanvas) }, new[] { typeof(TopBackgroundCanvas) }, new[] { typeof(UI.EscMenu.BackPanelCanvas) },
+                    new[] { typeof(Commands.MenuConsoleCommandsHandler) }, new[] { typeof(Gameplay.ServerConnection) },
+                    new[] { typeof(Earth.EarthManager) }, new[] { typeof(TilesGridController), typeof(MapTiler.TilerPlayableTilesController) },
+                    new[] { typeof(CitiesManager) }, new[] { typeof(MapSelector.DownloadedCitiesController) },
+                    new[] { typeof(GameCustomization.GameCustomizeController) }, new[] { typeof(FreeGamePanel) },
+                    new[] { typeof(UITools.CityFinderView), typeof(Menu.CityFinder.CityFinderController) }, new[] { typeof(MapSelector.DownloadedCitiesPanel) },
+                    new[] { typeof(SuggestedPanelController) }, new[] { typeof(GameCustomization.DifficultyLevel), typeof(GameCustomization.LevelBackground) },
+                    new[] { typeof(GameCustomization.NamesSettings) }, new[] { typeof(GameCustomization.StartMonthSettings) },
+                    new[] { typeof(GameCustomization.StoryEvents) }, new[] { typeof(GameCustomization.TutorialEvents) },
+                    new[] { typeof(GameCustomization.Emblem.Emblem) },
+                    new[] { typeof(UI.CreditsWindow) }, new[] { typeof(GameInput.CreditsKeyboardController) },
+                    new[] { typeof(Menu.CityFinder.CityFinderTip) }, new[] { typeof(UI.PlayFromCurrentLocation) }, new[] { typeof(TileSelectConfirmSender) },
+                    new[] { typeof(GameCustomization.MoreSettings) }, new[] { typeof(GameCustomization.MoreSettingsButton) },
+                    new[] { typeof(GameCustomization.LevelEmblem) }, new[] { typeof(UIEmblem) }, new[] { typeof(LoadingHandlerComponent) },
+                    new[] { typeof(Roadmap.RoadmapController) }, new[] { typeof(MenuTitleVersion) }, new[] { typeof(Utilities.VersionText) },
+                    new[] { typeof(UI.PrologOrDemoUIElement) },
+                    new[] { typeof(SteamButtonAnimation) }, new[] { typeof(UI.MainMenu.DemoButtonsBlur) }, new[] { typeof(UI.MainMenu.JoinDiscordButton) },
+                    new[] { typeof(UI.MainMenu.OpenLinkButton) }, new[] { typeof(UI.MainMenu.SteamOpenLinkButton) },
+                    new[] { typeof(UnityEngine.EventSystems.EventSystem) });
+            });
             // The game: its main camera, the pathfinder with its navmesh, the units' movement simulator, the dialogue panel,
             // map icons, achievements, tooltips, billboard stacks, the unit pointers' installer asset, the expedition
             // pathfinder, the path lines' installer asset, the version label, the UI's event system and, installed last as it
@@ -311,14 +315,13 @@ namespace Host
         /// downloads and checks with them, and the game takes them over (its map generation copies the stats and disposes
         /// them, its map reads the checked tiles).
         /// </summary>
-        private static void RenewTileStats(params Type[][] objects)
+        private static void RenewTileStats()
         {
             ProjectContext context = ProjectContext.Instance;
             Object.Destroy(Object.FindObjectOfType<MapTiler.TilesStatsManager>()?.gameObject);
             var stats = (MapTiler.TilesStatsManager)new Placeholders().Make(typeof(MapTiler.TilesStatsManager), true);
             context.Container.Rebind<MapTiler.TilesStatsManager>().FromInstance(Object.Instantiate(stats, context.transform));
             context.Container.Rebind<IslandAreaChecker>().AsSingle();
-            Build(objects);
         }
 
         /// <summary>Registers every config at its defaults and runs the project context.</summary>
