@@ -52,6 +52,8 @@ namespace Analytics
         private TransmissionManager _transmissionManager;
         private DialogueManager _dialogueManager;
         private ResearchController _researchController;
+        private GameOverController _gameOverController;
+        private SignalBus _signalBus;
 
         /// <summary>
         /// Event ID mapped to one container per start action of that event. Each container collects
@@ -145,12 +147,14 @@ namespace Analytics
                     .Union<SerializedStructureInfo>(SaveHandler.SaveData.BuildingsControllerSerialized.BuildingsMarkedForScavenge));
             }
 
+            _signalBus = signalBus;
             signalBus.Subscribe<StructureStateChangedSignal>(OnStructureStateChanged);
 
-            // This event is static. OnDestroy never unsubscribes from it, and the same holds for
-            // the other static events and the signal subscriptions below.
+            // This event is static. OnDestroy unsubscribes from it, and the same holds for the
+            // other static events and the signal subscriptions below.
             SquadsController.OnNewSquadSpawned += OnNewSquadSpawned;
 
+            _gameOverController = gameOverController;
             gameOverController.OnFail += OnFail;
 
             _eventsSystemController = eventsSystemController;
@@ -907,11 +911,44 @@ namespace Analytics
         }
 
         /// <summary>
-        /// Only instance events are unsubscribed here. The null checks cover a destroy that happens
-        /// before Init ran.
+        /// Static and instance events are unsubscribed here. The null checks cover a destroy that
+        /// happens before Init ran.
         /// </summary>
         private void OnDestroy()
         {
+            SquadsController.OnNewSquadSpawned -= OnNewSquadSpawned;
+            EventsSystemController.OnMissionComplete -= OnMissionComplete;
+            EventsSystemController.OnEventAppeared -= OnEventAppeared;
+            EventsSystemController.OnEventEnded -= SendOnEventEnded;
+
+            if (_signalBus != null)
+            {
+                _signalBus.Unsubscribe<StructureStateChangedSignal>(OnStructureStateChanged);
+                _signalBus.Unsubscribe<GroupDiedSignal>(OnGroupDied);
+            }
+
+            if (_gameOverController != null)
+            {
+                _gameOverController.OnFail -= OnFail;
+            }
+
+            if (_dialogueManager != null)
+            {
+                _dialogueManager.OnPlayLine -= OnDialougeLinePlay;
+                _dialogueManager.OnLinePlayed -= OnDialougeLinePlayed;
+            }
+
+            if (_eventsSystemController != null)
+            {
+                _eventsSystemController.MissionStart -= OnMissionStart;
+                _eventsSystemController.ActionRun -= OnActionRun;
+            }
+
+            if (_transmissionManager != null)
+            {
+                _transmissionManager.TransmissionStarted -= OnTransmissionStarted;
+            }
+
             if (_timeController != null)
             {
                 _timeController.OnDayChanged -= SendDailyStats;
