@@ -93,7 +93,7 @@ public class AnalyticsHandler: MonoBehaviour
     {
         _instance = this;
         
-        _amplitudeAnalytics.Init();
+        if (_amplitudeAnalytics != null) _amplitudeAnalytics.Init();
         
         InitUnityAnalytics();
 
