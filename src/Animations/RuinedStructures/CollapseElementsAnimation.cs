@@ -51,9 +51,9 @@ namespace Animations.RuinedStructures
 
         public void ClearAnimation()
         {
-            // Destroyed stays true here, unlike a reset. Any hide tween is killed, so the object
+            // Destroyed is cleared here so a later collapse plays again. Any hide tween is killed, so the object
             // stops wherever it is.
-            animator.SetBool(DestroyedId, true);
+            animator.SetBool(DestroyedId, false);
             transform.DOKill();
 
             for (int i = 0; i < dustParticle.Count; i++)
