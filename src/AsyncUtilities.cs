@@ -19,7 +19,7 @@ public static class AsyncUtilities
             }
         }
 
-        // Decoded as ASCII, so bytes above 127 do not come through as their original characters.
-        return Encoding.ASCII.GetString(result);
+        // Decoded as UTF-8, so non-ASCII characters come through as their original characters.
+        return Encoding.UTF8.GetString(result);
     }
 }
