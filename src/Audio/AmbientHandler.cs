@@ -70,8 +70,8 @@ namespace Audio
         public void Start()
         {
             TimeController.OnTimeOfDayChanged += FadeTimeOfDayAmbient;
-            // The camera and time controller must already exist by Start; only the time-of-day
-            // handler is unsubscribed in OnDestroy.
+            // The camera and time controller must already exist by Start; all three handlers are
+            // unsubscribed in OnDestroy.
             GameCamera.Active.OnZoomChange += HandleDistanceAmbient;
             GameInitializer.OnGameStart += PlayBaseAmbient;
             
@@ -113,6 +113,9 @@ namespace Audio
         private void OnDestroy()
         {
             TimeController.OnTimeOfDayChanged -= FadeTimeOfDayAmbient;
+            GameInitializer.OnGameStart -= PlayBaseAmbient;
+            if (GameCamera.Active != null)
+                GameCamera.Active.OnZoomChange -= HandleDistanceAmbient;
             FmodHelper.StopAndRelease(_ambientDayNightEvent, STOP_MODE.IMMEDIATE);
             FmodHelper.StopAndRelease(_generalAmbientEvent, STOP_MODE.IMMEDIATE);
         }
