@@ -103,8 +103,7 @@ namespace Audio
 
         private void Start()
         {
-            // CheckGenericClips indexes the "generic" entry directly, so generic lookups throw
-            // until this load has finished.
+            // CheckGenericClips finds no generic clips until this load has finished.
             StartCoroutine(Load(GenericLabel, null));
 
             AudioSourcePooler = new ComponentObjectPooler<AudioSource>(AudioSourcePoolSize);
@@ -169,6 +168,7 @@ namespace Audio
             bricksAreaWorkPlayer.Pause();
             buildWorkPlayer.Pause();
             deconstructWorkPlayer.Pause();
+            deadaptationWorkPlayer.Pause();
             weatherAudioPlayer.Pause();
         }
 
@@ -179,6 +179,7 @@ namespace Audio
             bricksAreaWorkPlayer.Unpause();
             buildWorkPlayer.Unpause();
             deconstructWorkPlayer.Unpause();
+            deadaptationWorkPlayer.Unpause();
             weatherAudioPlayer.Unpause();
         }
 
@@ -230,7 +231,8 @@ namespace Audio
             // Random.Range with int bounds excludes the upper bound, so this picks variant 1, 2 or
             // 3. For example, "yes" becomes "yes_2".
             var genericId = $"{id}_{Random.Range(1, 4)}";
-            var genericClips = _loadedTransmissions[GenericLabel];
+            if (!_loadedTransmissions.TryGetValue(GenericLabel, out var genericClips))
+                return null;
             foreach (var clip in genericClips)
             {
                 if (clip.name == genericId)
