@@ -25,6 +25,7 @@ namespace Audio
 
         private EventInstance _rvoiceEvent;
         private EVENT_CALLBACK _rvoiceCallback;
+        private static FmodRvoicePlayer _activePlayer;
         
         private const string Path = "event:/Transmissions/Rvoice";
         private const int HowManySoundsForRvoice = 5;
@@ -36,6 +37,7 @@ namespace Audio
         public void Init(RadioMessages radioMessages, CoroutineRunner coroutineRunner)
         {
             _radioMessages = radioMessages;
+            _activePlayer = this;
             
             // The delegate is kept in a field so the native callback still has a live reference
             // and is not garbage collected.
@@ -93,7 +95,7 @@ namespace Audio
         }
 
         [AOT.MonoPInvokeCallback(typeof(EVENT_CALLBACK))]
-        private RESULT DialogueEventCallback(EVENT_CALLBACK_TYPE type, IntPtr instancePtr, IntPtr parameterPtr)
+        private static RESULT DialogueEventCallback(EVENT_CALLBACK_TYPE type, IntPtr instancePtr, IntPtr parameterPtr)
         {
             // Runs on FMOD's callback thread. User data holds a GCHandle to the file name or sound
             // id set by PlayFromAudioTable.
@@ -135,7 +137,7 @@ namespace Audio
                     {
                         // Throws if the id was never loaded. This branch is reached for every
                         // callback type except DESTROYED and CREATE_PROGRAMMER_SOUND.
-                        var fmodSound = _rvoiceSoundsDict[fileName];
+                        var fmodSound = _activePlayer._rvoiceSoundsDict[fileName];
                         parameter.sound = fmodSound.Sound.handle;
                         parameter.subsoundIndex = fmodSound.SubSoundIndex;
                         Marshal.StructureToPtr(parameter, parameterPtr, false);
