@@ -326,12 +326,17 @@ namespace Audio
                 }
 
                 audioClip = asyncLoad.Result;
-                // The handle is released right after the result is read, while the clip is still
-                // about to play.
+                // The handle is released once the clip has had time to play.
+                if (audioClip != null)
+                {
+                    PlaySfxAudio(audioClip);
+                    yield return new WaitForSecondsRealtime(audioClip.length);
+                }
                 if (asyncLoad.IsValid())
                 {
                     Addressables.Release(asyncLoad);
                 }
+                yield break;
             }
             else
             {
