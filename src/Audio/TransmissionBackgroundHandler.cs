@@ -30,7 +30,7 @@ namespace Audio {
                 RefillQueue();
             }
             
-            return _backgroundClipsQueue.Dequeue();
+            return _backgroundClipsQueue.Count > 0 ? _backgroundClipsQueue.Dequeue() : null;
         }
 
         private void RefillQueue() {
