@@ -95,7 +95,7 @@ namespace Audio {
         private float VelocityToPitch(float currentVelocity) {
             var pitch = (_vehiclesConfig.maxEnginePitch - _vehiclesConfig.minEnginePitch) / 
                         ((_vehicleMaxVelocity - parkingVelocity) / _vehiclesConfig.gearsNumber) * 
-                        ((currentVelocity * .99f - parkingVelocity) % ((_vehicleMaxVelocity - parkingVelocity) 
+                        (Mathf.Max(0f, currentVelocity * .99f - parkingVelocity) % ((_vehicleMaxVelocity - parkingVelocity) 
                          / _vehiclesConfig.gearsNumber)) + _vehiclesConfig.minEnginePitch;
             return pitch;
         }
@@ -146,6 +146,7 @@ namespace Audio {
                 yield return null;
             }
 
+            time = 0f;
             audioSource.PlayOneShot(SoundEffectsHandler.VehicleDoorClose);
             while (time < SoundEffectsHandler.VehicleDoorClose.length) {
                 time += TimeController.GameplayDeltaTime;
