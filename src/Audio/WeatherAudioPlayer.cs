@@ -211,17 +211,27 @@ namespace Audio
                     // The lerp starts from the previous value, and the previous value is updated
                     // at once, so a second change during the fade starts from the new target, not
                     // from the value currently heard.
-                    StartCoroutine(LerpWeatherAudioParamCor(_rainEvent, RainParam, 
+                    if (_currentRainCor != null)
+                    {
+                        StopCoroutine(_currentRainCor);
+                    }
+                    _currentRainCor = LerpWeatherAudioParamCor(_rainEvent, RainParam, 
                         _previousRainIntensity,
-                        rainIntensity / _maxRain));
+                        rainIntensity / _maxRain);
+                    StartCoroutine(_currentRainCor);
                     _previousRainIntensity = rainIntensity / _maxRain;
                     _rainEvent.start();
                 }
                 else if (_previousRainIntensity > 0)
                 {
-                    StartCoroutine(LerpWeatherAudioParamCor(_rainEvent, RainParam, 
+                    if (_currentRainCor != null)
+                    {
+                        StopCoroutine(_currentRainCor);
+                    }
+                    _currentRainCor = LerpWeatherAudioParamCor(_rainEvent, RainParam, 
                         _previousRainIntensity,
-                        0));
+                        0);
+                    StartCoroutine(_currentRainCor);
                     _previousRainIntensity = 0;
                 }
                 return;
@@ -268,17 +278,27 @@ namespace Audio
             {
                 if (isWindy)
                 {
-                    StartCoroutine(LerpWeatherAudioParamCor(_windEvent, WindParam, 
+                    if (_currentWindCor != null)
+                    {
+                        StopCoroutine(_currentWindCor);
+                    }
+                    _currentWindCor = LerpWeatherAudioParamCor(_windEvent, WindParam, 
                         _previousWindIntensity,
-                        windIntensity / _maxWind));
+                        windIntensity / _maxWind);
+                    StartCoroutine(_currentWindCor);
                     _previousWindIntensity = windIntensity / _maxWind;
                     _windEvent.start();
                 }
                 else if (_previousWindIntensity > 0)
                 {
-                    StartCoroutine(LerpWeatherAudioParamCor(_windEvent, WindParam, 
+                    if (_currentWindCor != null)
+                    {
+                        StopCoroutine(_currentWindCor);
+                    }
+                    _currentWindCor = LerpWeatherAudioParamCor(_windEvent, WindParam, 
                         _previousWindIntensity,
-                        0));
+                        0);
+                    StartCoroutine(_currentWindCor);
                     _previousWindIntensity = 0;
                 }
                 return;
