@@ -230,6 +230,7 @@ public class BugReportWindow : MenuPanel
 
                 // Not awaited; RunSendingReport polls _finishedLoadingMapDataFiles until this
                 // finishes.
+                _finishedLoadingMapDataFiles = false;
                 Task.Run(() => LoadMapDataFiles(mapDataFilePaths));
             }
         }
