@@ -12,6 +12,7 @@ namespace Cameras
 
         public override void OnUnselect()
         {
+            _isSelected = false;
             if (!Structure.IsDone)
                 return;
             
