@@ -45,8 +45,8 @@ public class CitiesManager : MonoBehaviour
 	{
 		CitySuggestion[] citySuggestions = await _cityFinder.FindCityAsync(cityName, Language.LEManager.Instance._currentLaungage.Id, _unityCancellationTokenSource);
 
-		// Only the first suggestion is passed on; the result must contain at least one.
-		onFindCity(citySuggestions[0]);
+		// Only the first suggestion is passed on; an empty result passes the default value.
+		onFindCity(citySuggestions.Length > 0 ? citySuggestions[0] : default);
 	}
 
 	public void GetCityDataAsync(GoogleGeoTileCoordinate tileCoord, System.Action<TileCitySuggestion[]> onFind)
