@@ -247,7 +247,7 @@ public class ColorSwitcher : MonoBehaviour
             SetRawNightValue(1f - step);
         }
         else if (hour > _sunsetLerpHourEnd &&
-                 hour < Controllers.Time.TimeController.SunsetHour + _landAppearanceChangeTime - 1f)
+                 hour < Controllers.Time.TimeController.SunsetHour + _landAppearanceChangeTime)
         {
             // Takes away the part of the sunset window already past SunsetHour so the step is
             // measured from _sunsetLerpHourEnd.
