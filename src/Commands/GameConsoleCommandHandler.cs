@@ -591,7 +591,7 @@ namespace Commands
             var geoPos = new MapOperator.Runtime.Geography.Coordinates.GeoCoordinate(new Longitude(lon), new Latitude(lat));
             // Latitude and longitude go through Web Mercator meters, then map space, and the XZ
             // components become the spawn position.
-            return SpawnSquadAt(_map.Mapper.ToUnitySpace(MercatorGrid.LatLonToMeters(geoPos)).ToVector2XZ(),
+            return SpawnSquadAt(_map.Mapper.ToUnitySpace(MercatorGrid.LatLonToMeters(geoPos)).ToVector2XZ().ToVector3XZ(),
                 4, vehicleType);
         }
         
@@ -1940,12 +1940,14 @@ namespace Commands
                 // A shortfall is filled from the full worker list by index. Those workers are
                 // unassigned from their jobs before conversion.
                 var leftAmount = amount - workers.Count;
-                var y = Mathf.Min(leftAmount, _workersController.Workers.Count);
-                for (int i = 0; i < y; i++)
+                for (int i = 0; i < _workersController.Workers.Count && leftAmount > 0; i++)
                 {
                     var worker = _workersController.Workers[i];
+                    if (workers.Contains(worker))
+                        continue;
                     worker.WorkModule.UnassignWork(true);
                     workers.Add(worker);
+                    leftAmount--;
                 }
             }
 
