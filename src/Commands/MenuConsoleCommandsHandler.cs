@@ -285,6 +285,7 @@ namespace Commands
                 }
             }
             var graphicTileBuilder = new TileTextureProvider.Builder(graphicTileParameters, dispatcher);
+            var tilerGraphicTileBuilder = new TileTextureProvider.Builder(tilerGraphicsTileParameters, dispatcher);
 
             // Download graphic tile
             foreach (GoogleTile googleTile in tilesToDownload)
@@ -295,7 +296,7 @@ namespace Commands
             // Download tile for tiler
             foreach (GoogleTile googleTile in tilerTiles)
             {
-                tasks.Add(graphicTileBuilder.Build(googleTile).GetResultAsync(cancellationTokenSource.Token));
+                tasks.Add(tilerGraphicTileBuilder.Build(googleTile).GetResultAsync(cancellationTokenSource.Token));
             }
 
             await Task.WhenAll(tasks);
