@@ -376,8 +376,8 @@ namespace Controllers
 
             BuildingRemoved?.Invoke(building);
 
-            // A removed building leaves the in-progress list only through BuildingAdapted, so it
-            // may stay there.
+            // A removed building also leaves the in-progress list here.
+            AdaptingInProgressBuildingsList.Remove(building);
             if (building.IsAdapting || building.IsDone)
             {
                 OnAdaptedBuildingAbandon(building);
@@ -542,10 +542,11 @@ namespace Controllers
         {
             _signalBus.Fire<ClearAllSelectedObjectsSignal>();
             AdaptCursor.SetObjectToAdapt(buildingDraft);
-            // The deselect callback is attached only when the cursor is newly selected, so
-            // repeated calls do not stack handlers.
+            // The deselect callback is attached only when the cursor is newly selected, and one
+            // left from an earlier call is removed first, so repeated calls do not stack handlers.
             if (!GameInput.CursorsManager.IsCursorSelected(AdaptCursor))
             {
+                AdaptCursor.OnDeselect -= OnCursorDeselected;
                 if (OnCursorDeselected != null)
                     AdaptCursor.OnDeselect += OnCursorDeselected;
                 GameInput.CursorsManager.SelectCursor(AdaptCursor, true);
