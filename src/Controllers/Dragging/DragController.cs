@@ -75,13 +75,15 @@ namespace Controllers.Dragging
         }
 
         /// <summary>
-        /// Cancel leaves IsDragging true, so a later HandleDragEnd still runs. The cursor and panel
-        /// subscriptions are not removed here.
+        /// Cancel clears IsDragging, so a later HandleDragEnd does nothing. The cursor and panel
+        /// subscriptions are removed here.
         /// </summary>
         private void CancelDrag()
         {
             if (IsDragging == false)
                 return;
+            IsDragging = false;
+            RemoveCancelHooks();
             _dragCanvas.DisableDragImage();
             CursorsManager.SetDragState(false);
             UnblockItemsRefill();
@@ -90,6 +92,9 @@ namespace Controllers.Dragging
 
         public void HandleDragEnd()
         {
+            if (IsDragging == false)
+                return;
+            RemoveCancelHooks();
             // Hover results are read before the drag image is hidden.
             List<RaycastResult> hoveredResults = GetHoveredObjects();
             _dragCanvas.DisableDragImage();
@@ -99,6 +104,16 @@ namespace Controllers.Dragging
             _dragStrategyApplier.UseDragStrategy(_currentDragData, hoveredResults);
             IsDragging = false;
             UnblockItemsRefill();
+        }
+
+        private void RemoveCancelHooks()
+        {
+            if (_currentCursor != null)
+            {
+                _currentCursor.OnReleaseSecondary -= CancelDrag;
+                _currentCursor.OnDeselect -= CancelDrag;
+            }
+            _infoPanelController.OnCloseOrHidePanel -= HandleClosePanel;
         }
 
         private List<RaycastResult> GetHoveredObjects()
