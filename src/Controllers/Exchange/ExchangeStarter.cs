@@ -87,6 +87,7 @@ namespace Controllers.Exchange
 			_moveOrder.OnCompleted -= HandleMoveOrderComplete;
 			_moveOrder.OnCanceled -= HandleMoveOrderFailed;
 			_moveOrder.OnFailed -= HandleMoveOrderFailed;
+			SquadInExchange.OnClickedForExchange -= HandleClickedForExchange;
 			SquadInExchange.PlayerGroupStatusHandler.SetReadyForExchangeState(false);
 			OnExchangeStarterInterrupt?.Invoke(this);
 		}
