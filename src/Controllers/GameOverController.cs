@@ -50,6 +50,7 @@ namespace Controllers
         private const float DelayTime = 7f;
         private WaitForSeconds _endGamePanelShowDelay;
         private FailReason _currentFailReason;
+        private bool _isGameOver;
         private readonly WorkersRadio _workersRadio;
 
         public GameOverController(
@@ -169,6 +170,11 @@ namespace Controllers
 
         private void PlayEndgameSequence(FailReason failReason)
         {
+            if (_isGameOver)
+            {
+                return;
+            }
+            _isGameOver = true;
             _currentFailReason = failReason;
 
             // Events, panels, transmissions and input are shut down first, so nothing new starts
