@@ -204,7 +204,12 @@ namespace Controllers
                 }
             }
 
-            // If no panel of that type exists, null is passed on to ShowPanel.
+            // If no panel of that type exists, nothing is shown and null is returned.
+            if (panelPrefab == null)
+            {
+                return null;
+            }
+
             ShowPanel(panelPrefab, structure, transformToCenterCam, showFirstInfoPanel);
             return panelPrefab;
         }
