@@ -55,6 +55,7 @@ namespace Controllers
 
         public void Dispose()
         {
+            GameInitializer.OnGameStart -= StartGameplayMusic;
             TimeController.OnTimeOfDayChanged   -= HandleTimeOfDayChanged;
             _fightTensionTimer.OnTensionUpdated   -= HandleFightTensionUpdated;
             _enemyVisibilityCounter.OnVisibleEnemiesCountChanged -= HandleHordeVisibilityCountChanged;
