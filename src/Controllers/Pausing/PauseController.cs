@@ -105,8 +105,8 @@ namespace Controllers.Pausing
 				_appliedPauses.Pop();
 				_popupPauseLayer.RevertPause();
 				// Gameplay was applied implicitly by the popup, so it is reverted here unless it
-				// was pushed on its own.
-				if (!_appliedPauses.Contains(_gameplayPauseLayer))
+				// was pushed on its own or another popup is still open.
+				if (!_appliedPauses.Contains(_gameplayPauseLayer) && !_appliedPauses.Contains(_popupPauseLayer))
 				{
 					_gameplayPauseLayer.RevertPause();
 				}
