@@ -51,7 +51,7 @@ namespace Controllers
 
         private void PlayVelraVanLogo()
         {
-            videoController.Play("VelraVan_logo", Finished, null, false);
+            videoController.Play("VelraVan_logo", () => Finished?.Invoke(), null, false);
         }
     }
 }
