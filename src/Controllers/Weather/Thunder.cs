@@ -62,6 +62,7 @@ namespace Controllers.Weather
         {
             float elapsedTime = 0f;
             float thunderIntensity = 0;
+            bool thunderStarted = false;
 
             while (elapsedTime < thunderTime)
             {
@@ -83,10 +84,11 @@ namespace Controllers.Weather
 
                 if (_thunderProgress > 0.5f)
                 {
-                    // Intensity is zero only on the first frame past the midpoint, so light and
-                    // sound start exactly once per strike; this relies on the reset at the end.
-                    if (thunderLight.intensity == 0)
+                    // Light and sound start only on the first frame past the midpoint, so they
+                    // fire exactly once per strike.
+                    if (!thunderStarted)
                     {
+                        thunderStarted = true;
                         thunderLight.intensity = 1;
                         if (FmodHelper.UnityAudioDisabled)
                         {
@@ -126,7 +128,7 @@ namespace Controllers.Weather
                 yield return null;
             }
 
-            // Resets the light to zero so the next strike's midpoint check fires again.
+            // Resets the light to zero so it stays off between strikes.
             thunderLight.intensity = 0;
             SetThunderOpacity(0);
         }
