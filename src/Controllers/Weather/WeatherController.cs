@@ -697,7 +697,7 @@ namespace Controllers.Weather
         private void HourChangedManually()
         {
             // Rewinding to before sunrise rebuilds the forecast from the previous day, applies its
-            // night, then drops that day so index 0 is the current day again.
+            // night, and keeps that day at index 0 so the next sunrise moves it to history.
             if (TimeController.Hour < TimeController.SunriseHour)
             {
                 _weatherForecast.Clear();
@@ -705,7 +705,6 @@ namespace Controllers.Weather
                 
                 SetWeatherImmediately(_weatherForecast[1]);
                 
-                _weatherForecast.RemoveRange(0, 2);
             }
             
             if (TimeController.Hour > TimeController.SunriseHour && TimeController.Hour < TimeController.SunsetHour)
@@ -860,7 +859,7 @@ namespace Controllers.Weather
                     var yearsToGenerate = daysToGenerate / 24 + 1;
                     for (var i = 0; i < yearsToGenerate; i++)
                     {
-                        var fromDayIndex = day - 1 + _weatherForecast.Count / 2 + i * 12;
+                        var fromDayIndex = _currentDay - 1 + _weatherForecast.Count / 2 + i * 12;
                         GenerateYearForecast(fromDayIndex);
                     }
                 }
