@@ -1025,7 +1025,7 @@ namespace Controllers.Weather
             // Precipitation needs both enough rate and real cloud cover; snow versus rain is
             // decided by temperature above 0.
             if (newWeatherState.precipitation > _minPrecipitation &&
-                newWeatherState.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                newWeatherState.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
             {
                 if (newWeatherState.temperature > 0)
                 {
@@ -1354,7 +1354,7 @@ namespace Controllers.Weather
                 // Below freezing snow only builds with real precipitation; otherwise the existing
                 // cover stays and wetness clears.
                 if (targetWeather.precipitation >= _minPrecipitation &&
-                    targetWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                    targetWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                 {
                     targetIceSheet = _maxIceSheet;
                 }
@@ -1368,7 +1368,7 @@ namespace Controllers.Weather
             else
             {
                 if (targetWeather.precipitation >= _minPrecipitation &&
-                    targetWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                    targetWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                 {
                     targetWet = _maxWetness;
                 }
@@ -1429,7 +1429,7 @@ namespace Controllers.Weather
             else
             {
                 currentRain = (currentWeather.precipitation >= _minPrecipitation &&
-                               currentWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                               currentWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                     ? currentWeather.precipitation
                     : _emptyIceSheet;
                 if (currentWeather.IsMegaStorm())
@@ -1450,7 +1450,7 @@ namespace Controllers.Weather
             else
             {
                 targetRain = (targetWeather.precipitation >= _minPrecipitation &&
-                              targetWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                              targetWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                     ? targetWeather.precipitation
                     : _emptyIceSheet;
                 if (targetWeather.IsMegaStorm())
@@ -1469,7 +1469,7 @@ namespace Controllers.Weather
             if (currentWeather.temperature <= 0)
             {
                 currentSnow = (currentWeather.precipitation >= _minPrecipitation &&
-                               currentWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                               currentWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                     ? currentWeather.precipitation
                     : _emptyIceSheet;
             }
@@ -1481,7 +1481,7 @@ namespace Controllers.Weather
             if (targetWeather.temperature <= 0)
             {
                 targetSnow = (targetWeather.precipitation >= _minPrecipitation &&
-                              targetWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                              targetWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                     ? targetWeather.precipitation
                     : _emptyIceSheet;
             }

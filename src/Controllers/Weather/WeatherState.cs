@@ -40,13 +40,13 @@ namespace Controllers.Weather
         public bool IsRaining()
         {
             return precipitation > WeatherConfig.minPrecipitation && temperature > 0 &&
-                   clouds > WeatherConfig.clearSkyCoverageThreshold;
+                   clouds / 100f > WeatherConfig.clearSkyCoverageThreshold;
         }
 
         public bool IsSnowing()
         {
             return precipitation > WeatherConfig.minPrecipitation && temperature <= 0 &&
-                   clouds > WeatherConfig.clearSkyCoverageThreshold;
+                   clouds / 100f > WeatherConfig.clearSkyCoverageThreshold;
         }
 
         public bool IsSuperMoon()
@@ -99,9 +99,9 @@ namespace Controllers.Weather
 
         public void AddRain()
         {
-            // Picks clouds between the threshold and 1, in the same fraction scale that
-            // IsSuperMoon and IsMegaStorm use.
-            clouds = UnityEngine.Random.Range(WeatherConfig.clearSkyCoverageThreshold, 1f);
+            // Picks clouds between the threshold and 100, scaling the fraction threshold that
+            // IsSuperMoon and IsMegaStorm use to the 0-100 range clouds are stored in.
+            clouds = UnityEngine.Random.Range(WeatherConfig.clearSkyCoverageThreshold * 100f, 100f);
             precipitation = UnityEngine.Random.Range(WeatherConfig.minPrecipitation, WeatherConfig.rainThreshold4Lightning);
         }
 
