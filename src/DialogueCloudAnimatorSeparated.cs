@@ -84,12 +84,13 @@ public class DialogueCloudAnimatorSeparated : DialogueCloudAnimator
         // Raised before any tween so listeners react at the very start.
         OnCloudStartShow?.Invoke();
      
-        // Kills running fades so a hide still in progress cannot fight the new show. Move tweens
-        // are not killed here.
+        // Kills running fades and moves so a hide still in progress cannot fight the new show.
         triangleImage.DOKill();
         outlineImage.DOKill();
         backgroundImage.DOKill();
         cloudText.DOKill();
+        content.DOKill();
+        triangle.DOKill();
         
         // Content must be active before fading, or the tweens would run on a hidden object.
         content.gameObject.SetActive(true);
