@@ -53,6 +53,7 @@ public class DialogueCloudPortraitAnimator : DialogueCloudAnimator
    {
       OnCloudStartShow?.Invoke();
       
+      canvasGroup.DOKill();
       canvasGroup.DOFade(1f, StartFadeTime);
       _rectTransform.DOAnchorPosY(endShowingYPos, StartPosTime);
       blockArea.gameObject.SetActive(true);
@@ -61,6 +62,7 @@ public class DialogueCloudPortraitAnimator : DialogueCloudAnimator
    public override void PlayHideAnim()
    {
        // Hide finishes when the 0.25 s fade ends, before the 0.6 s slide back does.
+       canvasGroup.DOKill();
        canvasGroup.DOFade(0, EndFadeTime).OnComplete(() =>
        {
            OnCloudFinishHide?.Invoke();
