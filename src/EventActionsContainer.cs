@@ -12,8 +12,8 @@ public class EventActionsContainer
     }
 
     /// <summary>
-    /// Types other than the three listed return false. StartTransmission ignores the stored type
-    /// and matches any id that contains transmissionId, so a stored "t_10" matches "t_1".
+    /// Types other than the three listed return false. Each type matches only a stored action
+    /// of the same type with an equal id.
     /// </summary>
     public bool ContainsActionInvoker(ActionDraft actionDraft)
     {
@@ -24,7 +24,7 @@ public class EventActionsContainer
                 hasSame = actionDrafts.Exists(ad => ad.ActionType == actionDraft.actionType && ad.ActionToRunId == actionDraft.missionId);
                 break;
             case ActionType.StartTransmission:
-                hasSame = actionDrafts.Exists(ad => ad.ActionToRunId.Contains(actionDraft.transmissionId));
+                hasSame = actionDrafts.Exists(ad => ad.ActionType == actionDraft.actionType && ad.ActionToRunId == actionDraft.transmissionId);
                 break;
             case ActionType.StartTimerForAction:
                 hasSame = actionDrafts.Exists(ad => ad.ActionType == actionDraft.actionType && ad.ActionToRunId == actionDraft.actionToRunId);
@@ -72,8 +72,7 @@ public class EventActionsContainer
 
         public EventActionData(string actionToRunId, ActionType actionType)
         {
-            // Ids are never null, so the Contains call in ContainsActionInvoker cannot throw on
-            // stored data.
+            // Ids are never null.
             ActionToRunId = actionToRunId ?? throw new ArgumentNullException(nameof(actionToRunId));
             ActionType = actionType;
         }
