@@ -75,11 +75,15 @@ namespace EventsSystem
             ResearchController.OnResearchCompletedId -= OnResearchCompletedId;
             Group.OnVehicleSpotted -= OnVehicleSpotted;
             Group.OnPlayerGroupArrivedToMarkerId -= PlayerGroupArrivedToMarkerId;
+            _signalBus.TryUnsubscribe<GroupBecameViableSignal>(GroupBecameVisible);
+            _signalBus.TryUnsubscribe<CharacterInsideUpdatedSignal>(CharacterInsideUpdate);
+            _signalBus.TryUnsubscribe<GroupAttackedSignal>(RunTriggerBySignal);
 
             Building.OnSquadEnterAbandonedBuilding -= OnScavengeStartedTrigger;
             Building.OnScavengeProgressUpdate -= OnScavengeProgressUpdate;
             Building.OnResourceFoundInBuilding -= OnResourceFoundInBuilding;
 
+            _signalBus.TryUnsubscribe<GroupDiedSignal>(OnGroupDied);
             Group.OnGroupExitEnterable -= OnGroupExitEnterable;
 
             PartialAdaptCursor.OnStartFullAdaptBigBuildingByOneClick -= HandleStartFullAdaptBigBuilding;
@@ -115,20 +119,25 @@ namespace EventsSystem
             // the group last visited and every group still inside is the player's.
             if (group.Fraction == Fraction.Infected && IsGroupTypeRemovedFromEnterable(lastVisitedBuilding, group.Fraction))
             {
+                bool onlyPlayerGroupsInside = true;
                 foreach (IGroup visitorsGroup in lastVisitedBuilding.GroupsInside)
                 {
                     if (visitorsGroup.Fraction != Fraction.Player)
                     {
-                        return;
+                        onlyPlayerGroupsInside = false;
+                        break;
                     }
                 }
 
                 var triggerType = TriggerType.AllHordesKilledInEnterable;
 
-                foreach (var eventDraft in GetEventsWithTriggerType(triggerType))
+                if (onlyPlayerGroupsInside)
                 {
-                    TriggerEvent triggerEvent = eventDraft.triggers.Find(x => x.triggerType == triggerType);
-                    RunEventByTrigger(eventDraft, triggerEvent, lastVisitedBuilding);
+                    foreach (var eventDraft in GetEventsWithTriggerType(triggerType))
+                    {
+                        TriggerEvent triggerEvent = eventDraft.triggers.Find(x => x.triggerType == triggerType);
+                        RunEventByTrigger(eventDraft, triggerEvent, lastVisitedBuilding);
+                    }
                 }
             }
 
@@ -139,8 +148,9 @@ namespace EventsSystem
                 foreach (TriggerEvent triggerEvent in eventDraft.triggers)
                 {
                     // An empty groupId matches any dead group.
-                    if (string.IsNullOrEmpty(triggerEvent.groupId) ||
-                        group.HasId(triggerEvent.groupId))
+                    if (triggerEvent.triggerType == triggerGroupDied &&
+                        (string.IsNullOrEmpty(triggerEvent.groupId) ||
+                        group.HasId(triggerEvent.groupId)))
                     {
                         RunEventByTrigger(eventDraft, triggerEvent, group, signal);
 
@@ -640,11 +650,14 @@ namespace EventsSystem
             System.Collections.Generic.List<EventDraft> events = GetEventsWithTriggerType(signal.TriggerType);
             foreach (EventDraft eventDraft in events)
             {
-                // All triggers of each found event run, even ones of other types, each gated only
-                // by its own success condition against the signal.
+                // Only the event's triggers of the signal's type run, each gated by its own
+                // success condition against the signal.
                 foreach (TriggerEvent triggerEvent in eventDraft.triggers)
                 {
-                    RunEventByTrigger(eventDraft, triggerEvent, signal.ObjectRelatedToMarker, signal);
+                    if (triggerEvent.triggerType == signal.TriggerType)
+                    {
+                        RunEventByTrigger(eventDraft, triggerEvent, signal.ObjectRelatedToMarker, signal);
+                    }
                 }
             }
         }
@@ -657,7 +670,10 @@ namespace EventsSystem
             {
                 foreach (TriggerEvent triggerEvent in eventDraft.triggers)
                 {
-                    RunEventByTrigger(eventDraft, triggerEvent, signal.Enterable, signal);
+                    if (triggerEvent.triggerType == TriggerType.CharactersInsideUpdated)
+                    {
+                        RunEventByTrigger(eventDraft, triggerEvent, signal.Enterable, signal);
+                    }
                 }
             }
         }
@@ -708,7 +724,7 @@ namespace EventsSystem
                                 for (int i = startIndexForFutureEvent; i < endIndexToCheckFutureEvent; i++)
                                 {
                                     
-                                    if (i < _weatherController.Forecast.Count)
+                                    if (i >= 0 && i < _weatherController.Forecast.Count)
                                     {
                                         _weatherList.Add(_weatherController.Forecast[i]);    
                                     }
