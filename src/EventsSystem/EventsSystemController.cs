@@ -274,14 +274,14 @@ namespace EventsSystem
                     StartAction(actionTimer.ActionToRunId);
 
                     // The started action may remove timers, including this one through
-                    // RemoveTimer. If the list shrank below this index, the entry is already gone
+                    // RemoveTimer. If this timer is no longer in the list, it is already gone
                     // and must not be removed again.
-                    if (activeTimers.Count - 1 < i)
+                    if (!activeTimers.Contains(actionTimer))
                     {
                         return;
                     }
 
-                    activeTimers.RemoveAt(i);
+                    activeTimers.Remove(actionTimer);
                     // At most one timer fires per frame; any other due timers fire on later
                     // frames.
                     return;
@@ -774,12 +774,12 @@ namespace EventsSystem
                         if (group.HasId(actionDraft.groupId))
                         {
                             _fractionAssigner.SetFraction(group, actionDraft.NewFraction);
-                        }
-                        // This check is outside the id match, so every immigrant group is accepted
-                        // when the flag is set, not only the group whose fraction was changed.
-                        if (group.Fraction == Fraction.Immigrants && actionDraft.acceptImmigrantsAtStart)
-                        {
-                            _immigrantsController.AcceptSpecificImmigrants(group);
+                            // Only the group whose fraction was changed is accepted when the flag
+                            // is set.
+                            if (group.Fraction == Fraction.Immigrants && actionDraft.acceptImmigrantsAtStart)
+                            {
+                                _immigrantsController.AcceptSpecificImmigrants(group);
+                            }
                         }
                     }
                     break;
@@ -1783,12 +1783,12 @@ namespace EventsSystem
         /// </summary>
         public void SetActive(bool activeState, bool saveInPrefs)
         {
+            Disabled = !activeState;
+
             if (activeState)
             {
                 Init();
             }
-
-            Disabled = !activeState;
 
             if (saveInPrefs)
             {
