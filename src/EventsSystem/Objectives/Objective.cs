@@ -411,8 +411,8 @@ namespace EventsSystem.Objectives
         }
 
         /// <summary>
-        /// Each produced part is checked. Unsubscribing more than once while the list is looped
-        /// over is harmless because TryUnsubscribe is used.
+        /// Each produced part is checked. The loop stops once a part reaches the required amount,
+        /// so Complete runs only once.
         /// </summary>
         private void OnProduceResources(ProduceResourcesSignal obj)
         {
@@ -421,6 +421,7 @@ namespace EventsSystem.Objectives
                 if (UpdateResourceObjectiveData(productionDataPart.type, productionDataPart.amount))
                 {
                     _signalBus.TryUnsubscribe<ProduceResourcesSignal>(OnProduceResources);
+                    break;
                 }
             }
         }
