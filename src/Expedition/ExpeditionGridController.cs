@@ -612,7 +612,13 @@ namespace Expedition
         {
             if(_zoomInCoroutine != null)
                 StopCoroutine(_zoomInCoroutine);
-            _zoomInCoroutine = StartCoroutine(ZoomIn());
+            _zoomInCoroutine = StartCoroutine(ZoomInAndNotify(actionOnEnd));
+        }
+
+        private IEnumerator ZoomInAndNotify(Action actionOnEnd)
+        {
+            yield return ZoomIn();
+            actionOnEnd?.Invoke();
         }
 
         private IEnumerator ZoomIn()
