@@ -150,8 +150,7 @@ namespace Expedition
         
         /// <summary>
         /// Walks the tile route toward the target and leaves the tiles at the first tile in the
-        /// zone, then hands the rest to A*. If no tile is in the zone, the callback is never
-        /// invoked.
+        /// zone, then hands the rest to A*. If no tile is in the zone, a failed path is returned.
         /// </summary>
         private void GetReturnFromExpeditionPath(UnityEngine.Vector3 from, UnityEngine.Vector3 to,PathFinder pathFinder, OnPathDelegate callback)
         {
@@ -165,9 +164,13 @@ namespace Expedition
                     continue;
                 var pathPoint = ExpeditionGrid.TileCoordToWorldPosition(conditionTile.TileCoords, true);
                 
-                // canGoThere is ignored here. If the zone tile is blocked the buffer stays empty
-                // and the next line throws.
+                // If the zone tile is blocked the buffer stays empty, so a failed path is returned.
                 GetPatchOnTiles(from, pathPoint, path, out var canGoThere);
+                if (!canGoThere)
+                {
+                    ReturnFailedPath(to, callback);
+                    return;
+                }
                 path[0] = from;
 
                 if (path.Count > 1)
@@ -177,14 +180,16 @@ namespace Expedition
                     path.RemoveAt(path.Count-1);
                 }
                 
-                // Only the first zone tile is used; the break stops the loop after it.
+                // Only the first zone tile is used; the return stops the loop after it.
                 pathFinder.StartPath(ClampPointToZone(path.GetLast()), to, p =>
                 {
                     p.vectorPath.InsertRange(0, path);
                     callback(p);
                 });
-                break;
+                return;
             }
+
+            ReturnFailedPath(to, callback);
         }
 
         /// <summary>
