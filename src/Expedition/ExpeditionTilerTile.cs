@@ -316,12 +316,12 @@ namespace Expedition
         }
         /// <summary>
         /// Hidden groups are revealed only when the entering character is a worker or belongs to a
-        /// player group. Any other character with no group would throw on the Fraction access.
+        /// player group. Any other character with no group reveals nothing.
         /// </summary>
         public void ShowHiddenGroups(ICharacter discoveredBy)
         {
         
-            if (!discoveredBy.IsWorker && discoveredBy.IGroup.Fraction != Fraction.Player)
+            if (!discoveredBy.IsWorker && (discoveredBy.IGroup == null || discoveredBy.IGroup.Fraction != Fraction.Player))
                 return;
         
             ShowHiddenGroups();

@@ -1810,7 +1810,7 @@ namespace Gameplay.Buildings
         public void ShowHiddenGroups(Character discoveredBy)
         {
             // Only workers and player-faction characters can reveal hidden groups.
-            if (!discoveredBy.IsWorker && discoveredBy.Group.Fraction != Fraction.Player)
+            if (!discoveredBy.IsWorker && (discoveredBy.Group == null || discoveredBy.Group.Fraction != Fraction.Player))
             {
                 return;
             }
