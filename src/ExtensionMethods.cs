@@ -9,9 +9,9 @@ internal static class DictionaryExtensions
     internal static bool ContainsKey<V>(this Dictionary<string, V> dictionary, string key,
         System.StringComparison stringComparison)
     {
-        // The result is negated, so this returns true when no key matches under the given
+        // Returns true when any key matches under the given
         // comparison.
-        return !dictionary.Any(d => string.Equals(d.Key.ToString(), key, stringComparison));
+        return dictionary.Any(d => string.Equals(d.Key.ToString(), key, stringComparison));
     }
 
     internal static V TryToGetValue<V>(this Dictionary<string, V> dictionary, string key,
