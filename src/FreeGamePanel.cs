@@ -51,6 +51,11 @@ public class FreeGamePanel : UIObject
     {
         if (!Activated) return;
 
+        if (ReInput.isReady && _player == null)
+        {
+            _player = ReInput.players.GetPlayer(PlayerId);
+        }
+
         // Checking isReady first keeps the null _player from being used while input is not ready.
         if(ReInput.isReady && _player.GetButtonDown("UICancel"))
         {
