@@ -229,6 +229,10 @@ namespace GameCustomization.Emblem
         private void Open()
         {
             _material.LoadMaterialUI(_tempMaterial, _customize.Emblem);
+            SetIconColor(_customize.Emblem.iconColorID);
+            SetBackgroundColor(_customize.Emblem.backgroundColorID);
+            SetIconShape(_customize.Emblem.iconID);
+            SetBackgroundShape(_customize.Emblem.backgroundID);
             panel.SetActive(true);
         }
     }
