@@ -263,6 +263,7 @@ public class GameManager : ExtendedMonoBehavior
     protected override void OnDestroy()
     {
         _signalBus.Unsubscribe<OnLoadSignal>(OnLoadSave);		
+        GameInitializer.OnGameStart -= OnGameStarted;
         _buildingsController.OnNoHq -= _gameOverController.HandleHqFallen;
         
         Group.ClearStaticEvents();
