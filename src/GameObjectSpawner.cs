@@ -39,7 +39,7 @@ public class GameObjectSpawner : MonoBehaviour
         {
             for (int j = 0; j > -columns; j--)
             {
-                var spawnPosition = new Vector3(j, 0, i);
+                var spawnPosition = transform.position + new Vector3(j, 0, i);
                 var instance = Instantiate(objectToSpawn, spawnPosition, Quaternion.identity, transform);
                 _spawnedInstances.Add(instance);
             }
