@@ -23,12 +23,12 @@ namespace Gameplay.Buildings
 
             // A priority of 1 or less always sorts after a higher priority, and higher priorities
             // among themselves sort only by distance.
-            if (other.Priority <= 1)
+            if (other.Priority <= 1 && Priority > 1)
             {
                 return -1;
             }
 
-            if (Priority <= 1)
+            if (Priority <= 1 && other.Priority > 1)
             {
                 return 1;
             }
