@@ -112,7 +112,7 @@ namespace Gameplay.GameResources
         {
             // Snaps tiny leftovers from float rounding to exact zero, which fires
             // OnChangeQuantity.
-            if (_quantity != 0 && _quantity >= 0 - Mathf.Epsilon && _quantity <= 0 + Mathf.Epsilon)
+            if (_quantity != 0 && _quantity >= 0 - Vector3.kEpsilon && _quantity <= 0 + Vector3.kEpsilon)
                 SetQuantity(0);
             return _quantity <= 0;
         }
