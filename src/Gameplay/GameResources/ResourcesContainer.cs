@@ -70,6 +70,7 @@ namespace Gameplay.GameResources
             foreach (ResourceID resourceID in otherContainer.Resources.Keys)
             {
                 _resources.Add(resourceID, 0);
+                _exchangedResources.Add(resourceID, 0);
                 if (!AddResource(resourceID, otherContainer.Resources[resourceID]))
                 {
                     return;
@@ -85,6 +86,7 @@ namespace Gameplay.GameResources
             foreach (ResourceID type in allowedResources)
             {
                 _resources.Add(type, 0);
+                _exchangedResources.Add(type, 0);
             }
             
             AssignCapacity(capacity);
@@ -126,7 +128,10 @@ namespace Gameplay.GameResources
         /// </summary>
         public float SpaceLeftFor(ResourceID resourceID)
         {
-            float quantityOnCurrentCrate = Resources[resourceID];
+            if (!_resources.TryGetValue(resourceID, out float quantityOnCurrentCrate))
+            {
+                return 0;
+            }
             return SpaceLeftInCrates + (Mathf.CeilToInt(quantityOnCurrentCrate) - quantityOnCurrentCrate);
         }
         
@@ -211,7 +216,7 @@ namespace Gameplay.GameResources
 
         public bool AddResource(ResourceID resourceID, float quantity)
         {
-            if (!HasEnoughSpace(resourceID, quantity))
+            if (!_resources.ContainsKey(resourceID) || !HasEnoughSpace(resourceID, quantity))
             {
                 return false;
             }
