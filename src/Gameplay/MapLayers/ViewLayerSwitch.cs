@@ -16,8 +16,9 @@ namespace Gameplay.MapLayers
 
         public void HideAllLayers(bool shouldRecordAsPreviousLayer = true)
         {
-            // Always records the current layers. The parameter is not used.
-            _previousLayers = ViewLayersController.ViewLayersData.GetCopy(_layersController.ViewLayerGroups);
+            // Records the current layers only when requested by the parameter.
+            if (shouldRecordAsPreviousLayer)
+                _previousLayers = ViewLayersController.ViewLayersData.GetCopy(_layersController.ViewLayerGroups);
             IgnoreLayerStates = true;
             
             _layersController.HideAllLayers();
