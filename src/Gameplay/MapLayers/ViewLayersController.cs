@@ -125,7 +125,11 @@ namespace Gameplay.MapLayers
             
             // Replaces the static reference, so anyone holding the old ViewLayersData object will
             // no longer see updates.
-            ViewLayersData = new ViewLayersData(lastViewLayerGroupStatuses);
+            ViewLayersData = new ViewLayersData(viewLayerGroups);
+            foreach (ViewLayerGroupStatus lastStatus in lastViewLayerGroupStatuses)
+            {
+                ViewLayersData.SetGroupLayerStatus(lastStatus.Id, lastStatus.status);
+            }
             
             OnLayersChange();
         }
