@@ -34,13 +34,13 @@ namespace Gameplay.ObjectFinder
                 yield break;
             }
             
-            Physics.OverlapBoxNonAlloc(rect.center.ToVector3XZ(), (rect.size * 0.5f).ToVector3XZ(), _colliders,
+            int count = Physics.OverlapBoxNonAlloc(rect.center.ToVector3XZ(), (rect.size * 0.5f).ToVector3XZ(), _colliders,
                 Quaternion.identity, _mask);
             
-            // Slots are cleared as they are read, so the null check ends each query. An enumerator
+            // Slots are cleared as they are read, and the hit count ends each query. An enumerator
             // abandoned midway leaves stale colliders, and concurrent enumerations share this
             // buffer.
-            for (int i = 0; i < _colliders.Length; i++)
+            for (int i = 0; i < count; i++)
             {
                 if (_colliders[i] == null)
                     break;
