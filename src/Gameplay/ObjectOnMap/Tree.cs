@@ -140,7 +140,7 @@ namespace Gameplay.ObjectOnMap
         }
 
         /// <summary>
-        /// Checks for blockers around the start pose. The box extents are the current scale plus
+        /// Checks for blockers around the start pose. The box extents are the start scale plus
         /// 0.2 on every axis, and the tree's own collider is ignored. For example, a scale of
         /// (1,1,1) gives extents of (1.2,1.2,1.2).
         /// </summary>
@@ -154,7 +154,7 @@ namespace Gameplay.ObjectOnMap
             var overlapColliders = pool.Spawn();
             var canRegrow = true;
             var objectsInNormalScale = Physics.OverlapBoxNonAlloc(StartPosition,
-                _cachedTransform.localScale + new Vector3(fitScaleBoxYOffset, fitScaleBoxYOffset, fitScaleBoxYOffset),
+                StartLocalScale + new Vector3(fitScaleBoxYOffset, fitScaleBoxYOffset, fitScaleBoxYOffset),
                 overlapColliders, StartRotation, _regrowBlockingLayer);
             
             for (int j = 0; j < objectsInNormalScale; j++)
