@@ -259,7 +259,7 @@ namespace Gameplay.ObjectsSearching
         }
 
         /// <summary>
-        /// SelectOption.First does not stop the loop, so it reports every match exactly like All.
+        /// SelectOption.First reports only the first match and stops the loop.
         /// </summary>
         private void FindBySelectOption(IReadOnlyList<ISearchableObject> objects, BaseObjectSearchSpecification searchSpecification, [CanBeNull] Action<ISearchableObject> onFoundAction, List<ISearchableObject> result)
         {
@@ -274,7 +274,7 @@ namespace Gameplay.ObjectsSearching
                     case SelectOption.First:
                         result?.Add(searchableObject);
                         onFoundAction?.Invoke(searchableObject);
-                        break;
+                        return;
                     case SelectOption.Random:
                         _matchingObjects.Add(searchableObject);
                         break;
