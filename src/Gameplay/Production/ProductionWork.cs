@@ -517,7 +517,12 @@ namespace Gameplay.Production
 
         public override bool HasProfit(ResourceID resourceID)
         {
-            // Reads _productionData directly, so calling this with no recipe throws.
+            // With no recipe there is no profit.
+            if (_productionData == null)
+            {
+                return false;
+            }
+
             foreach (var productionDataPart in _productionData.profit)
             {
                 if (resourceID == productionDataPart.type)
