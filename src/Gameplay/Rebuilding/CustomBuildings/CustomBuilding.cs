@@ -21,6 +21,7 @@ namespace Gameplay.Rebuilding.CustomBuildings
         private Quaternion rotation;
 
         private bool isSpawning;
+        private bool releasePendingSpawn;
         private CustomBuildingMonoBehaviour customBuildingMonoBehaviour;
         private Transform transform;
 
@@ -36,6 +37,7 @@ namespace Gameplay.Rebuilding.CustomBuildings
             // Guards against duplicate async instantiation before the first one completes.
             if (isSpawning)
             {
+                releasePendingSpawn = false;
                 return;
             }
             
@@ -46,6 +48,14 @@ namespace Gameplay.Rebuilding.CustomBuildings
 
         private void OnBuildingSpawned(AsyncOperationHandle<GameObject> obj)
         {
+            if (releasePendingSpawn)
+            {
+                releasePendingSpawn = false;
+                isSpawning = false;
+                Addressables.ReleaseInstance(obj.Result);
+                return;
+            }
+
             customBuildingMonoBehaviour = obj.Result.GetComponent<CustomBuildingMonoBehaviour>();
             transform = customBuildingMonoBehaviour.transform;
             isSpawning = false;
@@ -107,7 +117,14 @@ namespace Gameplay.Rebuilding.CustomBuildings
 
             if (placeObject == false)
             {
-                Despawn();
+                if (customBuildingMonoBehaviour != null)
+                {
+                    Despawn();
+                }
+                else if (isSpawning)
+                {
+                    releasePendingSpawn = true;
+                }
             }
         }
     }
