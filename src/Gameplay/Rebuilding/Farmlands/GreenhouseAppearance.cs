@@ -27,7 +27,8 @@ namespace Gameplay.Rebuilding.Farmlands
         {
             _materialPropertyBlock.SetFloat(Grow, progress);
             _meshRenderer.SetPropertyBlock(_materialPropertyBlock);
-            shadowMeshRenderer.SetPropertyBlock(_materialPropertyBlock);
+            if (shadowMeshRenderer != null)
+                shadowMeshRenderer.SetPropertyBlock(_materialPropertyBlock);
         }
 
         /// <summary>
@@ -69,7 +70,8 @@ namespace Gameplay.Rebuilding.Farmlands
 
             // Caches the starting shadow colour so MarkValid can restore it after MarkInvalid
             // turns it red.
-            _defaultShadowColor = shadowMeshRenderer.material.color;
+            if (shadowMeshRenderer != null)
+                _defaultShadowColor = shadowMeshRenderer.material.color;
         }
     }
 
