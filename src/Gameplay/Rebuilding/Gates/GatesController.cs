@@ -27,6 +27,7 @@ namespace Gameplay.Rebuilding.Gates
         private readonly InputTipsController _inputTipsController;
         private readonly PlaceableObjectRotator _placeableObjectRotator;
         private readonly SignalBus _signalBus;
+        private Action _onCursorDeselected;
 
         [Inject]
         public GatesController(
@@ -60,8 +61,11 @@ namespace Gameplay.Rebuilding.Gates
         public void PrepareCursor(PlaceableObjectDraft placeableObjectDraft, Action onCursorDeselected)
         {
             _signalBus.Fire<ClearAllSelectedObjectsSignal>();
-            // Both handlers are added on every call and nothing here removes them, so each call
-            // adds one more subscription.
+            // The handlers from the previous call are removed first, so only one subscription of
+            // each stays on the cursor.
+            GateCursor.OnDeselect -= _onCursorDeselected;
+            GateCursor.OnDeselect -= HideInputTip;
+            _onCursorDeselected = onCursorDeselected;
             GateCursor.OnDeselect += onCursorDeselected;
             GateCursor.OnDeselect += HideInputTip;
             GateCursor.Reset();
