@@ -42,7 +42,7 @@ namespace Gameplay.Rebuilding
 
 		private void RemoveNullObstacleMarkers()
 		{
-			_overlappingObjects.RemoveWhere(marker => marker == null);
+			_overlappingObjects.RemoveWhere(marker => marker == null || (marker is UnityEngine.Object unityObject && unityObject == null));
 		}
 	}
 }
