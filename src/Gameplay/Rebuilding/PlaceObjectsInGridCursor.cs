@@ -25,7 +25,7 @@ namespace Gameplay.Rebuilding
         private Vector3 mousePosition;
         private Vector3 origin;
         private Vector3 objectsRotation;
-        private readonly IPlaceableCursorUser firstObject;
+        private IPlaceableCursorUser firstObject;
         private Rect rect;
         private bool updateOrigin = true;
         private Player _player;
@@ -46,12 +46,28 @@ namespace Gameplay.Rebuilding
         public override void OnSelected()
         {
             GameCamera.Active.BlockDragging();
+
+            // Objects released on deselect, as when a pause selects the empty cursor, are made
+            // again when the cursor comes back.
+            if (createObjects.Count == 0)
+            {
+                firstObject = createObject();
+                createObjects.Add(firstObject);
+                objectsRotation = firstObject.GetRotation();
+            }
         }
 
         public override void OnDeselected(ICursor newCursor)
         {
             base.OnDeselected(newCursor);
             GameCamera.Active.UnlockDragging();
+
+            foreach (IPlaceableCursorUser objectPlacer in createObjects)
+            {
+                objectPlacer.OnCursorReleased(false);
+            }
+
+            createObjects.Clear();
         }
 
         public override void OnUpdate()
@@ -224,6 +240,8 @@ namespace Gameplay.Rebuilding
             {
                 objectPlacer.OnCursorReleased(placeObjects);
             }
+
+            createObjects.Clear();
 
             // Every object is released, placed or not, before returning to the default cursor.
             CursorsManager.SelectDefaultCursor();
