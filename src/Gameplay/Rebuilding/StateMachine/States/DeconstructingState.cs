@@ -126,8 +126,11 @@ namespace Gameplay.Rebuilding.StateMachine.States
 
         protected virtual void HandleResumeWork(DisassembleWork disassembleWork)
         {
-            _structure.StructureIcon.SetActive(true);
-            _structure.StructureIcon.SetConstructingColors();
+            if (_structure.StructureIcon != null)
+            {
+                _structure.StructureIcon.SetActive(true);
+                _structure.StructureIcon.SetConstructingColors();
+            }
             _structure.CurrentWork = _structure.DeconstructWork;
             _structure.Outline.SetAsAdaptationInProgress();
             _audioManager.DeconstructWorkPlayer.OnWorkStarted(_structure);
@@ -154,7 +157,8 @@ namespace Gameplay.Rebuilding.StateMachine.States
 
             _structure.RestoreNavigation();
             _structure.PrintLogWithStructureAction("Deconstruction completed");
-            Object.Destroy(_structure.StructureIcon.gameObject);
+            if (_structure.StructureIcon != null)
+                Object.Destroy(_structure.StructureIcon.gameObject);
             Object.Destroy(_structure.gameObject);
         }
 

@@ -23,7 +23,8 @@ namespace Gameplay.Rebuilding.StateMachine.States
         {
             // Entering ruins always zeroes health, whatever damage led here.
             _structure.Health.SetHp(0);
-            _structure.StructureIcon.OnStructureRuined();
+            if (_structure.StructureIcon != null)
+                _structure.StructureIcon.OnStructureRuined();
 
             // Generated structures are lost without a radio announcement.
             if (!_structure.IsGenerated)
@@ -41,7 +42,8 @@ namespace Gameplay.Rebuilding.StateMachine.States
         public override void EnterSilently(StructureStateType previousState = StructureStateType.None)
         {
             _structure.Health.SetHp(0);
-            _structure.StructureIcon.OnStructureRuined();
+            if (_structure.StructureIcon != null)
+                _structure.StructureIcon.OnStructureRuined();
         }
 
         public override void Exit(StructureStateType nextState) {}
