@@ -42,9 +42,12 @@ namespace Gameplay.Rebuilding.StateMachine.States
         public override void Exit(StructureStateType nextState)
         {
             // Only a repair work is deleted here; any other current work is left to its owner.
-            if (_structure.CurrentWork is RepairStructureWork)
+            if (_structure.CurrentWork is RepairStructureWork repairWork)
             {
-                _structure.CurrentWork.DeleteWork();
+                // Unsubscribe first so the deletion cannot start a second state change.
+                Clear();
+                repairWork.DeleteWork();
+                _structure.DeleteRepairWork(repairWork);
             }
         }
 
