@@ -33,7 +33,8 @@ namespace Gameplay.Rebuilding.Towers
             _materialPropertyBlock.SetFloat(s_grow, value);
 
             _meshRenderer.SetPropertyBlock(_materialPropertyBlock);
-            shadowMeshRenderer.SetPropertyBlock(_materialPropertyBlock);
+            if (shadowMeshRenderer != null)
+                shadowMeshRenderer.SetPropertyBlock(_materialPropertyBlock);
         }
 
         public void OnLodChanged(int lodLevel)
@@ -65,7 +66,8 @@ namespace Gameplay.Rebuilding.Towers
         protected override void Initialize()
         {
             base.Initialize();
-            _defaultShadowColor = shadowMeshRenderer.material.color;
+            if (shadowMeshRenderer != null)
+                _defaultShadowColor = shadowMeshRenderer.material.color;
         }
 
         public override void ShowRuinedView()
