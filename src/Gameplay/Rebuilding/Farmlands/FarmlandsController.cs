@@ -35,6 +35,8 @@ namespace Gameplay.Rebuilding.Farmlands
         private readonly InputTipsController _inputTipsController;
         private readonly PlaceableObjectRotator _placeableObjectRotator;
         private readonly SignalBus _signalBus;
+        private Action _cursorDeselectedHandler;
+        private Action _hideFarmCursorTipHandler;
 
         public static float HalfFarmlandSize => FarmlandSize * .5f;
 
@@ -118,12 +120,17 @@ namespace Gameplay.Rebuilding.Farmlands
                 FarmlandCursor.Init(CreateGreenhouse, Vector3.one * 3, placeableObjectDraft, _placeableObjectRotator);
             _inputTipsController.ShowInputTip(InputTipDataId.FarmCursorTip);
 
-            // The handler that hides the input tip is attached only when a callback is given, so
-            // with null the tip stays shown after deselect.
+            // Handlers from the previous call are removed first. The handler that hides the input
+            // tip is attached only when a callback is given, so with null the tip stays shown after
+            // deselect.
+            FarmlandCursor.OnDeselect -= _cursorDeselectedHandler;
+            FarmlandCursor.OnDeselect -= _hideFarmCursorTipHandler;
             if (OnCursorDeselected != null)
             {
-                FarmlandCursor.OnDeselect += OnCursorDeselected;
-                FarmlandCursor.OnDeselect += () => _inputTipsController.HideInputTip(InputTipDataId.FarmCursorTip);
+                _cursorDeselectedHandler = OnCursorDeselected;
+                _hideFarmCursorTipHandler = () => _inputTipsController.HideInputTip(InputTipDataId.FarmCursorTip);
+                FarmlandCursor.OnDeselect += _cursorDeselectedHandler;
+                FarmlandCursor.OnDeselect += _hideFarmCursorTipHandler;
             }
             
             CursorsManager.SelectCursor(FarmlandCursor);

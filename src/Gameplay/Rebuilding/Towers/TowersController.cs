@@ -26,6 +26,8 @@ namespace Gameplay.Rebuilding.Towers
         private readonly Controllers.InputTipsController _inputTipsController;
         private readonly PlaceableObjectRotator _placeableObjectRotator;
         private readonly SignalBus _signalBus;
+        private Action _cursorDeselectedHandler;
+        private Action _hideTowerCursorTipHandler;
 
         public IReadOnlyList<Tower> Towers => _towers;
 
@@ -121,12 +123,17 @@ namespace Gameplay.Rebuilding.Towers
             TowerCursor.Init(() => CreateTower(placeableObjectDraft), placeableObjectDraft, _placeableObjectRotator);
 
             // Deselect handlers and the tip are added only when the cursor is not already
-            // selected, so repeated calls do not stack duplicate handlers.
+            // selected, and the previous call's handlers are removed first, so repeated calls do
+            // not stack handlers.
             if (!CursorsManager.IsCursorSelected(TowerCursor))
             {
-                TowerCursor.OnDeselect += OnCursorDeselected;
-                TowerCursor.OnDeselect += () =>
+                TowerCursor.OnDeselect -= _cursorDeselectedHandler;
+                TowerCursor.OnDeselect -= _hideTowerCursorTipHandler;
+                _cursorDeselectedHandler = OnCursorDeselected;
+                _hideTowerCursorTipHandler = () =>
                     _inputTipsController.HideInputTip(ScriptableObjectScripts.InputTips.InputTipDataId.TowerCursorTip);
+                TowerCursor.OnDeselect += _cursorDeselectedHandler;
+                TowerCursor.OnDeselect += _hideTowerCursorTipHandler;
                 _inputTipsController.ShowInputTip(ScriptableObjectScripts.InputTips.InputTipDataId.TowerCursorTip);
                 CursorsManager.SelectCursor(TowerCursor);
             }

@@ -33,6 +33,9 @@ namespace Gameplay.Rebuilding.Walls
 
         private readonly WallFactory _wallFactory;
 
+        private Action _cursorDeselectedHandler;
+        private Action _hideWallCursorTipHandler;
+
         [Inject]
         public WallsController(WallFactory factory, InputTipsController inputTipsController, SignalBus signalBus)
         {
@@ -90,11 +93,14 @@ namespace Gameplay.Rebuilding.Walls
         {
             _signalBus.Fire(new ClearAllSelectedObjectsSignal());
             
-            // Each call adds new handlers without removing old ones, so repeated calls stack
-            // handlers on OnDeselect.
-            WallCursor.OnDeselect += OnCursorDeselected;
-            WallCursor.OnDeselect +=
+            // Handlers from the previous call are removed before the new ones are added.
+            WallCursor.OnDeselect -= _cursorDeselectedHandler;
+            WallCursor.OnDeselect -= _hideWallCursorTipHandler;
+            _cursorDeselectedHandler = OnCursorDeselected;
+            _hideWallCursorTipHandler =
                 () => _inputTipsController.HideInputTip(InputTipDataId.WallCursorTip);
+            WallCursor.OnDeselect += _cursorDeselectedHandler;
+            WallCursor.OnDeselect += _hideWallCursorTipHandler;
 
             WallCursor.Reset();
             WallCursor.Init(placeableObjectDraft);
