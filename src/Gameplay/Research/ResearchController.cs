@@ -675,7 +675,7 @@ namespace Gameplay.Research
                 {
                     ResearchType researchTypeData = GetResearchType(researchType.ResearchTypeID);
 
-                    if (researchTypeData.IsUnlocked == false)
+                    if (researchTypeData != null && researchTypeData.IsUnlocked == false)
                     {
                         researchTypeData.Unlock();
                     }
@@ -696,13 +696,15 @@ namespace Gameplay.Research
                     {
                         CurrentTechnology = research;
 
-                        StartResearchTechnology(researchID, researchSerialized.ResearchTime);
+                        StartResearchTechnology(researchID,
+                            researchSerialized.ResearchTime / research.GetResearchData().TotalResearchTime);
                     }
                     else if (researchID == SaveHandler.SaveData.ResearchControllerSerialized.CurrentLaw?.ResearchID)
                     {
                         CurrentLaw = research;
 
-                        StartResearchLaw(researchID, researchSerialized.ResearchTime);
+                        StartResearchLaw(researchID,
+                            researchSerialized.ResearchTime / research.GetResearchData().TotalResearchTime);
                     }
 
                     ResearchStates researchState = researchSerialized.State;
