@@ -135,7 +135,9 @@ namespace Gameplay.Research
         {
             string jsonFolderPath = Path.Combine(Application.streamingAssetsPath, "Json/Research");
 
-            if (!Directory.Exists(jsonFolderPath))
+            bool isMobile = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
+
+            if (!isMobile && !Directory.Exists(jsonFolderPath))
             {
                 Debug.LogError("Json folder not found in StreamingAssets directory.");
                 return;
@@ -269,7 +271,7 @@ namespace Gameplay.Research
                         neededScientificMaterials = itemData.neededScientificMaterials,
                         initialState = itemData.initialState,
                         idEventOnComplete = itemData.idEventOnComplete,
-                        childrenResearches = itemData.childrenResearches,
+                        childrenResearches = item.childrenResearches,
                         actionsOnComplete = itemData.actionsOnComplete
                     });
 
