@@ -158,11 +158,16 @@ namespace Gameplay.Research
         }
 
         /// <summary>
-        /// Fires for any completed id, including law research, and always clears the current
-        /// research.
+        /// Fires for any completed id, including law research, but only a completed technology
+        /// research clears the current research.
         /// </summary>
         private void FinishCurrentResearch(ResearchID researchId)
         {
+            if (_researchController.GetResearch(researchId).Group != ResearchGroup.technology)
+            {
+                return;
+            }
+
             OnResearchCompleted?.Invoke();
             CurrentResearchData = null;
             // Material progress is not restored here, unlike on cancel; Progress shows 0 until the
