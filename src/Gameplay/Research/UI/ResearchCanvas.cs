@@ -166,10 +166,11 @@ namespace Gameplay.Research.UI
 
             if (researchGroup == ResearchGroup.law)
             {
-                // OpenPanel is called only when nothing is displayed. When the other group's panel
-                // is already open, this one is not opened and the other is not closed here.
-                if (_currentlyDisplayedPanel == null)
+                // OpenPanel is called only when this panel is not already displayed. When the other
+                // group's panel is open, it is closed first.
+                if (_currentlyDisplayedPanel != lawsPanel)
                 {
+                    CloseOtherPanel(lawsPanel);
                     lawsPanel.OpenPanel();
                 }
 
@@ -179,8 +180,9 @@ namespace Gameplay.Research.UI
             }
             else if (researchGroup == ResearchGroup.technology)
             {
-                if (_currentlyDisplayedPanel == null)
+                if (_currentlyDisplayedPanel != technologyPanel)
                 {
+                    CloseOtherPanel(technologyPanel);
                     technologyPanel.OpenPanel();
                 }
 
@@ -196,6 +198,15 @@ namespace Gameplay.Research.UI
                 HighlightResearchType(researchGroup, researchTypeId);
                 DisplayResearchTree(researchGroup, researchTypeId);
                 DisplayResearchInfo(researchGroup, researchToDisplay);
+            }
+        }
+
+        private void CloseOtherPanel(ResearchPanel panelToOpen)
+        {
+            if (_currentlyDisplayedPanel != null && _currentlyDisplayedPanel != panelToOpen)
+            {
+                _currentlyDisplayedPanel.ClosePanel();
+                _researchLawsCanvas.SetResearchButtonState(_currentlyDisplayedPanel.GetResearchGroup(), false);
             }
         }
 
