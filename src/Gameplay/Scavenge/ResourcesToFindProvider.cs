@@ -70,7 +70,7 @@ namespace Gameplay.Scavenge
             _resourcesToGet.Clear();
             if (building.IsHq)
             {
-                return _resourcesToGet;
+                return new List<ResourceCrate>(_resourcesToGet);
             }
             
             float buildingScavengeVolume = building.Volume;
