@@ -352,8 +352,9 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
             }
 
             // The target is moved to the Default layer for the duration of the shot check so it
-            // does not block its own line of fire. Every path out afterwards resets it to the
-            // Building layer.
+            // does not block its own line of fire. Every path out afterwards restores its
+            // original layer.
+            int originalLayer = structureTarget.gameObject.layer;
             structureTarget.gameObject.layer = LayerMask.NameToLayer("Default");
             
             bool canShoot = character.FightModule.CanAttack(structureTarget.Position, true);
@@ -389,7 +390,7 @@ namespace Gameplay.Units.AI.Tasks.AttackBehavior
                 move = true;
             }
             
-            structureTarget.gameObject.layer = LayerMask.NameToLayer("Building");
+            structureTarget.gameObject.layer = originalLayer;
             return move;
         }
 
