@@ -49,14 +49,14 @@ namespace Gameplay.Units.AI.Tasks.HealBehavior
                     return -1;
                 }
 
-                int compare = x.TreatmentSubWork.GetAvailableBedsCount()
+                int compare = y.TreatmentSubWork.GetAvailableBedsCount()
                     .CompareTo(x.TreatmentSubWork.GetAvailableBedsCount());
                 if (compare != 0)
                 {
                     return compare;
                 }
 
-                compare = x.Draft.BedHealingSpeed.CompareTo(x.Draft.BedHealingSpeed);
+                compare = y.Draft.BedHealingSpeed.CompareTo(x.Draft.BedHealingSpeed);
                 if (compare != 0)
                 {
                     return compare;
