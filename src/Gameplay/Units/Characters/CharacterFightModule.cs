@@ -264,7 +264,7 @@ namespace Gameplay.Units.Characters
             if (HaveEnemy() == false)
                 return false;
 
-            if (Enemy is Character enemyCharacter && enemyCharacter.IsInsideEnterable())
+            if (Enemy is Character enemyCharacter && enemyCharacter.IsInsideEnterable() && _character.Group != null)
                 _character.Group.Movement.MoveTo(enemyCharacter.Enterable);
             else
                 _character.Movement.MoveTo(Enemy.Position);
