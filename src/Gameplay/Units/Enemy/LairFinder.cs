@@ -130,10 +130,12 @@ namespace Gameplay.Units.Enemy
             {
                 if (building.StateMachine.CurrentState is BuildingRuinedState) { return false; }
 
-                // The current lair stays valid only while fewer hordes are marked on it than the
-                // building allows.
+                // The current lair stays valid while the hordes marked on it, this one included, do
+                // not exceed what the building allows; a new lair needs a free place.
                 return _group.CanGoToBuilding(building) && !InvalidLairs.Contains(enterable)
-                    && (building != (Building)Lair || building.MarkedAsLairCount < building.MaxHordesInBuilding);
+                    && (building == (Building)Lair
+                        ? building.MarkedAsLairCount <= building.MaxHordesInBuilding
+                        : building.MarkedAsLairCount < building.MaxHordesInBuilding);
             }
             
             if(enterable is Expedition.ExpeditionTilerTile tile)
