@@ -52,7 +52,7 @@ namespace Gameplay.Units.Equipment
         {
             string folderPath = Path.Combine(Application.streamingAssetsPath, "Json/Weapon");
             
-            if (!Directory.Exists(folderPath))
+            if (!Directory.Exists(folderPath) && Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer)
             {
                 Debug.LogError("Json folder not found in StreamingAssets directory.");
                 return;
