@@ -13,7 +13,7 @@ namespace Gameplay.Units
 
         public static void AssignFormation(Group group, Type type)
         {
-            // Every formation puts character 0 at the group origin, so an empty group is skipped.
+            // Every formation indexes character 0, so an empty group is skipped.
             if (group.IsEmpty()) return;
 
             switch (type)
@@ -64,12 +64,12 @@ namespace Gameplay.Units
             
             group.Characters[0].Movement.FormationPoint = Vector3.zero;
             
-            //Generate as many formation points as characters - 1
+            //Generate as many formation points as characters
             var distanceBetweenCharacters = group.Radius / characterCount;
             // Centres the line on the origin: radius 4 with 4 characters gives spacing 1, start
-            // -1.5, and points -0.5, 0.5 and 1.5. Character 0 keeps the origin.
+            // -1.5, and points -1.5, -0.5, 0.5 and 1.5. Character 0 is matched like the others.
             var xStart = -distanceBetweenCharacters * (characterCount / 2f) + distanceBetweenCharacters / 2f;
-            for (var i = 1; i < characterCount; i++)
+            for (var i = 0; i < characterCount; i++)
             {
                 formationPoints.Add(new Vector3(xStart + (distanceBetweenCharacters * i), 0, 0));
                 characters.Add(group.Characters[i]);
