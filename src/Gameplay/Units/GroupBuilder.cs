@@ -395,6 +395,7 @@ namespace Gameplay.Units
 				group.Movement.Teleport(_building);
 				if (_building.ArePlayerCharacterInside())
 				{
+					_hide = false;
 					_building.ShowHiddenGroups();
 				}
 			}
