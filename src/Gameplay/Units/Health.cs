@@ -8,8 +8,8 @@ using UnityEngine;
 namespace Gameplay.Units
 {
 	/// <summary>
-	/// Hp stays clamped to 0..max; OnDeath fires once per death and is re-armed only when healing
-	/// lifts Hp above zero.
+	/// Hp stays clamped to 0..max; OnDeath fires once per death and is re-armed whenever Hp is
+	/// set above zero.
 	/// </summary>
 	public class Health
 	{
@@ -130,6 +130,10 @@ namespace Gameplay.Units
 		public void SetHp(float hp)
 		{
 			_health = hp;
+			if (!IsDead())
+			{
+				_onDeathInvoked = false;
+			}
 			OnHealthUpdated?.Invoke();
 		}
 		
