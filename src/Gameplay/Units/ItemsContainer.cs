@@ -152,12 +152,11 @@ namespace Gameplay.Units
             }
         }
         /// <summary>
-        /// Same order as the ammo refill. Unlike that method, this one does not check for a null
-        /// group.
+        /// Same order as the ammo refill. Like that method, this one does nothing without a group.
         /// </summary>
         public void TakeBestGearFromEveryContainer()
         {
-            if (GearHandler.Gear.IsDefaultGear())
+            if (GearHandler.Gear.IsDefaultGear() && _character.Group != null)
             {
                 GearHandler.SetBestGear(_character.Group.ResourcesContainer);
                 if (GearHandler.Gear.IsDefaultGear() && _character.Group.VehicleHandler.Vehicle != null)
