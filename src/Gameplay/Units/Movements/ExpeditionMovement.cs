@@ -79,6 +79,7 @@ namespace Gameplay.Units.Movements
 		public void Teleport(Vector3 position)
 		{
 			transform.position = position;
+			_cursor = default(PathInterpolator.Cursor);
 			// Teleporting counts as arriving, so listeners hear about it immediately and Move will
 			// not fire it again.
 			OnTargetReached?.Invoke();
