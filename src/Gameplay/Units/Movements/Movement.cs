@@ -552,8 +552,9 @@ namespace Gameplay.Units.Movements
 
         public void ReduceSpeed(float velocityToSubtract)
         {
-            // A zero velocity makes this divide zero by zero.
-            var fraction = Mathf.Clamp(velocityToSubtract, 0f, Velocity.magnitude) / Velocity.magnitude;
+            // A zero velocity leaves nothing to reduce.
+            var magnitude = Velocity.magnitude;
+            var fraction = magnitude > 0f ? Mathf.Clamp(velocityToSubtract, 0f, magnitude) / magnitude : 0f;
             Velocity *= 1f - fraction;
             _speed = Velocity.magnitude;
         }
