@@ -139,7 +139,7 @@ namespace Gameplay.Units.Movements.SteeringBehaviors
         }
 
         /// <summary>
-        /// Cancels 80% of the x and y steering gathered so far, plus the current velocity, when
+        /// Cancels 80% of the x and z steering gathered so far, plus the current velocity, when
         /// another agent blocks the spot ahead. It must be called after the forces it should damp.
         /// It also halves velocity directly when that agent is within MaxQueueRadius.
         /// </summary>
@@ -151,7 +151,7 @@ namespace Gameplay.Units.Movements.SteeringBehaviors
             if (neighbor != null)
             {
                 output.x = -_steering.x * 0.8f;
-                output.y = -_steering.y * 0.8f;
+                output.z = -_steering.z * 0.8f;
                 finalVelocity *= -1;
                 output += finalVelocity;
 
@@ -344,7 +344,7 @@ namespace Gameplay.Units.Movements.SteeringBehaviors
                 {
                     // Walls at almost equal distance, within 0.01, are resolved in favour of the
                     // one whose centre is closer to the current destination.
-                    if(hasCollision && dist - minDist < 0.01f)
+                    if(hasCollision && Mathf.Abs(dist - minDist) < 0.01f)
                     {
                         var centerDist = (currentDestination - seg.Center).magnitude;
                         var wallCenterDist = (currentDestination - wall.Center).magnitude;
@@ -565,14 +565,15 @@ namespace Gameplay.Units.Movements.SteeringBehaviors
             
             Vector3 targetDir;
 
-            // steer to position that avoids immediate collision, otherwise target their future position
+            // steer to position that avoids immediate collision, otherwise steer away from their future position
             if(tooClose || immediateCollision)
             {
-                targetDir = collision.Agent.Position - _movement.Position;
+                targetDir = _movement.Position - collision.Agent.Position;
             }
             else
             {
-                targetDir = collision.Agent.Position + collision.Agent.Velocity * collision.TimeLeft;
+                targetDir = _movement.Position + _movement.Velocity * collision.TimeLeft
+                            - (collision.Agent.Position + collision.Agent.Velocity * collision.TimeLeft);
             }
 
             float avoidStr = _movement.Acceleration / targetDir.magnitude;
