@@ -54,6 +54,7 @@ namespace Gameplay.Units.Orders
             var pointsToMoveInGroup = Group.Movement.GetEndPointsBuffer();
             // Slots are computed around the first character, so the group must hold at least one
             // character here.
+            _characterPositionsInGroup.Clear();
             Group.Movement.FindCharactersPoints(Group.Characters[0].Position, _characterPositionsInGroup);
 
             for (var i = 0; i < Group.Characters.Count; i++)
