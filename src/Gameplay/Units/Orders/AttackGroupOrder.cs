@@ -40,6 +40,8 @@ namespace Gameplay.Units.Orders
                 return;
             }
 
+            _enterableTargeted = false;
+
             if (Group.VehicleHandler.HaveVehicle())
             {
                 AttackEnemyFromVehicle();
