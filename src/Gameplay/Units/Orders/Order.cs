@@ -47,10 +47,11 @@ namespace Gameplay.Units.Orders
                     break;
             }
 
-            // Completion and failure handlers are dropped after one end, while cancel and obsolete
-            // handlers stay until Dispose.
+            // Completion, failure and cancel handlers are dropped after one end, so the Cancel that
+            // then ends the order raises no cancel action; obsolete handlers stay until Dispose.
             OnCompleted = null;
             OnFailed = null;
+            OnCanceled = null;
         }
 
         protected void InvokeOnTargetObsolete()

@@ -176,8 +176,8 @@ namespace Gameplay.Units.Orders
         public int GetQueueLength() => _orders.Count;
 
         /// <summary>
-        /// Runs Cancel even when the order finished normally, so a cancel handler also fires after
-        /// completion or failure.
+        /// Runs Cancel before disposing the order, so the order's own clean-up runs; an order that
+        /// completed or failed has already dropped its cancel handler.
         /// </summary>
         public void EndCurrentOrder()
         {
