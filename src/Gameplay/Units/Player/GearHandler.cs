@@ -142,7 +142,7 @@ namespace Gameplay.Units.Player
                 return null;
             }
 
-            ResourceCrate result = Gear.GetResourceCrate(CurrentGearHp);
+            ResourceCrate result = Gear.GetResourceCrate(CurrentGearQuantity);
             Gear = null;
             AssignDefaultGear();
             return result;
