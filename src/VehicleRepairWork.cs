@@ -229,9 +229,7 @@ public class VehicleRepairWork : Work, IWorkWithCost
 
     public override bool NeedResource(ResourceID resourceID)
     {
-        // This is still true when the crates held equal the remaining cost, because the comparison
-        // is ">=".
-        return Cost.ContainsKey(resourceID) && Cost[resourceID] - ResourcesContainer.GetCratesCount(resourceID) >= 0;
+        return Cost.ContainsKey(resourceID) && Cost[resourceID] - ResourcesContainer.GetCratesCount(resourceID) > 0;
     }
 
     public bool HasAnyResourceForConstruction()

@@ -171,9 +171,7 @@ namespace Gameplay.Units.Workers.WorkSystem.Works
 
         public override bool NeedResource(ResourceID resourceID)
         {
-            // Still true when the delivered crates exactly equal the remaining cost, because the
-            // comparison is >= 0.
-            return Cost.ContainsKey(resourceID) && Cost[resourceID] - ResourcesContainer.GetCratesCount(resourceID) >= 0;
+            return Cost.ContainsKey(resourceID) && Cost[resourceID] - ResourcesContainer.GetCratesCount(resourceID) > 0;
         }
 
         public bool HasAnyResourceForConstruction()

@@ -100,7 +100,7 @@ namespace Gameplay.Units.Player.Workers.WorkSystem.Works
         }
 
         public override bool NeedResource(ResourceID resourceID) =>
-            Cost.ContainsKey(resourceID) && Cost[resourceID] - ResourcesContainer.GetCratesCount(resourceID) >= 0;
+            Cost.ContainsKey(resourceID) && Cost[resourceID] - ResourcesContainer.GetCratesCount(resourceID) > 0;
 
         public override WorkStatus Execute(Character worker)
         {
@@ -251,6 +251,7 @@ namespace Gameplay.Units.Player.Workers.WorkSystem.Works
             {
                 Cost.Clear();
                 Cost.Merge(TotalCost);
+                UsedResources.Clear();
             }
 
             // A zero total cost gives an infinite interval, so no crate is used on a timer.
