@@ -93,6 +93,7 @@ namespace Gameplay.Units.Workers
 
         private void ChangeMaxDoctors(int newMaxDoctors, WorkBase baseWork)
         {
+            newMaxDoctors *= _building.Draft.BedPerPhysician;
             if (newMaxDoctors == _maxPhysicians) return;
 
             if (newMaxDoctors > _maxPhysicians)
@@ -100,6 +101,7 @@ namespace Gameplay.Units.Workers
                 for (var i = 0; i < newMaxDoctors - _maxPhysicians; i++)
                 {
                     var treatmentBed = new TreatmentBed();
+                    treatmentBed.OnPatientHealed += ReassignPatients;
 
                     _beds.Add(treatmentBed);
                 }
@@ -114,6 +116,8 @@ namespace Gameplay.Units.Workers
                     _beds.RemoveAt(i);
                 }
             }
+
+            _maxPhysicians = newMaxDoctors;
         }
 
         private void AddPhysician(Character physician)
