@@ -869,9 +869,9 @@ namespace Installers
             Container.BindFactory<GatherResourcesWork.Data, GatherResourcesWork, GatherResourcesWork.Factory>();
 
             // The runtime arguments are the structure, then a float and an int. DeadaptationWork
-            // below takes the same signature.
+            // below takes a building in the structure's place.
             Container.BindFactory<Structure, float, int, DeconstructWork, DeconstructWork.Factory>();
-            Container.BindFactory<Structure, float, int, DeadaptationWork, DeadaptationWork.Factory>();
+            Container.BindFactory<Building, float, int, DeadaptationWork, DeadaptationWork.Factory>();
 
             Container.Bind<FallAnimation>().AsSingle();
         }

@@ -40,7 +40,7 @@ namespace Gameplay.Units.Workers.WorkSystem.Works
         }
 
         [UsedImplicitly]
-        public class Factory : PlaceholderFactory<Structure, float, int, DeadaptationWork>
+        public class Factory : PlaceholderFactory<Building, float, int, DeadaptationWork>
         {
                 
         }
