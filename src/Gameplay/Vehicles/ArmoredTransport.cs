@@ -66,6 +66,10 @@ namespace Gameplay.Vehicles
             // from the old Owner, which is still set at this point.
             if (group != null)
             {
+                if (Owner != null)
+                {
+                    Owner.TargetHandler.OnTargetChanged -= UpdateTarget;
+                }
                 group.TargetHandler.OnTargetChanged += UpdateTarget;
                 
             }
