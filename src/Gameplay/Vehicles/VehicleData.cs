@@ -109,7 +109,7 @@ namespace Gameplay.Vehicles
         {
             string folderPath = Path.Combine(Application.streamingAssetsPath, "Json/Vehicles");
 
-            if (!Directory.Exists(folderPath))
+            if (Application.platform != RuntimePlatform.WebGLPlayer && Application.platform != RuntimePlatform.Android && !Directory.Exists(folderPath))
             {
                 Debug.LogError($"Json folder not found in StreamingAssets directory.");
                 return;
