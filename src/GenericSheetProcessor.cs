@@ -17,8 +17,8 @@ public class GenericSheetProcessor
     const string locTextPrefix = "text ";
 
     /// <summary>
-    /// Built up across ProcessRange calls; header keys are added with Add, so a repeated loc column
-    /// throws and is caught and logged.
+    /// Built up across ProcessRange calls; each header key is added once, so a repeated loc column
+    /// adds to the translations already gathered for it.
     /// </summary>
     private Dictionary<string, Dictionary<string, string>> translations =
         new Dictionary<string, Dictionary<string, string>>();
@@ -47,7 +47,10 @@ public class GenericSheetProcessor
                 .Where(i => header[i].StartsWith(locTextPrefix)).ToArray();
             for (int i = 0; i < locColumnsIndexes.Length; i++)
             {
-                translations.Add(header[locColumnsIndexes[i]], new Dictionary<string, string>());
+                if (!translations.ContainsKey(header[locColumnsIndexes[i]]))
+                {
+                    translations.Add(header[locColumnsIndexes[i]], new Dictionary<string, string>());
+                }
             }
 
             var rowIndexes = new List<int>();
