@@ -51,6 +51,12 @@ public class GlowOrderComponent : MonoBehaviour
     /// </summary>
     public void EnableGlow(Color newColor)
     {
+        if (_fadeCoroutine != null)
+        {
+            StopCoroutine(_fadeCoroutine);
+            _fadeCoroutine = null;
+        }
+
         _materialPropertyBlock.SetColor(GlowColor, newColor);
         _materialPropertyBlock.SetFloat(GlowIntensity, 1);
         _meshRenderer.SetPropertyBlock(_materialPropertyBlock);
