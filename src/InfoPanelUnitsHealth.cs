@@ -44,9 +44,14 @@ public class InfoPanelUnitsHealth : MonoBehaviour
 
         for (var i = 0; i < group.ICharacters.Count; i++)
         {
-            // Pooled icons beyond the group's count keep their previous state.
+            // Pooled icons beyond the group's count are hidden below.
             _unitsHealthPool[i].Set(group.ICharacters[i].Health, group.Draft.Icons.iconSprite);
             _unitsHealthPool[i].SetActiveState(true);
+        }
+
+        for (var i = group.ICharacters.Count; i < _unitsHealthPool.Count; i++)
+        {
+            _unitsHealthPool[i].SetActiveState(false);
         }
     }
 
