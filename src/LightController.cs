@@ -265,6 +265,7 @@ public class LightController : MonoBehaviour
     {
        // Used when the hour is set by hand. Between sunrise and the start of the dusk window the
        // light is full sun with full shadows. Any other hour is moonlight with no shadows.
+       _hour = TimeController.Hour;
        if (_hour >= _sunriseHour && _hour <= DayEndTransitionHour)
        {
            SetSunIntensity(_timer.DayTypeOfDay.sunIntensity);
