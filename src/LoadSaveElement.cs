@@ -32,6 +32,8 @@ public class LoadSaveElement : MonoBehaviour
 
     public SaveInfo SaveInfoData;
 
+    private Texture2D _loadedTexture;
+
     private void Awake()
     {
         // Edit controls start hidden and then follow the toggle's selected state.
@@ -47,6 +49,12 @@ public class LoadSaveElement : MonoBehaviour
         if (rawImage)
         {
             rawImage.texture = null;
+        }
+
+        if (_loadedTexture)
+        {
+            Destroy(_loadedTexture);
+            _loadedTexture = null;
         }
     }
 
@@ -142,10 +150,21 @@ public class LoadSaveElement : MonoBehaviour
         var getBytesTask = TextureUtilities.LoadBytesAsync(screenshotPath);
         await Task.Run(()=> getBytesTask);
 
+        if (!this)
+        {
+            return;
+        }
+
         // The 1x1 size is replaced by LoadImage with the image's real dimensions.
         var texture = new Texture2D(1, 1);
         texture.LoadImage(getBytesTask.Result);
         SetTexture(texture);
+        if (_loadedTexture)
+        {
+            Destroy(_loadedTexture);
+        }
+
+        _loadedTexture = texture;
     }
 
     public void RefreshPanel(SaveFileInfo saveFileInfo, bool startLoadTexture)
