@@ -176,9 +176,9 @@ namespace MapEssentials.Generators
                     path.Add(roadData.Positions.ToVectors2XZ().ToPath64());
 
                     // The offset is scaled by 10000 * 100 to match the integer scaling of
-                    // ToPath64. The full thickness is passed as the offset here, where the other
-                    // variants pass half of it.
-                    var inflatePaths = Clipper.InflatePaths(path, GetRoadThickness(roadData) * 10000 * 100, JoinType.Square, EndType.Square);
+                    // ToPath64. Half the thickness is passed as the offset here, as in the other
+                    // variants.
+                    var inflatePaths = Clipper.InflatePaths(path, GetRoadThickness(roadData) * 0.5f * 10000 * 100, JoinType.Square, EndType.Square);
 
                     Tessellator teselatot = new Tessellator();
 
