@@ -214,9 +214,8 @@ namespace MapEssentials.Generators
                 var nearestGraphPoint =
                     AstarPath.active.GetNearest(nodeOfIsland.position, avoidConstraint);
 
-                // Stops the whole pass, leaving segments collected so far unlinked, when no node
-                // outside the island exists.
-                if (nearestGraphPoint.node == null) return;
+                // Skips this island when no node outside it exists.
+                if (nearestGraphPoint.node == null) continue;
                 
                 var nearestPos = nearestGraphPoint.position;
 
