@@ -17,7 +17,7 @@ namespace MapEssentials.Temp
         /// <summary>
         /// Unity instance IDs are unique per object within a session.
         /// </summary>
-        public override long Id => GetInstanceID();
+        public override long Id => base.Id != 0 ? base.Id : GetInstanceID();
         
         private float _startingScale;
         private float _startingProgress;
