@@ -48,6 +48,7 @@ namespace MapEssentials.Temp
             var debris = _container.InstantiatePrefabForComponent<Debris>(GetPrefab(prefabName));
             debris.transform.position = pos;
             debris.transform.rotation = Quaternion.Euler(0, dir, 0);
+            debris.UpdateAABB();
             debris.Init(scale);
             debris.Id = osmPoint.ID;
             _gatherableObjectContainer.AddGatherableObj(debris);
@@ -62,7 +63,8 @@ namespace MapEssentials.Temp
         
         public Debris Create(Vector3 position, bool isDecoration)
         {
-            var debris = _container.InstantiatePrefabForComponent<Debris>(GetPrefab());
+            var prefab = GetPrefab();
+            var debris = _container.InstantiatePrefabForComponent<Debris>(prefab);
             var transform = debris.transform;
             transform.localRotation = Quaternion.Euler(0, UnityEngine.Random.Range(0, 360), 0);
             transform.position = position;
@@ -82,7 +84,7 @@ namespace MapEssentials.Temp
                         {"debris", "yes"},
                         {"rotation", debris.transform.eulerAngles.y.ToString(System.Globalization.CultureInfo.InvariantCulture)},
                         {"scale", scale.ToString(System.Globalization.CultureInfo.InvariantCulture)},
-                        {"prefab", debris.gameObject.name},
+                        {"prefab", prefab.name},
                     }
                 };
                 _map.Data.Add(osmPoint);
