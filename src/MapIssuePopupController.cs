@@ -81,7 +81,7 @@ public class MapIssuePopupController : MonoBehaviour
 
     private void OnSelectionCanceled()
     {
-        if (_mapIssueReportWindow.IsActive == false)
+        if (_mapIssueReportWindow.IsActive)
             return;
         Show();
     }
