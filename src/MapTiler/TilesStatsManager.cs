@@ -65,9 +65,9 @@ namespace MapTiler
             {
                 await Task.Delay(10000);
             }
-            // Dictionary.Add throws if the same coordinate was added meanwhile by another call;
-            // this overload does not check _currentDownloadingTileStats.
-            _tileStats.Add(tile.GetGoogleCoordinate(), tileStats.Data);
+            // Overwrites any entry added meanwhile by another call; this overload does not check
+            // _currentDownloadingTileStats.
+            _tileStats[tile.GetGoogleCoordinate()] = tileStats.Data;
             // Checked only after the await, so a cancellation surfaces as an exception from an
             // async void method.
             _unityCancellationTokenSource.Token.ThrowIfCancellationRequested();
@@ -114,9 +114,8 @@ namespace MapTiler
             for (int i = 0; i < tiles.Length; i++)
             {
                 var tile = tiles[i];
-                // Unlike the download loop, this does not check zoom 15; a valid tile of another
-                // zoom has no cache entry and the indexer throws KeyNotFoundException.
-                if (TilesGraphicManager.IsTileValid(tile.Tx, tile.Ty, tile.Zoom))
+                // Like the download loop, only valid zoom-15 tiles have cache entries.
+                if (TilesGraphicManager.IsTileValid(tile.Tx, tile.Ty, tile.Zoom) && tile.Zoom == 15)
                     result.TryAdd(tile.GetGoogleCoordinate(), _tileStats[tile.GetGoogleCoordinate()]);
             }
             
@@ -130,8 +129,8 @@ namespace MapTiler
             {
                 _currentDownloadingTileStats.Remove(coords);
             }
-            // Add throws on a duplicate coordinate.
-            _tileStats.Add(coords, stats);
+            // A duplicate coordinate overwrites the existing entry.
+            _tileStats[coords] = stats;
         }
 
         public TileStats Get(GoogleGeoTileCoordinate coord)
