@@ -12,6 +12,8 @@ public class MenuMusicComponent : MonoBehaviour
     private const string MenuMusicVolParam = "MenuMusicVolume";
     
     private EventInstance _menuMusicInstance;
+    private float _menuMusicVolume;
+    private bool _menuMusicVolumeStored;
 
     private void Awake()
     {
@@ -28,6 +30,9 @@ public class MenuMusicComponent : MonoBehaviour
             return;
         }
         
+        StopAllCoroutines();
+        if (_menuMusicVolumeStored)
+            audioMixer.SetFloat(MenuMusicVolParam, _menuMusicVolume);
         audioSource.Play();
     }
     
@@ -48,6 +53,8 @@ public class MenuMusicComponent : MonoBehaviour
         
         // Fades the mixer parameter down to -80 dB over secondsToFadeOut seconds instead of
         // stopping the source.
+        if (!_menuMusicVolumeStored)
+            _menuMusicVolumeStored = audioMixer.GetFloat(MenuMusicVolParam, out _menuMusicVolume);
         StartCoroutine(audioMixer.StartFade(MenuMusicVolParam, secondsToFadeOut, -80));
     }
 }
