@@ -34,6 +34,8 @@ namespace Unity.Collections
 
         public bool Contains(T value) => _items.Contains(value);
 
+        public int IndexOf(T value) => _items.IndexOf(value);
+
         /// <summary>Opens count default-valued slots at index.</summary>
         public void InsertRange(int index, int count) => _items.InsertRange(index, new T[count]);
 

@@ -42,7 +42,7 @@ namespace Navigation.FlowFields.Jobs
 			while (OpenList.Count > 0)
 			{
 				var currentIndex = OpenList.Dequeue();
-				ProceededIndexes.RemoveAt(ProceededIndexes.Length - 1);
+				ProceededIndexes.RemoveAt(ProceededIndexes.IndexOf(currentIndex));
 				var x = currentIndex % Width;
 				var y = (currentIndex - x) / Width;
 				for (var direction = 0; direction < 4; direction++)
