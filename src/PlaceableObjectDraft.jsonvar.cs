@@ -362,9 +362,10 @@ public class PlaceableObjectDraft : SerializedScriptableObject
     {
         string folderPath = Path.Combine(Application.streamingAssetsPath, "Json/PlaceableObjects");
 
-        // Runs before the platform check, so mobile also needs this folder to report as existing
-        // even though it reads the manifest instead.
-        if (!Directory.Exists(folderPath))
+        // Skipped on mobile, which reads the manifest instead of listing this folder.
+        if (Application.platform != RuntimePlatform.Android &&
+            Application.platform != RuntimePlatform.IPhonePlayer &&
+            !Directory.Exists(folderPath))
         {
             Debug.LogError("Json folder not found in StreamingAssets directory.");
             return;
