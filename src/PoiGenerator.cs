@@ -184,12 +184,12 @@ public class PoiGenerator
         {
             int toGenerateQuantity;
             
-            // When MinBuildings exceeds the pool size, the whole pool is requested: MinBuildings
-            // 5, 1 existing and 3 pooled gives 3. Otherwise it is the shortfall: MinBuildings 5, 2
-            // existing and 10 pooled gives 3.
+            // When MinBuildings exceeds the pool size, the shortfall is capped at the pool size:
+            // MinBuildings 5, 1 existing and 3 pooled gives 3. Otherwise it is the shortfall:
+            // MinBuildings 5, 2 existing and 10 pooled gives 3.
             if (generation.MinBuildings > _selectedBuildings.Count)
             {
-                toGenerateQuantity = _selectedBuildings.Count;
+                toGenerateQuantity = Mathf.Min(_selectedBuildings.Count, generation.MinBuildings - archetypeCount);
             }
             else
             {
