@@ -298,6 +298,8 @@ public static class SaveHandler
     {
         // The file is found through the last played key that MarkToBeLoaded set.
         SaveData = Utilities.JsonSerializer.LoadJson<SaveData>(GetSaveFilePath(LastMapPlayed));
+        if (SaveData == null)
+            return;
         SaveData.ContentStateController.ValidateMissingContent(
             Configs.GetConfig<ContentConfig>().InitialContentStates);
         AutoSaveController.HandleLoadingSave(TimeController.GameplaySecondsToHour(SaveData.TimeData.GameplaySeconds));
