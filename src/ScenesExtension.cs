@@ -22,7 +22,7 @@ public static class ScenesExtension
         // activate.
         asyncLoad.allowSceneActivation = false;
 
-        while (asyncLoad.isDone)
+        while (asyncLoad.progress < 0.9f)
         {
             yield return null;
         }
@@ -36,7 +36,7 @@ public static class ScenesExtension
 
         asyncLoad.allowSceneActivation = false;
 
-        while (asyncLoad.isDone)
+        while (asyncLoad.progress < 0.9f)
         {
             yield return null;
         }
