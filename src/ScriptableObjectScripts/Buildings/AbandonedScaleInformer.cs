@@ -80,12 +80,12 @@ namespace ScriptableObjectScripts.Buildings
         }
 
         /// <summary>
-        /// The check only fails when both threshold arrays are longer than the table in both
-        /// dimensions.
+        /// The check fails when either index falls outside the table in its
+        /// dimension.
         /// </summary>
         bool AreIndicesValid(int heightIndex , int surfaceIndex)
         {
-            if (VerticalIndices.Length > BuildingScaleTypesTypes.GetLength(0) && HorizontalIndices.Length > BuildingScaleTypesTypes.GetLength(1))
+            if (surfaceIndex >= BuildingScaleTypesTypes.GetLength(0) || heightIndex >= BuildingScaleTypesTypes.GetLength(1))
                 return false;
 
             return true;
