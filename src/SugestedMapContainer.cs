@@ -88,16 +88,16 @@ public class SugestedMapContainer : Config
 	/// </summary>
 	public EarthlyPlace TryGetSuggestedOrClose(GoogleTile startingTile)
     {
-        // The exact match uses the offset coordinates, but the fallback compares raw Tx/Ty within
-        // 1 on each axis. The first nearby entry wins, and default is returned if none is near.
+        // The exact match and the fallback both use the offset coordinates; the fallback accepts
+        // within 1 on each axis. The first nearby entry wins, and default is returned if none is near.
         var earthlyPlace = FindSuggestedGoogleTile(startingTile);
 
         if (earthlyPlace.Equals(default(EarthlyPlace)))
         {
             foreach (var mapName in mapsName)
             {
-                if (Mathf.Abs(mapName.tx - startingTile.Tx) > 1 ||
-                    Mathf.Abs(mapName.ty - startingTile.Ty) > 1)
+                if (Mathf.Abs(mapName.tx - (startingTile.Tx + 1)) > 1 ||
+                    Mathf.Abs(mapName.ty - (startingTile.Ty - 1)) > 1)
                     continue;
 
                 earthlyPlace = mapName;

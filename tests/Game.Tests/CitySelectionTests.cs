@@ -66,7 +66,8 @@ namespace Game.Tests
             Assert.True(container.TryGetSuggested(new Vector3Int(101, 199, 0), out var place) && place.name == "Warsaw");
 
             Assert.Equal("Lodz", container.TryGetSuggestedOrClose(new GoogleTile(299, 301, 15)).name);
-            Assert.Null(container.TryGetSuggestedOrClose(new GoogleTile(298, 300, 15)).name);
+            Assert.Equal("Lodz", container.TryGetSuggestedOrClose(new GoogleTile(298, 300, 15)).name);
+            Assert.Null(container.TryGetSuggestedOrClose(new GoogleTile(301, 299, 15)).name);
             Object.DestroyImmediate(container);
         }
     }
