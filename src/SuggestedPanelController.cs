@@ -82,8 +82,10 @@ public class SuggestedLabel : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Unsubscribes using the same test Init used. The translated outskirts name is checked
-        // here, so this branch runs only while the current text still contains "Outskirts".
+        // Removing a handler that was never added does nothing, so the outskirts handler is always
+        // removed. The translated outskirts name is checked here, so this branch runs only while
+        // the current text still contains "Outskirts".
+        LEManager.OnLanguageChanged -= TranslateOutskirtsName;
         if (name.text.Contains("Outskirts"))
         {
             LEManager.OnLanguageChanged -= TranslateOutskirtsName;
