@@ -65,12 +65,12 @@ public class TilesGraphicManager
             return;
 
         var tile = GetMostUrgentTile();
-        // GetMostUrgentTile returns default when the source is disposed, and that default is
-        // removed here as invalid, which ends the loop once the queue is empty.
+        // GetMostUrgentTile returns default when the source is disposed; the loop only goes on
+        // while an invalid tile is actually removed from the queue.
         if (!IsTileValid(tile.Tx, tile.Ty, tile.Zoom))
         {
-            _tiles.Remove(tile);
-            Check();
+            if (_tiles.Remove(tile))
+                Check();
             return;
         }
 
@@ -95,9 +95,11 @@ public class TilesGraphicManager
         }
         catch (Exception)
         {
-            // A failed or cancelled download returns here without removing the tile from
-            // _currentDownloaded, so it keeps holding a download slot and OnFinishDownload is not
-            // raised for it.
+            // A failed or cancelled download frees its slot and lets the queue continue.
+            _currentDownloaded.Remove(tile);
+            if (_currentDownloaded.Count == 0)
+                OnFinishDownload?.Invoke();
+            onFinish?.Invoke();
             return;
         }
         
@@ -108,9 +110,11 @@ public class TilesGraphicManager
             OnFinishDownload?.Invoke();
         
         // The texture is applied only if the tile is still shown at its zoom; otherwise it is
-        // dropped.
+        // destroyed.
         if(_tilesManager.GetTiles(tile.Zoom).Contains(tile))
             _tilesManager.GetTiles(tile.Zoom).GetTile(tile).Load(texture);
+        else if (texture != null)
+            UnityEngine.Object.Destroy(texture);
         
         onFinish?.Invoke();
     }

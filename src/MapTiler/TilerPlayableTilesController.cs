@@ -153,8 +153,8 @@ namespace MapTiler
             // Drops invalid tiles and tries the next one. This recurses once per invalid entry.
             if (!TilesGraphicManager.IsTileValid(tile.Tx, tile.Ty, tile.Zoom))
             {
-                _tiles.Remove(tile);
-                Check();
+                if (_tiles.Remove(tile))
+                    Check();
                 return;
             }
             
