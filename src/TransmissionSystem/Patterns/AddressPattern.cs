@@ -22,10 +22,10 @@ namespace TransmissionSystem.Patterns
         private readonly GroupsController _groupsController;
         private readonly ImmigrantsController _immigrantsController;
         /// <summary>
-        /// The greedy .{0,} lets one match run from the first [[ADDRESS- to the last ]] on the
-        /// line, merging several tokens into one.
+        /// The lazy .{0,}? ends each match at the first ]] after [[ADDRESS-, so several tokens
+        /// on one line are matched separately.
         /// </summary>
-        private readonly Regex _regex = new Regex(@"\[\[ADDRESS-.{0,}\]\]", RegexOptions.IgnoreCase);
+        private readonly Regex _regex = new Regex(@"\[\[ADDRESS-.{0,}?\]\]", RegexOptions.IgnoreCase);
 
         public AddressPattern(Map map, MarkersController markersController, GroupsController groupsController, ImmigrantsController immigrantsController)
         {
