@@ -250,6 +250,7 @@ public class TransmissionManager : MonoBehaviour
     private void OnDestroy()
     {
         OnMakeBroadcast = null;
+        GameInitializer.OnGameStart -= ShowTransmissionCanvas;
         _dialogueManager.OnDialogueEnded -= _transmissionLogHolder.SaveTransmissionLog;
         _dialogueManager.OnLinePlayed -= _transmissionLogHolder.UpdateTransmissionLog;
         _dialogueManager.OnPlayLastLine -= OnTransmissionEnded;
@@ -393,6 +394,19 @@ public class TransmissionManager : MonoBehaviour
         _transmissionCanvasAnimator.ShowPulsation();
 
         yield return LoadTransmission(id, out var result);
+
+        // A failed load resets the active transmission, so this one must not go on.
+        if (ActiveDialogueId != id)
+        {
+            if (ActiveDialogueId == null)
+            {
+                _viewLayersController.UnblockPlayerChanging();
+                _dialogueManager.BlockSpeedChanging();
+            }
+
+            yield break;
+        }
+
         var interference = _interferences.GetRandomInterferences();
 
         while (_isPaused)
