@@ -165,11 +165,12 @@ namespace TransmissionSystem.UI
         }
 
         /// <summary>
-        /// Each call replaces the stored sequence without killing the previous one, so an older
-        /// cloud can still hide the new one when its interval ends.
+        /// Each call kills the previous sequence before storing the new one, so an older cloud
+        /// cannot hide the new one when its interval ends.
         /// </summary>
         public void RunDialogueShowCloudSequence(string message, float timeToShowCloud, Action onAutoHideCloud, string speaker)
         {
+            _dialogueCloudSequence?.Kill();
             _dialogueCloudSequence = DOTween.Sequence()
                 .AppendCallback(() => _isDialogueCloudShowing = true)
                 .AppendCallback(() => ShowDialogueCloud(message, speaker))
@@ -294,7 +295,8 @@ namespace TransmissionSystem.UI
 
         public void SetArt(string id)
         {
-            transmissionGlitchAnimation.Play(() => artImage.color = Color.white);
+            if (transmissionGlitchAnimation)
+                transmissionGlitchAnimation.Play(() => artImage.color = Color.white);
 
             var art = GetArtSpriteByGraphicId(id);
             artImage.sprite = art;
