@@ -42,8 +42,8 @@ namespace TransmissionSystem.UI
         {
             panelRectTransform.localPosition = _startPosition;
             DisableAlpha();
-            // While a sequence is running the call returns after the snap, so a Hide during Show
-            // jumps the panel to the finish position without animating or updating PanelState.
+            // While a sequence is running the call returns after the snap. A Hide during Show
+            // stops the running sequence and animates the panel out.
             if (InitSequence())
                 return;
 
@@ -74,6 +74,8 @@ namespace TransmissionSystem.UI
 
         public void Hide()
         {
+            if (_activeSequence != null && _activeSequence.IsActive())
+                _activeSequence.Kill();
             panelRectTransform.localPosition = _finishPosition;
             canvasGroup.alpha = 1;
             if (InitSequence())
