@@ -27,6 +27,8 @@ namespace UI.EscMenu
         private const string _savingPopupKey = "Code.saving.popup.saving";
         private const string _savedAsPopupKey = "Code.saving.popup.savedAs";
 
+        private bool _saveSucceeded;
+
         protected override LoadSaveElement LoadSavePanelElementPrefab => SaveUIConfig.SavePanelElement;
 
         public static string NewFileName => Language.LEManager.Get("Code.saving.newFile");
@@ -104,7 +106,7 @@ namespace UI.EscMenu
             string dirPath = SaveHandler.GetSaveFolderPath(SaveHandler.LastMapPlayed);
 
             // Leave this code after any save methods, cause it allows player continue saving process.
-            if (Directory.Exists(dirPath))
+            if (_saveSucceeded && Directory.Exists(dirPath))
             {
                 SaveInfo saveInfo = SaveHandler.LoadSaveInfoByDirPath(dirPath);
                 SaveFileInfo saveFileInfo = new SaveFileInfo(saveInfo, dirPath);
@@ -133,12 +135,14 @@ namespace UI.EscMenu
         {
             try
             {
+                _saveSucceeded = false;
                 PrintLog("Saving the game started from the SaveWindow", "SAVE SYSTEM - ");
 
                 // When space is low nothing is written and only the no-space popup is shown.
                 if (SaveHandler.IsThereMinimumSpaceToSave())
                 {
                     bool success = await SaveHandler.SaveGame(Map, directoryName, saveName);
+                    _saveSucceeded = success;
                     print("Before reset decision popUp");
                     // Removes the saving popup before the result popup is shown.
                     _decisionPopupController.ResetPopup();
@@ -164,6 +168,8 @@ namespace UI.EscMenu
             catch (Exception e)
             {
                 PrintLogErrorEditor($"{e}");
+                _saveSucceeded = false;
+                _decisionPopupController.ResetPopup();
                 ShowErrorPopup();
             }
         }
