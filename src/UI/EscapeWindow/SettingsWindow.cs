@@ -280,7 +280,7 @@ namespace UI.EscapeWindow
             // Custom is not part of the translated option list, so it has to be appended before
             // SetGraphicsLevelDropdown below selects index 6. Without it the stored Custom level
             // would have no option to show.
-            if (_settings.GraphicLevel == GraphicsLevel.Custom)
+            if (_settings.GraphicLevel == GraphicsLevel.Custom && qualityLevelDropdown.options.Count < 7)
             {
                 List<string> options = new List<string>();
                 options.Add(LEManager.Get(qualityCustomTranslationKey));
@@ -289,7 +289,7 @@ namespace UI.EscapeWindow
             
             ShowAudioSettings();
             // The resolution shown comes from the screen's current resolution, not the saved
-            // setting. If it is not in the filtered list, IndexOf gives -1.
+            // setting. If it is not in the filtered list, it is appended to it.
             SetResolutionDropdown(UnityEngine.Screen.currentResolution);
             SetShadowsDropdown((int)_settings.ShadowLevel);
             SetGraphicsLevelDropdown((int)_settings.GraphicLevel);
@@ -570,6 +570,8 @@ namespace UI.EscapeWindow
             options.Add(LEManager.Get(qualityUltraTranslationKey));
 
             value = qualityLevelDropdown.value;
+            if (value == 6)
+                options.Add(LEManager.Get(qualityCustomTranslationKey));
             qualityLevelDropdown.ClearOptions();
             qualityLevelDropdown.AddOptions(options);
             
@@ -577,7 +579,7 @@ namespace UI.EscapeWindow
             analyticsConsentLabel.text = LEManager.Get(otherAnalyticsConsentKey);
             limitAutoSavesLabel.text = LEManager.Get(limitAutoSavesKey);
             // The level is re-selected after the label texts are set, using the index saved before
-            // ClearOptions. A previously selected Custom (index 6) has no option after this
+            // ClearOptions. A previously selected Custom (index 6) keeps its option in this
             // rebuild.
             SetGraphicsLevelDropdown(value);
         }
@@ -884,12 +886,14 @@ namespace UI.EscapeWindow
             }
             else
             {
-                // A new "Custom" option is added every time the combination leaves the presets. It
-                // is not checked for first, so several entries can pile up when edits follow each
-                // other. OnQualityLevelChanged removes only one per preset pick.
+                // A "Custom" option is added when the combination leaves the presets and the list
+                // does not hold one yet. OnQualityLevelChanged removes it on a preset pick.
                 List<string> options = new List<string>();
                 options.Add(LEManager.Get(qualityCustomTranslationKey));
-                qualityLevelDropdown.AddOptions(options);
+                if (qualityLevelDropdown.options.Count < 7)
+                {
+                    qualityLevelDropdown.AddOptions(options);
+                }
                 SetGraphicsLevelDropdown(6);
                 _customGraphics = newSettings;
             }
@@ -938,6 +942,12 @@ namespace UI.EscapeWindow
         private void SetResolutionDropdown(Settings.Resolution resolution)
         {
             int index = _availableResolutions.IndexOf(resolution);
+            if (index < 0)
+            {
+                _availableResolutions.Add(resolution);
+                resolutionDropdown.AddOptions(new List<string> { resolution.ToString() });
+                index = _availableResolutions.Count - 1;
+            }
             resolutionDropdown.SetValueWithoutNotify(index);
         }
 
@@ -1061,8 +1071,8 @@ namespace UI.EscapeWindow
             // windowed, fullscreen, borderless for DisplayMode.
             _settings.GraphicLevel = (GraphicsLevel)qualityLevelDropdown.value;
             _settings.GraphicsQuality = qualityDropdown.value;
-            // If the current resolution was not in the filtered list, the dropdown index is -1 and
-            // this indexer throws.
+            // A resolution missing from the filtered list was appended when it was selected, so
+            // the dropdown index points into the list.
             _settings.Resolution = _availableResolutions[resolutionDropdown.value];
             _settings.SetShadowLevel((SettingLevel)shadowsDropdown.value);
             _settings.DisplayMode = (DisplayMode)displayModeDropdown.value;
@@ -1113,7 +1123,7 @@ namespace UI.EscapeWindow
             SetDisplayModeDropdown(DisplayModeExtensions.GetIndex(DisplayMode.Borderless));
             
             // The default resolution is the display's native size at the current refresh rate. If
-            // it is below 1280x720 or not listed, the index becomes -1.
+            // it is below 1280x720 or not listed, it is appended to the list.
             SetResolutionDropdown(new Settings.Resolution(Display.main.systemWidth, Display.main.systemHeight,
                 Screen.currentResolution.refreshRate));
             
