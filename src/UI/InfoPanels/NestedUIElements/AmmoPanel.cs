@@ -25,6 +25,8 @@ namespace UI.InfoPanels.NestedUIElements
 		
 		public override void OnPanelClose()
 		{
+			if (_displayedResourcesContainer != null)
+				_displayedResourcesContainer.OnResourcesUpdated -= RefreshModule;
 		}
 
 		private void RefreshModule()
@@ -48,8 +50,7 @@ namespace UI.InfoPanels.NestedUIElements
 			_defensible = structure as IDefensible;
 			_maxAmmoCount = structure.Draft.DefenceData.MaxAmmo;
 			_displayedResourcesContainer = structure.ResourcesContainer;
-			// Each show adds another handler and OnPanelClose removes none, so repeated shows
-			// refresh several times per update.
+			// Each show adds a handler that OnPanelClose removes again.
 			_displayedResourcesContainer.OnResourcesUpdated += RefreshModule;
 			
 			_ammoBar.SetName(_currentAmmoText);
