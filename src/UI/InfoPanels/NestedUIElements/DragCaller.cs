@@ -49,7 +49,7 @@ namespace UI.InfoPanels.NestedUIElements
 		{
 			// Pointer up with no matching pointer down does nothing, so the camera is never
 			// unlocked twice.
-			if (_isBlocked || !_isDragging) return;
+			if (!_isDragging) return;
 
 			GameCamera.Active.UnlockDragging();
 			dragReactor.ReactOnDragEnd();
