@@ -124,6 +124,7 @@ namespace UI.InfoPanels.NestedUIElements
             // Old subscriptions are dropped before switching, so events from a previous structure
             // stop reaching this panel.
             OnPanelClose();
+            ClearPanel();
             _productionWork = productionWork;
 
             if (_productionWork == null)
