@@ -99,6 +99,7 @@ namespace UI.InfoPanels.NestedUIElements
                 building.refreshUI += RefreshModule;
                 RefreshModule(building.gameObject);
                 searchProgressBar.SetName(scavengingProgressText);
+                searchProgressBar.gameObject.SetActive(true);
                 infestationStateLabel.text = infestationText;
             }
             else if (owner is ExpeditionTilerTile expeditionTilerTile)
@@ -107,6 +108,7 @@ namespace UI.InfoPanels.NestedUIElements
                 expeditionTilerTile.refreshUI += RefreshModule;
                 RefreshModule(expeditionTilerTile.gameObject);
                 searchProgressBar.SetName(scavengingProgressText);
+                searchProgressBar.gameObject.SetActive(true);
                 infestationStateLabel.text = infestationText;
             }
             else
