@@ -45,11 +45,15 @@ namespace UI.InfoPanels.NestedUIElements
         }
 
         /// <summary>
-        /// The resources handler added in ShowModuleWithStructure is not removed here.
+        /// The resources handler added in ShowModuleWithStructure is removed here.
         /// </summary>
         public override void OnPanelClose()
         {
-            
+            if (_displayedResourcesContainer != null)
+            {
+                _displayedResourcesContainer.OnResourcesUpdated -= RefreshModule;
+            }
+            _displayedResourcesContainer = null;
         }
 
         private void RefreshModule()
@@ -118,6 +122,10 @@ namespace UI.InfoPanels.NestedUIElements
         /// </summary>
         public override void ShowModuleWithStructure(Structure structure)
         {
+            if (_displayedResourcesContainer != null)
+            {
+                _displayedResourcesContainer.OnResourcesUpdated -= RefreshModule;
+            }
             _displayedResourcesContainer = structure.ResourcesContainer;
             _displayedResourcesContainer.OnResourcesUpdated += RefreshModule;
             _defensable = (IDefensible) structure;
