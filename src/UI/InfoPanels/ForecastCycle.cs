@@ -45,11 +45,11 @@ namespace UI.InfoPanels
         public void ChangeProgress(float currentProgress)
         {
             progressImage.fillAmount = currentProgress;
-            // The time label is refreshed only while the tooltip is visible and the forecast is
-            // not full.
+            // The time label is refreshed only while the tooltip is visible, the forecast is not
+            // full and there are scientists, since GetTimeLabel divides by their number.
             if (_forecastTooltip != null && _forecastTooltip.gameObject.activeSelf)
             {
-                if (!_weatherController.IsForecastFull)
+                if (!_weatherController.IsForecastFull && _weatherController.ScientistsNumber != 0)
                 {
                     _forecastTooltip.UpdateProductionTime(GetTimeLabel());
                 }

@@ -64,7 +64,8 @@ namespace UI.InfoPanels
             
             // Refreshes the time only while the tooltip is visible, so the text stays current
             // during hover.
-            if (_researchTooltip != null && _researchTooltip.gameObject.activeSelf)
+            if (_researchTooltip != null && _researchTooltip.gameObject.activeSelf
+                && !((_researchData == null && _researchWork.GetWorkersNumber() == 0) || (_researchData != null && _researchController.ScientistsNumber == 0)))
             {
                 _researchTooltip.UpdateResearchTime(GetTimeLabel());
             }
@@ -75,6 +76,7 @@ namespace UI.InfoPanels
             if (_researchTooltip != null)
             {
                 _researchTooltip.Hide(true);
+                _researchTooltip = null;
             }
         }
 
