@@ -346,6 +346,7 @@ namespace UI.InfoPanels
             // unassigned.
             takeFuelButton.onClick.RemoveAllListeners();
             takeFuelButton.gameObject.SetActive(false);
+            repairButton.gameObject.SetActive(false);
             fuelProgressBar.SetVehicle(null);
             vehicleInfoBars.VehicleInfoPanel.gameObject.SetActive(false);
             leaveVehicleTooltipTrigger.gameObject.SetActive(false);
