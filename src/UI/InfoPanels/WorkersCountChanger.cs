@@ -95,7 +95,9 @@ namespace UI.InfoPanels
 
         private void Remove()
         {
-            // Unlike Add, there is no null check; clicking with no work set throws.
+            if(_work == null)
+                return;
+            
             _work.RemoveWorker();
         }
 
@@ -108,7 +110,8 @@ namespace UI.InfoPanels
         
         private void RemoveAllWorkers()
         {
-            _work.RemoveAllWorkers();
+            if(_work != null)
+                _work.RemoveAllWorkers();
         }
 
         /// <summary>
@@ -160,10 +163,11 @@ namespace UI.InfoPanels
                     return;
                 }
 
-                // When a finished structure has no current work, the previous work stays bound.
-                if (structure.CurrentWork != null)
+                // When a finished structure has no current work, no work stays bound.
+                SetWork(structure.CurrentWork);
+                if (structure.CurrentWork == null)
                 {
-                    SetWork(structure.CurrentWork);
+                    workersCountLabel.text = string.Empty;
                 }
 
                 return;
