@@ -45,7 +45,8 @@ namespace UI
 
         public void Dispose()
         {
-            OpenLayersButton.OnGroupButtonClicked -= HandleGroupButtonClicked;
+            if (OpenLayersButton != null)
+                OpenLayersButton.OnGroupButtonClicked -= HandleGroupButtonClicked;
             _layersController.OnLayersUpdated -= OnLayersChange;
         }
 
