@@ -42,6 +42,7 @@ public class LoadingBackgroundScreenChanger : MonoBehaviour
 
   private AsyncOperationHandle<Sprite> _currentHandler;
   private AsyncOperationHandle<Sprite> _loadingHandler;
+  private int _loadRequest;
   
   public void Initialize()
   {
@@ -87,9 +88,13 @@ public class LoadingBackgroundScreenChanger : MonoBehaviour
     if (_loadingHandler.IsValid())
       Addressables.Release(_loadingHandler);
 
-    _loadingHandler = Addressables.LoadAssetAsync<Sprite>(_assetReferenceSprite[NextIndex()]);
-    while (!_loadingHandler.IsDone)
+    var handle = Addressables.LoadAssetAsync<Sprite>(_assetReferenceSprite[NextIndex()]);
+    _loadingHandler = handle;
+    int request = ++_loadRequest;
+    while (handle.IsValid() && !handle.IsDone)
       yield return null;
+    if (request != _loadRequest)
+      yield break;
 
     backgroundImage.sprite = _loadingHandler.Result;
 
