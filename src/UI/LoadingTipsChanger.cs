@@ -63,6 +63,7 @@ namespace UI
             Initialize();
             SetupNextTip();
             
+            StopTipChanging();
             StartTipChanging();
         }
 
