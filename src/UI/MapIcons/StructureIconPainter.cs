@@ -112,5 +112,10 @@ namespace UI.MapIcons
             // callback is skipped.
             _colorChangingSequence?.Kill(false);
         }
+
+        private void OnDestroy()
+        {
+            KillSequence();
+        }
     }
 }
