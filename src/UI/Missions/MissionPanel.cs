@@ -254,6 +254,7 @@ namespace UI.Missions
         private void RefreshMarkers()
         {
             ClearAssignedMarkers();
+            _lastCenteredMarkerIndex = 0;
             var markers = _markersController.GetMarkersByMissionId(Mission.Id);
             foreach (var marker in markers)
             {
