@@ -63,6 +63,8 @@ namespace UI.InfoPanels.WorksPanels
         /// </summary>
         public override void PreparePanel(Structure structure, Transform transformToCenterCam = null)
         {
+            if (Structure != null && Structure.Health != null && Structure.Draft.IsPlaceableStructure())
+                Structure.Health.OnDeath -= ClosePanel;
             header.ShowModule(structure);
             Structure = structure;
             FillName(_demolishWorkName);
@@ -84,6 +86,7 @@ namespace UI.InfoPanels.WorksPanels
         public override void SetWorkBase(Gameplay.Units.Player.Workers.WorkSystem.WorkBase workBase)
         {
             Clear();
+            constructionPanel.ClearPanel();
             
             base.SetWorkBase(workBase);
             

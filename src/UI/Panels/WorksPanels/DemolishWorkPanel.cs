@@ -60,6 +60,7 @@ namespace UI.Panels.WorksPanels
 
         public override void PreparePanel(Structure structure, Transform transformToCenterCam = null)
         {
+            if (Structure != null && Structure.Health != null && Structure.Draft.IsPlaceableStructure()) Structure.Health.OnDeath -= ClosePanel;
             header.ShowModule(structure);
             Structure = structure;
             FillName(_demolishWorkName);
@@ -79,6 +80,7 @@ namespace UI.Panels.WorksPanels
             // Drops the previous work's OnProfitChanged handler first; otherwise switching
             // structures leaves the old work updating this panel.
             Clear();
+            constructionPanel.ClearPanel();
             base.SetWorkBase(workBase);
             
             header.SetNextTooltipId("DemolishWork_Panel_Next_Btn");
