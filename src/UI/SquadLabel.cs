@@ -249,9 +249,9 @@ namespace UI
 
         private void OnVehicleChanged(Vehicle vehicle)
         {
-            // Equal to the cached vehicle, which includes both being null, is treated as losing
+            // A null vehicle, or one equal to the cached vehicle, is treated as losing
             // the vehicle: the fuel bar hides and the scavenging bar shows.
-            if (_squadVehicle == vehicle)
+            if (_squadVehicle == vehicle || vehicle == null)
             {
                 UnsubscribePreviousVehicle();
                 
@@ -392,11 +392,12 @@ namespace UI
         }
 
         /// <summary>
-        /// Detaches every handler that Init attached except the state-machine and trigger handlers,
+        /// Detaches every handler that Init attached except the trigger handlers,
         /// plus the per-character and vehicle ones.
         /// </summary>
         public void Unsubscribe()
         {
+            Squad.StateMachine.OnStateChange -= OnGroupStateChanged;
             Squad.PlayerGroupStatusHandler.OnStatusChange -= OnSquadStatusChangeHandler;
             Squad.WeaponsHandler.OnWeaponChange -= OnSquadWeaponChangeHandler;
             Squad.OnGroupNameChanged -= FillGroupName;
