@@ -66,6 +66,12 @@ namespace UI.StructureIcon
             {
                 if (_currentAnimatingAnimationCommand == null)
                 {
+                    if (_animationCommandsToBePlayed.Count == 0)
+                    {
+                        StopCoroutine();
+                        yield break;
+                    }
+
                     StartAnimationCommand();
                 }
 
