@@ -163,13 +163,16 @@ namespace UI.Tooltips
             }
 
             StringBuilder descriptionBuilder = new StringBuilder();
-            descriptionBuilder.Append(_hpText);
-            descriptionBuilder.Append(": ");
-            // Current HP is rounded to a whole number, while max HP goes through the float
-            // formatter.
-            descriptionBuilder.Append(NumbersContainer.GetNumberAsString((int)Mathf.RoundToInt(soldier.Health.Hp)));
-            descriptionBuilder.Append(" / ");
-            descriptionBuilder.AppendLine(NumbersContainer.GetFloatAsString((float)soldier.Health.GetMaxHealth()));
+            if (soldier.Health != null)
+            {
+                descriptionBuilder.Append(_hpText);
+                descriptionBuilder.Append(": ");
+                // Current HP is rounded to a whole number, while max HP goes through the float
+                // formatter.
+                descriptionBuilder.Append(NumbersContainer.GetNumberAsString((int)Mathf.RoundToInt(soldier.Health.Hp)));
+                descriptionBuilder.Append(" / ");
+                descriptionBuilder.AppendLine(NumbersContainer.GetFloatAsString((float)soldier.Health.GetMaxHealth()));
+            }
 
             if (timeToHealString != "")
             {
@@ -316,15 +319,15 @@ namespace UI.Tooltips
             if (healTime > fullHealTime)
             {
                 // What remains after bed healing up to the consuming hour plus one food heal.
-                hpToRestore = soldier.Health.GetMaxHealth() - (soldier.Health.Hp + (building.Draft.BedHealingSpeed * fullHealTime) + foodData.HealHp);
+                hpToRestore = soldier.Health.GetMaxHealth() - (soldier.Health.Hp + (building.Draft.BedHealingSpeed * fullHealTime) + foodData.HealHp * soldier.Health.GetMaxHealth());
                 healTime = fullHealTime;
 
                 if (hpToRestore > 0)
                 {
                     // add whole days unless less is enough to restore
-                    while ((hpToRestore / ((building.Draft.BedHealingSpeed * dayLength) + foodData.HealHp)) >= 1)
+                    while ((hpToRestore / ((building.Draft.BedHealingSpeed * dayLength) + foodData.HealHp * soldier.Health.GetMaxHealth())) >= 1)
                     {
-                        hpToRestore -= (building.Draft.BedHealingSpeed * dayLength) + foodData.HealHp;
+                        hpToRestore -= (building.Draft.BedHealingSpeed * dayLength) + foodData.HealHp * soldier.Health.GetMaxHealth();
                         healTime += dayLength;
                     }
 
