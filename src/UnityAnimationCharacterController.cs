@@ -42,7 +42,10 @@ public class UnityAnimationCharacterController : CharacterAnimationController
 
         // The Animator keeps its current state when its object is disabled, so re-enabling resumes
         // it instead of resetting it.
-        animator.keepAnimatorStateOnDisable = true;
+        if (animator != null)
+        {
+            animator.keepAnimatorStateOnDisable = true;
+        }
         
         // The max argument of Random.Range(int, int) is exclusive, so the set is 0 to 3. The cycle
         // offset is 0 to 1, giving each character its own variant and phase.
@@ -67,7 +70,10 @@ public class UnityAnimationCharacterController : CharacterAnimationController
     }
     public override void SetAnimatorSpeed(float value)
     {
-        animator.speed = value;
+        if (animator != null)
+        {
+            animator.speed = value;
+        }
     }
 
     public override void Attack(ResourceID weapon)
@@ -155,7 +161,10 @@ public class UnityAnimationCharacterController : CharacterAnimationController
     public override void SetAttackCooldown(bool isOnCooldown)
     {
         // Writes directly to the animator, so it applies even while the component is disabled.
-        animator.SetFloat(AttackCooldownID, isOnCooldown ? 1 : 0);
+        if (animator != null)
+        {
+            animator.SetFloat(AttackCooldownID, isOnCooldown ? 1 : 0);
+        }
     }
 
 

@@ -51,8 +51,9 @@ namespace Gameplay.Units.AI.Tasks.AlphaBehavior
             bool inTransition = false;
             bool inTauntAnimation = false;
             // Only the first character is checked. Controllers that are not
-            // UnityAnimationCharacterController end the taunt at once.
-            if (Behaviour.Characters[0].AnimationController is UnityAnimationCharacterController unityAnimationCharacterController)
+            // UnityAnimationCharacterController, or have no animator, end the taunt at once.
+            if (Behaviour.Characters[0].AnimationController is UnityAnimationCharacterController unityAnimationCharacterController
+                && unityAnimationCharacterController.Animator != null)
             {
                 inTransition = unityAnimationCharacterController.Animator.GetAnimatorTransitionInfo(0)
                     .IsUserName("TauntTransition");
