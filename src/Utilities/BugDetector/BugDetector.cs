@@ -26,6 +26,7 @@ namespace Utilities.BugDetector
 
         private string _previousExceptionStackTrace;
         private int _sameExceptionCounter;
+        private bool _isQuitting;
         private const int SameExceptionCountToMarkAsCritic = 30;
         
         private GameManager GameManager
@@ -108,8 +109,9 @@ namespace Utilities.BugDetector
                         ForceShowIfNotActive(ScenesManager.BackToMenuCauseException);
                         LogPrinter.PrintLogError($"Load to menu scene because there is an error in the loop: {stacktrace}");
                     }
-                    else if (currentSceneName == "Main")
+                    else if (currentSceneName == "Main" && !_isQuitting)
                     {
+                        _isQuitting = true;
                         UnityEngine.Debug.LogException(new Exception($"Quit the game because there is an error in the loop: {stacktrace}"));
                         StartCoroutine(RunQuitCoroutine());
                     }
