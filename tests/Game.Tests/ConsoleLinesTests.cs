@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Commands;
+using Controllers;
 using Controllers.Time;
+using Gameplay.Units;
+using MapEssentials;
+using MapOperator.Runtime.Geography;
+using MapOperator.Runtime.Geography.Coordinates;
 using Opencoding.CommandHandlerSystem;
 using Serialization;
 using TMPro;
@@ -37,6 +42,21 @@ namespace Game.Tests
             container.Resolve<GameConsoleCommandHandler>().SaveGame();
             yield return () => saved;
             Assert.True(SaveHandler.LoadSaveInfoByDirPath(SaveHandler.GetLastPlayedMapDirectory()).CheatsEnabled);
+        }
+
+        [Fact]
+        public void ASquadSpawnedAtTheHqsLatLonStandsByTheHq() => Play.Run(SpawnAtHqLatLon);
+
+        private static IEnumerable<Func<bool>> SpawnAtHqLatLon()
+        {
+            yield return Play.Started;
+            DiContainer container = Object.FindObjectOfType<SceneContext>().Container;
+            Vector3 hq = BuildingsController.MainHeadquarter.transform.position;
+            // The SpawnSquadAtLatLon line, given the HQ's latitude and longitude.
+            GeoCoordinate geo = MercatorGrid.MetersToLatLon(container.Resolve<Map>().Mapper.ToGeoMeterCoordinate(hq));
+            Group squad = container.Resolve<GameConsoleCommandHandler>().SpawnSquadAtLatLon(geo.Latitude, geo.Longitude);
+            yield return Play.Frames(3);
+            Assert.InRange(Vector2.Distance(new Vector2(squad.Position.x, squad.Position.z), new Vector2(hq.x, hq.z)), 0f, 50f);
         }
     }
 }
