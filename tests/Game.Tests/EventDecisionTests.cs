@@ -23,6 +23,18 @@ namespace Game.Tests
         [Fact]
         public void DeclinedCallEndsWithItsLinesInTheLog() => Play.Run(DeclineSurvivors);
 
+        [Fact]
+        public void EventsTurnedOffBeforeTheStartRunTheGameStartEventWhenTurnedOn() => Play.Run(TurnEventsOn);
+
+        private static IEnumerable<Func<bool>> TurnEventsOn()
+        {
+            // The player turned the events off in an earlier game and keeps them off until this one has started.
+            UnityEngine.PlayerPrefs.SetInt(EventsSystemController.EventSystemDisabledKey, 1);
+            yield return Play.Started;
+            GameConsoleCommandHandler.Instance.SetEventsSystemState(true);
+            Assert.Contains(Object.FindObjectOfType<EventsSystemController>().ActiveMissions, mission => mission.Id == "mission_squad");
+        }
+
         private static IEnumerable<Func<bool>> AcceptSurvivors()
         {
             DialoguePanel panel = null;
