@@ -9,6 +9,7 @@ using Gameplay.Units.Player.Workers;
 using TransmissionSystem;
 using TransmissionSystem.UI;
 using UI.Clock;
+using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -33,6 +34,22 @@ namespace Game.Tests
             yield return Play.Started;
             GameConsoleCommandHandler.Instance.SetEventsSystemState(true);
             Assert.Contains(Object.FindObjectOfType<EventsSystemController>().ActiveMissions, mission => mission.Id == "mission_squad");
+        }
+
+        [Fact]
+        public void CallTakenAtOnceFromTheRadioLeavesItsCloudHidden() => Play.Run(TakeTheCallAtOnce);
+
+        private static IEnumerable<Func<bool>> TakeTheCallAtOnce()
+        {
+            yield return Play.Started;
+            GameConsoleCommandHandler.Instance.SetEventsSystemState(true);
+            var transmissions = Object.FindObjectOfType<TransmissionManager>();
+            ((TimeSpeedSetter)Play.Get(transmissions, "_timeSpeedSetter")).SetFastSpeed();
+            // The incoming call's cloud starts to show and the player takes the call from the radio right away.
+            yield return () => (bool)Play.Get(transmissions, "_canInterruptCloudStartingTransmission");
+            Object.FindObjectOfType<TransmissionCanvas>().PushToTalkBtn.OnPointerClick(new PointerEventData(EventSystem.current));
+            yield return Play.Frames(30);
+            Assert.Equal(0f, ((CanvasGroup)Play.Get(Object.FindObjectOfType<TransmissionCanvasAnimator>().CloudAnimator, "canvasGroup")).alpha);
         }
 
         private static IEnumerable<Func<bool>> AcceptSurvivors()
