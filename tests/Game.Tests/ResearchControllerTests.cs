@@ -110,7 +110,12 @@ namespace Game.Tests
 
                 saveData.SetValue(null, GameJson.LoadJson<SaveData>(path));
                 ResearchController loaded = StartController(services, out _);
+                float startedAt = -1f;
+                loaded.OnResearchStarted += (group, id, progress) => startedAt = progress;
                 loaded.Load();
+
+                // 4 s of a 10 s research are restarted as 40% done.
+                Assert.Equal(0.4f, startedAt, 3);
 
                 Assert.Equal(60f, loaded.GatheredScientificMaterials);
                 Assert.Equal(ResearchID.tech_radio_base, loaded.CurrentTechnology.GetID());
