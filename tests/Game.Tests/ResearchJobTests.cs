@@ -72,6 +72,12 @@ namespace Game.Tests
             Assert.Equal(ResearchStates.being_researched, law.ResearchState);
             ((EventTriggerComponent)Play.Get(panel, "closeButton")).OnPointerClick(new PointerEventData(null));
             yield return () => law.ResearchState == ResearchStates.completed;
+
+            // The laws button pressed while the technology view is open swaps one view for the other.
+            Play.Call(Play.Get(Object.FindObjectOfType<ResearchLawsCanvas>(), "technologyBtn"), "OnPointerClickHandler", new PointerEventData(null));
+            Play.Call(Play.Get(Object.FindObjectOfType<ResearchLawsCanvas>(), "lawsBtn"), "OnPointerClickHandler", new PointerEventData(null));
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.False(((ResearchPanel)Play.Get(Object.FindObjectOfType<ResearchCanvas>(), "technologyPanel")).gameObject.activeSelf);
         }
 
         private static IEnumerable<Func<bool>> DevelopForecast()
