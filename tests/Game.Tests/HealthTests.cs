@@ -30,6 +30,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void UnitRevivedToFullHealthRaisesDeathAgain()
+        {
+            var health = new Health(100f);
+            int deaths = 0;
+            health.OnDeath += () => deaths++;
+
+            health.Kill();
+            health.SetMaxHealth();
+            health.Kill();
+            Assert.Equal(2, deaths);
+        }
+
+        [Fact]
         public void CanBeKilledTakesAFractionOfMaxHp()
         {
             var health = new Health(100f);
