@@ -35,8 +35,12 @@ namespace Game.Tests
             Vector3 point = squad.Position + new Vector3(-80, 0, -80);
             Squads.MoveSelectedTo(point);
             Assert.IsType<MoveOrder>(squad.OrdersHandlers.CurrentOrder);
+            // Arriving completes the order without also cancelling it.
+            bool canceled = false;
+            squad.OrdersHandlers.CurrentOrder.OnCanceled += _ => canceled = true;
             yield return () => squad.OrdersHandlers.CurrentOrder == null;
             Assert.True(squad.Movement.HasReachedDestination());
+            Assert.False(canceled);
             Assert.All(squad.Characters, member => Assert.True(Vector3.Distance(member.Position, point) < squad.Radius));
             Squads.MoveSelected(BuildingsController.MainHeadquarter);
             yield return () => squad.IsInsideEnterable(BuildingsController.MainHeadquarter);
