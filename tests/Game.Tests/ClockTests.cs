@@ -7,6 +7,7 @@ using UI.Tooltips;
 using UITools;
 using UnityEngine.EventSystems;
 using Xunit;
+using Zenject;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
@@ -46,6 +47,14 @@ namespace Game.Tests
             Assert.Contains("Sunrise: ", date);
             pointer.OnPointerExit(new PointerEventData(EventSystem.current));
             Assert.False(tooltip.gameObject.activeSelf);
+
+            // An hour set by hand relights the map at once: full shadows at noon, none at midnight.
+            var time = Object.FindObjectOfType<SceneContext>().Container.Resolve<TimeController>();
+            var sun = Object.FindObjectOfType<LightController>().Light;
+            time.SetHour(12);
+            Assert.Equal(1f, sun.shadowStrength);
+            time.SetHour(0);
+            Assert.Equal(0f, sun.shadowStrength);
         }
     }
 }
