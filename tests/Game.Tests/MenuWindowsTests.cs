@@ -100,6 +100,14 @@ namespace Game.Tests
             dropdown.value = 0;
             ((Button)Play.Get(settings, "applyButton")).onClick.Invoke();
             Assert.Equal("en", PlayerPrefs.GetString(Language.LEManager.LanguagePrefsKey));
+            var level = (TMP_Dropdown)Play.Get(settings, "qualityLevelDropdown");
+            // Two edits in a row that match no preset: the six presets and one Custom, selected.
+            var roof = (Toggle)Play.Get(settings, "roofDecorationsToggle");
+            roof.isOn = !roof.isOn;
+            var ground = (Toggle)Play.Get(settings, "groundDecorationsToggle");
+            ground.isOn = !ground.isOn;
+            Assert.Equal(7, level.options.Count);
+            Assert.Equal(6, level.value);
         }
 
         private static IEnumerable<Func<bool>> RefuseConsent() => SwitchConsent(false);
