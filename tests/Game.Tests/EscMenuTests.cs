@@ -129,6 +129,9 @@ namespace Game.Tests
             // The loading screen that covered the way goes once the menu is up.
             yield return Play.Frames(1);
             Assert.False(loadingScreen.activeSelf);
+            // The menu track, faded out in the game, is heard again.
+            var mixer = (UnityEngine.Audio.AudioMixer)Play.Get(Object.FindObjectOfType<MenuMusicComponent>(), "audioMixer");
+            Assert.True(mixer.GetFloat("MenuMusicVolume", out float volume) && volume > -80f);
         }
 
         private static IEnumerable<Func<bool>> SendBugReport()
