@@ -8,11 +8,14 @@ using Gameplay.Buildings;
 using Gameplay.Research;
 using Gameplay.Research.UI;
 using Gameplay.Weather.UI;
+using Language;
 using TMPro;
 using UI;
 using UI.Clock;
+using UI.Tooltips;
 using UITools;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using Object = UnityEngine.Object;
@@ -29,6 +32,9 @@ namespace Game.Tests
 
         [Fact]
         public void ScientistsAtAWeatherMastDevelopTheForecastShownInTheWeatherPanel() => Play.Run(DevelopForecast);
+
+        [Fact]
+        public void AWeatherMastWithoutScientistsKeepsAskingForWorkersInItsForecastTooltip() => Play.Run(ForecastWithoutScientists);
 
         private static IEnumerable<Func<bool>> ResearchTechnology()
         {
@@ -95,6 +101,33 @@ namespace Game.Tests
             var panel = (WeatherPanel)Play.Get(Object.FindObjectOfType<WeatherPanelCanvas>(), "_weatherPanel");
             var today = ((WeatherMonth[])Play.Get(panel, "_monthList"))[0];
             Assert.Equal(NumbersContainer.GetTruncateFloatAsString(weather.Forecast[1].temperature), ((TextMeshProUGUI)Play.Get(today, "_nightTemperatureText")).text);
+        }
+
+        private static IEnumerable<Func<bool>> ForecastWithoutScientists()
+        {
+            foreach (Func<bool> step in Adapt("bld_mast", () => Object.FindObjectOfType<WeatherController>().ScientistsNumber > 0))
+            {
+                yield return step;
+            }
+            var weather = Object.FindObjectOfType<WeatherController>();
+
+            // The mast's panel: its workers sent away, then its forecast ring hovered.
+            Object.FindObjectsOfType<Building>().First(b => b.Draft.Id == "bld_mast").OnReleasedPrimary(GameInput.CursorsManager.CurrentCursor);
+            var panel = InfoPanelController.Instance.CurrentDisplayedPanel;
+            ((Button)Play.Get(Play.Get(panel, "workersPanel"), "removeAllWorkersBtn")).onClick.Invoke();
+            Assert.Equal(0, weather.ScientistsNumber);
+            var cycle = Play.Get(Play.Get(panel, "forecastPanel"), "forecastCycle");
+            Play.Call(cycle, "ShowTooltip", new PointerEventData(EventSystem.current));
+            var time = (TextMeshProUGUI)Play.Get(TooltipManager.Instance.GetTooltipByType<ForecastTooltip>(), "productionTextLabel");
+            Assert.EndsWith(LEManager.Get("Code.production.hireWorkers"), time.text);
+
+            // The next sunrise uses up the developed forecast and turns the weather; the tooltip still asks for workers.
+            yield return () => TimeController.IsNight();
+            yield return () => !TimeController.IsNight();
+            yield return Play.Frames(3);
+            Assert.Equal(0, weather.ScientistsNumber);
+            Assert.False(weather.IsForecastFull);
+            Assert.EndsWith(LEManager.Get("Code.production.hireWorkers"), time.text);
         }
 
         /// <summary>The draft from the building menu, adapted at the building nearest the HQ, until its worker is counted.</summary>
