@@ -697,7 +697,7 @@ namespace Controllers.Weather
         private void HourChangedManually()
         {
             // Rewinding to before sunrise rebuilds the forecast from the previous day, applies its
-            // night, then drops that day so index 0 is the current day again.
+            // night, and keeps that day at index 0 so the next sunrise moves it to history.
             if (TimeController.Hour < TimeController.SunriseHour)
             {
                 _weatherForecast.Clear();
@@ -705,7 +705,6 @@ namespace Controllers.Weather
                 
                 SetWeatherImmediately(_weatherForecast[1]);
                 
-                _weatherForecast.RemoveRange(0, 2);
             }
             
             if (TimeController.Hour > TimeController.SunriseHour && TimeController.Hour < TimeController.SunsetHour)
@@ -860,7 +859,7 @@ namespace Controllers.Weather
                     var yearsToGenerate = daysToGenerate / 24 + 1;
                     for (var i = 0; i < yearsToGenerate; i++)
                     {
-                        var fromDayIndex = day - 1 + _weatherForecast.Count / 2 + i * 12;
+                        var fromDayIndex = _currentDay - 1 + _weatherForecast.Count / 2 + i * 12;
                         GenerateYearForecast(fromDayIndex);
                     }
                 }
@@ -1026,7 +1025,7 @@ namespace Controllers.Weather
             // Precipitation needs both enough rate and real cloud cover; snow versus rain is
             // decided by temperature above 0.
             if (newWeatherState.precipitation > _minPrecipitation &&
-                newWeatherState.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                newWeatherState.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
             {
                 if (newWeatherState.temperature > 0)
                 {
@@ -1355,7 +1354,7 @@ namespace Controllers.Weather
                 // Below freezing snow only builds with real precipitation; otherwise the existing
                 // cover stays and wetness clears.
                 if (targetWeather.precipitation >= _minPrecipitation &&
-                    targetWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                    targetWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                 {
                     targetIceSheet = _maxIceSheet;
                 }
@@ -1369,7 +1368,7 @@ namespace Controllers.Weather
             else
             {
                 if (targetWeather.precipitation >= _minPrecipitation &&
-                    targetWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                    targetWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                 {
                     targetWet = _maxWetness;
                 }
@@ -1430,7 +1429,7 @@ namespace Controllers.Weather
             else
             {
                 currentRain = (currentWeather.precipitation >= _minPrecipitation &&
-                               currentWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                               currentWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                     ? currentWeather.precipitation
                     : _emptyIceSheet;
                 if (currentWeather.IsMegaStorm())
@@ -1451,7 +1450,7 @@ namespace Controllers.Weather
             else
             {
                 targetRain = (targetWeather.precipitation >= _minPrecipitation &&
-                              targetWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                              targetWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                     ? targetWeather.precipitation
                     : _emptyIceSheet;
                 if (targetWeather.IsMegaStorm())
@@ -1470,7 +1469,7 @@ namespace Controllers.Weather
             if (currentWeather.temperature <= 0)
             {
                 currentSnow = (currentWeather.precipitation >= _minPrecipitation &&
-                               currentWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                               currentWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                     ? currentWeather.precipitation
                     : _emptyIceSheet;
             }
@@ -1482,7 +1481,7 @@ namespace Controllers.Weather
             if (targetWeather.temperature <= 0)
             {
                 targetSnow = (targetWeather.precipitation >= _minPrecipitation &&
-                              targetWeather.clouds > _weatherConfig.clearSkyCoverageThreshold)
+                              targetWeather.clouds / 100 > _weatherConfig.clearSkyCoverageThreshold)
                     ? targetWeather.precipitation
                     : _emptyIceSheet;
             }
