@@ -96,18 +96,14 @@ public class TilesGraphicManager
         catch (Exception)
         {
             // A failed or cancelled download frees its slot and lets the queue continue.
-            _currentDownloaded.Remove(tile);
-            if (_currentDownloaded.Count == 0)
-                OnFinishDownload?.Invoke();
+            FreeDownloadSlot(tile);
             onFinish?.Invoke();
             return;
         }
         
         // The slot is freed before the texture is applied, so OnFinishDownload fires when nothing
         // is in flight even if more tiles are still queued.
-        _currentDownloaded.Remove(tile);
-        if (_currentDownloaded.Count == 0)
-            OnFinishDownload?.Invoke();
+        FreeDownloadSlot(tile);
         
         // The texture is applied only if the tile is still shown at its zoom; otherwise it is
         // destroyed.
@@ -117,6 +113,13 @@ public class TilesGraphicManager
             UnityEngine.Object.Destroy(texture);
         
         onFinish?.Invoke();
+    }
+
+    private void FreeDownloadSlot(GoogleGeoTileCoordinate tile)
+    {
+        _currentDownloaded.Remove(tile);
+        if (_currentDownloaded.Count == 0)
+            OnFinishDownload?.Invoke();
     }
 
     private GoogleGeoTileCoordinate GetMostUrgentTile()

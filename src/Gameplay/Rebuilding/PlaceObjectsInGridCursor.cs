@@ -37,9 +37,7 @@ namespace Gameplay.Rebuilding
 
             // The first object exists from construction on and sets the rotation shared by every
             // copy.
-            firstObject = createObject();
-            createObjects.Add(firstObject);
-            objectsRotation = firstObject.GetRotation();
+            CreateFirstObject();
             _player = ReInput.players.GetPlayer(PlayerId);
         }
 
@@ -51,23 +49,22 @@ namespace Gameplay.Rebuilding
             // again when the cursor comes back.
             if (createObjects.Count == 0)
             {
-                firstObject = createObject();
-                createObjects.Add(firstObject);
-                objectsRotation = firstObject.GetRotation();
+                CreateFirstObject();
             }
+        }
+
+        private void CreateFirstObject()
+        {
+            firstObject = createObject();
+            createObjects.Add(firstObject);
+            objectsRotation = firstObject.GetRotation();
         }
 
         public override void OnDeselected(ICursor newCursor)
         {
             base.OnDeselected(newCursor);
             GameCamera.Active.UnlockDragging();
-
-            foreach (IPlaceableCursorUser objectPlacer in createObjects)
-            {
-                objectPlacer.OnCursorReleased(false);
-            }
-
-            createObjects.Clear();
+            ReleaseObjects(false);
         }
 
         public override void OnUpdate()
@@ -236,15 +233,19 @@ namespace Gameplay.Rebuilding
 
         private void CursorReleased(bool placeObjects)
         {
+            // Every object is released, placed or not, before returning to the default cursor.
+            ReleaseObjects(placeObjects);
+            CursorsManager.SelectDefaultCursor();
+        }
+
+        private void ReleaseObjects(bool placeObjects)
+        {
             foreach (IPlaceableCursorUser objectPlacer in createObjects)
             {
                 objectPlacer.OnCursorReleased(placeObjects);
             }
 
             createObjects.Clear();
-
-            // Every object is released, placed or not, before returning to the default cursor.
-            CursorsManager.SelectDefaultCursor();
         }
 
         public void Reset()

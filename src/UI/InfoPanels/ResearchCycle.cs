@@ -64,8 +64,7 @@ namespace UI.InfoPanels
             
             // Refreshes the time only while the tooltip is visible, so the text stays current
             // during hover.
-            if (_researchTooltip != null && _researchTooltip.gameObject.activeSelf
-                && !((_researchData == null && _researchWork.GetWorkersNumber() == 0) || (_researchData != null && _researchController.ScientistsNumber == 0)))
+            if (_researchTooltip != null && _researchTooltip.gameObject.activeSelf && !HasNoWorkers())
             {
                 _researchTooltip.UpdateResearchTime(GetTimeLabel());
             }
@@ -96,7 +95,7 @@ namespace UI.InfoPanels
             string secondInformation; 
             // With no scientists or no workers, GetTimeLabel would divide by zero, so a
             // hire-workers hint is shown instead.
-            if((_researchData == null && _researchWork.GetWorkersNumber() == 0) || (_researchData != null && _researchController.ScientistsNumber == 0))
+            if(HasNoWorkers())
             {
                 secondInformation = LEManager.Get(hireWorkersTranslationKey);
             }
@@ -115,6 +114,15 @@ namespace UI.InfoPanels
             }
             
             _researchTooltip.UpdateResearchTime(secondInformation);
+        }
+
+        /// <summary>
+        /// True when GetTimeLabel would divide by zero: no workers for scientific materials, or no
+        /// scientists for a research.
+        /// </summary>
+        private bool HasNoWorkers()
+        {
+            return (_researchData == null && _researchWork.GetWorkersNumber() == 0) || (_researchData != null && _researchController.ScientistsNumber == 0);
         }
 
         private string GetTimeLabel()

@@ -318,16 +318,18 @@ namespace UI.Tooltips
 
             if (healTime > fullHealTime)
             {
+                // One food heal restores a fraction of max HP.
+                float foodHealHp = foodData.HealHp * soldier.Health.GetMaxHealth();
                 // What remains after bed healing up to the consuming hour plus one food heal.
-                hpToRestore = soldier.Health.GetMaxHealth() - (soldier.Health.Hp + (building.Draft.BedHealingSpeed * fullHealTime) + foodData.HealHp * soldier.Health.GetMaxHealth());
+                hpToRestore = soldier.Health.GetMaxHealth() - (soldier.Health.Hp + (building.Draft.BedHealingSpeed * fullHealTime) + foodHealHp);
                 healTime = fullHealTime;
 
                 if (hpToRestore > 0)
                 {
                     // add whole days unless less is enough to restore
-                    while ((hpToRestore / ((building.Draft.BedHealingSpeed * dayLength) + foodData.HealHp * soldier.Health.GetMaxHealth())) >= 1)
+                    while ((hpToRestore / ((building.Draft.BedHealingSpeed * dayLength) + foodHealHp)) >= 1)
                     {
-                        hpToRestore -= (building.Draft.BedHealingSpeed * dayLength) + foodData.HealHp * soldier.Health.GetMaxHealth();
+                        hpToRestore -= (building.Draft.BedHealingSpeed * dayLength) + foodHealHp;
                         healTime += dayLength;
                     }
 

@@ -122,10 +122,8 @@ namespace UI.InfoPanels.NestedUIElements
         /// </summary>
         public override void ShowModuleWithStructure(Structure structure)
         {
-            if (_displayedResourcesContainer != null)
-            {
-                _displayedResourcesContainer.OnResourcesUpdated -= RefreshModule;
-            }
+            // Drops the handler on a structure shown before.
+            OnPanelClose();
             _displayedResourcesContainer = structure.ResourcesContainer;
             _displayedResourcesContainer.OnResourcesUpdated += RefreshModule;
             _defensable = (IDefensible) structure;
