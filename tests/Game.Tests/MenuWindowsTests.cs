@@ -75,14 +75,22 @@ namespace Game.Tests
             Assert.NotEmpty(content.GetChild(0).GetComponent<TextMeshProUGUI>().text);
         }
 
-        private static IEnumerable<Func<bool>> PickLanguage()
+        /// <summary>The menu's settings window opened, as its button does.</summary>
+        private static IEnumerable<Func<bool>> OpenSettings()
         {
             Play.NeverOfferLocation();
             yield return InMenu;
-            var menu = Object.FindObjectOfType<MenuCanvas>();
-            Play.Call(menu, "ShowSettings");
+            Play.Call(Object.FindObjectOfType<MenuCanvas>(), "ShowSettings");
             yield return Play.Frames(1);
-            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
+        }
+
+        private static IEnumerable<Func<bool>> PickLanguage()
+        {
+            foreach (Func<bool> step in OpenSettings())
+            {
+                yield return step;
+            }
+            var settings = (SettingsWindow)Play.Get(Object.FindObjectOfType<MenuCanvas>(), "_settingsWindow");
             var picker = ((GameObject)Play.Get(settings, "languageController")).GetComponent<LanguageSelectionView>();
             var dropdown = (TMP_Dropdown)Play.Get(picker, "dropdown");
             // The shipped languages are listed; Chinese is picked and applied.
@@ -116,12 +124,11 @@ namespace Game.Tests
 
         private static IEnumerable<Func<bool>> SwitchConsent(bool consent)
         {
-            Play.NeverOfferLocation();
-            yield return InMenu;
-            var menu = Object.FindObjectOfType<MenuCanvas>();
-            Play.Call(menu, "ShowSettings");
-            yield return Play.Frames(1);
-            var settings = (SettingsWindow)Play.Get(menu, "_settingsWindow");
+            foreach (Func<bool> step in OpenSettings())
+            {
+                yield return step;
+            }
+            var settings = (SettingsWindow)Play.Get(Object.FindObjectOfType<MenuCanvas>(), "_settingsWindow");
             var toggle = (Toggle)Play.Get(settings, "analyticsConsentToggle");
             Assert.Equal(!consent, toggle.isOn);
             toggle.isOn = consent;
