@@ -10,7 +10,7 @@ namespace Utilities.Extensions
 			int intValue = (int)floatValue;
 			float result = floatValue - intValue;
 
-			if (result > 0f)
+			if (result != 0f)
 			{
 				return false;
 			}
