@@ -75,17 +75,17 @@ namespace Utilities
         }
 
         /// <summary>
-        /// Extension method, so the node must not be null.
+        /// A null node, as a NodesCache holds where no node is found, is neither water nor road.
         /// </summary>
         public static bool IsWaterNode(this GraphNode graphNode)
         {
-            return graphNode.Tag == WaterTag;
+            return graphNode != null && graphNode.Tag == WaterTag;
         }
 
         public static bool IsRoadNode(this GraphNode graphNode)
         {
             // Both plain road tiles and point-road tiles count as road.
-            return graphNode.Tag == RoadTag || graphNode.Tag == PointRoadTag;
+            return graphNode != null && (graphNode.Tag == RoadTag || graphNode.Tag == PointRoadTag);
         }
 
         public static Vector3 ClampToNavigation(this Vector3 position, NNConstraint constraint)
