@@ -29,9 +29,15 @@ namespace Utilities
 
             Cell startCell = GridHelper.WorldToCellPosition(targetRect.Min, cell, terrainStart);
             Cell endCell = GridHelper.WorldToCellPosition(targetRect.Max, cell, terrainStart);
+            int startX = Mathf.Clamp(startCell.X, 0, data.detailWidth);
+            int startY = Mathf.Clamp(startCell.Y, 0, data.detailHeight);
+            int endX = Mathf.Clamp(endCell.X, 0, data.detailWidth);
+            int endY = Mathf.Clamp(endCell.Y, 0, data.detailHeight);
 
-            int width = endCell.Y - startCell.Y;
-            int lenght = endCell.X - startCell.X;
+            int width = endY - startY;
+            int lenght = endX - startX;
+            if (width <= 0 || lenght <= 0)
+               continue;
 
 
             // The mask is [rows along Y, columns along X], matching the layout GetDetailLayer
@@ -42,7 +48,7 @@ namespace Utilities
             for (int i = 0; i < data.detailPrototypes.Length; i++)
             {
                // Each cell keeps the highest density found in any detail layer.
-               int[,] currentLayer = terrain.terrainData.GetDetailLayer(startCell.X, startCell.Y, lenght, width, i);
+               int[,] currentLayer = terrain.terrainData.GetDetailLayer(startX, startY, lenght, width, i);
                for (int x = 0; x < width; x++)
                {
                   for (int y = 0; y < lenght; y++)
@@ -55,22 +61,22 @@ namespace Utilities
             }
 
             //check granted place
-            for (int i = startCell.X; i < endCell.X; i++)
+            for (int i = startX; i < endX; i++)
             {
-               for (int j = startCell.Y; j < endCell.Y; j++)
+               for (int j = startY; j < endY; j++)
                {
                   // we want to skip all spots outside this terrain 
                   if (GridHelper.IsOutOfBound(i, j, data.detailHeight, data.detailHeight))
                   {
-                     cleaningMask[j - startCell.Y, i - startCell.X] = 1;
+                     cleaningMask[j - startY, i - startX] = 1;
                      continue;
                   }
 
                   if (targetRect.Contains(GridHelper.CellToWorldPosition(i, j, cell, terrainStart)))
                   {
                      // Only cells whose world position falls inside the rotated rectangle are
-                     // zeroed. All others keep the merged density.
-                     cleaningMask[j - startCell.Y, i - startCell.X] = 0;
+                     // zeroed. All others keep their density.
+                     cleaningMask[j - startY, i - startX] = 0;
                   }
                }
             }
@@ -78,9 +84,17 @@ namespace Utilities
 
             for (int i = 0; i < data.detailPrototypes.Length; i++)
             {
-               // The same mask goes to every layer, so afterwards each layer holds the per-cell
-               // maximum across all layers rather than its own earlier density.
-               terrain.terrainData.SetDetailLayer(startCell.X, startCell.Y, i, cleaningMask);
+               // Each layer keeps its own density, and only cells cleared in the mask are zeroed.
+               int[,] layer = terrain.terrainData.GetDetailLayer(startX, startY, lenght, width, i);
+               for (int x = 0; x < width; x++)
+               {
+                  for (int y = 0; y < lenght; y++)
+                  {
+                     if (cleaningMask[x, y] == 0)
+                        layer[x, y] = 0;
+                  }
+               }
+               terrain.terrainData.SetDetailLayer(startX, startY, i, layer);
             }
          }
       }
