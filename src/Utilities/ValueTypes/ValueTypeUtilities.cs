@@ -148,7 +148,7 @@ public struct Rectangle
     }
 
     /// <summary>
-    /// Unlike _rotation, which is replaced, the corners keep rotating from their current pose, so a
+    /// Like _rotation, which accumulates, the corners keep rotating from their current pose, so a
     /// second call rotates them again.
     /// </summary>
     public void Rotate(Quaternion orientation)
@@ -157,7 +157,7 @@ public struct Rectangle
         LocalTopRight = RotatePointAroundPivot(LocalTopRight, Vector3.zero, orientation);
         LocalBottomLeft = RotatePointAroundPivot(LocalBottomLeft, Vector3.zero, orientation);
         LocalBottomRight = RotatePointAroundPivot(LocalBottomRight, Vector3.zero, orientation);
-        _rotation = orientation;
+        _rotation = orientation * _rotation;
         // Bounds are reset before recomputing so the new corners are not mixed with the stale
         // ones.
         _minX = float.MaxValue;
