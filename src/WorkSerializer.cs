@@ -44,6 +44,7 @@ public class WorkSerializer : SerializableType
         WorkControllerSerialized result = new WorkControllerSerialized();
 
         result.Serialize(_workersController, _workController);
+        SaveHandler.SaveData.WorkControllerSerialized = result;
     }
 
     public override void Load()
