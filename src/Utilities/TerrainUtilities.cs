@@ -41,24 +41,8 @@ namespace Utilities
 
 
             // The mask is [rows along Y, columns along X], matching the layout GetDetailLayer
-            // returns.
+            // returns. A 1 marks a cell to clear.
             var cleaningMask = new int[width, lenght];
-
-            //check current grass layers
-            for (int i = 0; i < data.detailPrototypes.Length; i++)
-            {
-               // Each cell keeps the highest density found in any detail layer.
-               int[,] currentLayer = terrain.terrainData.GetDetailLayer(startX, startY, lenght, width, i);
-               for (int x = 0; x < width; x++)
-               {
-                  for (int y = 0; y < lenght; y++)
-                  {
-                     cleaningMask[x, y] = cleaningMask[x, y] > currentLayer[x, y]
-                        ? cleaningMask[x, y]
-                        : currentLayer[x, y];
-                  }
-               }
-            }
 
             //check granted place
             for (int i = startX; i < endX; i++)
@@ -68,7 +52,6 @@ namespace Utilities
                   // we want to skip all spots outside this terrain 
                   if (GridHelper.IsOutOfBound(i, j, data.detailHeight, data.detailHeight))
                   {
-                     cleaningMask[j - startY, i - startX] = 1;
                      continue;
                   }
 
@@ -76,7 +59,7 @@ namespace Utilities
                   {
                      // Only cells whose world position falls inside the rotated rectangle are
                      // zeroed. All others keep their density.
-                     cleaningMask[j - startY, i - startX] = 0;
+                     cleaningMask[j - startY, i - startX] = 1;
                   }
                }
             }
@@ -84,13 +67,13 @@ namespace Utilities
 
             for (int i = 0; i < data.detailPrototypes.Length; i++)
             {
-               // Each layer keeps its own density, and only cells cleared in the mask are zeroed.
+               // Each layer keeps its own density, and only cells marked in the mask are zeroed.
                int[,] layer = terrain.terrainData.GetDetailLayer(startX, startY, lenght, width, i);
                for (int x = 0; x < width; x++)
                {
                   for (int y = 0; y < lenght; y++)
                   {
-                     if (cleaningMask[x, y] == 0)
+                     if (cleaningMask[x, y] == 1)
                         layer[x, y] = 0;
                   }
                }
