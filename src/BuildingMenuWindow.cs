@@ -21,8 +21,7 @@ public class BuildingMenuWindow
 
         // Id is the id prefixed with "Code.buildingMenu.MainSectionButtons_", e.g. "Build" becomes
         // "Code.buildingMenu.MainSectionButtons_Build".
-        string misnakaOmega = "Code.buildingMenu.MainSectionButtons_" + id;
-        Id = misnakaOmega;
+        Id = "Code.buildingMenu.MainSectionButtons_" + id;
         
         SectionButton = _gameInterface.SpawnMainSectionButton(this);
     }

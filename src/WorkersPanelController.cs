@@ -138,15 +138,15 @@ public class WorkersPanelController : MonoBehaviour
 		_labels = new Dictionary<ScriptableObjectScripts.UI.Employment, WorkersLabel>(_labelsData.labels.Count);
 		// The loop goes through every enum value, so each Employment needs an entry in the data or
 		// it gets an uninitialised label and an error log.
-		ScriptableObjectScripts.UI.Employment[] array = (ScriptableObjectScripts.UI.Employment[])System.Enum.GetValues(typeof(ScriptableObjectScripts.UI.Employment));
-		for (int i = 0; i < array.Length; i++)
+		ScriptableObjectScripts.UI.Employment[] employments = (ScriptableObjectScripts.UI.Employment[])System.Enum.GetValues(typeof(ScriptableObjectScripts.UI.Employment));
+		for (int i = 0; i < employments.Length; i++)
 		{
-			ScriptableObjectScripts.UI.Employment employment = array[i];
+			ScriptableObjectScripts.UI.Employment employment = employments[i];
 			ScriptableObjectScripts.UI.WorkersLabel element = _labelsData.labels.Find((ScriptableObjectScripts.UI.WorkersLabel p) => p.id == employment);
-			// Info rows are both statistics and rows without controls; flag also makes Init shrink
+			// Info rows are both statistics and rows without controls; isInfoRow also makes Init shrink
 			// them.
-			bool flag = employment == ScriptableObjectScripts.UI.Employment.TotalCitizens || employment == ScriptableObjectScripts.UI.Employment.Children || employment == ScriptableObjectScripts.UI.Employment.Elderly || employment == ScriptableObjectScripts.UI.Employment.Homeless || employment == ScriptableObjectScripts.UI.Employment.Unemployed || employment == ScriptableObjectScripts.UI.Employment.SquadMember;
-			ScriptableObjectScripts.UI.WorkersLabelElement[] array2 = (flag ? _infoLabelElements : _interactiveLabelElements);
+			bool isInfoRow = employment == ScriptableObjectScripts.UI.Employment.TotalCitizens || employment == ScriptableObjectScripts.UI.Employment.Children || employment == ScriptableObjectScripts.UI.Employment.Elderly || employment == ScriptableObjectScripts.UI.Employment.Homeless || employment == ScriptableObjectScripts.UI.Employment.Unemployed || employment == ScriptableObjectScripts.UI.Employment.SquadMember;
+			ScriptableObjectScripts.UI.WorkersLabelElement[] labelElements = (isInfoRow ? _infoLabelElements : _interactiveLabelElements);
 			// Elderly has no row, so any _labels lookup for Elderly would throw.
 			if (employment == ScriptableObjectScripts.UI.Employment.Elderly)
 			{
@@ -172,16 +172,16 @@ public class WorkersPanelController : MonoBehaviour
 				{
 					// Children's tooltip text comes later from SetDaysToChildMature; homeless gets
 					// its fixed text now.
-					workersLabel.Init(LEManager.Get(element.name), _signalBus, array2, employment, element.icon, flag, showTooltip: true);
+					workersLabel.Init(LEManager.Get(element.name), _signalBus, labelElements, employment, element.icon, isInfoRow, showTooltip: true);
 					continue;
 				}
 				if (employment == ScriptableObjectScripts.UI.Employment.Homeless)
 				{
-					workersLabel.Init(LEManager.Get(element.name), _signalBus, array2, employment, element.icon, flag, showTooltip: true);
+					workersLabel.Init(LEManager.Get(element.name), _signalBus, labelElements, employment, element.icon, isInfoRow, showTooltip: true);
 					workersLabel.SetTooltipText(_homelessText);
 					continue;
 				}
-				workersLabel.Init(LEManager.Get(element.name), _signalBus, array2, employment, element.icon, flag, showTooltip: false);
+				workersLabel.Init(LEManager.Get(element.name), _signalBus, labelElements, employment, element.icon, isInfoRow, showTooltip: false);
 			}
 			else
 			{

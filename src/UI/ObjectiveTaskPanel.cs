@@ -139,10 +139,10 @@ namespace UI
 
         private void FillDefeatInfectedValues()
         {
-            var hedoData = Objective.hordeObjectiveData;
+            var hordeData = Objective.hordeObjectiveData;
             ReplaceValues(
-                $"{hedoData.killedHordesCount}", 
-                $"{hedoData.HordeToKill}");
+                $"{hordeData.killedHordesCount}", 
+                $"{hordeData.HordeToKill}");
         }
 
         private void FillResourceValues()

@@ -41,13 +41,13 @@ namespace Gameplay.Units.Comparers
             Int3 int3x = new Int3(x.Position);
             Int3 int3y = new Int3(y.Position);
         
-            int num1 = (int3 - int3x).costMagnitude;
-            int num2 = (int3 - int3y).costMagnitude;
+            int costX = (int3 - int3x).costMagnitude;
+            int costY = (int3 - int3y).costMagnitude;
             
-            if(Math.Abs(num1 - num2) == 0)
+            if(Math.Abs(costX - costY) == 0)
                 return 0;
                 
-            if (num1 <= num2)
+            if (costX <= costY)
                 return -1;
             else 
                 return 1;
