@@ -96,7 +96,7 @@ public class ColorSwitcher : MonoBehaviour
         _timeController = timeController;
         _timePanelCanvas = timePanelCanvas;
         _weatherController = weatherController;
-        _landAppearanceChangeTime = (float)weatherConfig.snowAndPuddlesTimeInGTS /
+        _landAppearanceChangeTime = weatherConfig.snowAndPuddlesTimeInGTS /
                                     (Controllers.Time.TimeController.DayLengthInGameplaySeconds / 24f);
     }
 

@@ -165,7 +165,7 @@ public class SizeCriterion : PoiGeneratorCriterion
     /// </summary>
     private bool HasMinDistanceToHq(Building building, Vector3 hqPosition)
     {
-        var rect = ((CollidingMapObject)building.RawBuilding).AABB;
+        var rect = building.RawBuilding.AABB;
 
         return (DistanceSquaredXZ(rect.position, hqPosition.ToVector2XZ()) >= squaredMinDistanceFromHq);
     }

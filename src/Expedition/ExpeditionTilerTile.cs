@@ -405,7 +405,7 @@ namespace Expedition
             if (resourcesToFind == null)
             {
                 // The result of the cast is null if Shuffle does not return a List.
-                resourcesToFind = _resourcesToFindProvider.Get(this).Shuffle() as List<ResourceCrate>;
+                resourcesToFind = _resourcesToFindProvider.Get(this).Shuffle();
             }
 
             IsScavengingInitialized = true;

@@ -133,7 +133,7 @@ namespace MapEditor
 		{
 			appExePath = string.Empty;
 			// 260 is the buffer size passed for the install path.
-			SteamApps.GetAppInstallDir(_appId, out String installDir, (uint)260);
+			SteamApps.GetAppInstallDir(_appId, out String installDir, 260);
 			if (string.IsNullOrEmpty(installDir))
 			{
 				Debug.LogWarning($"StartAppProcess not found insall dir for {_appId} app!");

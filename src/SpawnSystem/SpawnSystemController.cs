@@ -375,7 +375,7 @@ namespace SpawnSystem
                     // Each call picks a new random point on every road node's surface, so street
                     // positions differ between calls.
                     foreach (var node in _roadGraphNodes)
-                        AddPositionResult(ref positionsResults, (Vector3) node.RandomPointOnSurface());
+                        AddPositionResult(ref positionsResults, node.RandomPointOnSurface());
 
                     break;
                 case SpawnSettings.PlaceTypeToSpawn.AdaptedBuilding:

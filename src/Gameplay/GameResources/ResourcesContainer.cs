@@ -257,9 +257,9 @@ namespace Gameplay.GameResources
         /// </summary>
         public void ForceAddResource(ResourceID resourceID, float quantity)
         {
-            int before = (int)GetCratesCount(resourceID);
+            int before = GetCratesCount(resourceID);
             _resources[resourceID] += quantity;
-            int after = (int)GetCratesCount(resourceID);
+            int after = GetCratesCount(resourceID);
             _usedCapacity += after - before;
             OnResourceAdded?.Invoke(this, resourceID, quantity);
             OnResourcesUpdated?.Invoke();
@@ -369,14 +369,14 @@ namespace Gameplay.GameResources
                 return false;
             }
             
-            int before = (int)GetCratesCount(resourceID);
+            int before = GetCratesCount(resourceID);
             _resources[resourceID] -= quantity;
             // Keeps the exchanged part from exceeding what is left.
             if (_resources[resourceID] < _exchangedResources[resourceID])
             {
                 _exchangedResources[resourceID] = _resources[resourceID];
             }
-            int after = (int)GetCratesCount(resourceID);
+            int after = GetCratesCount(resourceID);
             _usedCapacity += after - before;
 
             OnResourcesUpdated?.Invoke();

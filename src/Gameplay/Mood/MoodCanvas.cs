@@ -64,7 +64,7 @@ namespace Gameplay.Mood
             {
                 var levelBar = Instantiate(_levelBarPrefab,_moodBarBackground);
                 var x = -_moodBarBackground.sizeDelta.x/2f 
-                        + _moodConfig.moodLevels[i].moodLevelMaxMood/(float)_moodConfig.maxMood * _moodBarBackground.sizeDelta.x;
+                        + _moodConfig.moodLevels[i].moodLevelMaxMood/_moodConfig.maxMood * _moodBarBackground.sizeDelta.x;
 
                 levelBar.SetLocalPositionX(x);
                 levelBar.SetLocalPositionY(0);

@@ -107,7 +107,7 @@ namespace Gameplay.Rebuilding
             // The origin is rotated into the grid's frame around the mouse so the rectangle lines
             // up with the object rotation.
             Vector2 rotateOrigin =
-                ((Vector2) origin.ToVector2XZ()).RotateAroundPivot(mousePosition.ToVector2XZ(), objectsRotation.y);
+                origin.ToVector2XZ().RotateAroundPivot(mousePosition.ToVector2XZ(), objectsRotation.y);
 
             rect = new Rect(rotateOrigin.x, rotateOrigin.y, mousePosition.x - rotateOrigin.x,
                 mousePosition.z - rotateOrigin.y);

@@ -868,7 +868,7 @@ namespace Gameplay.Rebuilding
                 if (possibleSoldierTarget && Draft.SoldierHitProbability > 0 && enterableChareactars.Count > 0 && Draft.SoldierHitProbability > UnityEngine.Random.value)
                 {
                     var index = UnityEngine.Random.Range(0, enterableChareactars.Count);
-                    (enterableChareactars[index] as IHealthUser).SubtractHp(amount, deathReason);
+                    enterableChareactars[index].SubtractHp(amount, deathReason);
                     return;
                 }
             }

@@ -169,7 +169,7 @@ namespace UI.Tooltips
                 descriptionBuilder.Append(": ");
                 // Current HP is rounded to a whole number, while max HP goes through the float
                 // formatter.
-                descriptionBuilder.Append(NumbersContainer.GetNumberAsString((int)Mathf.RoundToInt(soldier.Health.Hp)));
+                descriptionBuilder.Append(NumbersContainer.GetNumberAsString(Mathf.RoundToInt(soldier.Health.Hp)));
                 descriptionBuilder.Append(" / ");
                 descriptionBuilder.AppendLine(NumbersContainer.GetFloatAsString((float)soldier.Health.GetMaxHealth()));
             }

@@ -211,7 +211,7 @@ namespace Gameplay.Rebuilding.Towers
                 (Draft.SoldierHitProbability > Random.value))
             {
                 int characterIndex = Random.Range(0, CharactersInside.Count);
-                ((IHealthUser)CharactersInside[characterIndex]).SubtractHp(amount, deathReason);
+                CharactersInside[characterIndex].SubtractHp(amount, deathReason);
                 return;
             }
 

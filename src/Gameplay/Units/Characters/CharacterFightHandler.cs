@@ -161,7 +161,7 @@ namespace Gameplay.Units.Characters
             {
                 var dmg = GetDamage(opponent);
                 dmg = DecreaseDamageIfSpecificGroup(dmg, opponent);
-                ((IHealthUser)opponent).SubtractHp(dmg, SubtractionHpReason.Enemy, _character.Weapon.canHitFortifiedTarget);
+                opponent.SubtractHp(dmg, SubtractionHpReason.Enemy, _character.Weapon.canHitFortifiedTarget);
 
                 // Experience is granted only by the blow that leaves the opponent dead.
                 if (opponent.IsDead())

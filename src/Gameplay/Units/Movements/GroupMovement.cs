@@ -350,7 +350,7 @@ namespace Gameplay.Units.Movements
 				character.EnteredEnterableImmediately(building);
 			}
 			
-			MoveTo((IEnterable)building);
+			MoveTo(building);
 		}
 
 		public void MoveTo(Group group)

@@ -318,7 +318,7 @@ namespace Gameplay.Units.Virtual
             var groupBuilder = _groupBuilder
                 .Clear()
                 .SetCitizenInfos(_virtualCharacters.Convert(c => 
-                    new CharacterSerializedInfo((ICharacter)c)).ToList())
+                    new CharacterSerializedInfo(c)).ToList())
                 .SetCharactersCountToCreate(_virtualCharacters.Count)
                 .SetName(Draft.Fraction.ToString())
                 .Hide();

@@ -36,7 +36,7 @@ namespace Navigation.FlowFields.Jobs
 			// The target index must fit in a ushort.
 			ushort targetIndex = (ushort) GridHelper.CellToIndex(TargetX, TargetY, Width);
 			ResetIntegrationFields();
-			SetValueAt(targetIndex, (ushort) 0);
+			SetValueAt(targetIndex, 0);
 			AddToOpenList(targetIndex);
 
 			while (OpenList.Count > 0)
@@ -54,7 +54,7 @@ namespace Navigation.FlowFields.Jobs
 					{
 						continue;
 					}
-					ushort neighbourFieldValue = (ushort) ((int) IntegrationFields[currentIndex] + CostsFields[neighbourIndex]);
+					ushort neighbourFieldValue = (ushort) (IntegrationFields[currentIndex] + CostsFields[neighbourIndex]);
 					
 					// Only strict improvements continue, so the loop ends once no cell can get
 					// cheaper.

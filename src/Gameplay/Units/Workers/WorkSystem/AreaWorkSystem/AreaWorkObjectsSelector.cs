@@ -77,7 +77,7 @@ namespace Gameplay.Units.Workers.WorkSystem.AreaWorkSystem
             // Goes backwards so RemoveAt does not shift the items still to visit.
             for (int i = _selectedObjects.Count - 1; i >= 0; i--)
             {
-                ((ISelectable)_selectedObjects[i]).Deselect();
+                _selectedObjects[i].Deselect();
                 _selectedObjects.RemoveAt(i);
             }
         }
