@@ -97,7 +97,7 @@ public class ColorSwitcher : MonoBehaviour
         _timePanelCanvas = timePanelCanvas;
         _weatherController = weatherController;
         _landAppearanceChangeTime = weatherConfig.snowAndPuddlesTimeInGTS /
-                                    (Controllers.Time.TimeController.DayLengthInGameplaySeconds / 24f);
+                                    (Controllers.Time.TimeController.DayLengthInGameplaySeconds / hoursPerDay);
     }
 
     static ColorSwitcher()

@@ -760,7 +760,7 @@ public class TilesGridController : MonoBehaviour, ITilesController
 
         // Scrolling out past MinTileZoom builds up _movesToGlobe; once it reaches 5 the tiler
         // closes and returns to the globe.
-        if (_player.GetAxis("ZoomChange") < 0 && _movesToGlobe >= 5f)
+        if (_player.GetAxis("ZoomChange") < 0 && _movesToGlobe >= TileZoomToLeaveTiler)
         {
             HideTiler();
         }

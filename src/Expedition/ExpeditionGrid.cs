@@ -108,7 +108,7 @@ namespace Expedition
         {
             // Zoom 15 matches the Zoom constant at MaxCameraY; the inverse of ZoomToCameraY only
             // when that uses zoom minus 15.
-            return 15 + Mathf.Log(cameraY / MaxCameraY, 2);
+            return Zoom + Mathf.Log(cameraY / MaxCameraY, 2);
         }
         
         public static GoogleGeoTileCoordinate WorldPosToTileCoordinate(Vector3 worldPos)
