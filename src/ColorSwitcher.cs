@@ -96,8 +96,8 @@ public class ColorSwitcher : MonoBehaviour
         _timeController = timeController;
         _timePanelCanvas = timePanelCanvas;
         _weatherController = weatherController;
-        _landAppearanceChangeTime = (float)weatherConfig.snowAndPuddlesTimeInGTS /
-                                    (Controllers.Time.TimeController.DayLengthInGameplaySeconds / 24f);
+        _landAppearanceChangeTime = weatherConfig.snowAndPuddlesTimeInGTS /
+                                    (Controllers.Time.TimeController.DayLengthInGameplaySeconds / hoursPerDay);
     }
 
     static ColorSwitcher()
