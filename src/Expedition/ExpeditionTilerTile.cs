@@ -404,7 +404,6 @@ namespace Expedition
 
             if (resourcesToFind == null)
             {
-                // The result of the cast is null if Shuffle does not return a List.
                 resourcesToFind = _resourcesToFindProvider.Get(this).Shuffle();
             }
 

@@ -1434,8 +1434,7 @@ namespace Gameplay.Buildings
             }
             
             _isScavengingInitialized = true;
-            // The crates are shuffled so their order of discovery is random; the result is cast
-            // back to a List.
+            // The crates are shuffled so their order of discovery is random.
             _resourcesToFind = resourcesToFind.Shuffle();
             Debug.Log($"AddResourcesToBuilding: {_resourcesToFind.Count}");
             // Records whether there was anything to find, for later checks after the list has been
