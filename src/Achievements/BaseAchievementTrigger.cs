@@ -55,6 +55,13 @@ namespace Achievements
 
         public void Dispose()
         {
+            // A completed trigger has nothing left to release: Complete already ran OnDispose, and
+            // one completed at construction never subscribed.
+            if (IsCompleted)
+            {
+                return;
+            }
+
             OnDispose();
         }
 
