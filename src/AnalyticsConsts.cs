@@ -39,11 +39,11 @@ public class AnalyticsConsts
     public const string GAME_FAILED            = "GAME_FAILED";
     public const string SEND_FEEDBACK_CLICKED  = "SEND_FEEDBACK_CLICKED";
     public const string AUTO_SET_QUALITY_LVL   = "AUTO_SET_QUALITY_LVL";
-    public const string HIGHEST_FPS_ON_SPLASH   = "AUTO_SET_QUALITY_LVL";
+    public const string HIGHEST_FPS_ON_SPLASH   = "HIGHEST_FPS_ON_SPLASH";
     public const string VISUAL_QUALITY_SETTING   = "VISUAL_QUALITY_SETTING";
     public const string VISUAL_RESOLUTION_SETTING   = "VISUAL_RESOLUTION_SETTING";
     public const string VISUAL_SHADOW_SETTING  = "VISUAL_SHADOW_SETTING";
-    public const string AUDIO_SETTING          = "VISUAL_SHADOW_SETTING";
+    public const string AUDIO_SETTING          = "AUDIO_SETTING";
     public const string GRASS_LEVEL            = "GRASS_LEVEL";
     public const string MENU_ACTION            = "MENU_ACTION";
     public const string WEATHER_DAILY          = "WEATHER_DAILY";
