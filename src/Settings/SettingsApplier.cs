@@ -289,7 +289,7 @@ namespace Settings
         private void SetAudioMixerParam(AudioMixer audioMixer, string mixerName, float value)
         {
             audioMixer.SetVolumeValue01(mixerName, value);
-            AnalyticsHandler.Instance.Send("VISUAL_SHADOW_SETTING", mixerName, (long)value);
+            AnalyticsHandler.Instance.Send("AUDIO_SETTING", mixerName, value);
         }
     }
 }
