@@ -209,9 +209,8 @@ namespace Cameras
         #region Subclasses
 
         /// <summary>
-        /// LoadingScreen (3) equals Drag|PointerOverUi, and Pause (5) and ExpeditionView (6)
-        /// overlap the other bits, so blocking or unblocking these combined values also changes the
-        /// single-bit reasons.
+        /// Each reason has a bit of its own, so blocking or unblocking one reason leaves the others
+        /// as they are.
         /// </summary>
         [Flags]
         public enum BlockReason
@@ -219,10 +218,10 @@ namespace Cameras
             None = 0,
             Drag = 1,
             PointerOverUi = 2,
-            LoadingScreen = 3,
+            LoadingScreen = 16,
             BuildingNameEdit = 4,
-            Pause = 5,
-            ExpeditionView = 6,
+            Pause = 32,
+            ExpeditionView = 64,
             CenterCamera = 8,
 
         }
