@@ -1828,7 +1828,7 @@ namespace Gameplay.Buildings
                         }
                         else
                         {
-                            discoveredBy.Group.ReactToGroupSpotted(discoveredBy.Group);
+                            discoveredBy.Group.ReactToGroupSpotted(group);
                         }
                     }                    
                 }
