@@ -12,6 +12,6 @@ namespace Gameplay.Rebuilding.Walls
     {
         [SerializeField] private Weapon defaultTowerWeapon;
 
-        private Weapon DefaultTowerWeapon => defaultTowerWeapon;
+        public Weapon DefaultTowerWeapon => defaultTowerWeapon;
     }
 }
