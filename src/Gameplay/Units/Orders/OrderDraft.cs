@@ -30,9 +30,9 @@ namespace Gameplay.Units.Orders
         /// Move and MoveToZone take a spawn marker; every other type finds its target through these
         /// specifications.
         /// </summary>
-        [HideIf("NotMoveOrder")]
-        public ObjectsSearchSpecification[] ArgumentsSpecification;
         [ShowIf("NotMoveOrder")]
+        public ObjectsSearchSpecification[] ArgumentsSpecification;
+        [HideIf("NotMoveOrder")]
         public SpawnSettings SpecificPosition;
         
         private bool NotMoveOrder => Type != OrderType.Move && Type != OrderType.MoveToZone;
