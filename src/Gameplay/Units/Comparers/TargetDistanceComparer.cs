@@ -30,9 +30,9 @@ namespace Gameplay.Units.Comparers
             if (xNull  || yNull)
             {
                 if (!xNull)
-                    return 1;
-                else
                     return -1;
+                else
+                    return 1;
             }
             
             // Positions are turned into pathfinding integer coordinates and compared by cost
