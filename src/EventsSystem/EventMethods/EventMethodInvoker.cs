@@ -189,15 +189,25 @@ namespace EventsSystem.EventMethods
                     // Value/SearchableObjects carry the last call's data.
                     var parameters = cache.ParametersMap[action.Name];
 
-                    for (var index = 0; index < parameters.Length; index++)
+                    try
                     {
-                        AssignValues(parameters[index], action);
+                        for (var index = 0; index < parameters.Length; index++)
+                        {
+                            AssignValues(parameters[index], action);
+                        }
+
+                        _paramBuffer[0] = parameters;
+                        _paramBuffer[1] = _wrappedBool;
+
+                        optimizedMethod.Invoke(invoker, _paramBuffer);
                     }
-
-                    _paramBuffer[0] = parameters;
-                    _paramBuffer[1] = _wrappedBool;
-
-                    optimizedMethod.Invoke(invoker, _paramBuffer);
+                    catch (Exception e)
+                    {
+                        // As on the reflective path, a missing object id or a throwing body
+                        // counts as a method that could not be run.
+                        Debug.LogError(e);
+                        return false;
+                    }
 
                     // Optimized methods report through WrappedBool; the return value of Invoke is
                     // not read.
