@@ -68,10 +68,12 @@ namespace GameCustomization
                 dropdown.options.Add(new TMP_Dropdown.OptionData(LEManager.Get(month.monthName)));
             }
 
-            // Assigning value raises onValueChanged when the index differs from the current one.
-            // Because the listener is added first, the default month is then written into
-            // GameCustomize.
-            dropdown.value = _config.startMonthSettings.defaultMonthSettingIndex;
+            // ClearOptions has already set the index to zero without notice, so the caption is
+            // refreshed and the default month written into GameCustomize here, whatever the index
+            // was before.
+            dropdown.SetValueWithoutNotify(_config.startMonthSettings.defaultMonthSettingIndex);
+            dropdown.RefreshShownValue();
+            OnDropdownValueChanged(dropdown.value);
         }
 
         /// <summary>
