@@ -73,6 +73,7 @@ namespace GameInput
         private static void InitDefaultCursor()
         {
             Addressables.LoadAssetAsync<Texture2D>("Default_Cursor").Completed += InitDefaultCursorIcon;
+            Addressables.LoadAssetAsync<Texture2D>("Exchange_Cursor").Completed += InitExchangeCursorIcon;
         }
 
         private static void InitDefaultCursorIcon(AsyncOperationHandle<Texture2D> obj)
