@@ -44,7 +44,7 @@ namespace Utilities.Collections
             return GetRandomElementByBias(randomBias);
         }
         
-        public T GetRandomElement(Random random)
+        public T GetRandomElement(ref Random random)
         {
             var randomBias = random.NextFloat();
             return GetRandomElementByBias(randomBias, random);

@@ -10,7 +10,7 @@ namespace MapEssentials.From112.Utilities
         /// Each declared value is equally likely; an enum with duplicate underlying values returns
         /// that value more often.
         /// </summary>
-        public static T RandomEnum<T>(Unity.Mathematics.Random random) where T : Enum
+        public static T RandomEnum<T>(ref Unity.Mathematics.Random random) where T : Enum
         {
             var arr = Enum.GetValues(typeof(T));
             // NextInt with one argument is exclusive of the upper limit, so the index stays within
