@@ -40,7 +40,8 @@ public class ProductionData
     }
 
     /// <summary>
-    /// Per-resource cost of one cycle, keyed by resource type, using the base amounts only.
+    /// Per-resource cost of one cycle, keyed by resource type: base amount plus unlocked modifier
+    /// values, as in the cost pairs.
     /// </summary>
     public Dictionary<ResourceID, int> GetCycleCost()
     {
@@ -117,9 +118,7 @@ public class ProductionData
                     allModificatorsIncome += p.resourceModificators[i].Value;
             }
             
-            // The value stored here is the base amount; the modifier sum gathered above is not
-            // included.
-            totalCost.Add(p.type, p.amount);
+            totalCost.Add(p.type, (int)(p.amount + allModificatorsIncome));
         }
 
         return totalCost;
