@@ -206,10 +206,8 @@ namespace UI.InfoPanels
          if (_group.VehicleHandler != null && _group.VehicleHandler.HaveVehicle())
          {
             vehicleHpPanel.gameObject.SetActive(true);
-            // Runs before _groupsVehicle is set, so this call is skipped and the bar is filled by
-            // the first health update.
-            UpdateVehicleHp();
             _groupsVehicle = _group.VehicleHandler.Vehicle;
+            UpdateVehicleHp();
             _groupsVehicle.Health.OnHealthUpdated += UpdateVehicleHp;
             _groupsVehicle.Health.OnDeath += HandleVehicleDestruction;
          }
