@@ -383,7 +383,8 @@ namespace Gameplay.Units.Movements
 		{
 			ResetTarget();
 			_group.Pointer.SetTargetType(true);
-			_pathDrawer.SetLineType(_group.TargetHandler.HasTarget() ? LineType.Attack : LineType.Normal);
+			if (_pathDrawer != null)
+				_pathDrawer.SetLineType(_group.TargetHandler.HasTarget() ? LineType.Attack : LineType.Normal);
 			_enterableTarget = enterable;
 			MarkEnterableAsTarget();
 			if (_group.VehicleHandler.HaveVehicle())
