@@ -49,6 +49,10 @@ namespace Controllers.Dragging
             // emptied slot is not refilled at once. The same holds for gear below.
             if (Data.Resorces.ResourcesDataContainer.Instance.IsWeapon(resourceCrate.ResourceID))
             {
+                // Skips the drop if the soldier no longer holds this weapon by the time the squad
+                // arrives. The same holds for gear below.
+                if (_dragData.SourceMember.ItemsContainer.WeaponHandler.Weapon?.ResourceType != resourceCrate.ResourceID)
+                    return;
                 Group.BlockItemRefill();
                 Group.DropAsResource(resourceCrate);
                 _dragData.SourceMember.ItemsContainer.AmmunitionHandler.DropAllAmmo();
@@ -57,6 +61,8 @@ namespace Controllers.Dragging
             }
             if (Data.Resorces.ResourcesDataContainer.Instance.IsGear(resourceCrate.ResourceID))
             {
+                if (_dragData.SourceMember.ItemsContainer.GearHandler.Gear?.ResourceType != resourceCrate.ResourceID)
+                    return;
                 Group.BlockItemRefill();
                 Group.DropAsResource(resourceCrate);
                 _dragData.SourceMember.ItemsContainer.GearHandler.AssignDefaultGear(false);
