@@ -4,6 +4,9 @@ using Commands;
 using DialogueSystem.Runtime.Core;
 using DialogueSystem.Runtime.Core.UI;
 using EventsSystem;
+using EventsSystem.Conditions;
+using EventsSystem.EventMethods;
+using Gameplay.ObjectsSearching;
 using Opencoding.CommandHandlerSystem;
 using Gameplay.Units.Player.Workers;
 using TransmissionSystem;
@@ -50,6 +53,24 @@ namespace Game.Tests
             Object.FindObjectOfType<TransmissionCanvas>().PushToTalkBtn.OnPointerClick(new PointerEventData(EventSystem.current));
             yield return Play.Frames(30);
             Assert.Equal(0f, ((CanvasGroup)Play.Get(Object.FindObjectOfType<TransmissionCanvasAnimator>().CloudAnimator, "canvasGroup")).alpha);
+        }
+
+        [Fact]
+        public void CommandConditionNamingAnObjectItDoesNotSearchForFails() => Play.Run(CheckUnsearchedObject);
+
+        private static IEnumerable<Func<bool>> CheckUnsearchedObject()
+        {
+            yield return Play.Started;
+            var condition = ScriptableObject.CreateInstance<Condition>();
+            condition.conditionType = ConditionType.Command;
+            var squads = new BaseObjectSearchSpecification { SearchType = SearchType.Squad, SelectOption = SelectOption.All };
+            condition.Objects = new List<EventObject> { new EventObject { Id = "squads", SearchSpecification = new ObjectsSearchSpecification { SearchSpecification = squads } } };
+            // The designer's check names "groups", which the condition never searches for.
+            var method = new EventMethodData { Name = "IsCollectionEmpty" };
+            method.Parameters.Add(new EventMethodData.Parameter { Name = "objects", Value = "groups" });
+            condition.ConditionGroups = new[] { new Condition.EventConditionsGroup { Conditions = new[] { new Condition.EventConditionMethod { EventMethodData = method } } } };
+
+            Assert.False(EventDraft.CheckCondition(condition, Object.FindObjectOfType<EventsSystemController>()));
         }
 
         private static IEnumerable<Func<bool>> AcceptSurvivors()
