@@ -10,6 +10,7 @@ using TMPro;
 using UI;
 using UI.Clock;
 using UI.InfoPanels;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -49,6 +50,24 @@ namespace Game.Tests
             float cans = stock.GetResourceQuantity(ResourceID.res_cans);
             yield return () => stock.GetResourceQuantity(ResourceID.res_food_rations) > rations;
             Assert.True(stock.GetResourceQuantity(ResourceID.res_cans) < cans);
+        }
+
+        [Fact]
+        public void AProductionCycleCostsTheUnlockedCostModifiersItShows() => Play.Run(CostWithModifier);
+
+        private static IEnumerable<Func<bool>> CostWithModifier()
+        {
+            yield return Play.Started;
+            // The HQ's rations take one can a cycle, and two more once the emblem is unlocked.
+            ProductionData rations = BuildingsController.MainHeadquarter.ProductionWork.ProductionData;
+            rations.cost[0].resourceModificators.Add(JsonUtility.FromJson<ModificatorDataPart>("{\"id\":\"emblem\",\"value\":2}"));
+            Assert.Equal(1, rations.GetCycleCost()[ResourceID.res_cans]);
+
+            Assert.True(CommandHandlers.ExecuteCommand("EnableCheats"));
+            yield return Play.Frames(3);
+            Assert.True(CommandHandlers.ExecuteCommand("UnlockContent emblem"));
+            Assert.Equal(3f, rations.GetCostPairs()[0].Value);
+            Assert.Equal(3, rations.GetCycleCost()[ResourceID.res_cans]);
         }
 
         private static float Food(ResourcesContainer stock) =>
