@@ -30,6 +30,14 @@ namespace Game.Tests
         public void ChineseIsPickedInTheSettingsAndEnglishAgain() => Play.Run(PickLanguage, "");
 
         [Fact]
+        public void AVolumeMovedInTheSettingsIsReportedAsAnAudioSettingWithItsValue()
+        {
+            string[] lines = Play.Run(MoveVolume, "");
+            Assert.Contains(lines, line => line.Contains(
+                "Sending analytics event: AUDIO_SETTING with parameters: Key: floatValue Value: 0.25 / Key: label Value: MasterVolume"));
+        }
+
+        [Fact]
         public void AnalyticsConsentRefusedOrAcceptedInTheSettingsIsReadBackOnTheNextStart()
         {
             string data = Path.Combine(Path.GetTempPath(), "game-consent-" + Guid.NewGuid().ToString("N"));
@@ -116,6 +124,19 @@ namespace Game.Tests
             ground.isOn = !ground.isOn;
             Assert.Equal(7, level.options.Count);
             Assert.Equal(6, level.value);
+        }
+
+        private static IEnumerable<Func<bool>> MoveVolume()
+        {
+            foreach (Func<bool> step in OpenSettings())
+            {
+                yield return step;
+            }
+            // The volume goes to Unity's audio mixer, not to FMOD.
+            Assert.False(FmodHelper.UnityAudioDisabled);
+            var settings = (SettingsWindow)Play.Get(Object.FindObjectOfType<MenuCanvas>(), "_settingsWindow");
+            // The master volume dragged to a quarter.
+            ((Slider)Play.Get(settings, "masterVolumeSlider")).value = 0.25f;
         }
 
         private static IEnumerable<Func<bool>> RefuseConsent() => SwitchConsent(false);
