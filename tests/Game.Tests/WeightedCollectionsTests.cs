@@ -1,6 +1,7 @@
 using System.Linq;
 using Utilities.Collections;
 using Xunit;
+using Random = Unity.Mathematics.Random;
 
 namespace Game.Tests
 {
@@ -42,6 +43,19 @@ namespace Game.Tests
             weightless.Add("only", 0f);
             weightless.Add("other", 0f);
             Assert.Contains(weightless.GetRandomElementByBias(0.7f), new[] { "only", "other" });
+        }
+
+        [Fact]
+        public void WeightedSetPicksFromOneGeneratorVaryFromCallToCall()
+        {
+            var set = new DynamicWeightedSet<string>();
+            set.Add("a", 1f);
+            set.Add("b", 1f);
+            set.Add("c", 1f);
+            var random = new Random(7);
+
+            var picks = Enumerable.Range(0, 20).Select(_ => set.GetRandomElement(ref random)).Distinct();
+            Assert.Equal(3, picks.Count());
         }
     }
 }
