@@ -66,5 +66,22 @@ namespace Game.Tests
             Assert.False(camera.IsMovingToCustomPosition);
             Assert.Equal(camera.Bounds.yMax, camera.transform.position.z, 2);
         }
+
+        [Fact]
+        public void LiftingThePauseBlockKeepsADragBlockOnTheCamera() => Play.Run(PauseOverDrag);
+
+        private static IEnumerable<Func<bool>> PauseOverDrag()
+        {
+            yield return Play.Started;
+            GameCamera camera = GameCamera.Active;
+            var input = (GameCameraInput)camera.Input;
+            // A drag blocks the zoom; a popup pauses the camera over it and closes, and the drag still holds the zoom.
+            camera.BlockCameraZoomMovement(GameCameraInput.BlockReason.Drag);
+            camera.PauseGameCamera();
+            camera.UnpauseGameCamera();
+            Assert.True(input.IsZoomBlocked);
+            camera.UnblockCameraZoomMovement(GameCameraInput.BlockReason.Drag);
+            Assert.False(input.IsZoomBlocked);
+        }
     }
 }
