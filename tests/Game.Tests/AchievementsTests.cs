@@ -30,5 +30,19 @@ namespace Game.Tests
             Assert.NotNull(manager.AchievementsData);
             manager.LogAchievementProgress("achiv_build");
         }
+
+        [Fact]
+        public void TriggerForAnAchievementAlreadyUnlockedIsDisposedQuietly() => Play.Run(DisposeUnlockedTrigger);
+
+        private static IEnumerable<Func<bool>> DisposeUnlockedTrigger()
+        {
+            yield return Play.Started;
+            var manager = Object.FindObjectOfType<AchievementsManager>();
+            // Once the build achievement is unlocked, a trigger made for it starts completed.
+            manager.UnlockAchievement("achiv_build");
+            var trigger = new BuildingsConstructedAchievementTrigger(manager, "achiv_build");
+            Assert.True(trigger.IsCompleted);
+            trigger.Dispose();
+        }
     }
 }
