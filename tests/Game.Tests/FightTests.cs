@@ -5,7 +5,9 @@ using Commands;
 using GameInput;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
+using Gameplay.Units.Comparers;
 using Gameplay.Units.Enemy;
+using Gameplay.Units.Interfaces;
 using Gameplay.Units.Orders;
 using UnityEngine;
 using Xunit;
@@ -42,6 +44,24 @@ namespace Game.Tests
             yield return () => horde.IsEmpty() || squad.IsEmpty();
             // The horde fought back through its tree.
             Assert.True(hits > 0);
+        }
+
+        [Fact]
+        public void DestroyedTargetSortsAfterALiveOneThoughNearer() => Play.Run(SortWithDestroyedTarget);
+
+        private static IEnumerable<Func<bool>> SortWithDestroyedTarget()
+        {
+            yield return Play.Started;
+            DiContainer container = Object.FindObjectOfType<SceneContext>().Container;
+            Group squad = container.Resolve<SquadsController>().Squads.Single();
+            Vector3 spot = squad.Position + new Vector3(30, 0, 0);
+            Group horde = container.Resolve<GroupBuilder>().SpawnGroupAt(spot, container.Resolve<GroupsConfig>().GetDraftByName("inf_human"), 3);
+            Object.Destroy(horde.gameObject);
+            yield return () => horde == null;
+            // A detector at the horde's spot that still lists the destroyed horde sorts the farther squad first.
+            var targets = new List<ITargetable> { horde, squad };
+            targets.Sort(new TargetDistanceComparer(spot));
+            Assert.Same(squad, targets[0]);
         }
     }
 }
