@@ -14,7 +14,7 @@ namespace Utilities
       /// Every declared enum value is equally likely, and the draw comes from the given generator
       /// instead of UnityEngine.Random.
       /// </summary>
-      public static T RandomEnum<T>(Unity.Mathematics.Random random) where T : Enum
+      public static T RandomEnum<T>(ref Unity.Mathematics.Random random) where T : Enum
       {
          Array v = Enum.GetValues(typeof(T));
          return (T) v.GetValue(random.NextInt(v.Length));
