@@ -46,7 +46,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WeightedSetPicksFromOneGeneratorVaryFromCallToCall()
+        public void PicksFromOneGeneratorVaryFromCallToCall()
         {
             var set = new DynamicWeightedSet<string>();
             set.Add("a", 1f);
@@ -56,6 +56,9 @@ namespace Game.Tests
 
             var picks = Enumerable.Range(0, 20).Select(_ => set.GetRandomElement(ref random)).Distinct();
             Assert.Equal(3, picks.Count());
+
+            var days = Enumerable.Range(0, 20).Select(_ => Utilities.EnumUtilities.RandomEnum<System.DayOfWeek>(ref random)).Distinct();
+            Assert.True(days.Count() > 1);
         }
     }
 }
