@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Controllers;
 using Expedition;
+using GameInput;
 using Gameplay.GameResources;
 using Gameplay.Units;
+using Gameplay.Units.Enemy;
+using Gameplay.Vehicles;
 using UI.Buttons;
 using UI.InfoPanels;
 using UI.InfoPanels.SquadPanelScripts;
@@ -22,6 +25,9 @@ namespace Game.Tests
 
         [Fact]
         public void ClickedExpeditionTilesPanelShowsItsUnknownResources() => Play.Run(TilePanel);
+
+        [Fact]
+        public void ClickedGroupsPanelShowsItsVehiclesHealthAtOnce() => Play.Run(GroupVehiclePanel);
 
         private static IEnumerable<Func<bool>> SquadPanel()
         {
@@ -45,6 +51,25 @@ namespace Game.Tests
             Assert.False(squad.StancesHandler.IsActive(GroupStanceId.MoveAtWill));
             button.onClick.Invoke();
             Assert.True(squad.StancesHandler.IsActive(GroupStanceId.MoveAtWill));
+        }
+
+        private static IEnumerable<Func<bool>> GroupVehiclePanel()
+        {
+            yield return Play.Started;
+            DiContainer container = Object.FindObjectOfType<SceneContext>().Container;
+            Group squad = container.Resolve<SquadsController>().Squads.Single();
+            yield return Play.Frames(2);
+            Group bandits = container.Resolve<GroupBuilder>().SpawnGroupAt(squad.Position + new Vector3(30, 0, 0),
+                container.Resolve<GroupsConfig>().GetDraftByName("bandits"), 3, vehicleType: VehicleType.ve_sedan);
+            yield return () => bandits.IsVisible();
+            // Its car clicked, the group's panel shows the car's health before the car is ever hit.
+            Vehicle car = bandits.VehicleHandler.Vehicle;
+            car.OnReleasedPrimary(CursorsManager.CurrentCursor);
+            var panel = (GroupInfoPanel)InfoPanelController.Instance.CurrentDisplayedPanel;
+            Assert.Same(bandits, panel.GetCurrentGroup());
+            var bar = (ProgressBarTextValue)Play.Get(panel, "vehicleHpBar");
+            Assert.Equal(NumbersContainer.GetFloatAsString(car.Health.Hp), ((TMPro.TextMeshProUGUI)Play.Get(bar, "currentValueLabel")).text);
+            Assert.Equal(NumbersContainer.GetFloatAsString(car.Health.MaxHp), ((TMPro.TextMeshProUGUI)Play.Get(bar, "maxValueLabel")).text);
         }
 
         private static IEnumerable<Func<bool>> TilePanel()
