@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Commands;
+using Controllers;
+using Controllers.Time;
 using GameInput;
+using Gameplay.Buildings;
 using Gameplay.Units;
 using Gameplay.Units.Characters;
 using Gameplay.Units.Comparers;
@@ -20,6 +23,9 @@ namespace Game.Tests
     {
         [Fact]
         public void SquadOrderedAtAHordeFightsItUntilOneSideDies() => Play.Run(FightAHorde);
+
+        [Fact]
+        public void SquadEnteringABuildingWithHiddenInfectedCallsInTheHorde() => Play.Run(FindAHiddenHorde);
 
         private static IEnumerable<Func<bool>> FightAHorde()
         {
@@ -44,6 +50,31 @@ namespace Game.Tests
             yield return () => horde.IsEmpty() || squad.IsEmpty();
             // The horde fought back through its tree.
             Assert.True(hits > 0);
+        }
+
+        private static IEnumerable<Func<bool>> FindAHiddenHorde()
+        {
+            yield return Play.Started;
+            DiContainer container = Object.FindObjectOfType<SceneContext>().Container;
+            var squads = container.Resolve<SquadsController>();
+            Group squad = squads.Squads.Single();
+            Building hq = BuildingsController.MainHeadquarter;
+            Building building = Object.FindObjectsOfType<Building>().Where(b => b.CanAdapt)
+                .OrderBy(b => Vector3.Distance(b.transform.position, hq.transform.position)).First();
+            // Infected hidden in the building, as an event puts them there.
+            Group horde = container.Resolve<GroupBuilder>().SpawnGroupInBuilding(building,
+                container.Resolve<GroupsConfig>().GetDraftByName("inf_human"), 3, 0f);
+            Assert.False(horde.IsVisible());
+            // The squad is clicked and the building right-clicked. It calls the horde in as it comes near, and again when
+            // its first member inside finds them.
+            squads.OnSquadClicked(squad, null, false);
+            building.OnReleasedSecondaryICursor(CursorsManager.CurrentCursor);
+            container.Resolve<TimeChangerController>().SetSpeedMultiplier(TimeSpeedType.Fast);
+            Func<int> calls = () => SaveHandler.SaveData.TransmissionLog.GetAsText().Split("Horde spotted!").Length - 1;
+            yield return () => calls() > 0;
+            Assert.False(horde.IsVisible());
+            yield return () => horde.IsVisible();
+            Assert.Equal(2, calls());
         }
 
         [Fact]
