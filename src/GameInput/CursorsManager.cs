@@ -66,8 +66,8 @@ namespace GameInput
         }
 
         /// <summary>
-        /// Runs once on load with no instance, so the default icon can load before any cursor is
-        /// selected. Until the load completes the icon field is null.
+        /// Runs once on load with no instance, so the default and exchange icons can load before any
+        /// cursor is selected. Until a load completes its icon field is null.
         /// </summary>
         [RuntimeInitializeOnLoadMethod]
         private static void InitDefaultCursor()
