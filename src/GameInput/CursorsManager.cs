@@ -66,13 +66,14 @@ namespace GameInput
         }
 
         /// <summary>
-        /// Runs once on load with no instance, so the default icon can load before any cursor is
-        /// selected. Until the load completes the icon field is null.
+        /// Runs once on load with no instance, so the default and exchange icons can load before any
+        /// cursor is selected. Until a load completes its icon field is null.
         /// </summary>
         [RuntimeInitializeOnLoadMethod]
         private static void InitDefaultCursor()
         {
             Addressables.LoadAssetAsync<Texture2D>("Default_Cursor").Completed += InitDefaultCursorIcon;
+            Addressables.LoadAssetAsync<Texture2D>("Exchange_Cursor").Completed += InitExchangeCursorIcon;
         }
 
         private static void InitDefaultCursorIcon(AsyncOperationHandle<Texture2D> obj)
