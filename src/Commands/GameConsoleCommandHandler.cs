@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -1424,7 +1425,7 @@ namespace Commands
         /// </summary>
         private static void IsNumberOfObjectsInDistanceOptimized(EventMethod.Parameter[] parameters, EventMethod.WrappedBool result)
         {
-            result.Value = IsNumberOfObjectsInDistance(parameters[0].SearchableObjects, parameters[1].SearchableObjects, float.Parse(parameters[2].Value), int.Parse(parameters[3].Value));
+            result.Value = IsNumberOfObjectsInDistance(parameters[0].SearchableObjects, parameters[1].SearchableObjects, float.Parse(parameters[2].Value, CultureInfo.InvariantCulture), int.Parse(parameters[3].Value));
         }
         
         [EventMethod("AreAllObjectsInDistance")]
@@ -1496,7 +1497,7 @@ namespace Commands
         /// </summary>
         private static void AreAnyObjectsInDistanceOptimized(EventMethod.Parameter[] parameters, EventMethod.WrappedBool result)
         {
-            result.Value = AreAnyObjectsInDistance(parameters[0].SearchableObjects, parameters[1].SearchableObjects, float.Parse(parameters[2].Value));
+            result.Value = AreAnyObjectsInDistance(parameters[0].SearchableObjects, parameters[1].SearchableObjects, float.Parse(parameters[2].Value, CultureInfo.InvariantCulture));
         }
         
         [EventMethod("CenterAtImmigrants")]
@@ -1708,7 +1709,7 @@ namespace Commands
         private void AreGroupsInZoneOptimized(EventMethod.Parameter[] parameters, EventMethod.WrappedBool result)
         {
             // Slot 0 is the groups and slot 1 is the distance text.
-            result.Value = AreGroupsInZone(parameters[0].SearchableObjects, float.Parse(parameters[1].Value));
+            result.Value = AreGroupsInZone(parameters[0].SearchableObjects, float.Parse(parameters[1].Value, CultureInfo.InvariantCulture));
         }
 
         [GameCommand]
@@ -1776,7 +1777,7 @@ namespace Commands
         private void CheckMoodOptimized(EventMethod.Parameter[] parameters, EventMethod.WrappedBool result)
         {
             // Slot 0 is the expected mood as text and slot 1 is the comparison sign as text.
-            result.Value = CheckMood(float.Parse(parameters[0].Value), parameters[1].Value.ToMathSign());
+            result.Value = CheckMood(float.Parse(parameters[0].Value, CultureInfo.InvariantCulture), parameters[1].Value.ToMathSign());
         }
         
         [EventMethod("MoveToZone")]
@@ -2062,7 +2063,7 @@ namespace Commands
         
         private void IsOnLandOptimized(EventMethod.Parameter[] parameters, EventMethod.WrappedBool result)
         {
-            result.Value = IsOnLand(parameters[0].Value, parameters[1].Value, parameters[2].SearchableObjects, float.Parse(parameters[3].Value));
+            result.Value = IsOnLand(parameters[0].Value, parameters[1].Value, parameters[2].SearchableObjects, float.Parse(parameters[3].Value, CultureInfo.InvariantCulture));
         }
         
         [EventMethod("HasMarkerId", typeof(GameConsoleCommandHandler), nameof(HasMarkerIdOptimized))]
@@ -2205,7 +2206,7 @@ namespace Commands
         
         private void IsSquadInDistanceToOptimized(EventMethod.Parameter[] parameters, EventMethod.WrappedBool result)
         {
-            result.Value = IsSquadInDistanceToDetectableObject(parameters[0].Value, float.Parse(parameters[1].Value));
+            result.Value = IsSquadInDistanceToDetectableObject(parameters[0].Value, float.Parse(parameters[1].Value, CultureInfo.InvariantCulture));
         }
         
         [EventMethod("ClearResourcesToFindInExpeditionTile")]

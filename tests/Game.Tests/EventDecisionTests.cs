@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Commands;
 using DialogueSystem.Runtime.Core;
 using DialogueSystem.Runtime.Core.UI;
 using EventsSystem;
 using EventsSystem.Conditions;
 using EventsSystem.EventMethods;
+using Gameplay.Buildings;
 using Gameplay.ObjectsSearching;
 using Opencoding.CommandHandlerSystem;
 using Gameplay.Units.Player.Workers;
@@ -14,6 +17,7 @@ using TransmissionSystem.UI;
 using UI.Clock;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Zenject;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -71,6 +75,33 @@ namespace Game.Tests
             condition.ConditionGroups = new[] { new Condition.EventConditionsGroup { Conditions = new[] { new Condition.EventConditionMethod { EventMethodData = method } } } };
 
             Assert.False(EventDraft.CheckCondition(condition, Object.FindObjectOfType<EventsSystemController>()));
+        }
+
+        [Fact]
+        public void BuildingHeightBoundsWrittenWithADecimalPointHoldOnACommaLocale() => Play.Run(FindByHeightOnACommaLocale);
+
+        private static IEnumerable<Func<bool>> FindByHeightOnACommaLocale()
+        {
+            yield return Play.Started;
+            var building = Object.FindObjectsOfType<Building>().First(b => b.RawBuilding.Height > 1f);
+            // Event data writes its numbers with a decimal point; the player's machine uses a decimal comma.
+            var method = new EventMethodData { Name = "HeightBetween" };
+            method.Parameters.Add(new EventMethodData.Parameter { Name = "min", Value = (building.RawBuilding.Height - 0.5f).ToString("0.0", CultureInfo.InvariantCulture) });
+            method.Parameters.Add(new EventMethodData.Parameter { Name = "max", Value = (building.RawBuilding.Height + 0.5f).ToString("0.0", CultureInfo.InvariantCulture) });
+            var search = new BaseObjectSearchSpecification { SearchType = SearchType.Building, SelectOption = SelectOption.All, Conditions = new[] { method } };
+            var found = new List<ISearchableObject>();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Object.FindObjectOfType<SceneContext>().Container.Resolve<ObjectsFinder>().Find(search, found);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            Assert.Contains(building, found);
         }
 
         private static IEnumerable<Func<bool>> AcceptSurvivors()

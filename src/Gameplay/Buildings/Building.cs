@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Controllers;
 using Controllers.Time;
@@ -2137,9 +2138,9 @@ namespace Gameplay.Buildings
         private void HeightBetweenOptimized( EventMethod.Parameter[] parameters, EventMethod.WrappedBool result )
         {
             // Fast path for scripted events: the two string parameters are parsed as min and max;
-            // parsing uses the current culture and throws on invalid text. Both bounds are
+            // parsing uses the invariant culture and throws on invalid text. Both bounds are
             // exclusive.
-            result.Value = HeightBetween( float.Parse(parameters[0].Value), float.Parse(parameters[1].Value));
+            result.Value = HeightBetween( float.Parse(parameters[0].Value, CultureInfo.InvariantCulture), float.Parse(parameters[1].Value, CultureInfo.InvariantCulture));
         }
 
         public void AddMarker( EventMarker eventMarker )

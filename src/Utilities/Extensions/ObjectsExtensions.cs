@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -46,7 +47,7 @@ namespace Utilities.Extensions
                 return Enum.Parse(type, value);
             }
 
-            return System.Convert.ChangeType(value, type);
+            return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
         #region Private Data
