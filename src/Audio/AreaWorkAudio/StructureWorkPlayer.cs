@@ -26,14 +26,12 @@ namespace Audio.AreaWorkAudio
 
         public void OnWorkStarted(Structure structure)
         {
-            // A new instance is created and started even when the structure is already tracked. In
-            // that case it is not stored, so it is never stopped or released here.
-            var newInstance = RuntimeManager.CreateInstance(eventReference);
-            newInstance.start();
-            newInstance.set3DAttributes(RuntimeUtils.To3DAttributes(structure.transform.position));
-
+            // A structure already tracked keeps its playing instance; no second one is started.
             if (!StructuresEventInstances.ContainsKey(structure))
             {
+                var newInstance = RuntimeManager.CreateInstance(eventReference);
+                newInstance.start();
+                newInstance.set3DAttributes(RuntimeUtils.To3DAttributes(structure.transform.position));
                 StructuresEventInstances.Add(structure, newInstance);
             }
             
