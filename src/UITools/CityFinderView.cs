@@ -106,8 +106,7 @@ namespace UITools
             startGameButton.OnStartGameClicked += ShowTilerView;
             resizeScrollRect.button.onClick.AddListener(ScrollMoreResults);
             
-            // _player stays null when Rewired is not ready, and OnEndEdit reads it without a null
-            // check.
+            // _player stays null when Rewired is not ready; OnEndEdit then looks at Return alone.
             if(ReInput.isReady) _player = ReInput.players.GetPlayer(PlayerId);
             if(Application.isPlaying) _mapConfig = Configs.GetConfig<MapConfig>();
             
@@ -298,7 +297,7 @@ namespace UITools
             _inputFieldText = arg0;
             // Searches only when editing ended with submit or Return, not when the field simply
             // lost focus.
-            if(_player.GetButton("UISubmit") || Input.GetKeyDown(KeyCode.Return)) _serverConnection.PingServer(SearchCityByName);
+            if((_player != null && _player.GetButton("UISubmit")) || Input.GetKeyDown(KeyCode.Return)) _serverConnection.PingServer(SearchCityByName);
         }
 
         private void SearchCityByName(bool isInternetConnection)
